@@ -1,0 +1,179 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO.Pipes;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace NoticeShared
+{
+	public class NamedPipeServer
+	{
+		readonly string mOauthString;
+		readonly string TAG = "NamedPipeServer";
+		readonly Encoding encoding = Encoding.UTF8;
+		readonly int pipeBuffLength = 4096;
+		readonly List<NamedPipeServerStream> serverPool = new List<NamedPipeServerStream>();
+		string mPipName = "";
+		readonly Action<string> mReceiveAct = null;
+		bool isStop = true;
+
+		public NamedPipeServer(string pipName, Action<string> receiveAct, string oauthString = null)
+		{
+			this.mPipName = pipName;
+			this.mReceiveAct = receiveAct;
+			this.mOauthString = oauthString;
+		}
+
+		/// <summary> 创建一个命名管道对象
+		/// 同一管道名最多可同时存在254个服务实例
+		/// </summary>
+		/// <returns>返回管道服务对象</returns>
+		protected NamedPipeServerStream CreateNamedPipeServerStream()
+		{
+			var sessionId = Process.GetCurrentProcess().SessionId.ToString();
+			if (!mPipName.StartsWith($"{sessionId}_"))
+			{
+				mPipName = $"{sessionId}_{mPipName}";
+			}
+
+			NamedPipeServerStream pipeServer = new NamedPipeServerStream(mPipName, PipeDirection.InOut, 254, PipeTransmissionMode.Message, PipeOptions.Asynchronous | PipeOptions.WriteThrough, 4096, 65535);
+
+			serverPool.Add(pipeServer);
+			return pipeServer;
+		}
+
+		protected void DistroyObject(NamedPipeServerStream npss)
+		{
+			try
+			{
+				lock (serverPool)
+				{
+					if (serverPool.Contains(npss))
+					{
+						serverPool.Remove(npss);
+					}
+				}
+				npss.Dispose();
+			}
+			catch
+			{
+			}
+		}
+
+		public void StartPipeServer()
+		{
+			isStop = false;
+			while (!isStop)
+			{
+				try
+				{
+					var pipeServer = CreateNamedPipeServerStream();
+					//创建命名管道服务成功，
+					pipeServer.WaitForConnection();
+					//等待客户端连接
+					HandClientConnection(pipeServer);
+					//等待客户端断开连接
+				}
+				catch (Exception e)
+				{
+				}
+			}
+		}
+
+		private void HandClientConnection(NamedPipeServerStream pipeServer)
+		{
+			try
+			{
+				var result = true;
+
+				var buffer = new byte[pipeBuffLength];
+				while (result)
+				{
+					pipeServer.ReadMode = PipeTransmissionMode.Message;
+
+					var stringBuilder = new StringBuilder();
+
+					while (true)
+					{
+						var tempLength = pipeServer.Read(buffer, 0, buffer.Length);
+
+						if (tempLength < 0)
+						{
+							HandMsg(stringBuilder);
+							break;
+						}
+
+						string rev = encoding.GetString(buffer, 0, tempLength);
+						stringBuilder.Append(rev);
+						if (rev.EndsWith("\0"))
+						{
+							//接受到完整的字符串
+							HandMsg(stringBuilder);
+							break;
+						}
+
+						if (tempLength == 0)
+						{
+							//最后接受到的信息
+							HandMsg(stringBuilder);
+							break;
+						}
+
+						if (stringBuilder.Length > 60000)
+						{
+							stringBuilder = new StringBuilder();
+						}
+					}
+
+					if (!pipeServer.IsConnected)
+					{
+						result = false;
+						break;
+					}
+				}
+			}
+			catch (Exception exception)
+			{
+			}
+			finally
+			{
+				mReceiveAct?.Invoke(string.Empty);
+				DistroyObject(pipeServer);
+			}
+		}
+
+		private void HandMsg(StringBuilder stringBuilder)
+		{
+			if (stringBuilder == null || stringBuilder.Length == 0) return;
+
+
+			var text = EncryptionHelpers.DecryptMsg(stringBuilder.ToString().TrimEnd('\0'), mOauthString);
+			Console.WriteLine(text);
+			mReceiveAct?.Invoke(text);
+			stringBuilder.Clear();
+		}
+
+		public Task AsyncStartPipeServer()
+		{
+			return Task.Run(() =>
+			{
+				StartPipeServer();
+			});
+		}
+
+		public void StopPipeServer()
+		{
+			lock (serverPool)
+			{
+				isStop = true;
+				for (int i = 0; i < serverPool.Count; i++)
+				{
+					var item = serverPool[i];
+					DistroyObject(item);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,26 @@
+using SuperBrowserShared.Dao;
+using SuperBrowserShared.Model.ChannelApi;
+using SuperBrowserShared.Model.NetChannel.ChannelWrapper;
+using SuperBrowserShared.Model.Setting;
+using SuperBrowserShared.Utils;
+using SuperBrowserShared.Vpn.Api;
+using SuperBrowserShared.Vpn.Api.Model;
+
+namespace SuperBrowserShared.Model.NetChannel.Channel
+{
+    public class VlessChannel : NetChannelBase
+    {
+        /// <summary>
+        /// Fixed name for this channel type, distinct from the Shadowsocks tag.
+        /// </summary>
+        public static readonly string TAG = "VlessChannel";
+
+        ProxyInfo mProxyInfo;
+        private LocalGatewayConfig mlocalGatewayConfig;
+        /// <summary>
+        /// Local address and port served on, separate from the remote proxy details.
+        /// </summary>
+        private string Ip;
+        private int Port;
+    }
+}

@@ -1,0 +1,96 @@
+using Newtonsoft.Json.Linq;
+using SuperBrowserCommonShared.Core;
+using SuperBrowserCommonShared.Managers;
+using System.Runtime.CompilerServices;
+
+namespace SuperBrowserShared.Modules
+{
+    public class AnalysisModule : BaseNativeModule
+    {
+        public override string Name
+        {
+            [MethodImpl(MethodImplOptions.NoInlining)]
+            get
+            {
+                return null;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public AnalysisModule()
+        {
+            SSOManager.AddLoginListener(OnLogin);
+            SSOManager.AddLogoutListener(OnLogout);
+            SSOManager.AddPreLogoutListener(OnPreLogout);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [NativeMethod]
+        public void GetClientSession(IPromise promise)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [NativeMethod]
+        public void GetStoreSession(IPromise promise)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [NativeMethod]
+        public void RecordCountEvent(string key, JObject data)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [NativeMethod]
+        public void RecordStartTimeEvent(string key, string tag, IPromise promise)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [NativeMethod]
+        public void RecordEndTimeEvent(string key, string tag, JObject data, IPromise promise)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [NativeMethod]
+        public void RecordEnterPageEvent(string key, string tag, JObject data, IPromise promise)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [NativeMethod]
+        public void RecordExitPageEvent(string key, string tag, IPromise promise)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [NativeMethod]
+        public void RecordStatisticalCountEvent(string key, JObject data)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [NativeMethod]
+        public void RecordSysInfoEvent(JObject data)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void OnLogin(JObject result)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void OnLogout(string userId, string type, string msg)
+        {
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void OnPreLogout(string userId, string info)
+        {
+        }
+    }
+}

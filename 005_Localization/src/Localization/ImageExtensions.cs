@@ -1,0 +1,11 @@
+using System.Drawing.Imaging;
+
+namespace Localization
+{
+	/// <summary>
+	/// Contains no members.
+	/// </summary>
+	public static class ImageExtensions
+	{
+	}
+}

@@ -1,0 +1,9 @@
+namespace VirtualFile.Exceptions
+{
+    /// <summary>
+    /// Carries no members of its own; callers tell it apart from other IOExceptions by its type.
+    /// </summary>
+    public class ClientLockFailedException : System.IO.IOException
+    {
+    }
+}

@@ -1,0 +1,242 @@
+using System;
+using System.Collections.Concurrent;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using System.Security.AccessControl;
+using System.Security.Principal;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using VirtualFile.CustomClient.JSONAPI.Server.Actions;
+using VirtualFile.Exceptions;
+using VirtualFile.FullSync;
+using VirtualFile.Logger;
+using VirtualFile.Logger.Exceptions;
+using VirtualFile.Service;
+using VirtualFile.Windows.FileSystem;
+using VirtualFile;
+using VirtualFile.SqliteIndex;
+using VirtualFile.Interface.Mapping;
+
+namespace VirtualFile.Windows.Engines
+{
+    using SafeFileHandle = Microsoft.Win32.SafeHandles.SafeFileHandle;
+    using SafeHandle = Microsoft.Win32.SafeHandles.SafeFileHandle;
+    using VirtualFile.Interface.File;
+
+    public abstract partial class Engine : VirtualFile.Interface.IEngine, IDisposable
+    {
+        /// <summary>
+        /// Defaults to true; turning it off changes how the engine treats .NET exceptions, as the
+        /// property comment describes.
+        /// </summary>
+        private bool throwExceptions = true;
+
+        /// <summary>
+        /// Shared by the whole engine so that locks taken on the same path by different operations
+        /// see each other.
+        /// </summary>
+        internal readonly SafeFileLock safeLock;
+        public readonly VirtualFile.Interface.ILogger logger;
+        public readonly Settings settings;
+        public VirtualFile.Interface.IMapping pathMapping;
+        /// <summary>
+        /// Defaults to false until a caller sets AutoLock.
+        /// </summary>
+        private bool autoLock = false;
+
+        protected Engine(Settings settings, VirtualFile.Interface.ILogger logger = null)
+        {
+
+        }
+
+        /// <summary>
+        /// Если равен <c>true</c> то Engine будет обрабатывать все .Net исключения как свои.
+        /// </summary>
+        public bool ThrowExceptions { get => throwExceptions; set => throwExceptions = value; }
+
+        public bool AutoLock { get => autoLock; set => autoLock = value; }
+
+        /// <summary>
+        /// Состояние файловой системы.
+        /// </summary>
+        private EngineState state;
+        public EngineState State
+        {
+            get => state;
+            protected set
+            {
+                // Assigning the same state again raises no StateChanged event, so handlers only
+                // see real transitions.
+                if (state != value)
+                {
+                    // The old value is captured before the assignment, so the event arguments
+                    // carry both the previous and the new state.
+                    EngineState oldValue = state;
+                    state = value;
+
+                    OnStateChanged(new StateChangeEventArgs { NewState = state, OldState = oldValue });
+                }
+            }
+        }
+
+        /// <summary>
+        /// Private delegate behind the StateChanged event; the explicit add and remove accessors
+        /// only combine and remove handlers on it.
+        /// </summary>
+        private StateChangedEventHandler stateChanged;
+        public event StateChangedEventHandler StateChanged { add { stateChanged += value; } remove { stateChanged -= value; } }
+
+        /// <summary>
+        /// Событие возникает при ошибке
+        /// </summary>
+        private EngineErrorEventHandler errorHandle;
+        /// <summary>
+        /// Error, like Message below, is backed by a private delegate that the engine raises;
+        /// subscribers only attach and detach.
+        /// </summary>
+        public event EngineErrorEventHandler Error { add { errorHandle += value; } remove { errorHandle -= value; } }
+        private EngineMessageEventHandler messageHandle;
+        public event EngineMessageEventHandler Message { add { messageHandle += value; } remove { messageHandle -= value; } }
+
+        private readonly SyncProvider provider;
+
+        /// <summary>
+        /// The optional itemId lets an item be resolved by its stable identifier as well as by its
+        /// path.
+        /// </summary>
+        public abstract Task<IFileSystemItem> GetFileSystemItemAsync(string userFileSystemPath, FileSystemItemType itemType, byte[] itemId = null);
+
+        /// <summary>
+        /// Decides for a given operation, path and optional new path whether the operation is
+        /// handled, returning the result asynchronously.
+        /// </summary>
+        public abstract Task<bool> FilterAsync(OperationType operationType, string userFileSystemPath, string userFileSystemNewPath = null, VirtualFile.Interface.OperationContext.IOperationContext operationContext = null);
+
+        public virtual void Start()
+        {
+
+        }
+
+        public virtual void Stop()
+        {
+
+        }
+
+        private bool isDispose = false;
+
+        /// <summary>
+        /// Server and client notification objects are created per path by the derived engine.
+        /// </summary>
+        public abstract VirtualFile.Interface.IServerNotifications ServerNotifications(string userFileSystemPath);
+
+        public abstract VirtualFile.Interface.IClientNotificationsWindows ClientNotifications(string userFileSystemPath, VirtualFile.Interface.ILogger logger);
+
+        private void RegisterSyncRootAsync()
+        {
+
+        }
+
+        protected virtual void OnStateChanged(StateChangeEventArgs e)
+        {
+
+        }
+
+        public void RiseError(string message, string sourcePath = null, string targetPath = null, Exception ex = null)
+        {
+
+        }
+
+        protected virtual void OnError(EngineErrorEventArgs e)
+        {
+
+        }
+
+        public virtual void LogError(string message, string sourcePath = null, string targetPath = null, Exception ex = null, VirtualFile.Interface.OperationContext.IOperationContext operationContext = null)
+        {
+
+        }
+
+        protected virtual void OnMessage(EngineMessageEventArgs e)
+        {
+
+        }
+
+        public virtual void LogMessage(string message, string sourcePath = null, string targetPath = null, VirtualFile.Interface.OperationContext.IOperationContext operationContext = null)
+        {
+
+        }
+
+        public VirtualFile.Windows.FullSync.ExternalDataManager ExternalDataManager(string userFileSystemPath, VirtualFile.Interface.ILogger logger = null)
+        {
+
+            return null;
+        }
+
+        #region Dispose
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (!isDispose)
+            {
+                if (disposing)
+                {
+                }
+
+                isDispose = true;
+            }
+        }
+
+        /// <summary>
+        /// Virtual so a derived engine can extend shutdown; it always forwards true to
+        /// Dispose(bool).
+        /// </summary>
+        public virtual void Dispose()
+        {
+            Dispose(true);
+        }
+        #endregion
+        #region EventArgs
+
+        /// <summary>
+        /// Sent with StateChanged; OldState and NewState always differ because the setter skips
+        /// equal values.
+        /// </summary>
+        public class StateChangeEventArgs : EventArgs
+        {
+            /// <summary>
+            /// Предыдущее состояние файловой системы
+            /// </summary>
+            public EngineState OldState;
+            /// <summary>
+            /// Новое состояние файловой системы
+            /// </summary>
+            public EngineState NewState;
+        }
+
+        #endregion
+    }
+
+    public class EngineErrorEventArgs : EventArgs
+    {
+        public Exception Exception;
+        /// <summary>
+        /// Starts as an empty string rather than null, so handlers may read it without a null
+        /// check.
+        /// </summary>
+        public string Message = "";
+        public string SourcePath;
+        public string TargetPath;
+        public VirtualFile.Interface.OperationContext.IOperationContext OperationContext;
+    }
+
+    public class EngineMessageEventArgs : EventArgs
+    {
+        /// <summary>
+        /// Starts as an empty string rather than null, matching the error event arguments.
+        /// </summary>
+        public string Message = "";
+        public string SourcePath;
+        public string TargetPath;
+        public VirtualFile.Interface.OperationContext.IOperationContext OperationContext;
+    }
+}

@@ -1,0 +1,27 @@
+using System.Collections.Concurrent;
+
+namespace VirtualFile.Windows.Engines
+{
+    /// <summary>
+    /// Issues per-path locks; the concurrent dictionary allows paths to be locked from several
+    /// threads at once.
+    /// </summary>
+    internal class SafeFileLock
+    {
+        private readonly ConcurrentDictionary<string, bool> lockList = new ConcurrentDictionary<string, bool>();
+        private readonly VirtualFile.Interface.ILogger logger;
+
+        internal SafeFileLock(VirtualFile.Interface.ILogger logger)
+        {
+        }
+
+        /// <summary>
+        /// The returned lock is disposable and is meant to be released with a using block.
+        /// </summary>
+        internal FileLock GetFileLock(string path)
+        {
+            return null;
+
+        }
+    }
+}
