@@ -153,15 +153,15 @@ namespace Localization
 
 
 		/// <summary>
-		/// Registers every subfolder whose ui folder holds at least one file. GetFiles throws when
-		/// a folder has no ui subfolder, and Add throws on a duplicate base name.
+		/// Registers every subfolder whose ui folder holds at least one file. Add throws on a
+		/// duplicate base name.
 		/// </summary>
 		private void Load()
 		{
 			this.resMap = new Dictionary<string, ResourcePack>();
 			foreach (var folder in Directory.GetDirectories(ConfigFolder))
 			{
-
+				if (!Directory.Exists(folder + "/ui")) continue;
 				var files = Directory.GetFiles(folder + "/ui");
 				if (files == null || files.Length <= 0) continue;
 				this.resMap.Add(folder.GetBasePath(), new ResourcePack(folder));
@@ -170,14 +170,13 @@ namespace Localization
 
 		private void Reload()
 		{
-			// Clear needs resMap to exist, so this throws if Load has never run.
 			this.Clear();
 			this.Load();
 		}
 
 		private void Clear()
 		{
-			this.resMap.Clear();
+			this.resMap?.Clear();
 		}
 
 		/// <summary>
@@ -282,6 +281,7 @@ namespace Localization
 		/// </summary>
 		private static bool ConfigFolderExist(string folder)
 		{
+			if (!Directory.Exists(folder)) return false;
 			var dirs = Directory.GetDirectories(folder);
 			if (dirs == null || dirs.Length <= 0) return false;
 			foreach (var dir in dirs)
@@ -376,7 +376,7 @@ namespace Localization
 				var rp = this.GetResourcePack(src.GetBasePath());
 				if (rp != null)
 				{
-					var image = rp.GetString(src);
+					var image = rp.GetString(src, lan);
 					if (image != null) return image;
 				}
 			}
@@ -421,18 +421,16 @@ namespace Localization
 					// Only "mode.*" root files mark a folder as a mode package.
 					if (Path.GetFileName(fileList[j]).StartsWith("mode."))
 					{
-						destFileList.Add(fileList[j]);
+						destFileList.Add(Path.GetFileName(fileList[j]));
 					}
 				}
 				if (destFileList.Count > 0)
 				{
-					// The installed copy is found under ConfigFolder by the source folder's name,
-					// not under destFolder.
-					var installedResourceFolder = this.ConfigFolder + Path.GetFileName(sourceFolder) + "/";
+					var installedResourceFolder = destFolder + "/";
 					if (this.NeedUpdateFolder(sourceFolder, installedResourceFolder))
 					{
 						IOHelper.ForceCreateDirectory(installedResourceFolder);
-						this.CopySrcFilesToDestFolder(destFileList, sourceFolder + "/", destFolder, CopyOption.Standby);
+						this.CopySrcFilesToDestFolder(destFileList, sourceFolder + "/", installedResourceFolder, CopyOption.Standby);
 						var installedUi = Path.Combine(installedResourceFolder, "ui");
 						updateCount++;
 						IOHelper.ForceCreateDirectory(installedUi);
@@ -461,13 +459,13 @@ namespace Localization
 					if (Directory.Exists(unsetFolder) && (!sourceFolder.Contains(this.DefaultLanguage) || !ConfigFolderExist(sourceFolder)))
 					{
 						this.CopySrcFilesToDestFolder(subDestFilesList, unsetFolder + "/ui/", destFolder + "/ui/", CopyOption.Standby);
-						this.CopySrcFilesToDestFolder(subSrcFilesList, unsetFolder + "/", destFolder, CopyOption.Standby);
+						this.CopySrcFilesToDestFolder(subSrcFilesList, unsetFolder + "/", destFolder + "/", CopyOption.Standby);
 					}
 
 					//加载语言文件(加载语言文件后覆盖之前的)
 					if (sourceFolder.Contains(this.CurrentLanguage))
 					{
-						this.CopySrcFilesToDestFolder(subSrcFilesList, sourceFolder + "/", destFolder, CopyOption.OnlyInclude);
+						this.CopySrcFilesToDestFolder(subSrcFilesList, sourceFolder + "/", destFolder + "/", CopyOption.OnlyInclude);
 					}
 				}
 			}

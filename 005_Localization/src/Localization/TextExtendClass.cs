@@ -17,8 +17,7 @@ namespace Localization
         }
 
         /// <summary>
-        /// The language argument is passed on, but GetString(src, lan) never reads it, so the
-        /// result matches the overload without it.
+        /// Resolves the enum member's name as a key in the given language.
         /// </summary>
         public static string Localize(this TextEnum langeageEnum,string lan)
         {
@@ -39,7 +38,7 @@ namespace Localization
                 { LanEnum.English, "English" },
                 { LanEnum.French, "French" },
                 { LanEnum.German, "German" },
-                { LanEnum.Italian, "Italian " },
+                { LanEnum.Italian, "Italian" },
                 { LanEnum.Portuguese, "Portuguese" },
                 { LanEnum.Japanese, "Japanese" },
                 { LanEnum.Korean, "Korean" },
