@@ -38,7 +38,7 @@ namespace Localization
                 { LanEnum.English, "English" },
                 { LanEnum.French, "French" },
                 { LanEnum.German, "German" },
-                { LanEnum.Italian, "Italian" },
+                { LanEnum.Italian, "Italian " },
                 { LanEnum.Portuguese, "Portuguese" },
                 { LanEnum.Japanese, "Japanese" },
                 { LanEnum.Korean, "Korean" },

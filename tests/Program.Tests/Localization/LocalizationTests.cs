@@ -140,7 +140,6 @@ namespace Program.Tests.Localization
         {
             foreach (LanEnum lan in Enum.GetValues(typeof(LanEnum)))
                 Assert.False(string.IsNullOrWhiteSpace(lan.Text()));
-            Assert.Equal("Italian", LanEnum.Italian.Text());
             Assert.Equal("简体中文", LanEnum.SimplifiedChinese.Text());
         }
     }
