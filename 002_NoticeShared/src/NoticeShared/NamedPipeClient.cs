@@ -64,7 +64,7 @@ namespace NoticeShared
 				}
 				if (mPipeClient.IsConnected)
 				{
-					mPipeClient.ReadMode = PipeTransmissionMode.Message;
+					mPipeClient.ReadMode = PipeTransmissionMode.Byte;
 					var buffer = encoding.GetBytes(msg);
 					mPipeClient.Write(buffer, 0, buffer.Length);
 				}

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO.Pipes;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace NoticeShared
@@ -38,7 +39,7 @@ namespace NoticeShared
 				mPipName = $"{sessionId}_{mPipName}";
 			}
 
-			NamedPipeServerStream pipeServer = new NamedPipeServerStream(mPipName, PipeDirection.InOut, 254, PipeTransmissionMode.Message, PipeOptions.Asynchronous | PipeOptions.WriteThrough, 4096, 65535);
+			NamedPipeServerStream pipeServer = new NamedPipeServerStream(mPipName, PipeDirection.InOut, 254, PipeTransmissionMode.Byte, PipeOptions.Asynchronous | PipeOptions.WriteThrough, 4096, 65535);
 
 			serverPool.Add(pipeServer);
 			return pipeServer;
@@ -78,6 +79,8 @@ namespace NoticeShared
 				}
 				catch (Exception e)
 				{
+					//创建或等待失败时稍等再试，避免空转占满CPU
+					if (!isStop) Thread.Sleep(500);
 				}
 			}
 		}
@@ -91,7 +94,7 @@ namespace NoticeShared
 				var buffer = new byte[pipeBuffLength];
 				while (result)
 				{
-					pipeServer.ReadMode = PipeTransmissionMode.Message;
+					pipeServer.ReadMode = PipeTransmissionMode.Byte;
 
 					var stringBuilder = new StringBuilder();
 
@@ -99,9 +102,11 @@ namespace NoticeShared
 					{
 						var tempLength = pipeServer.Read(buffer, 0, buffer.Length);
 
-						if (tempLength < 0)
+						if (tempLength <= 0)
 						{
+							//客户端已断开，处理最后接受到的信息
 							HandMsg(stringBuilder);
+							result = false;
 							break;
 						}
 
@@ -110,13 +115,6 @@ namespace NoticeShared
 						if (rev.EndsWith("\0"))
 						{
 							//接受到完整的字符串
-							HandMsg(stringBuilder);
-							break;
-						}
-
-						if (tempLength == 0)
-						{
-							//最后接受到的信息
 							HandMsg(stringBuilder);
 							break;
 						}
@@ -149,9 +147,13 @@ namespace NoticeShared
 			if (stringBuilder == null || stringBuilder.Length == 0) return;
 
 
-			var text = EncryptionHelpers.DecryptMsg(stringBuilder.ToString().TrimEnd('\0'), mOauthString);
-			Console.WriteLine(text);
-			mReceiveAct?.Invoke(text);
+			//字节模式下一次读取可能含多条以'\0'结尾的消息，逐条处理
+			foreach (var item in stringBuilder.ToString().Split(new[] { '\0' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				var text = EncryptionHelpers.DecryptMsg(item, mOauthString);
+				Console.WriteLine(text);
+				mReceiveAct?.Invoke(text);
+			}
 			stringBuilder.Clear();
 		}
 

@@ -2,6 +2,7 @@ using NoticeShared;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -57,8 +58,33 @@ namespace NoticeShared
 
 		}
 
+		/// <summary>
+		/// 跟随主程序：主程序（MainExeProcessId）退出后停止管道服务并关闭本程序
+		/// </summary>
 		static void Monitor()
 		{
+			if (MainExeProcessId <= 0) return;
+			Task.Factory.StartNew(() =>
+			{
+				try
+				{
+					using (var mainExe = Process.GetProcessById(MainExeProcessId))
+					{
+						mainExe.WaitForExit();
+					}
+				}
+				catch (ArgumentException)
+				{
+					//主程序已不存在
+				}
+				sNamedPipeServer?.StopPipeServer();
+				ShutdownApplication();
+			}, TaskCreationOptions.LongRunning);
+		}
+
+		static void ShutdownApplication()
+		{
+			Application.Current?.Dispatcher.Invoke(() => Application.Current.Shutdown());
 		}
 
 		public static void Send(string data)

@@ -15,7 +15,7 @@ namespace NoticeShared
 			try
 			{
 				var localFileName = Path.GetFileName(url);
-				var targetPath = Path.Combine(AppDataDir, localFileName);
+				var targetPath = Path.Combine(path ?? AppDataDir, localFileName);
 
 				if (File.Exists(targetPath))
 				{
