@@ -37,16 +37,7 @@ namespace LoadingUI
 				{
 					lock (lockobj)
 					{
-						if (showList.Count > 0)
-						{
-							loading?.SetData(JsonConvert.DeserializeObject<GarlaTraLoading.DataInfo>(showList.Last()));
-							foreach (var item in showList)
-							{
-								SendToServer(item.ToString());
-							}
-
-							showList.Clear();
-						}
+						ShowQueued();
 					}
 					Thread.Sleep(500);
 				}
@@ -63,7 +54,9 @@ namespace LoadingUI
 					{
 						if(dataj.type == 0)
 						{
-							loading.SetData(dataj);
+							//先显示排在关闭之前的消息，关闭不越过它们；重复的关闭不再处理
+							ShowQueued();
+							loading?.SetData(dataj);
 							loading = null;
 						}
 						else
@@ -94,6 +87,20 @@ namespace LoadingUI
 				}
 				Environment.Exit(0);
 			});
+		}
+
+		private void ShowQueued()
+		{
+			if (showList.Count > 0)
+			{
+				loading?.SetData(JsonConvert.DeserializeObject<GarlaTraLoading.DataInfo>(showList.Last()));
+				foreach (var item in showList)
+				{
+					SendToServer(item.ToString());
+				}
+
+				showList.Clear();
+			}
 		}
 
 		private static void SendToServer(string msg)
