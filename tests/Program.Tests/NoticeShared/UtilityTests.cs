@@ -23,7 +23,7 @@ namespace Program.Tests.NoticeShared
             Directory.CreateDirectory(dir);
             try
             {
-                var serve = Task.Run(() =>
+                Task.Run(() =>
                 {
                     var ctx = listener.GetContext();
                     var body = Encoding.UTF8.GetBytes("payload " + ctx.Request.Url.AbsolutePath);
@@ -35,7 +35,6 @@ namespace Program.Tests.NoticeShared
 
                 Assert.Equal("ad.png", name);
                 Assert.Equal("payload /files/ad.png", File.ReadAllText(Path.Combine(dir, name)));
-                serve.Wait();
             }
             finally
             {
