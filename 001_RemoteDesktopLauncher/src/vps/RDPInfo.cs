@@ -55,7 +55,7 @@ namespace vps
         public int RemainTime { get; set; }
         public bool RequestApiOpen { get; set; } = true;
 
-        public string TitleName => $"{Ip}[{Name}[{UsePort()}]]";
+        public string TitleName => $"{UseIp()}[{Name}[{UsePort()}]]";
         public int UsePort()
         {
             // A transfer port above zero switches both address and port to the relay; TransferIP
