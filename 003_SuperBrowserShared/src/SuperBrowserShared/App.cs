@@ -67,7 +67,7 @@ namespace SuperBrowserShared
             new Thread(() =>
             {
                 string uuid = BaseConfig.UUId;
-                string key = UgAssembly.Reverse(UgAssembly.Base64Decoder(new byte[] { /* key placeholder */ }));
+                string key = UgString.Reverse(UgAssembly.Base64Decoder(new byte[] { /* key placeholder */ }));
                 // Once a post succeeds the flag is set, so the report is sent once; a failed or
                 // non-success post leaves it clear and it is tried again on the next start.
                 if (!BaseConfig.IsUploadedUUId)
@@ -97,6 +97,7 @@ namespace SuperBrowserShared
         {
             var isRunWebDriver = false;
             var isOpenWorkbench = false;
+            AppDomain.CurrentDomain.UnhandledException += HandDomainUnhandledException;
             if (args.Length > 0)
                 foreach (var item in args)
                 {
@@ -126,8 +127,8 @@ namespace SuperBrowserShared
                 item();
             OnExitCallbacks.Clear();
             CrashDumpHelper.resume();
-            // Resetting the login time marks the current usage session as ended.
-            BaseConfig.CurComputerUseTime.LoginTime = DateTime.MinValue;
+            // Setting the logout time marks the current usage session as ended.
+            BaseConfig.CurComputerUseTime.LogoutTime = DateTime.Now;
             // A restart is only triggered when ExitApplication(true) set the flag before shutdown.
             if (mIsRestartApp)
                 RestartApp();
@@ -213,10 +214,10 @@ namespace SuperBrowserShared
                 // Must be set before Shutdown, because OnExit reads it to decide whether to
                 // restart.
                 mIsRestartApp = true;
-                System.Windows.Application.Current.Shutdown();
+                System.Windows.Forms.Application.Exit();
             }
             else
-                System.Windows.Application.Current.Shutdown();
+                System.Windows.Forms.Application.Exit();
         }
 
         private static void Clear()

@@ -1,5 +1,3 @@
-using SuperBrowserShared.Modules;
-
 namespace SuperBrowserShared.Native
 {
     public class NativeIMP

@@ -1,4 +1,3 @@
-using SuperBrowserShared.Utils;
 
 namespace SuperBrowserShared.Model.EnvironmentCheck
 {

@@ -1,4 +1,3 @@
-using SuperBrowserShared.Utils;
 using System.Collections.Generic;
 
 namespace SuperBrowserShared.Model.EnvironmentCheck

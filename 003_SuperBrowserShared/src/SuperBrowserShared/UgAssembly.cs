@@ -1,0 +1,30 @@
+using System;
+using System.Text;
+
+namespace SuperBrowserShared
+{
+    public static class UgAssembly
+    {
+        /// <summary>
+        /// Encoding of the program's texts.
+        /// </summary>
+        public static Encoding Encoding => Encoding.UTF8;
+
+        /// <summary>
+        /// Hidden string: the table that decodes these byte arrays is not recovered, so no text is
+        /// returned.
+        /// </summary>
+        public static string Base64Decoder(byte[] data)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// Milliseconds since 1970-01-01 UTC.
+        /// </summary>
+        public static long GetTimeStampByMilliseconds()
+        {
+            return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+        }
+    }
+}

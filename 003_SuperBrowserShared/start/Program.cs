@@ -1,0 +1,27 @@
+using System;
+using System.Diagnostics;
+using System.Windows.Forms;
+using SuperBrowserShared;
+using SuperBrowserShared.Native;
+
+namespace Entrance
+{
+    /// <summary>
+    /// 核内主入口: starts SuperBrowserShared.App and runs the message loop until App.ExitApplication.
+    /// </summary>
+    internal static class Program
+    {
+        [STAThread]
+        private static void Main(string[] args)
+        {
+            // The helpers' classes join here as their parts come into the build; until then they stay null.
+            NativeIMP.Init(null, null, null, null, null, null, null);
+            BaseConfig.RestartApp = () => Process.Start(Application.ExecutablePath);
+            var app = new App(isRunWebDriver => BaseConfig.Log.Write("Entrance: created, runwebdriver=" + isRunWebDriver),
+                () => BaseConfig.Log.Write("Entrance: exit"));
+            app.OnStartup(args);
+            Application.Run();
+            app.OnExit();
+        }
+    }
+}
