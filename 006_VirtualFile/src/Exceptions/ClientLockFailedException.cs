@@ -5,5 +5,8 @@ namespace VirtualFile.Exceptions
     /// </summary>
     public class ClientLockFailedException : System.IO.IOException
     {
+        public ClientLockFailedException(string message, System.Exception innerException) : base(message, innerException)
+        {
+        }
     }
 }

@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using melronex.Windows;
 using VirtualFile.Exceptions;
 using System;
 

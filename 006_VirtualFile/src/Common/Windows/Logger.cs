@@ -9,7 +9,7 @@ namespace VirtualFile.Common.Windows
     /// Fans each entry out to subscribed events, an optional inner logger, and the console, in that
     /// order.
     /// </summary>
-    public class Logger : ILogger
+    public partial class Logger : ILogger
     {
         public event WriteError writeError;
         public event WriteMessage writeMessage;

@@ -3,7 +3,7 @@ namespace VirtualFile.Windows.Context
     /// <summary>
     /// Exposes the source path of a completed move. The setter discards the value.
     /// </summary>
-    internal class MoveCompletionContext : WindowsOperationContext, VirtualFile.Interface.OperationContext.IMoveCompletionContext
+    internal partial class MoveCompletionContext : WindowsOperationContext, VirtualFile.Interface.OperationContext.IMoveCompletionContext
     {
         private string sourcePath;
         public string SourcePath {

@@ -4,7 +4,7 @@ namespace VirtualFile.Windows.Context
     /// Describes a data-fetch request. The setters discard values, so the offset and length stay 0
     /// here.
     /// </summary>
-    internal class TransferDataOperationContext : WindowsOperationContext, VirtualFile.Interface.OperationContext.ITransferDataOperationContext
+    internal partial class TransferDataOperationContext : WindowsOperationContext, VirtualFile.Interface.OperationContext.ITransferDataOperationContext
     {
         private long optionalFileOffset = 0;
         private long optionalLength = 0;

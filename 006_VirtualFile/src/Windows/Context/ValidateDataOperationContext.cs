@@ -3,7 +3,7 @@ namespace VirtualFile.Windows.Context
     /// <summary>
     /// The getter always returns true, whatever the stored field holds.
     /// </summary>
-    internal class ValidateDataOperationContext : WindowsOperationContext, VirtualFile.Interface.OperationContext.IValidateDataOperationContext
+    internal partial class ValidateDataOperationContext : WindowsOperationContext, VirtualFile.Interface.OperationContext.IValidateDataOperationContext
     {
         private bool explicitHydration;
         public bool ExplicitHydration

@@ -11,7 +11,7 @@ namespace VirtualFile.Windows.Context
     /// Base for the operation details passed to handlers. Only callback and engine are set by the
     /// constructor; the other fields keep their defaults.
     /// </summary>
-    internal class WindowsOperationContext : IWindowsOperationContext
+    internal partial class WindowsOperationContext : IWindowsOperationContext
     {
         private IntPtr processInfo;
         private byte priorityHint;

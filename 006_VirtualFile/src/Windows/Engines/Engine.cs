@@ -6,16 +6,9 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
-using VirtualFile.CustomClient.JSONAPI.Server.Actions;
 using VirtualFile.Exceptions;
-using VirtualFile.FullSync;
-using VirtualFile.Logger;
-using VirtualFile.Logger.Exceptions;
-using VirtualFile.Service;
 using VirtualFile.Windows.FileSystem;
 using VirtualFile;
-using VirtualFile.SqliteIndex;
-using VirtualFile.Interface.Mapping;
 
 namespace VirtualFile.Windows.Engines
 {
@@ -46,7 +39,9 @@ namespace VirtualFile.Windows.Engines
 
         protected Engine(Settings settings, VirtualFile.Interface.ILogger logger = null)
         {
-
+            this.settings = settings;
+            this.logger = logger ?? new VirtualFile.Common.Windows.Logger(GetType().Name);
+            this.safeLock = new SafeFileLock(this.logger);
         }
 
         /// <summary>
@@ -169,7 +164,7 @@ namespace VirtualFile.Windows.Engines
         public VirtualFile.Windows.FullSync.ExternalDataManager ExternalDataManager(string userFileSystemPath, VirtualFile.Interface.ILogger logger = null)
         {
 
-            return null;
+            return new VirtualFile.Windows.FullSync.ExternalDataManager(userFileSystemPath, logger ?? this.logger);
         }
 
         #region Dispose

@@ -13,6 +13,7 @@ namespace VirtualFile.Windows.Engines
 
         internal SafeFileLock(VirtualFile.Interface.ILogger logger)
         {
+            this.logger = logger;
         }
 
         /// <summary>
@@ -20,8 +21,8 @@ namespace VirtualFile.Windows.Engines
         /// </summary>
         internal FileLock GetFileLock(string path)
         {
-            return null;
-
+            // Null while another lock on the path is not yet disposed.
+            return lockList.TryAdd(path, true) ? new FileLock(lockList, path, logger) : null;
         }
     }
 }

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using Vanara.PInvoke;
 using VirtualFile.Windows.Context;
 using VirtualFile.Windows.FileSystem;
-using VirtualFile.Windows.Storage;
 using VirtualFile.Interface;
 using VirtualFile.Interface.File;
 using VirtualFile.Windows.Remote;
@@ -188,19 +187,39 @@ namespace VirtualFile.Windows.Engines
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetFullPath(string fileName, string parentPath)
         {
-            return null;
+            // The volume ("C:") and the path on it ("\dir\file") as one path.
+            return (parentPath ?? string.Empty) + (fileName ?? string.Empty);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static FileMetadataInfo CreateFileSystemItemMetadata(CldApi.CF_CALLBACK_INFO callback)
         {
-            return null;
+            var identity = new byte[callback.FileIdentity == IntPtr.Zero ? 0 : callback.FileIdentityLength];
+            if (identity.Length > 0)
+                Marshal.Copy(callback.FileIdentity, identity, 0, identity.Length);
+            string fullPath = GetFullPath(callback.NormalizedPath, callback.VolumeDosName);
+            var info = new FileMetadataInfo(new FileSystemItemMetadataExt
+            {
+                Name = Path.GetFileName(fullPath),
+                FullPath = fullPath,
+                FileSize = callback.FileSize,
+                FileIdentity = identity,
+                Attributes = Directory.Exists(fullPath) ? FileAttributes.Directory : FileAttributes.Normal
+            });
+            return info;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SafeRun(Action<CldApi.CF_CALLBACK_INFO, CldApi.CF_CALLBACK_PARAMETERS> func, CldApi.CF_CALLBACK_INFO CallbackInfo, CldApi.CF_CALLBACK_PARAMETERS CallbackParameters)
         {
-            return;
+            try
+            {
+                func(CallbackInfo, CallbackParameters);
+            }
+            catch (Exception ex)
+            {
+                this.logger.Error(ex.Message);
+            }
         }
 
         /// <summary>

@@ -1,7 +1,5 @@
 using Newtonsoft.Json;
 using System.IO;
-using VirtualFile.FileSystem.Enum;
-using VirtualFile.Windows.Tools;
 
 namespace VirtualFile.Windows.FileSystem
 {
@@ -29,10 +27,12 @@ namespace VirtualFile.Windows.FileSystem
         /// </summary>
         internal FileMetadataInfo(FileSystemItemType type, byte[] itemID, byte[] data = null)
         {
-
+            Fill(type, itemID, data);
         }
 
         internal FileMetadataInfo(Interface.File.IFileSystemItemMetadata meta)
-        { }
+        {
+            Fill(meta);
+        }
     }
 }

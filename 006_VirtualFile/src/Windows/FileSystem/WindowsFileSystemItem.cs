@@ -8,7 +8,7 @@ namespace VirtualFile.Windows.FileSystem
     /// Wraps a file or folder opened by path or by its stable item identifier, which stays the same
     /// when the item is renamed or moved.
     /// </summary>
-    public class WindowsFileSystemItem : IDisposable
+    public partial class WindowsFileSystemItem : IDisposable
     {
         private bool isDispose = false;
         private WindowsFileSystemItem(SafeHFILE handle)

@@ -4,7 +4,7 @@ namespace VirtualFile.Windows.Filter
     {
         internal static bool AvoidSync(string path)
         {
-            return true;
+            return IsMsOfficeLockFile(path) || IsMsOfficeTempFile(path);
         }
 
 

@@ -2,9 +2,9 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using VirtualFile.Common.Windows;
+using VirtualFile.Interface;
 using VirtualFile.Windows.Engines;
 using VirtualFile.Windows.Local;
-using VirtualFile.Windows.Models;
 
 namespace VirtualFile.Windows.FullSync
 {

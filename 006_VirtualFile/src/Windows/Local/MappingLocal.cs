@@ -100,7 +100,9 @@ namespace VirtualFile.Windows.Local
 
                 if (remoteStorageUri.Length <= serviceRoot.Length
                     || !remoteStorageUri.StartsWith(serviceRoot,
-                        StringComparison.OrdinalIgnoreCase)) return null;
+                        StringComparison.OrdinalIgnoreCase)
+                    || (!serviceRoot.EndsWith(Path.DirectorySeparatorChar.ToString())
+                        && remoteStorageUri[serviceRoot.Length] != Path.DirectorySeparatorChar)) return null;
 
                 // The remainder keeps its leading separator, so a root of "C:\Store" and
                 // "C:\Store\a\b.txt" give "/a/b.txt".
@@ -239,9 +241,8 @@ namespace VirtualFile.Windows.Local
                 {
                     FileSystemItem remoteStorageItem = remoteStorageItemMetadata.FileSystemItem;
 
-                    // A type mismatch between stored item and user path reports "not modified"
-                    // rather than "modified".
-                    if (remoteStorageItem.IsDirectory != Directory.Exists(userFileSystemPath)) return false;
+                    // A type mismatch between stored item and user path reports "modified".
+                    if (remoteStorageItem.IsDirectory != Directory.Exists(userFileSystemPath)) return true;
                     // Directories always report as modified once their types agree; no size or
                     // time comparison is made for them.
                     if (remoteStorageItem.IsDirectory) return true;

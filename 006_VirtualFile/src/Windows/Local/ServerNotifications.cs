@@ -6,9 +6,7 @@ namespace VirtualFile.Windows.Local
     using System.Threading.Tasks;
     using Interface;
     using Interface.File;
-    using Interface.Results;
     using Placeholder;
-    using Properties;
 
     /// <summary>
     /// Interface containig method for synchronization between the service and provider

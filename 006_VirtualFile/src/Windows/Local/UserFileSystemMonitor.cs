@@ -5,9 +5,7 @@ namespace VirtualFile.Windows.Local
     using System.Threading.Tasks;
     using Interface;
     using Interface.File;
-    using Interface.Synchronizer;
     using Placeholder;
-    using Util;
 
     /// <summary>
     /// Class which implements the monitoring of the user file system

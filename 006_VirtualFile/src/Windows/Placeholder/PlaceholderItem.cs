@@ -8,7 +8,6 @@ using VirtualFile.Windows.FileSystem;
 using Vanara.Extensions;
 using Vanara.InteropServices;
 using Vanara.PInvoke;
-using Vanara.Windows.Shell;
 using static Vanara.PInvoke.CldApi;
 using static Vanara.PInvoke.Kernel32;
 using FileAttributes = System.IO.FileAttributes;
@@ -19,7 +18,7 @@ namespace VirtualFile.Windows.Placeholder
     /// Base for placeholder files and folders. Every instance wraps a path that existed when it was
     /// built, and each instance method opens a new handle on Path and disposes it before returning.
     /// </summary>
-    public abstract class PlaceholderItem
+    public partial class PlaceholderItem
     {
         public string Path;
 
@@ -27,7 +26,11 @@ namespace VirtualFile.Windows.Placeholder
         /// 设置文件的元数据
         /// </summary>
         /// <param name="fileSystemItemMetadata"></param>
-        public abstract void SetMetadata(IFileSystemItemMetadata fileSystemItemMetadata);
+        public virtual void SetMetadata(IFileSystemItemMetadata fileSystemItemMetadata)
+        {
+            using var handle = Path.GetSafeHandle();
+            UpdatePlaceholder(handle, fileSystemItemMetadata);
+        }
         
 
         #region 构造方法
@@ -35,7 +38,7 @@ namespace VirtualFile.Windows.Placeholder
         /// 构造方法
         /// </summary>
         /// <param name="userFileSystemPath">文件或文件夹路径</param>
-        protected PlaceholderItem(string userFileSystemPath)
+        public PlaceholderItem(string userFileSystemPath)
         {
             // A path that names neither a file nor a folder fails here, so Path is never set to a
             // missing item at construction time.

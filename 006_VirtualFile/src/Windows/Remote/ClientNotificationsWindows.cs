@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading.Tasks;
 using VirtualFile.Exceptions;
-using VirtualFile.Helpers;
 using VirtualFile.Interface;
 using VirtualFile.Interface.File;
 using VirtualFile.Interface.OperationContext;
@@ -13,7 +12,7 @@ using VirtualFile.Windows.Remote;
 
 namespace VirtualFile.Windows.Remote
 {
-    class ClientNotificationsWindows : IClientNotificationsWindows, ILock
+    partial class ClientNotificationsWindows : IClientNotificationsWindows, ILock
     {
         private readonly string userFileSystemPath;
 

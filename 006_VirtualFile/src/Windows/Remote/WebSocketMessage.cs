@@ -1,6 +1,4 @@
 using Newtonsoft.Json;
-using VirtualFile.Common.Path;
-using VirtualFile.Extensions.Windows;
 
 namespace VirtualFile.Windows.Remote {
     /// <summary>

@@ -1,0 +1,10 @@
+namespace VirtualFile
+{
+    public enum EngineState
+    {
+        Stopped,
+        Starting,
+        Running,
+        Stopping
+    }
+}

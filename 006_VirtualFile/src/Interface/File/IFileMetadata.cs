@@ -1,0 +1,7 @@
+namespace VirtualFile.Interface.File
+{
+    public interface IFileMetadata : IFolderMetadata
+    {
+        long Length { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace VirtualFile.Interface.File
+{
+    public interface IFolder : IFileSystemItem
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace VirtualFile.Interface.OperationContext
+{
+    public interface IMoveCompletionContext : IOperationContext
+    {
+        string SourcePath { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VirtualFile.Interface.OperationContext
+{
+    public interface IValidateDataOperationContext : IOperationContext
+    {
+        bool ExplicitHydration { get; }
+    }
+}

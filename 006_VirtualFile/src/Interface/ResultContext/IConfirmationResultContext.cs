@@ -1,0 +1,9 @@
+namespace VirtualFile.Interface.ResultContext
+{
+    public interface IConfirmationResultContext : IResultContext
+    {
+        void ReturnConfirmationResult();
+
+        void ReturnErrorResult();
+    }
+}

@@ -1,0 +1,9 @@
+using VirtualFile.Interface.File;
+
+namespace VirtualFile.Interface.ResultContext
+{
+    public interface IFolderListingResultContext : IResultContext
+    {
+        void ReturnChildren(IFileSystemItemMetadata[] aChildrenBlock, long childrenTotalCount);
+    }
+}

@@ -1,0 +1,7 @@
+namespace VirtualFile.Interface.ResultContext
+{
+    public interface ITransferDataResultContext : IResultContext
+    {
+        void ReturnData(byte[] buffer, long offset, long length);
+    }
+}

@@ -1,0 +1,7 @@
+namespace VirtualFile.Interface.ResultContext
+{
+    public interface IValidateDataResultContext : IResultContext
+    {
+        void ReturnValidationResult(long offset, long length, bool valid);
+    }
+}

@@ -1,0 +1,4 @@
+namespace VirtualFile.Windows.Engines
+{
+    public delegate void EngineErrorEventHandler(Engine sender, EngineErrorEventArgs e);
+}

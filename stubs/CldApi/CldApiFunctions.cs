@@ -1,0 +1,254 @@
+// Stand-in for the functions of Vanara.PInvoke.CldApi (cldapi.dll) that 006_VirtualFile calls.
+// Placeholders live in PlaceholderStore, keyed by full path; handles reach a path through the
+// handles opened with CfOpenStandInHandle, else through Kernel32.GetFinalPathNameByHandle.
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Runtime.InteropServices;
+using static Vanara.PInvoke.Kernel32;
+
+namespace Vanara.PInvoke
+{
+    public static partial class CldApi
+    {
+        /// <summary>Reparse tag of a cloud placeholder; the stand-in keeps the in-sync and partial bits in its 0xF000 nibble.</summary>
+        public const uint IO_REPARSE_TAG_CLOUD = 0x9000001A;
+        private const uint TagInSync = 0x1000, TagPartial = 0x2000, TagPinned = 0x4000;
+
+        private static readonly ConcurrentDictionary<long, CF_CALLBACK_REGISTRATION[]> connections = new ConcurrentDictionary<long, CF_CALLBACK_REGISTRATION[]>();
+        private static readonly ConcurrentDictionary<long, string> connectionRoots = new ConcurrentDictionary<long, string>();
+        private static readonly ConcurrentDictionary<IntPtr, string> handles = new ConcurrentDictionary<IntPtr, string>();
+        private static long nextKey;
+
+        /// <summary>Raised on every CfExecute with the reply, so a driver can complete the request it raised.</summary>
+        public static event Action<CF_OPERATION_INFO, CF_OPERATION_PARAMETERS> Executed;
+
+        /// <summary>One placeholder as the filter would keep it.</summary>
+        public class PlaceholderRecord
+        {
+            public byte[] Identity = new byte[0];
+            public bool InSync;
+            public bool Partial;
+            public bool Pinned;
+            public CF_FS_METADATA Metadata;
+        }
+
+        /// <summary>Placeholders by full path (case-insensitive, as on NTFS).</summary>
+        public static readonly ConcurrentDictionary<string, PlaceholderRecord> PlaceholderStore =
+            new ConcurrentDictionary<string, PlaceholderRecord>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>Stand-in only: a handle on a path that the functions below resolve without kernel32.</summary>
+        public static SafeHFILE CfOpenStandInHandle(string path)
+        {
+            var h = new IntPtr(0x10000 + System.Threading.Interlocked.Increment(ref nextKey));
+            handles[h] = Path.GetFullPath(path);
+            return new SafeHFILE(h, false);
+        }
+
+        /// <summary>Stand-in only: the callback table of a connection, for a driver that raises callbacks.</summary>
+        public static CF_CALLBACK_REGISTRATION[] CfGetStandInCallbacks(CF_CONNECTION_KEY key, out string syncRootPath)
+        {
+            syncRootPath = null;
+            if (key.Handle == null || !connections.TryGetValue(key.Handle.Value, out var table)) return null;
+            connectionRoots.TryGetValue(key.Handle.Value, out syncRootPath);
+            return table;
+        }
+
+        /// <summary>Stand-in only: fills a FILE_ATTRIBUTE_TAG_INFO for a path, as GetFileInformationByHandleEx would.</summary>
+        public static void CfFillStandInAttributeTagInfo(string path, IntPtr buffer)
+        {
+            var info = new FILE_ATTRIBUTE_TAG_INFO { FileAttributes = (FileFlagsAndAttributes)File.GetAttributes(path) };
+            if (PlaceholderStore.TryGetValue(Path.GetFullPath(path), out var r))
+            {
+                info.FileAttributes |= FileFlagsAndAttributes.FILE_ATTRIBUTE_REPARSE_POINT;
+                info.ReparseTag = (IO_REPARSE_TAG_CLOUD | (r.InSync ? TagInSync : 0) | (r.Partial ? TagPartial : 0) | (r.Pinned ? TagPinned : 0));
+            }
+            Marshal.StructureToPtr(info, buffer, false);
+        }
+
+        private static string PathOf(HFILE h)
+        {
+            var ptr = h.DangerousGetHandle();
+            if (handles.TryGetValue(ptr, out var p)) return p;
+            var sb = new System.Text.StringBuilder(1024);
+            GetFinalPathNameByHandle(h, sb, (uint)sb.Capacity, FinalPathNameOptions.FILE_NAME_NORMALIZED);
+            var s = sb.ToString();
+            return s.StartsWith(@"\\?\") ? s.Substring(4) : s;
+        }
+
+        private static HRESULT NotPlaceholder => unchecked((HRESULT)(int)0x80070178); // ERROR_NOT_A_CLOUD_FILE
+
+        public static HRESULT CfConnectSyncRoot(string SyncRootPath, CF_CALLBACK_REGISTRATION[] CallbackTable, IntPtr CallbackContext, CF_CONNECT_FLAGS ConnectFlags, out CF_CONNECTION_KEY ConnectionKey)
+        {
+            var key = System.Threading.Interlocked.Increment(ref nextKey);
+            var table = new System.Collections.Generic.List<CF_CALLBACK_REGISTRATION>();
+            foreach (var r in CallbackTable ?? new CF_CALLBACK_REGISTRATION[0])
+            {
+                if (r.Type == CF_CALLBACK_TYPE.CF_CALLBACK_TYPE_NONE) break;
+                table.Add(r);
+            }
+            connections[key] = table.ToArray();
+            connectionRoots[key] = SyncRootPath;
+            ConnectionKey = new CF_CONNECTION_KEY { Handle = key };
+            return HRESULT.S_OK;
+        }
+
+        public static HRESULT CfDisconnectSyncRoot(CF_CONNECTION_KEY ConnectionKey)
+        {
+            if (ConnectionKey.Handle == null || !connections.TryRemove(ConnectionKey.Handle.Value, out _))
+                return HRESULT.E_INVALIDARG;
+            connectionRoots.TryRemove(ConnectionKey.Handle.Value, out _);
+            return HRESULT.S_OK;
+        }
+
+        /// <summary>Hands a reply to the connection; an unknown connection key fails as on Windows.</summary>
+        public static HRESULT CfExecute(in CF_OPERATION_INFO OpInfo, ref CF_OPERATION_PARAMETERS OpParams)
+        {
+            if (OpInfo.ConnectionKey.Handle == null || !connections.ContainsKey(OpInfo.ConnectionKey.Handle.Value))
+                return HRESULT.E_INVALIDARG;
+            if (OpInfo.Type == CF_OPERATION_TYPE.CF_OPERATION_TYPE_TRANSFER_PLACEHOLDERS)
+                OpParams.TransferPlaceholders.EntriesProcessed = OpParams.TransferPlaceholders.PlaceholderCount;
+            Executed?.Invoke(OpInfo, OpParams);
+            return HRESULT.S_OK;
+        }
+
+        /// <summary>Not in Vanara: the code's call shape that replies to a listing straight from the callback info.</summary>
+        public static bool CfExecute(in CF_CALLBACK_INFO callbackInfo, CF_OPERATION_PARAMETERS parameters) =>
+            CfExecute(in callbackInfo, ref parameters);
+
+        /// <summary>Not in Vanara: as above, with the parameters by reference.</summary>
+        public static bool CfExecute(in CF_CALLBACK_INFO callbackInfo, ref CF_OPERATION_PARAMETERS parameters)
+        {
+            var info = new CF_OPERATION_INFO
+            {
+                StructSize = (uint)Marshal.SizeOf<CF_OPERATION_INFO>(),
+                Type = CF_OPERATION_TYPE.CF_OPERATION_TYPE_TRANSFER_PLACEHOLDERS,
+                ConnectionKey = callbackInfo.ConnectionKey,
+                TransferKey = callbackInfo.TransferKey,
+                CorrelationVector = callbackInfo.CorrelationVector,
+                RequestKey = callbackInfo.RequestKey,
+            };
+            return CfExecute(in info, ref parameters).Succeeded;
+        }
+
+        public static HRESULT CfConvertToPlaceholder(HFILE FileHandle, IntPtr FileIdentity, uint FileIdentityLength, CF_CONVERT_FLAGS ConvertFlags, out long ConvertUsn, IntPtr Overlapped = default)
+        {
+            ConvertUsn = 0;
+            var path = PathOf(FileHandle);
+            if (!File.Exists(path) && !Directory.Exists(path)) return HRESULT.E_INVALIDARG;
+            var r = PlaceholderStore.GetOrAdd(path, _ => new PlaceholderRecord());
+            r.Identity = Copy(FileIdentity, FileIdentityLength);
+            r.InSync = ConvertFlags.HasFlag(CF_CONVERT_FLAGS.CF_CONVERT_FLAG_MARK_IN_SYNC);
+            if (ConvertFlags.HasFlag(CF_CONVERT_FLAGS.CF_CONVERT_FLAG_DEHYDRATE) && File.Exists(path)) r.Partial = true;
+            return HRESULT.S_OK;
+        }
+
+        public static HRESULT CfUpdatePlaceholder(HFILE FileHandle, CF_FS_METADATA FsMetadata, IntPtr FileIdentity, uint FileIdentityLength, CF_FILE_RANGE[] DehydrateRangeArray, uint DehydrateRangeCount, CF_UPDATE_FLAGS UpdateFlags, ref long UpdateUsn, IntPtr Overlapped = default)
+        {
+            if (!PlaceholderStore.TryGetValue(PathOf(FileHandle), out var r)) return NotPlaceholder;
+            r.Metadata = FsMetadata;
+            r.Identity = UpdateFlags.HasFlag(CF_UPDATE_FLAGS.CF_UPDATE_FLAG_REMOVE_FILE_IDENTITY) ? new byte[0] : Copy(FileIdentity, FileIdentityLength);
+            if (UpdateFlags.HasFlag(CF_UPDATE_FLAGS.CF_UPDATE_FLAG_MARK_IN_SYNC)) r.InSync = true;
+            if (UpdateFlags.HasFlag(CF_UPDATE_FLAGS.CF_UPDATE_FLAG_CLEAR_IN_SYNC)) r.InSync = false;
+            if (UpdateFlags.HasFlag(CF_UPDATE_FLAGS.CF_UPDATE_FLAG_DEHYDRATE) || DehydrateRangeCount > 0) r.Partial = true;
+            return HRESULT.S_OK;
+        }
+
+        public static HRESULT CfGetPlaceholderInfo(HFILE FileHandle, CF_PLACEHOLDER_INFO_CLASS InfoClass, IntPtr InfoBuffer, uint InfoBufferLength, out uint ReturnedLength)
+        {
+            ReturnedLength = 0;
+            if (!PlaceholderStore.TryGetValue(PathOf(FileHandle), out var r)) return NotPlaceholder;
+            var offset = Marshal.OffsetOf(typeof(CF_PLACEHOLDER_BASIC_INFO), "FileIdentity").ToInt32();
+            if (InfoBufferLength < offset + r.Identity.Length) return unchecked((HRESULT)(int)0x800700EA); // ERROR_MORE_DATA
+            var info = new CF_PLACEHOLDER_BASIC_INFO
+            {
+                PinState = r.Pinned ? CF_PIN_STATE.CF_PIN_STATE_PINNED : CF_PIN_STATE.CF_PIN_STATE_UNSPECIFIED,
+                InSyncState = r.InSync ? CF_IN_SYNC_STATE.CF_IN_SYNC_STATE_IN_SYNC : CF_IN_SYNC_STATE.CF_IN_SYNC_STATE_NOT_IN_SYNC,
+                FileIdentityLength = (uint)r.Identity.Length,
+            };
+            Marshal.StructureToPtr(info, InfoBuffer, false);
+            Marshal.Copy(r.Identity, 0, InfoBuffer + offset, r.Identity.Length);
+            ReturnedLength = (uint)(offset + r.Identity.Length);
+            return HRESULT.S_OK;
+        }
+
+        /// <summary>Reads the state from a FILE_ATTRIBUTE_TAG_INFO: a cloud reparse tag marks a placeholder.</summary>
+        public static CF_PLACEHOLDER_STATE CfGetPlaceholderStateFromFileInfo(IntPtr InfoBuffer, FILE_INFO_BY_HANDLE_CLASS InfoClass)
+        {
+            if (InfoClass != FILE_INFO_BY_HANDLE_CLASS.FileAttributeTagInfo || InfoBuffer == IntPtr.Zero)
+                return CF_PLACEHOLDER_STATE.CF_PLACEHOLDER_STATE_INVALID;
+            var info = Marshal.PtrToStructure<FILE_ATTRIBUTE_TAG_INFO>(InfoBuffer);
+            var tag = (uint)info.ReparseTag;
+            if (!info.FileAttributes.HasFlag(FileFlagsAndAttributes.FILE_ATTRIBUTE_REPARSE_POINT) || (tag & ~0xF000u) != IO_REPARSE_TAG_CLOUD)
+                return CF_PLACEHOLDER_STATE.CF_PLACEHOLDER_STATE_NO_STATES;
+            var state = CF_PLACEHOLDER_STATE.CF_PLACEHOLDER_STATE_PLACEHOLDER;
+            if ((tag & TagInSync) != 0) state |= CF_PLACEHOLDER_STATE.CF_PLACEHOLDER_STATE_IN_SYNC;
+            if ((tag & TagPartial) != 0) state |= CF_PLACEHOLDER_STATE.CF_PLACEHOLDER_STATE_PARTIAL;
+            return state;
+        }
+
+        public static HRESULT CfSetInSyncState(HFILE FileHandle, CF_IN_SYNC_STATE InSyncState, CF_SET_IN_SYNC_FLAGS InSyncFlags, IntPtr InSyncUsn = default)
+        {
+            if (!PlaceholderStore.TryGetValue(PathOf(FileHandle), out var r)) return NotPlaceholder;
+            r.InSync = InSyncState == CF_IN_SYNC_STATE.CF_IN_SYNC_STATE_IN_SYNC;
+            return HRESULT.S_OK;
+        }
+
+        /// <summary>Marks a file partial; the local bytes stay (Linux has no sparse hook), the reads come from the driver.</summary>
+        public static HRESULT CfDehydratePlaceholder(HFILE FileHandle, long StartingOffset, long Length, CF_DEHYDRATE_FLAGS DehydrateFlags, IntPtr Overlapped = default)
+        {
+            var path = PathOf(FileHandle);
+            if (!PlaceholderStore.TryGetValue(path, out var r)) return NotPlaceholder;
+            if (!File.Exists(path)) return HRESULT.E_INVALIDARG;
+            r.Partial = true;
+            return HRESULT.S_OK;
+        }
+
+        public static HRESULT CfRevertPlaceholder(HFILE FileHandle, CF_REVERT_FLAGS RevertFlags, IntPtr Overlapped = default)
+        {
+            var path = PathOf(FileHandle);
+            if (!PlaceholderStore.TryGetValue(path, out var r)) return NotPlaceholder;
+            if (r.Partial) return unchecked((HRESULT)(int)0x8007017C); // ERROR_CLOUD_FILE_INVALID_REQUEST: hydrate first
+            PlaceholderStore.TryRemove(path, out _);
+            return HRESULT.S_OK;
+        }
+
+        /// <summary>Creates each entry under BaseDirectoryPath as an empty file or folder and records it as a placeholder.</summary>
+        public static unsafe HRESULT CfCreatePlaceholders(string BaseDirectoryPath, CF_PLACEHOLDER_CREATE_INFO[] PlaceholderArray, uint PlaceholderCount, CF_CREATE_FLAGS CreateFlags, out uint EntriesProcessed)
+        {
+            EntriesProcessed = 0;
+            for (var i = 0; i < PlaceholderCount; i++)
+            {
+                var info = PlaceholderArray[i];
+                var path = Path.Combine(BaseDirectoryPath, new string(info.RelativeFileName));
+                var exists = File.Exists(path) || Directory.Exists(path);
+                if (exists && !info.Flags.HasFlag(CF_PLACEHOLDER_CREATE_FLAGS.CF_PLACEHOLDER_CREATE_FLAG_SUPERSEDE))
+                {
+                    PlaceholderArray[i].Result = unchecked((HRESULT)(int)0x800700B7); // ERROR_ALREADY_EXISTS
+                    if (CreateFlags.HasFlag(CF_CREATE_FLAGS.CF_CREATE_FLAG_STOP_ON_ERROR)) return PlaceholderArray[i].Result;
+                    continue;
+                }
+                var isDirectory = ((System.IO.FileAttributes)info.FsMetadata.BasicInfo.FileAttributes).HasFlag(System.IO.FileAttributes.Directory);
+                if (isDirectory) Directory.CreateDirectory(path);
+                else using (File.Create(path)) { }
+                PlaceholderStore[Path.GetFullPath(path)] = new PlaceholderRecord
+                {
+                    Identity = Copy(info.FileIdentity, info.FileIdentityLength),
+                    InSync = info.Flags.HasFlag(CF_PLACEHOLDER_CREATE_FLAGS.CF_PLACEHOLDER_CREATE_FLAG_MARK_IN_SYNC),
+                    Partial = !isDirectory && info.FsMetadata.FileSize > 0,
+                    Metadata = info.FsMetadata,
+                };
+                PlaceholderArray[i].Result = HRESULT.S_OK;
+                EntriesProcessed++;
+            }
+            return HRESULT.S_OK;
+        }
+
+        private static byte[] Copy(IntPtr p, uint length)
+        {
+            var bytes = new byte[p == IntPtr.Zero ? 0 : length];
+            if (bytes.Length > 0) Marshal.Copy(p, bytes, 0, bytes.Length);
+            return bytes;
+        }
+    }
+}
