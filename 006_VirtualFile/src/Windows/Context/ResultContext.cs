@@ -24,14 +24,13 @@ namespace VirtualFile.Windows.Context
         {
             unsafe
             {
-                // Treated as finished unless a positive total is given. A total of 0 or less
-                // reports completed.
+                // In progress while fewer than total bytes are done; finished otherwise.
                 CF_SYNC_PROVIDER_STATUS providerStatus = CF_SYNC_PROVIDER_STATUS.CF_PROVIDER_STATUS_TRANSFER_COMPLETED;
 
                 //provide hydration progress
                 try
                 {
-                    if (0 < total)
+                    if (0 < total && completed < total)
                     {
                         providerStatus = CF_SYNC_PROVIDER_STATUS.CF_PROVIDER_STATUS_TRANSFER_IN_PROGRESS;
                     }

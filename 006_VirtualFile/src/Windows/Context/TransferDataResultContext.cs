@@ -34,20 +34,23 @@ namespace VirtualFile.Windows.Context
                 // narrowed to int.
                 ReadOnlySpan<byte> data = new ReadOnlySpan<byte>(buffer, (int)offset, (int)length);
                 
-                // The span's pointer is taken without pinning the managed array.
-                CF_OPERATION_PARAMETERS.TRANSFERDATA opdata = new CF_OPERATION_PARAMETERS.TRANSFERDATA()
+                // The array stays pinned until CfExecute has read it.
+                fixed (byte* dataPtr = data)
                 {
-                    CompletionStatus = status,
-                    Buffer = (IntPtr)data.GetPointer(),
-                    Offset = fetchdata.RequiredFileOffset,
-                    Length = (long)length
-                };
+                    CF_OPERATION_PARAMETERS.TRANSFERDATA opdata = new CF_OPERATION_PARAMETERS.TRANSFERDATA()
+                    {
+                        CompletionStatus = status,
+                        Buffer = (IntPtr)dataPtr,
+                        Offset = fetchdata.RequiredFileOffset,
+                        Length = (long)length
+                    };
 
-                this.opParam.TransferData = opdata;
+                    this.opParam.TransferData = opdata;
 
-                var operationStatus = CloudFilter.CfExecute(opInfo, ref this.opParam);
+                    var operationStatus = CloudFilter.CfExecute(opInfo, ref this.opParam);
 
-                ThrowIfFailed(operationStatus);
+                    ThrowIfFailed(operationStatus);
+                }
             }
             
         }

@@ -133,32 +133,34 @@ namespace VirtualFile.Windows.Engines
 
         protected virtual void OnStateChanged(StateChangeEventArgs e)
         {
-
+            stateChanged?.Invoke(this, e);
         }
 
         public void RiseError(string message, string sourcePath = null, string targetPath = null, Exception ex = null)
         {
-
+            OnError(new EngineErrorEventArgs { Message = message, SourcePath = sourcePath, TargetPath = targetPath, Exception = ex });
         }
 
         protected virtual void OnError(EngineErrorEventArgs e)
         {
-
+            errorHandle?.Invoke(this, e);
         }
 
         public virtual void LogError(string message, string sourcePath = null, string targetPath = null, Exception ex = null, VirtualFile.Interface.OperationContext.IOperationContext operationContext = null)
         {
-
+            logger.LogError(message, sourcePath, targetPath, ex, operationContext);
+            OnError(new EngineErrorEventArgs { Message = message, SourcePath = sourcePath, TargetPath = targetPath, Exception = ex, OperationContext = operationContext });
         }
 
         protected virtual void OnMessage(EngineMessageEventArgs e)
         {
-
+            messageHandle?.Invoke(this, e);
         }
 
         public virtual void LogMessage(string message, string sourcePath = null, string targetPath = null, VirtualFile.Interface.OperationContext.IOperationContext operationContext = null)
         {
-
+            logger.LogMessage(message, sourcePath, targetPath, operationContext);
+            OnMessage(new EngineMessageEventArgs { Message = message, SourcePath = sourcePath, TargetPath = targetPath, OperationContext = operationContext });
         }
 
         public VirtualFile.Windows.FullSync.ExternalDataManager ExternalDataManager(string userFileSystemPath, VirtualFile.Interface.ILogger logger = null)

@@ -141,17 +141,16 @@ namespace VirtualFile.Windows.Local
 
                 var newDirectory = Path.Combine(userFileSystemNewPath, directoryInfo.Name);
 
-                // The placeholder is deleted at the old path before the move, so the move runs
-                // with the old placeholder removed.
-                PlaceholderFile.Delete(directoryInfo.FullName);
-
                 directoryInfo.MoveTo(newDirectory);
+
+                // What was kept for the old path goes once the item has moved.
+                PlaceholderFile.Delete(this.userFileSystemPath);
             }
             else
             {
-                PlaceholderFile.Delete(this.userFileSystemPath);
-
                 File.Move(this.userFileSystemPath, Path.Combine(userFileSystemDirectory, userFileSystemFile));
+
+                PlaceholderFile.Delete(this.userFileSystemPath);
             }
 
             return true;

@@ -29,7 +29,7 @@ namespace VirtualFile.Windows.Local
             // folder, filtered to that file's name.
             var filter = Directory.Exists(path) ? "*.*" : Path.GetFileName(path);
 
-            this.queue = new FileSystemWatcherQueued(Path.GetDirectoryName(path), filter);
+            this.queue = new FileSystemWatcherQueued(Directory.Exists(path) ? path : Path.GetDirectoryName(path), filter);
             this.queue.Created += this.OnCreate;
             this.queue.Changed += this.OnChanged;
             this.queue.Error += this.OnError;

@@ -158,9 +158,9 @@ namespace VirtualFile.Windows.Placeholder
         public static bool IsPlaceholder(SafeHandle safeHandle)
         {
             var state = GetState(safeHandle as SafeHFILE);
-            // This overload is stricter than TryGetPlaceState: only a Partial state counts, so a
-            // full placeholder returns false here.
-            return state is PlaceholderState.Partial   && state != PlaceholderState.Invalid && state != PlaceholderState.Unknown;
+            // This overload is stricter than TryGetPlaceState: only a placeholder with the Partial flag
+            // counts, so a full placeholder returns false here.
+            return state != PlaceholderState.Invalid && (state & PlaceholderState.Partial) != 0;
         }
 
         
@@ -569,9 +569,9 @@ namespace VirtualFile.Windows.Placeholder
                 throw new InvalidOperationException(nameof(fileSystemItemMetadata.FileIdentity));
             }
 
-            // The identity may be at most the size of an int, four bytes; an empty identity
-            // passes.
-            if (fileSystemItemMetadata.FileIdentity.Length > Marshal.SizeOf(typeof(int)))
+            // The identity may be at most 4 KB (CF_PLACEHOLDER_MAX_FILE_IDENTITY_LENGTH); an empty
+            // identity passes.
+            if (fileSystemItemMetadata.FileIdentity.Length > 4096)
             {
                 throw new InvalidOperationException(nameof(fileSystemItemMetadata.FileIdentity));
             }

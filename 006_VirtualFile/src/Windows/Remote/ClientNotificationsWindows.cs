@@ -321,12 +321,11 @@ namespace VirtualFile.Windows.Remote
                 int beforeLogStep = 0;
                 var fileitem = await this.GetFileSystemItem();
                 string beforeLockFilePath = fileitem.Fullname;
-                // Only unlockWriteBlockedFile == false leads to a release. A write-blocked lock is
-                // left held and nothing is logged.
-                if (unlockWriteBlockedFile == false)
+                // A write-blocked lock is left held, and nothing is logged, unless
+                // unlockWriteBlockedFile is true.
                 {
                     fileLock = FileLock.GetLock(fileitem.Fullname);
-                    if (fileLock.IsWriteBlock == true) return;
+                    if (unlockWriteBlockedFile == false && fileLock.IsWriteBlock == true) return;
                     // beforeLogStep ends as 1 for an inactive lock and 2 otherwise. The logged
                     // state is taken before ReleaseFileLock, which may change it.
                     beforeLogStep = 2;
@@ -369,11 +368,8 @@ namespace VirtualFile.Windows.Remote
             {
                 var fileitem = await this.GetFileSystemItem();
                 fileLock = FileLock.GetLock(fileitem.Fullname);
-                if (unlockWriteBlockedFile == false)
-                {
-                    if (fileLock.IsWriteBlock == true) return;
-                    fileLock.ReleaseFileLock();
-                }
+                if (unlockWriteBlockedFile == false && fileLock.IsWriteBlock == true) return;
+                fileLock.ReleaseFileLock();
             }
         }
 
