@@ -1,7 +1,8 @@
 namespace VirtualFile.Windows.Context
 {
     /// <summary>
-    /// The getter always returns true, whatever the stored field holds.
+    /// Describes a data-validation request; ExplicitHydration tells whether the data was asked for
+    /// explicitly rather than by a read.
     /// </summary>
     internal partial class ValidateDataOperationContext : WindowsOperationContext, VirtualFile.Interface.OperationContext.IValidateDataOperationContext
     {
@@ -10,7 +11,7 @@ namespace VirtualFile.Windows.Context
         {
             get
             {
-                return true;
+                return this.explicitHydration;
             }
             private set
             {

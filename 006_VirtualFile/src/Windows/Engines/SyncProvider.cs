@@ -738,9 +738,8 @@ namespace VirtualFile.Windows.Engines
 
                 var clientNotification = new ClientNotificationsWindows(operationContext);
 
-                // The flags are compared with ==, so the item counts as a folder only when
-                // IS_DIRECTORY is the only flag set. Any other combination is treated as a file.
-                var itemType = CallbackParameters.Delete.Flags == CldApi.CF_CALLBACK_DELETE_FLAGS.CF_CALLBACK_DELETE_FLAG_IS_DIRECTORY ? FileSystemItemType.Folder : FileSystemItemType.File;
+                // The item is a folder when IS_DIRECTORY is among the flags.
+                var itemType = CallbackParameters.Delete.Flags.HasFlag(CldApi.CF_CALLBACK_DELETE_FLAGS.CF_CALLBACK_DELETE_FLAG_IS_DIRECTORY) ? FileSystemItemType.Folder : FileSystemItemType.File;
 
                 IFileSystemItem fileSystemItem = null;
 
@@ -799,8 +798,8 @@ namespace VirtualFile.Windows.Engines
 
                 var clientNotification = new ClientNotificationsWindows(operationContext);
 
-                // Same exact-match folder test as in OnNotifyDelete.
-                var itemType = CallbackParameters.Delete.Flags == CldApi.CF_CALLBACK_DELETE_FLAGS.CF_CALLBACK_DELETE_FLAG_IS_DIRECTORY ? FileSystemItemType.Folder : FileSystemItemType.File;
+                // Same folder test as in OnNotifyDelete.
+                var itemType = CallbackParameters.Delete.Flags.HasFlag(CldApi.CF_CALLBACK_DELETE_FLAGS.CF_CALLBACK_DELETE_FLAG_IS_DIRECTORY) ? FileSystemItemType.Folder : FileSystemItemType.File;
 
                 IFileSystemItem fileSystemItem = null;
 
@@ -1100,9 +1099,8 @@ namespace VirtualFile.Windows.Engines
                 var operationContext = new WindowsOperationContext(CallbackInfo, CallbackParameters);
                 var clientNotification = new ClientNotificationsWindows(operationContext);
 
-                // Exact-match flag test, as in the delete handlers. Only a lone IS_DIRECTORY flag
-                // counts as a folder.
-                var itemType = CallbackParameters.Rename.Flags == CldApi.CF_CALLBACK_RENAME_FLAGS.CF_CALLBACK_RENAME_FLAG_IS_DIRECTORY ? FileSystemItemType.Folder : FileSystemItemType.File;
+                // Same folder test as in the delete handlers.
+                var itemType = CallbackParameters.Rename.Flags.HasFlag(CldApi.CF_CALLBACK_RENAME_FLAGS.CF_CALLBACK_RENAME_FLAG_IS_DIRECTORY) ? FileSystemItemType.Folder : FileSystemItemType.File;
 
                 IFileSystemItem fileSystemItem = null;
 

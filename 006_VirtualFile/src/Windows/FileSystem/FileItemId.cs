@@ -28,6 +28,11 @@ namespace VirtualFile.Windows.FileSystem
         /// never exceed uint.MaxValue.
         /// </summary>
         internal FileItemId(byte[] fileId, uint number)
-        { }
+        {
+            this.fileId = fileId;
+            this.number = number;
+            this.byteTop = fileId != null && fileId.Length >= 8 ? System.BitConverter.ToUInt64(fileId, 0) : 0;
+            this.byteButton = fileId != null && fileId.Length >= 16 ? System.BitConverter.ToUInt64(fileId, 8) : 0;
+        }
     }
 }

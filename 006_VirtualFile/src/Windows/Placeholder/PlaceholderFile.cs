@@ -72,7 +72,7 @@ namespace VirtualFile.Windows.Placeholder
             {
                 if (infos[i].Result.Failed)
                     continue;
-                var created = new PlaceholderFile(System.IO.Path.Combine(userFileSystemPath, items[i].RelativePath));
+                var created = new PlaceholderItem(System.IO.Path.Combine(userFileSystemPath, items[i].RelativePath));
                 var usn = items[i][UsnPropertyName];
                 if (usn != null)
                     created[UsnPropertyName] = usn;

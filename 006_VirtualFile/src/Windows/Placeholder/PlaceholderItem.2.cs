@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
-using VirtualFile.Windows.Context;
 
 namespace VirtualFile.Windows.Placeholder
 {
@@ -30,7 +29,14 @@ namespace VirtualFile.Windows.Placeholder
         private protected PlaceholderItem(string path, bool toCreate)
         {
             Path = path;
+            if (toCreate)
+                pending = new ConcurrentDictionary<string, object>();
         }
+
+        /// <summary>
+        /// Properties of an item not created yet; CreateAll stores them under the created item's path.
+        /// </summary>
+        private readonly ConcurrentDictionary<string, object> pending;
 
         public DateTime CreationTime { get; set; }
 
@@ -61,13 +67,14 @@ namespace VirtualFile.Windows.Placeholder
         {
             get
             {
-                return properties.TryGetValue(Key(Path), out var values) && values.TryGetValue(propertyName, out var value)
-                    ? value
-                    : null;
+                var values = pending;
+                if (values == null)
+                    properties.TryGetValue(Key(Path), out values);
+                return values != null && values.TryGetValue(propertyName, out var value) ? value : null;
             }
             set
             {
-                var values = properties.GetOrAdd(Key(Path), _ => new ConcurrentDictionary<string, object>());
+                var values = pending ?? properties.GetOrAdd(Key(Path), _ => new ConcurrentDictionary<string, object>());
                 if (value == null)
                     values.TryRemove(propertyName, out _);
                 else
