@@ -1,16 +1,17 @@
 namespace VirtualFile.Windows.Context
 {
     /// <summary>
-    /// The getter always returns true, whatever the stored field holds.
+    /// Describes a data-validation request; ExplicitHydration tells whether the data was asked for
+    /// explicitly rather than by a read.
     /// </summary>
-    internal class ValidateDataOperationContext : WindowsOperationContext, VirtualFile.Interface.OperationContext.IValidateDataOperationContext
+    internal partial class ValidateDataOperationContext : WindowsOperationContext, VirtualFile.Interface.OperationContext.IValidateDataOperationContext
     {
         private bool explicitHydration;
         public bool ExplicitHydration
         {
             get
             {
-                return true;
+                return this.explicitHydration;
             }
             private set
             {

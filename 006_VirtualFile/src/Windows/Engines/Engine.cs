@@ -6,16 +6,9 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
-using VirtualFile.CustomClient.JSONAPI.Server.Actions;
 using VirtualFile.Exceptions;
-using VirtualFile.FullSync;
-using VirtualFile.Logger;
-using VirtualFile.Logger.Exceptions;
-using VirtualFile.Service;
 using VirtualFile.Windows.FileSystem;
 using VirtualFile;
-using VirtualFile.SqliteIndex;
-using VirtualFile.Interface.Mapping;
 
 namespace VirtualFile.Windows.Engines
 {
@@ -46,7 +39,9 @@ namespace VirtualFile.Windows.Engines
 
         protected Engine(Settings settings, VirtualFile.Interface.ILogger logger = null)
         {
-
+            this.settings = settings;
+            this.logger = logger ?? new VirtualFile.Common.Windows.Logger(GetType().Name);
+            this.safeLock = new SafeFileLock(this.logger);
         }
 
         /// <summary>
@@ -138,38 +133,40 @@ namespace VirtualFile.Windows.Engines
 
         protected virtual void OnStateChanged(StateChangeEventArgs e)
         {
-
+            stateChanged?.Invoke(this, e);
         }
 
         public void RiseError(string message, string sourcePath = null, string targetPath = null, Exception ex = null)
         {
-
+            OnError(new EngineErrorEventArgs { Message = message, SourcePath = sourcePath, TargetPath = targetPath, Exception = ex });
         }
 
         protected virtual void OnError(EngineErrorEventArgs e)
         {
-
+            errorHandle?.Invoke(this, e);
         }
 
         public virtual void LogError(string message, string sourcePath = null, string targetPath = null, Exception ex = null, VirtualFile.Interface.OperationContext.IOperationContext operationContext = null)
         {
-
+            logger.LogError(message, sourcePath, targetPath, ex, operationContext);
+            OnError(new EngineErrorEventArgs { Message = message, SourcePath = sourcePath, TargetPath = targetPath, Exception = ex, OperationContext = operationContext });
         }
 
         protected virtual void OnMessage(EngineMessageEventArgs e)
         {
-
+            messageHandle?.Invoke(this, e);
         }
 
         public virtual void LogMessage(string message, string sourcePath = null, string targetPath = null, VirtualFile.Interface.OperationContext.IOperationContext operationContext = null)
         {
-
+            logger.LogMessage(message, sourcePath, targetPath, operationContext);
+            OnMessage(new EngineMessageEventArgs { Message = message, SourcePath = sourcePath, TargetPath = targetPath, OperationContext = operationContext });
         }
 
         public VirtualFile.Windows.FullSync.ExternalDataManager ExternalDataManager(string userFileSystemPath, VirtualFile.Interface.ILogger logger = null)
         {
 
-            return null;
+            return new VirtualFile.Windows.FullSync.ExternalDataManager(userFileSystemPath, logger ?? this.logger);
         }
 
         #region Dispose

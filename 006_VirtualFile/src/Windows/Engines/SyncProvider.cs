@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using Vanara.PInvoke;
 using VirtualFile.Windows.Context;
 using VirtualFile.Windows.FileSystem;
-using VirtualFile.Windows.Storage;
 using VirtualFile.Interface;
 using VirtualFile.Interface.File;
 using VirtualFile.Windows.Remote;
@@ -188,19 +187,39 @@ namespace VirtualFile.Windows.Engines
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string GetFullPath(string fileName, string parentPath)
         {
-            return null;
+            // The volume ("C:") and the path on it ("\dir\file") as one path.
+            return (parentPath ?? string.Empty) + (fileName ?? string.Empty);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static FileMetadataInfo CreateFileSystemItemMetadata(CldApi.CF_CALLBACK_INFO callback)
         {
-            return null;
+            var identity = new byte[callback.FileIdentity == IntPtr.Zero ? 0 : callback.FileIdentityLength];
+            if (identity.Length > 0)
+                Marshal.Copy(callback.FileIdentity, identity, 0, identity.Length);
+            string fullPath = GetFullPath(callback.NormalizedPath, callback.VolumeDosName);
+            var info = new FileMetadataInfo(new FileSystemItemMetadataExt
+            {
+                Name = Path.GetFileName(fullPath),
+                FullPath = fullPath,
+                FileSize = callback.FileSize,
+                FileIdentity = identity,
+                Attributes = Directory.Exists(fullPath) ? FileAttributes.Directory : FileAttributes.Normal
+            });
+            return info;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void SafeRun(Action<CldApi.CF_CALLBACK_INFO, CldApi.CF_CALLBACK_PARAMETERS> func, CldApi.CF_CALLBACK_INFO CallbackInfo, CldApi.CF_CALLBACK_PARAMETERS CallbackParameters)
         {
-            return;
+            try
+            {
+                func(CallbackInfo, CallbackParameters);
+            }
+            catch (Exception ex)
+            {
+                this.logger.Error(ex.Message);
+            }
         }
 
         /// <summary>
@@ -719,9 +738,8 @@ namespace VirtualFile.Windows.Engines
 
                 var clientNotification = new ClientNotificationsWindows(operationContext);
 
-                // The flags are compared with ==, so the item counts as a folder only when
-                // IS_DIRECTORY is the only flag set. Any other combination is treated as a file.
-                var itemType = CallbackParameters.Delete.Flags == CldApi.CF_CALLBACK_DELETE_FLAGS.CF_CALLBACK_DELETE_FLAG_IS_DIRECTORY ? FileSystemItemType.Folder : FileSystemItemType.File;
+                // The item is a folder when IS_DIRECTORY is among the flags.
+                var itemType = CallbackParameters.Delete.Flags.HasFlag(CldApi.CF_CALLBACK_DELETE_FLAGS.CF_CALLBACK_DELETE_FLAG_IS_DIRECTORY) ? FileSystemItemType.Folder : FileSystemItemType.File;
 
                 IFileSystemItem fileSystemItem = null;
 
@@ -780,8 +798,8 @@ namespace VirtualFile.Windows.Engines
 
                 var clientNotification = new ClientNotificationsWindows(operationContext);
 
-                // Same exact-match folder test as in OnNotifyDelete.
-                var itemType = CallbackParameters.Delete.Flags == CldApi.CF_CALLBACK_DELETE_FLAGS.CF_CALLBACK_DELETE_FLAG_IS_DIRECTORY ? FileSystemItemType.Folder : FileSystemItemType.File;
+                // Same folder test as in OnNotifyDelete.
+                var itemType = CallbackParameters.Delete.Flags.HasFlag(CldApi.CF_CALLBACK_DELETE_FLAGS.CF_CALLBACK_DELETE_FLAG_IS_DIRECTORY) ? FileSystemItemType.Folder : FileSystemItemType.File;
 
                 IFileSystemItem fileSystemItem = null;
 
@@ -1081,9 +1099,8 @@ namespace VirtualFile.Windows.Engines
                 var operationContext = new WindowsOperationContext(CallbackInfo, CallbackParameters);
                 var clientNotification = new ClientNotificationsWindows(operationContext);
 
-                // Exact-match flag test, as in the delete handlers. Only a lone IS_DIRECTORY flag
-                // counts as a folder.
-                var itemType = CallbackParameters.Rename.Flags == CldApi.CF_CALLBACK_RENAME_FLAGS.CF_CALLBACK_RENAME_FLAG_IS_DIRECTORY ? FileSystemItemType.Folder : FileSystemItemType.File;
+                // Same folder test as in the delete handlers.
+                var itemType = CallbackParameters.Rename.Flags.HasFlag(CldApi.CF_CALLBACK_RENAME_FLAGS.CF_CALLBACK_RENAME_FLAG_IS_DIRECTORY) ? FileSystemItemType.Folder : FileSystemItemType.File;
 
                 IFileSystemItem fileSystemItem = null;
 

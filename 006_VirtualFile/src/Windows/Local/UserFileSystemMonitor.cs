@@ -5,9 +5,7 @@ namespace VirtualFile.Windows.Local
     using System.Threading.Tasks;
     using Interface;
     using Interface.File;
-    using Interface.Synchronizer;
     using Placeholder;
-    using Util;
 
     /// <summary>
     /// Class which implements the monitoring of the user file system
@@ -31,7 +29,7 @@ namespace VirtualFile.Windows.Local
             // folder, filtered to that file's name.
             var filter = Directory.Exists(path) ? "*.*" : Path.GetFileName(path);
 
-            this.queue = new FileSystemWatcherQueued(Path.GetDirectoryName(path), filter);
+            this.queue = new FileSystemWatcherQueued(Directory.Exists(path) ? path : Path.GetDirectoryName(path), filter);
             this.queue.Created += this.OnCreate;
             this.queue.Changed += this.OnChanged;
             this.queue.Error += this.OnError;
