@@ -15,7 +15,7 @@ namespace Entrance
         private static void Main(string[] args)
         {
             // The helpers' classes join here as their parts come into the build; until then they stay null.
-            NativeIMP.Init(null, null, null, null, null, null, null);
+            NativeIMP.Init(null, null, null, NativeIMP.CreateOpenLoadingWindow(), null, null, null);
             BaseConfig.RestartApp = () => Process.Start(Application.ExecutablePath);
             var app = new App(isRunWebDriver => BaseConfig.Log.Write("Entrance: created, runwebdriver=" + isRunWebDriver),
                 () => BaseConfig.Log.Write("Entrance: exit"));

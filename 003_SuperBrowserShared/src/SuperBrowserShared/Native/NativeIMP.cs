@@ -113,9 +113,8 @@ namespace SuperBrowserShared.Native
         /// <param name="timeout"></param>
         public static IOpenLoading CreateOpenLoadingWindow(string browserid = "", int duplicate = 0, int timeout = 5)// 默认为空避免这参数
         {
-            // Always returns null and never stores the window in OpenLoading, so that property
-            // keeps whatever Init set.
-            return null;
+            // The LoadingUI popup for this core; it also becomes OpenLoading.
+            return _openLoading = new WinSuperBrowserShared.OpenLoading(browserid, duplicate, timeout);
         }
 
         /// <summary>

@@ -1,0 +1,136 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
+using SuperBrowserShared;
+using SuperBrowserShared.Native;
+
+namespace WinSuperBrowserShared
+{
+	/// <summary>
+	/// The loading popup: LoadingUI.exe beside the main exe, started on the first show with
+	/// --pipe_server_name (where it reads DataInfo JSON) and --pipe_client_name (where it heartbeats
+	/// back and exits when that pipe drops). Close sends the close and drops the heartbeat pipe; a
+	/// later show starts a new popup.
+	/// </summary>
+	public class OpenLoading : IOpenLoading
+	{
+		private const string LoadingAppFileName = "LoadingUI.exe";
+		private static int launches;
+		private readonly string browserId;
+		private readonly int duplicate;
+		private readonly int timeout;
+		private readonly object lockObj = new object();
+		private NoticeShared.NamedPipeServer replyServer;
+		private NoticeShared.NamedPipeClient loadingClient;
+		private DateTime deadline;
+		private Task sending = Task.FromResult(0);
+
+		/// <summary>Pipe LoadingUI listens on (--pipe_server_name) for the current popup.</summary>
+		internal string LoadingPipeName { get; private set; }
+
+		/// <summary>Pipe this side listens on (--pipe_client_name, without the session prefix).</summary>
+		internal string ReplyPipeName { get; private set; }
+
+		/// <param name="browserid">核id, part of the pipe names</param>
+		/// <param name="duplicate">part of the pipe names</param>
+		/// <param name="timeout">seconds the messages wait for a started popup to listen</param>
+		public OpenLoading(string browserid, int duplicate, int timeout)
+		{
+			browserId = browserid;
+			this.duplicate = duplicate;
+			this.timeout = timeout;
+		}
+
+		public void ShowMessage(string title, string message)
+		{
+			Post(JsonConvert.SerializeObject(new { type = 1, title, message }), true);
+		}
+
+		public void ShowProcess(string title, int process)
+		{
+			Post(JsonConvert.SerializeObject(new { type = 2, title, process }), true);
+		}
+
+		public void Close()
+		{
+			Post(JsonConvert.SerializeObject(new { type = 0 }), false);
+		}
+
+		/// <summary>
+		/// Sends in call order on a background task; a show starts the popup when none runs, a close
+		/// ends the popup after its message went out.
+		/// </summary>
+		private void Post(string json, bool show)
+		{
+			lock (lockObj)
+			{
+				if (loadingClient == null)
+				{
+					if (!show) return;
+					Launch();
+				}
+				var client = loadingClient;
+				var server = replyServer;
+				var until = deadline;
+				if (!show)
+					loadingClient = null;
+				sending = sending.ContinueWith(_ =>
+				{
+					// SendMessage fails until LoadingUI listens.
+					while (!client.SendMessage(json) && DateTime.Now < until)
+						Thread.Sleep(200);
+					if (!show)
+						Stop(server, client);
+				});
+			}
+		}
+
+		private void Launch()
+		{
+			var name = $"{Process.GetCurrentProcess().Id}_{browserId}_{duplicate}_{Interlocked.Increment(ref launches)}_loading";
+			LoadingPipeName = name + "_server";
+			ReplyPipeName = name + "_client";
+			var client = new NoticeShared.NamedPipeClient(LoadingPipeName);
+			NoticeShared.NamedPipeServer server = null;
+			// LoadingUI's heartbeat pipe; "" means it dropped (LoadingUI ended), so the next show starts a new one.
+			server = new NoticeShared.NamedPipeServer(ReplyPipeName, data =>
+			{
+				if (data != string.Empty) return;
+				lock (lockObj)
+				{
+					if (loadingClient != client) return;
+					loadingClient = null;
+					sending = sending.ContinueWith(_ => Stop(server, client));
+				}
+			});
+			server.AsyncStartPipeServer();
+			loadingClient = client;
+			replyServer = server;
+			deadline = DateTime.Now.AddSeconds(timeout);
+
+			var exe = Path.Combine(BaseConfig.AppPath, LoadingAppFileName);
+			if (!File.Exists(exe))
+			{
+				BaseConfig.Log.Write("OpenLoading: " + exe + " not found");
+				return;
+			}
+			try
+			{
+				Process.Start(new ProcessStartInfo(exe, $"--pipe_server_name={LoadingPipeName} --pipe_client_name={Process.GetCurrentProcess().SessionId}_{ReplyPipeName}") { UseShellExecute = false });
+			}
+			catch (Exception e)
+			{
+				BaseConfig.Log.WriteException(e);
+			}
+		}
+
+		private static void Stop(NoticeShared.NamedPipeServer server, NoticeShared.NamedPipeClient client)
+		{
+			server.StopPipeServer();
+			client.Dispose();
+		}
+	}
+}
