@@ -49,6 +49,11 @@ namespace FenviDex
         /// </summary>
         protected NamedPipeServerStream CreateNamedPipeServerStream()
         {
+            //Mono 不支持管道 ACL（WindowsIdentity.User、PipeSecurity），此时不带 ACL 创建
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                return new NamedPipeServerStream(mPipName, PipeDirection.InOut, 254, PipeTransmissionMode.Byte, PipeOptions.Asynchronous, pipeBuffLength, pipeBuffLength);
+            }
             //用户操作员模式
             var pipeSecurity = new PipeSecurity();
 
@@ -59,7 +64,7 @@ namespace FenviDex
             //PipeOptions.Asynchronous：异步执行读取操作
             var namedPipeServerStream = new NamedPipeServerStream(mPipName,
                  PipeDirection.InOut,
-                  1000,
+                  254,
                   PipeTransmissionMode.Byte,
                   PipeOptions.Asynchronous, pipeBuffLength, pipeBuffLength, pipeSecurity, HandleInheritability.Inheritable);
 
@@ -139,6 +144,11 @@ namespace FenviDex
                     }
                     string text = encoding.GetString(readBuffer, 0, num);
                     stringBuilder.Append(text);
+                    //请求已完整：马上应答，客户端读完应答后才断开
+                    if (new CompletedData(stringBuilder.ToString()).IsValid())
+                    {
+                        HandMsg(stringBuilder);
+                    }
                 }
 
                 HandMsg(stringBuilder);

@@ -4,6 +4,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using Newtonsoft.Json;
+using NoticeShared;
+using WinSuperBrowserShared.Model.Updater;
 
 namespace FenviDex
 {
@@ -20,7 +22,7 @@ namespace FenviDex
                 try
                 {
                     SaveRunTime.Start();
-                    SaveRunTime.Log("Updater Start." + args?.ToString());
+                    SaveRunTime.Log("Updater Start." + (args == null ? "" : string.Join(" ", args)));
                     Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
 
                     //捕获主线程异常：UI线程
@@ -87,15 +89,17 @@ namespace FenviDex
                             psi.Arguments = appv1.Cmdline;
                             Process.Start(psi);
                         }
+                        break;
                     }
 
 
                     string msg = EncryptionHelpers.DecryptMsg(args[0]);
                     AppEntity s = JsonConvert.DeserializeObject<AppEntity>(msg);
 
-                    Localization.LocalizerManager.Instance.Init(s.Lan);
+                    Localization.LocalizerManager.Instance.CurrentLanguage = s.Lan;
+                    if (Directory.Exists(Localization.LocalizerManager.Instance.ConfigFolder)) Localization.LocalizerManager.Instance.Init();
 
-                    SaveRunTime.LogPath = s.UploadRootPath;
+                    SaveRunTime.LogPath = Path.Combine(s.UploadRootPath, SaveRunTime.LogPath);
                     SaveRunTime.Log("Updater Start." + msg);
 
                     if (!UpdateModel.CheckData(s))

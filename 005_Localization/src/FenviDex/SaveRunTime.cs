@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Windows.Forms;
 using FenviDex.Pipe;
 
@@ -17,11 +19,23 @@ namespace FenviDex
 
         public static void Start()
         {
+            starTime = Environment.TickCount;
         }
 
+        //追加一行到日志文件，写不了时不影响升级
         public static void Log(string name)
         {
-
+            lock (obj)
+            {
+                try
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(LogPath)));
+                    File.AppendAllText(LogPath, $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} +{Environment.TickCount - starTime}ms {name}{Environment.NewLine}");
+                }
+                catch (Exception)
+                {
+                }
+            }
         }
     }
 }

@@ -37,141 +37,146 @@ namespace FenviDex.Properties
             }
         }
 
+        // The first commit has no image files: every bitmap is a blank generated placeholder, every icon the system application icon.
+        private static global::System.Drawing.Bitmap Placeholder() {
+            return new global::System.Drawing.Bitmap(16, 16);
+        }
+
         internal static global::System.Drawing.Bitmap ButtonInDefault {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap ButtonInPress {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap close_hot {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap close_hover {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap close_normal {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap EnterButtonInDefault {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap EnterButtonInPress {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap Error {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap Header {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap Information {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap LeftInDefault {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap min_hot {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap min_hover {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap min_nobak_hot {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap min_nobak_normal {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap min_noraml {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap min_normal {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap min_pushed {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap TipCloseInDefault {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap TipCloseInPress {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Bitmap update_title_bg {
             get {
-                return null;
+                return Placeholder();
             }
         }
 
         internal static global::System.Drawing.Icon updatelogo {
             get {
-                return null;
+                return new global::System.Drawing.Icon(global::System.Drawing.SystemIcons.Application, 32, 32);
             }
         }
 
         internal static global::System.Drawing.Icon updatelogo_international {
             get {
-                return null;
+                return new global::System.Drawing.Icon(global::System.Drawing.SystemIcons.Application, 32, 32);
             }
         }
     }

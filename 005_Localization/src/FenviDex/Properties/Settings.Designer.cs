@@ -8,7 +8,7 @@ namespace FenviDex.Properties
 
         public static Settings Default {
             get {
-                return null;
+                return defaultInstance;
             }
         }
 	}

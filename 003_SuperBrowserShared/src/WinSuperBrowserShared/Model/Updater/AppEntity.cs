@@ -27,6 +27,8 @@ namespace WinSuperBrowserShared.Model.Updater
         public string Cmdline { get; set; }
         public string BaseDirectory { get; set; }
         public string appName { get; set; }
+        //语言
+        public string Lan { get; set; }
 
         public enum UploadStatus
         {

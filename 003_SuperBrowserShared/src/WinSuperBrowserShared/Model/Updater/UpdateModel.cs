@@ -128,7 +128,7 @@ namespace WinSuperBrowserShared.Model.Updater
                 mFlagEntity.EditTime = DateTime.Now;
                 mFlagEntity.Version = entity.Version;
                 mFlagEntity.IsFailure = false;
-                mFlagEntity.IsReady = mFlagEntity.Version == entity.Version;
+                mFlagEntity.IsReady = entity.Status == (int)AppEntity.UploadStatus.ready;
             }
 
             SimpleJsonUtil.SimpleJsonInstance.DoSe(filePath, mFlagEntity);
@@ -184,6 +184,40 @@ namespace WinSuperBrowserShared.Model.Updater
             catch (Exception e)
             {
                 Debug.Print("UpdateModel->ClearUpdateFile exception");
+            }
+        }
+
+        //checked data, read by the update window
+        public static AppEntity Current { get; private set; }
+
+        public static bool CheckData(AppEntity data)
+        {
+            if (data == null || string.IsNullOrEmpty(data.DownloadURL) || string.IsNullOrEmpty(data.Md5FilePath)
+                || string.IsNullOrEmpty(data.UploadRootPath) || string.IsNullOrEmpty(data.Version))
+            {
+                return false;
+            }
+            Directory.CreateDirectory(data.UploadRootPath);
+            Current = data;
+            return true;
+        }
+
+        public static void KillProcess(System.Collections.Generic.List<string> names)
+        {
+            foreach (string name in names ?? new System.Collections.Generic.List<string>())
+            {
+                foreach (Process p in Process.GetProcessesByName(Path.GetFileNameWithoutExtension(name)))
+                {
+                    try
+                    {
+                        p.Kill();
+                        p.WaitForExit(5000);
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.Print("UpdateModel->KillProcess " + e.Message);
+                    }
+                }
             }
         }
     }

@@ -1,0 +1,20 @@
+namespace FenviDex
+{
+    public static class LangHelper
+    {
+        //plain constants of this build
+        public static string Get(Res key)
+        {
+            switch (key)
+            {
+                case Res.updateModeStart:
+                    return "up:";
+                case Res.suffix:
+                    return "_old";
+                case Res.pipeName:
+                    return "FenviDex.Updater";
+            }
+            return null;
+        }
+    }
+}

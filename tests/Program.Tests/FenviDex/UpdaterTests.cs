@@ -1,0 +1,172 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Compression;
+using System.IO.Pipes;
+using System.Net;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+using NoticeShared;
+using WinSuperBrowserShared.Model.Updater;
+using Xunit;
+using Updater = global::FenviDex;
+
+namespace Program.Tests.FenviDex
+{
+    // Both jobs run FenviDex.exe as its own process (under Mono + Xvfb), on folders made here.
+    public class UpdaterTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "fenvidex_" + Guid.NewGuid().ToString("N"));
+
+        public UpdaterTests() => Directory.CreateDirectory(dir);
+
+        public void Dispose()
+        {
+            try { Directory.Delete(dir, true); } catch (Exception) { }
+        }
+
+        private static string Md5(byte[] data) => BitConverter.ToString(MD5.Create().ComputeHash(data)).Replace("-", "").ToLowerInvariant();
+
+        private int RunUpdater(string arg, int timeoutMs = 60000)
+        {
+            var exe = new Uri(typeof(Updater.LangHelper).Assembly.CodeBase).LocalPath;
+            var psi = new ProcessStartInfo("mono", $"\"{exe}\" \"{arg}\"") { UseShellExecute = false, WorkingDirectory = dir, RedirectStandardError = true };
+            psi.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(dir, "data");
+            psi.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (var p = Process.Start(psi))
+            {
+                if (!p.WaitForExit(timeoutMs)) { p.Kill(); throw new TimeoutException("updater did not exit"); }
+                if (p.ExitCode != 0) throw new Exception(exe + ": " + p.StandardError.ReadToEnd());
+                return p.ExitCode;
+            }
+        }
+
+        // Job 2: the window downloads the MD5 list and Bundle.zip from loopback, checks, unzips, marks the update ready.
+        [Fact]
+        public void UpdateWindow_DownloadsChecksUnzipsAndMarksReady()
+        {
+            byte[] app = Encoding.UTF8.GetBytes("new version");
+            byte[] zip;
+            using (var ms = new MemoryStream())
+            {
+                using (var z = new ZipArchive(ms, ZipArchiveMode.Create, true))
+                using (var s = z.CreateEntry("bin/app.txt").Open()) s.Write(app, 0, app.Length);
+                zip = ms.ToArray();
+            }
+            byte[] md5List = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { zipmd5 = Md5(zip), files = new[] { new { FileName = "bin/app.txt", Md5 = Md5(app) } } }));
+
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var http = new HttpListener();
+            http.Prefixes.Add($"http://127.0.0.1:{port}/");
+            http.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        var ctx = http.GetContext();
+                        byte[] body = ctx.Request.Url.AbsolutePath.EndsWith(".zip") ? zip : md5List;
+                        ctx.Response.ContentLength64 = body.Length;
+                        ctx.Response.OutputStream.Write(body, 0, body.Length);
+                        ctx.Response.Close();
+                    }
+                }
+                catch (Exception) { }
+            }) { IsBackground = true }.Start();
+
+            string upload = Path.Combine(dir, "install", "2.0");
+            var entity = new AppEntity { UpdateMode = Mode.Client, Version = "2.0", Lan = "English", UploadRootPath = upload, Md5FilePath = $"http://127.0.0.1:{port}/md5.json", DownloadURL = $"http://127.0.0.1:{port}/Bundle.zip" };
+            try
+            {
+                Assert.Equal(0, RunUpdater(EncryptionHelpers.EncryptMsg(JsonConvert.SerializeObject(entity))));
+            }
+            finally
+            {
+                http.Stop();
+            }
+
+            Assert.Equal("new version", File.ReadAllText(Path.Combine(upload, "bin", "app.txt")));
+            var flag = JsonConvert.DeserializeObject<FlagEntity>(File.ReadAllText(Path.Combine(dir, "data", "SuperBrowser", "Config", "Welbenix.txt")));
+            Assert.True(flag.IsReady);
+            Assert.Equal("2.0", flag.Version);
+            Assert.Contains("ready 100%", File.ReadAllText(Path.Combine(upload, "updater.log")));
+        }
+
+        // Job 1: the prefixed argument kills the listed process, swaps the install folder with its version sibling
+        // and starts the program from the swapped folder; it must not go on into the update window.
+        [Fact]
+        public void SwapMode_KillsSwapsAndRelaunches()
+        {
+            string install = Path.Combine(dir, "install"), current = Path.Combine(install, "App"), newest = Path.Combine(install, "3.0");
+            Directory.CreateDirectory(current);
+            Directory.CreateDirectory(newest);
+            File.WriteAllText(Path.Combine(current, "old.txt"), "old");
+            string marker = Path.Combine(dir, "marker");
+            File.WriteAllText(Path.Combine(newest, "app.sh"), $"#!/bin/sh\necho \"started $@\" > '{marker}'\n");
+            Process.Start("chmod", $"+x \"{Path.Combine(newest, "app.sh")}\"").WaitForExit();
+
+            // a process of our own under a name no other process has
+            string victimName = "fvx" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            string victimPath = Path.Combine(dir, victimName);
+            File.Copy("/bin/sleep", victimPath);
+            Process.Start("chmod", $"+x \"{victimPath}\"").WaitForExit();
+            var victim = Process.Start(new ProcessStartInfo(victimPath, "120") { UseShellExecute = false });
+
+            try
+            {
+                var v1 = new { Version = "3.0", BaseDirectory = current, appName = "app.sh", Cmdline = "--after-update", KillProcesList = new[] { victimName } };
+                string arg = Updater.LangHelper.Get(Updater.Res.updateModeStart) + EncryptionHelpers.EncryptMsg(JsonConvert.SerializeObject(v1));
+                Assert.Equal(0, RunUpdater(arg, 30000));
+
+                Assert.True(victim.WaitForExit(5000));
+                Assert.False(Directory.Exists(newest));
+                Assert.False(Directory.Exists(current + Updater.LangHelper.Get(Updater.Res.suffix)));
+                Assert.True(File.Exists(Path.Combine(current, "app.sh")));
+                Assert.False(File.Exists(Path.Combine(current, "old.txt")));
+                for (int i = 0; i < 50 && !File.Exists(marker); i++) Thread.Sleep(100);
+                Assert.Equal("started --after-update", File.ReadAllText(marker).Trim());
+            }
+            finally
+            {
+                if (!victim.HasExited) victim.Kill();
+            }
+        }
+
+        // The update window's pipe: a request in CompletedData framing gets its reply on the same connection.
+        [Fact]
+        public void PipeServer_RepliesOnTheSameConnection()
+        {
+            string name = "fvx_" + Guid.NewGuid().ToString("N");
+            var server = new Updater.NamedPipeServer(name, msg => "re:" + msg);
+            server.AsyncStartPipeServer();
+            try
+            {
+                for (int i = 1; i <= 2; i++)
+                {
+                    using (var client = new NamedPipeClientStream(".", name, PipeDirection.InOut))
+                    {
+                        client.Connect(10000);
+                        byte[] req = Encoding.UTF8.GetBytes(new Updater.CompletedData(1, null, "state" + i, "id" + i).GetCompleteData());
+                        client.Write(req, 0, req.Length);
+                        byte[] buf = new byte[512];
+                        int n = client.Read(buf, 0, buf.Length);
+                        var reply = new Updater.CompletedData(Encoding.UTF8.GetString(buf, 0, n));
+                        Assert.Equal("re:state" + i, reply.Message);
+                        Assert.Equal("id" + i, reply.Id);
+                    }
+                }
+            }
+            finally
+            {
+                server.StopPipeServer();
+            }
+        }
+    }
+}
