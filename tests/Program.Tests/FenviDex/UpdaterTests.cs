@@ -30,23 +30,26 @@ namespace Program.Tests.FenviDex
 
         private static string Md5(byte[] data) => BitConverter.ToString(MD5.Create().ComputeHash(data)).Replace("-", "").ToLowerInvariant();
 
-        private int RunUpdater(string arg, int timeoutMs = 60000)
+        private Process StartUpdater(string arg)
         {
             var exe = new Uri(typeof(Updater.LangHelper).Assembly.CodeBase).LocalPath;
-            var psi = new ProcessStartInfo("mono", $"\"{exe}\" \"{arg}\"") { UseShellExecute = false, WorkingDirectory = dir, RedirectStandardError = true };
+            var psi = new ProcessStartInfo("mono", $"\"{exe}\" \"{arg}\"") { UseShellExecute = false, WorkingDirectory = dir };
             psi.EnvironmentVariables["XDG_DATA_HOME"] = Path.Combine(dir, "data");
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            using (var p = Process.Start(psi))
+            return Process.Start(psi);
+        }
+
+        private int RunUpdater(string arg, int timeoutMs = 60000)
+        {
+            using (var p = StartUpdater(arg))
             {
                 if (!p.WaitForExit(timeoutMs)) { p.Kill(); throw new TimeoutException("updater did not exit"); }
-                if (p.ExitCode != 0) throw new Exception(exe + ": " + p.StandardError.ReadToEnd());
                 return p.ExitCode;
             }
         }
 
-        // Job 2: the window downloads the MD5 list and Bundle.zip from loopback, checks, unzips, marks the update ready.
-        [Fact]
-        public void UpdateWindow_DownloadsChecksUnzipsAndMarksReady()
+        // Bundle.zip holding bin/app.txt, served with an MD5 list (zipmd5 given, or the real one) on a loopback port.
+        private HttpListener ServeBundle(string zipMd5, out int port)
         {
             byte[] app = Encoding.UTF8.GetBytes("new version");
             byte[] zip;
@@ -56,11 +59,11 @@ namespace Program.Tests.FenviDex
                 using (var s = z.CreateEntry("bin/app.txt").Open()) s.Write(app, 0, app.Length);
                 zip = ms.ToArray();
             }
-            byte[] md5List = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { zipmd5 = Md5(zip), files = new[] { new { FileName = "bin/app.txt", Md5 = Md5(app) } } }));
+            byte[] md5List = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { zipmd5 = zipMd5 ?? Md5(zip), files = new[] { new { FileName = "bin/app.txt", Md5 = Md5(app) } } }));
 
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             var http = new HttpListener();
             http.Prefixes.Add($"http://127.0.0.1:{port}/");
@@ -80,23 +83,68 @@ namespace Program.Tests.FenviDex
                 }
                 catch (Exception) { }
             }) { IsBackground = true }.Start();
+            return http;
+        }
 
+        private string UpdateArg(int port, string upload) => EncryptionHelpers.EncryptMsg(JsonConvert.SerializeObject(new AppEntity { UpdateMode = Mode.Client, Version = "2.0", Lan = "English", UploadRootPath = upload, Md5FilePath = $"http://127.0.0.1:{port}/md5.json", DownloadURL = $"http://127.0.0.1:{port}/Bundle.zip" }));
+
+        private string FlagPath => Path.Combine(dir, "data", "SuperBrowser", "Config", "Welbenix.txt");
+
+        // Job 2: the window downloads the MD5 list and Bundle.zip from loopback, checks, unzips, marks the update ready.
+        [Fact]
+        public void UpdateWindow_DownloadsChecksUnzipsAndMarksReady()
+        {
             string upload = Path.Combine(dir, "install", "2.0");
-            var entity = new AppEntity { UpdateMode = Mode.Client, Version = "2.0", Lan = "English", UploadRootPath = upload, Md5FilePath = $"http://127.0.0.1:{port}/md5.json", DownloadURL = $"http://127.0.0.1:{port}/Bundle.zip" };
-            try
+            using (var http = ServeBundle(null, out int port))
             {
-                Assert.Equal(0, RunUpdater(EncryptionHelpers.EncryptMsg(JsonConvert.SerializeObject(entity))));
-            }
-            finally
-            {
-                http.Stop();
+                Assert.Equal(0, RunUpdater(UpdateArg(port, upload)));
             }
 
             Assert.Equal("new version", File.ReadAllText(Path.Combine(upload, "bin", "app.txt")));
-            var flag = JsonConvert.DeserializeObject<FlagEntity>(File.ReadAllText(Path.Combine(dir, "data", "SuperBrowser", "Config", "Welbenix.txt")));
+            var flag = JsonConvert.DeserializeObject<FlagEntity>(File.ReadAllText(FlagPath));
             Assert.True(flag.IsReady);
             Assert.Equal("2.0", flag.Version);
             Assert.Contains("ready 100%", File.ReadAllText(Path.Combine(upload, "updater.log")));
+        }
+
+        // A zip that doesn't match the MD5 list: the window stays on checkFileError (asked over its pipe),
+        // nothing is unzipped and no ready flag is written.
+        [Fact]
+        public void UpdateWindow_BadZipMd5_StopsWithCheckFileError()
+        {
+            string upload = Path.Combine(dir, "install", "2.0");
+            int status = 0;
+            using (var http = ServeBundle(new string('0', 32), out int port))
+            using (var p = StartUpdater(UpdateArg(port, upload)))
+            {
+                try
+                {
+                    for (int i = 0; i < 60 && status != (int)AppEntity.UploadStatus.checkFileError && !p.HasExited; i++)
+                    {
+                        Thread.Sleep(500);
+                        try
+                        {
+                            using (var client = new NamedPipeClientStream(".", Updater.LangHelper.Get(Updater.Res.pipeName), PipeDirection.InOut))
+                            {
+                                client.Connect(500);
+                                byte[] req = Encoding.UTF8.GetBytes(new Updater.CompletedData(1, null, "state", "t").GetCompleteData());
+                                client.Write(req, 0, req.Length);
+                                byte[] buf = new byte[512];
+                                int n = client.Read(buf, 0, buf.Length);
+                                status = (int)Newtonsoft.Json.Linq.JObject.Parse(new Updater.CompletedData(Encoding.UTF8.GetString(buf, 0, n)).Message)["Status"];
+                            }
+                        }
+                        catch (Exception) { }
+                    }
+                }
+                finally
+                {
+                    if (!p.HasExited) p.Kill();
+                }
+            }
+            Assert.Equal((int)AppEntity.UploadStatus.checkFileError, status);
+            Assert.False(File.Exists(Path.Combine(upload, "bin", "app.txt")));
+            Assert.False(File.Exists(FlagPath));
         }
 
         // Job 1: the prefixed argument kills the listed process, swaps the install folder with its version sibling
@@ -136,36 +184,6 @@ namespace Program.Tests.FenviDex
             finally
             {
                 if (!victim.HasExited) victim.Kill();
-            }
-        }
-
-        // The update window's pipe: a request in CompletedData framing gets its reply on the same connection.
-        [Fact]
-        public void PipeServer_RepliesOnTheSameConnection()
-        {
-            string name = "fvx_" + Guid.NewGuid().ToString("N");
-            var server = new Updater.NamedPipeServer(name, msg => "re:" + msg);
-            server.AsyncStartPipeServer();
-            try
-            {
-                for (int i = 1; i <= 2; i++)
-                {
-                    using (var client = new NamedPipeClientStream(".", name, PipeDirection.InOut))
-                    {
-                        client.Connect(10000);
-                        byte[] req = Encoding.UTF8.GetBytes(new Updater.CompletedData(1, null, "state" + i, "id" + i).GetCompleteData());
-                        client.Write(req, 0, req.Length);
-                        byte[] buf = new byte[512];
-                        int n = client.Read(buf, 0, buf.Length);
-                        var reply = new Updater.CompletedData(Encoding.UTF8.GetString(buf, 0, n));
-                        Assert.Equal("re:state" + i, reply.Message);
-                        Assert.Equal("id" + i, reply.Id);
-                    }
-                }
-            }
-            finally
-            {
-                server.StopPipeServer();
             }
         }
     }
