@@ -25,10 +25,10 @@ namespace NoticeUI
             switch(direction)
             {
                 case AnimationSlideInDirection.Left:
-                    storyboard.AddSlideToRight(seconds, element.ActualWidth, keepMargin: keepMargin);
+                    storyboard.AddSlideFromLeft(seconds, element.ActualWidth, keepMargin: keepMargin);
                     break;
                 case AnimationSlideInDirection.Right:
-                    storyboard.AddSlideToLeft(seconds, element.ActualWidth, keepMargin: keepMargin);
+                    storyboard.AddSlideFromRight(seconds, element.ActualWidth, keepMargin: keepMargin);
                     break;
                 case AnimationSlideInDirection.Top:
                     // A zero size means the height must be measured, so the element is made
@@ -90,10 +90,10 @@ namespace NoticeUI
             switch(direction)
             {
                 case AnimationSlideInDirection.Left:
-                    storyboard.AddSlideFromLeft(seconds, element.ActualWidth, keepMargin: keepMargin);
+                    storyboard.AddSlideToLeft(seconds, element.ActualWidth, keepMargin: keepMargin);
                     break;
                 case AnimationSlideInDirection.Right:
-                    storyboard.AddSlideFromRight(seconds, element.ActualWidth, keepMargin: keepMargin);
+                    storyboard.AddSlideToRight(seconds, element.ActualWidth, keepMargin: keepMargin);
                     break;
                 case AnimationSlideInDirection.Top:
                     if(size == 0)

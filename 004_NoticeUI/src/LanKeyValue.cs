@@ -10,6 +10,7 @@ public class LanKeyValue
 
     private static void Add(LanEnum key, object value)
     {
+        keyPair[key] = value as string;
     }
 
     /// <summary>

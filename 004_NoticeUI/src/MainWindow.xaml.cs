@@ -20,6 +20,11 @@ namespace NoticeUI
         private PageAnimation pageHideAnimation;
 
         /// <summary>
+        /// 目前的通知視窗（卡片用它關閉）
+        /// </summary>
+        public static MainWindow WindowInstance { get; private set; }
+
+        /// <summary>
         /// This property always hands back a new SoundPlayer, because nothing ever assigns the
         /// field.
         /// </summary>
@@ -39,6 +44,7 @@ namespace NoticeUI
         public MainWindow() 
         {
             InitializeComponent();
+            WindowInstance = this;
             
             System.Drawing.Rectangle rectangle = System.Windows.Forms.Screen.PrimaryScreen.Bounds;
             // If a window with this caption exists, it gets an Escape key press and release before
@@ -51,9 +57,14 @@ namespace NoticeUI
             }
 
             // The existing DataContext is kept when it is already a MainWindowViewModel; otherwise
-            // a new one is made and set.
-            ViewModel = DataContext as MainWindowViewModel ?? new();
+            // a new one is made for this window and set.
+            ViewModel = DataContext as MainWindowViewModel ?? new(this);
             ViewModel.OnWindowVisibleChanging += ViewModel_OnWindowVisibleChangingAsync;
+            ViewModel.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(MainWindowViewModel.CurrentPage))
+                    ShowCurrentPage();
+            };
             DataContext = ViewModel;
         }
 
@@ -64,7 +75,11 @@ namespace NoticeUI
             object sender,
             MainWindowViewModel.VisibilityEventArgs e)
         {
+            // A hide request only waits for the view model to hide the window.
+            if (e.Visibility != Visibility.Visible)
+                return;
             SetLocation();
+            ViewModel.IsNowAnimating = true;
             // A NoticeInfo takes priority. A NoticeCore is used only when no NoticeInfo is
             // present.
             if (e.NoticeInfo is NoticeInfo noticeInfo)
@@ -136,14 +151,14 @@ namespace NoticeUI
             if (ViewModel.Position is InitialPosition.LeftTop 
                 or InitialPosition.LeftBottom)
             {
-                // Left-hand positions place the window at the right edge of the work area, and the
-                // right-hand ones at x = 0.
-                this.Left = WorkAreaWidth - this.Width;
+                // Left-hand positions place the window at x = 0, the right-hand ones at the right
+                // edge of the work area.
+                this.Left = .0d;
+                InLeft = .0d;
             }
             else
             {
-                this.Left = .0d;
-                InLeft = .0d;
+                this.Left = WorkAreaWidth - this.ActualWidth;
             }
 
             if (ViewModel.Position is InitialPosition.LeftTop 
@@ -162,6 +177,12 @@ namespace NoticeUI
 
         public void NewNotice(NoticeInfo noticeInfo)
         {
+            // The hub calls from its pipe thread; the window is used on its own thread.
+            if (!Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(() => NewNotice(noticeInfo));
+                return;
+            }
             // A notice that arrives while one is animating or shown is dropped rather than queued.
             if (ViewModel.IsNowAnimating || ViewModel.IsShowItself)
             {
@@ -169,6 +190,34 @@ namespace NoticeUI
             }
             SetLocation();
             ViewModel.NewNotice(noticeInfo);
+        }
+
+        /// <summary>
+        /// 卡片按下按鈕後：回覆主程序關閉，滑出並隱藏視窗
+        /// </summary>
+        public async void NoticeCloseAnimation()
+        {
+            ViewModel.CloseCommand.Execute(true);
+            var direction = ViewModel.Position is InitialPosition.LeftTop or InitialPosition.LeftBottom
+                ? AnimationSlideInDirection.Left : AnimationSlideInDirection.Right;
+            await mainWindow.SlideAndFadeOutAsync(direction, false);
+            Hide();
+        }
+
+        /// <summary>
+        /// 依目前通知的類型換上卡片（MessagePageHelpers）
+        /// </summary>
+        private void ShowCurrentPage()
+        {
+            var info = ViewModel.Current;
+            object pageViewModel = ViewModel.CurrentPage switch
+            {
+                MessageType.Action => new ActionPageViewModel(info, "NoticeUI.Resource.Default.png"),
+                MessageType.Promotion => new PromotionPageViewModel(info),
+                MessageType.Todo => new TodoPageViewModel(info),
+                _ => null,
+            };
+            pageContent.Content = ViewModel.CurrentPage.ToBasePage(pageViewModel);
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Windows;
-using NoticeUI.NoticeUIViewModel;
 using NoticeShared;
 using System.Windows.Forms;
 using System.Windows.Media.Animation;
@@ -22,7 +21,7 @@ namespace NoticeUI
             [MethodImpl(MethodImplOptions.NoInlining)]
 			get
             {
-                return null;
+                return new SoundPlayer();
             }
         }
 
@@ -34,11 +33,12 @@ namespace NoticeUI
             [MethodImpl(MethodImplOptions.NoInlining)]
 			get
             {
-                return default(PageAnimation);
+                return pageVisitAnimation;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
 			set
             {
+                pageVisitAnimation = value;
             }
         }
         public PageAnimation PageHideAnimation
@@ -46,11 +46,12 @@ namespace NoticeUI
             [MethodImpl(MethodImplOptions.NoInlining)]
 			get
             {
-                return default(PageAnimation);
+                return pageHideAnimation;
             }
             [MethodImpl(MethodImplOptions.NoInlining)]
 			set
             {
+                pageHideAnimation = value;
             }
         }
 
@@ -62,10 +63,14 @@ namespace NoticeUI
         private double WorkAreaHeight;
         private double InTop;
         private double InLeft;
-        private readonly MainWindowVersionViewModel ViewModel = null;
+        private readonly MainWindowVersionViewModel ViewModel;
         [MethodImpl(MethodImplOptions.NoInlining)]
 		public MainWindowVersion()
         {
+            InitializeComponent();
+            ViewModel = new MainWindowVersionViewModel(this);
+            ViewModel.OnWindowVisibleChanging += ViewModel_OnWindowVisibleChangingAsync;
+            DataContext = ViewModel;
         }
 
         /// <summary>
@@ -75,6 +80,15 @@ namespace NoticeUI
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private async void ViewModel_OnWindowVisibleChangingAsync(object sender, MainWindowVersionViewModel.VisibilityEventArgs e)
         {
+            if (e.Visibility != Visibility.Visible)
+            {
+                // 滑出到右邊後收起視窗
+                await this.SlideAndFadeOutAsync(AnimationSlideInDirection.Right, false, e.SlideSeconds);
+                return;
+            }
+            SetLocation();
+            Player.Play();
+            await this.SlideAndFadeInAsync(AnimationSlideInDirection.Right, true, e.SlideSeconds);
         }
 
         private PageAnimation pageVisitAnimation;
@@ -82,6 +96,14 @@ namespace NoticeUI
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private void SetLocation()
         {
+            // 顯示後放在工作區右下角
+            WorkAreaWidth = SystemParameters.WorkArea.Width;
+            WorkAreaHeight = SystemParameters.WorkArea.Height;
+            base.Show();
+            InLeft = WorkAreaWidth - this.ActualWidth;
+            InTop = WorkAreaHeight - this.ActualHeight;
+            this.Left = InLeft;
+            this.Top = InTop;
         }
 
         /// <summary>
@@ -90,6 +112,9 @@ namespace NoticeUI
         [MethodImpl(MethodImplOptions.NoInlining)]
 		public void NewNotice(NoticeInfo noticeInfo)
         {
+            // 視窗在自己的執行緒上顯示；清單由 ViewModel 在同一執行緒上加入
+            Dispatcher.Invoke(SetLocation);
+            ViewModel.NewNotice(noticeInfo);
         }
     }
 }

@@ -26,11 +26,11 @@ namespace NoticeUI
         /// <summary>
         /// Resolved once, when the type is first used.
         /// </summary>
-        private static string defaultBtnname = LanguageHelper.GetLanguage(TextEnum.L00071);
+        private static string defaultBtnname = LanguageHelper.GetText(TextEnum.L00071);
 
         private string _ShowTitle;
 
-        private static string defaultTitle = LanguageHelper.GetLanguage(TextEnum.L00083);
+        private static string defaultTitle = LanguageHelper.GetText(TextEnum.L00083);
 
         /// <summary>
         /// The msg number.
@@ -126,7 +126,7 @@ namespace NoticeUI
             }
         }
 
-        public string SourceName => LocationHelper.PluginSource(this.Current.pluginType);
+        public string SourceName => LocationHelper.PluginSource(this.Current?.pluginType);
 
         private NoticeInfo _Current;
         public NoticeInfo Current
@@ -135,6 +135,9 @@ namespace NoticeUI
             private set
             {
                 this._Current = value;
+                this.OnPropertyChanged("Current");
+                this.OnPropertyChanged("SourceName");
+                this.OnPropertyChanged("CountIndex");
             }
         }
 
@@ -146,6 +149,7 @@ namespace NoticeUI
             private set
             {
                 this._CurrentPage = value;
+                this.OnPropertyChanged("CurrentPage");
             }
         }
 
@@ -176,6 +180,7 @@ namespace NoticeUI
             set
             {
                 this._PrimaryColor = value;
+                this.OnPropertyChanged("PrimaryColor");
             }
         }
 
@@ -186,6 +191,7 @@ namespace NoticeUI
             set
             {
                 this._PrimaryText = value;
+                this.OnPropertyChanged("PrimaryText");
             }
         }
 
@@ -218,11 +224,11 @@ namespace NoticeUI
             this.Count = this.Notices.Count;
 
             this.Current = this.Notices.Count > this.msgIndex ? this.Notices[this.msgIndex] : null;
-            // Sets the total once. Notices added later through Add raise Count but not this total.
+            // The total so far; Add raises it with each new notice.
             this.allMsgCount = this.Notices.Count;
             this.CurrentPage = MessageType.Single;
             // Closing runs the current notice's own callback through the service.
-            this.CloseCommand = new RelayCommand(x => NoticeService.Instance.Execute(this.Current.callBack, this));
+            this.CloseCommand = new RelayCommand(x => NoticeService.Instance.Execute(this.Current?.callBack, this));
             this.NextCommand = new RelayCommand(x => this.Next());
             CallbackMessager.Instance.Register(this);
             // More than one notice switches the view to the multi-notice layout.
@@ -231,15 +237,15 @@ namespace NoticeUI
                 this.CurrentPage = MessageType.Multi;
             }
 
-            // When a notice has no primary button, the callback, text and colour come from
-            // RuleAppSettings.
-            this.PrimaryCallback = this.Current.primaryButton == null ? RuleAppSettings.Instance.PrimaryCallback : this.Current.primaryButton.callBack;
-            this.PrimaryText = this.Current.primaryButton == null ? RuleAppSettings.Instance.PrimaryName : this.Current.primaryButton.Btnname;
-            this.PrimaryColor = this.Current.primaryButton == null ? RuleAppSettings.Instance.PrimaryColor : this.Current.primaryButton.color;
+            // When a notice has no primary button (or there is no notice yet), the callback, text
+            // and colour come from RuleAppSettings.
+            this.PrimaryCallback = this.Current?.primaryButton == null ? RuleAppSettings.Instance.PrimaryCallback : this.Current.primaryButton.callBack;
+            this.PrimaryText = this.Current?.primaryButton == null ? RuleAppSettings.Instance.PrimaryName : this.Current.primaryButton.Btnname;
+            this.PrimaryColor = this.Current?.primaryButton == null ? RuleAppSettings.Instance.PrimaryColor : this.Current.primaryButton.color;
             this.PrimaryCommand = new RelayCommand(x => NoticeService.Instance.Execute(this.PrimaryCallback, this));
             // Falls back to the localized default texts when the notice gives none.
-            this.Btnname = this.Current.cleanButton == null ? defaultBtnname : this.Current.cleanButton.Btnname;
-            this.ShowTitle = this.Current.CleanTitle == null ? defaultTitle : this.Current.CleanTitle;
+            this.Btnname = this.Current?.cleanButton == null ? defaultBtnname : this.Current.cleanButton.Btnname;
+            this.ShowTitle = this.Current?.CleanTitle == null ? defaultTitle : this.Current.CleanTitle;
         }
 
         public void Next()
@@ -270,9 +276,16 @@ namespace NoticeUI
 
         public bool Add(NoticeInfo info)
         {
-            // New notices go to the front of the queue.
-            this.Notices.Insert(0, info);
+            // New notices go to the end, after the one on screen, so the index of Current stays
+            // valid; the first one becomes Current.
+            this.Notices.Add(info);
+            this.allMsgCount++;
             this.Count = this.Notices.Count;
+            if (this.Current == null)
+            {
+                this.msgIndex = this.Notices.Count - 1;
+                this.Current = info;
+            }
             return true;
         }
 

@@ -35,6 +35,8 @@ namespace NoticeUI
 
         private ICommand _CloseCommand;
         private ICommand _NextCommand;
+        private Visibility _statusBarVisibility = Visibility.Collapsed;
+        private Visibility _closeButtonVisibility = Visibility.Visible;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void NewNotice(NoticeInfo noticeInfo)
@@ -138,6 +140,45 @@ namespace NoticeUI
             set { _NextCommand = value; }
         }
 
+        /// <summary>
+        /// 最後一次要求的視窗狀態（SetVisibility）
+        /// </summary>
+        public Visibility Visibility { get; private set; } = Visibility.Hidden;
+
+        public Visibility StatusBarVisibility
+        {
+            get { return _statusBarVisibility; }
+            set { _statusBarVisibility = value; OnPropertyChanged(nameof(StatusBarVisibility)); }
+        }
+
+        public Visibility CloseButtonVisibility
+        {
+            get { return _closeButtonVisibility; }
+            set { _closeButtonVisibility = value; OnPropertyChanged(nameof(CloseButtonVisibility)); }
+        }
+
+        /// <summary>
+        /// 剩餘顯示時間；-1 表示動畫後立即隱藏
+        /// </summary>
+        public int Remaining { get; set; }
+
+        /// <summary>
+        /// 滑入動畫進行中
+        /// </summary>
+        public bool IsNowAnimating { get; set; }
+
+        public bool IsShowItself { get; set; }
+
+        public int? ChangeSize { get; set; }
+
+        public double Size { get; set; }
+
+        /// <summary>
+        /// 視窗所在角落，取自目前通知的 NoticeUIPosision
+        /// </summary>
+        public InitialPosition Position => (InitialPosition)Enum.Parse(typeof(InitialPosition),
+            (Current?.NoticeUIPosision ?? NoticeInfo.NoticeUIStartPosition.RightBottom).ToString());
+
         #endregion
 
         #region Constructers
@@ -159,8 +200,8 @@ namespace NoticeUI
             Notices = new List<NoticeInfo>();
 
             // Set Commands
-            Task.Run(() => CloseCommand = new RelayCommand((param) => { Client.UI_Send_Close(); if (param is bool == false) SetVisibility(Visibility.Hidden); }));
-            Task.Run(() => NextCommand = new RelayCommand((param) => { Client.UI_Send_Next(); Next(); }));
+            CloseCommand = new RelayCommand((param) => { Client.UI_Send_Close(); if (param is bool == false) SetVisibility(Visibility.Hidden); });
+            NextCommand = new RelayCommand((param) => { Client.UI_Send_Next(); Next(); });
 
             // Set Other
             SlideSeconds = 2;
@@ -200,7 +241,7 @@ namespace NoticeUI
             var lastCritical = Notices.LastOrDefault(t => t.Type == MessageType.Critical);
             // A queued critical notice always takes precedence over the head of the sorted list.
             Current = lastCritical ?? first;
-            CurrentPage = Current.Type;
+            CurrentPage = Current.NoticeType;
 
             // With no '.' in TimeString, x is -1, Substring throws, the empty catch swallows it
             // and TimeString keeps its old text. With a '.', the text before it is parsed and
@@ -224,9 +265,9 @@ namespace NoticeUI
             if (info.Button2Name != null && info.Button2Name.Length > 0)
                 info.Button2Name = info.Button2Name;
 
-            // The title comes from the added notice, not from Current, so it can differ from the
-            // notice on screen when a critical one was chosen instead.
-            ShowTitle = info.Title;
+            // The title comes from Current, the notice on screen (a critical one may have been
+            // chosen instead of the added one).
+            ShowTitle = Current.Title;
             OnPropertyChanged(nameof(SourceName));
 
             // An empty or null button name falls back to the localized default text.
@@ -244,8 +285,7 @@ namespace NoticeUI
 
             Count = Notices.Count();
 
-            // Only shows the window when it is not already visible; SetVisibility toggles, so
-            // calling it on a visible window would hide it.
+            // Only asks to show the window when it was not already asked to be visible.
             if (Visibility != Visibility.Visible)
                 SetVisibility(Visibility.Visible);
             return true;
@@ -266,7 +306,7 @@ namespace NoticeUI
                 Notices.Remove(Current);
 
             Current = next;
-            CurrentPage = Current.Type;
+            CurrentPage = Current.NoticeType;
             ShowTitle = Current.Title;
             if (Current.Button1Name != null)
                 Current.Button1Name = Current.Button1Name;
@@ -319,21 +359,6 @@ namespace NoticeUI
         #endregion
 
 
-        #region Support Methods
-
-        // 用 Title/Body/Source 判段是不是一樣
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool NoticeInfoEquals(NoticeInfo info)
-        {
-            if (Title == info.Title && Body == info.Body && Source == info.Source)
-                return true;
-            else
-                return false;
-        }
-
-        #endregion
-
-
         public event EventHandler<VisibilityEventArgs> OnWindowVisibleChanging;
         /// <summary>
         /// 設定顯示及隱藏視窗
@@ -341,22 +366,24 @@ namespace NoticeUI
         /// <param name="visibility">視窗要顯示或隱藏</param>
         private async void SetVisibility(Visibility visibility)
     {
-        // Listeners get the requested state and slide time at once so the animation can start
-        // before the window actually changes.
-        OnWindowVisibleChanging?.Invoke(this, new VisibilityEventArgs(visibility, SlideSeconds));
+        // Listeners get the requested state, the notice and the slide time at once so the
+        // animation can start before the window actually changes.
+        var isFirst = Visibility != Visibility.Visible;
+        Visibility = visibility;
+        OnWindowVisibleChanging?.Invoke(this, new VisibilityEventArgs(visibility, SlideSeconds) { NoticeInfo = Current, IsFirst = isFirst });
 
         // The window changes only after the slide time has passed, 2 seconds as set in the
-        // constructor.
-        await Task.Delay(TimeSpan.FromSeconds(SlideSeconds)).ContinueWith(t => ChangeVisibility());
+        // constructor; the continuation stays on the window's thread.
+        await Task.Delay(TimeSpan.FromSeconds(SlideSeconds));
+        ChangeVisibility(visibility);
     }
 
-    private void ChangeVisibility()
+    private void ChangeVisibility(Visibility visibility)
     {
         if (mWindow != null)
         {
-            // Flips the current state rather than applying the requested one, so show and hide
-            // requests must alternate to end in the intended state.
-            mWindow.Visibility = mWindow.Visibility == Visibility.Visible ? Visibility.Hidden : Visibility.Visible;
+            // Applies the requested state.
+            mWindow.Visibility = visibility;
 
             if (mWindow.Visibility == Visibility.Visible)
             {
@@ -379,6 +406,12 @@ namespace NoticeUI
 
         public Visibility Visibility { get; set; }
         public float SlideSeconds { get; set; }
+        public NoticeInfo NoticeInfo { get; set; }
+        public Notice1.NoticeConfig.NoticeCore NoticeCore { get; set; }
+        /// <summary>
+        /// 視窗原本未顯示（淡入從 0 開始）
+        /// </summary>
+        public bool IsFirst { get; set; }
 
         #endregion
 

@@ -12,6 +12,8 @@ namespace NoticeUI {
                     return new ActionPage((ActionPageViewModel)noticeInfo);
                 case bool _ when type == MessageType.Promotion:
                     return new PromotionPage((PromotionPageViewModel)noticeInfo);
+                case bool _ when type == MessageType.Todo:
+                    return new TodoPage((TodoPageViewModel)noticeInfo);
                 // Any other type, including None, falls back to the empty page.
                 default:
                     return new NoMessagePage();
@@ -27,6 +29,8 @@ namespace NoticeUI {
                     return MessageType.Action;
                 case bool _ when page is PromotionPage:
                     return MessageType.Promotion;
+                case bool _ when page is TodoPage:
+                    return MessageType.Todo;
                 default:
                     return MessageType.None;
             }

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using NoticeUI.NoticeUIViewModel;
 using NoticeShared;
 using System.Runtime.CompilerServices;
 
@@ -25,6 +24,7 @@ namespace NoticeUI
         public NewVersion(NewVersionViewModel viewModel)
             : base(viewModel)
         {
+            InitializeComponent();
         }
     }
 }

@@ -109,7 +109,7 @@ namespace NoticeUI
                 // leaving every property and PrimaryCallback unset while PrimaryCommand is already
                 // assigned.
                 System.Windows.MessageBox.Show("内容配置不正确", "警告");
-                NoticeUI.Ui.MainWindow.WindowInstance.Close();
+                MainWindow.WindowInstance.Close();
                 return;
             }
             // Title repeats Line1; a missing Line1 key leaves the field null, so ToString() here

@@ -72,8 +72,8 @@ namespace NoticeUI
             MessageType messageType = (MessageType)value;
             PageHost root = d as PageHost;
             var oldPageFrame = root.OldPage;
-            // Pages are only built and swapped when d is a MessageWindow.
-            if (d is MessageWindow msgWindow)
+            // Pages are only built and swapped when the host sits in a MessageWindow.
+            if (Window.GetWindow(root) is MessageWindow msgWindow)
             {
                 ContentControl newPageFrame;
                 string actionType = string.Empty;

@@ -1,5 +1,3 @@
-using NoticeUI.NoticeUIViewModel;
-using NoticeUI.NoticeUIViewModel.PushPage;
 using NoticeShared;
 using System.Runtime.CompilerServices;
 

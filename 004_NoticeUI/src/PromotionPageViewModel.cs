@@ -56,6 +56,13 @@ namespace NoticeUI
             ClickCommand = new RelayCommand(new Action(Invoke));
         }
 
+        /// <summary>
+        /// 設計時用：resName 是預設圖示的內嵌資源名
+        /// </summary>
+        public PromotionPageViewModel(NoticeInfo info, string resName) : this(info)
+        {
+        }
+
         #endregion
 
         #region Private Methods

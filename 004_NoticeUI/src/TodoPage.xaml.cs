@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using NoticeUI.NoticeUIViewModel;
 using NoticeShared;
 using System.Windows;
 using System.Runtime.CompilerServices;
@@ -26,6 +25,7 @@ namespace NoticeUI
         public TodoPage(TodoPageViewModel viewModel)
             : base(viewModel)
         {
+            InitializeComponent();
         }
     }
 }

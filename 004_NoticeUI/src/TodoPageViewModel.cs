@@ -126,7 +126,7 @@ namespace NoticeUI
                 // On bad content the window is closed and the constructor returns early, so every
                 // display property and PrimaryCallback stays null.
                 System.Windows.MessageBox.Show("内容配置不正确", "警告");
-                NoticeUI.Ui.MainWindow.WindowInstance.Close();
+                MainWindow.WindowInstance.Close();
                 return;
             }
             // The header is the user name, one space, then the fixed text set in the static

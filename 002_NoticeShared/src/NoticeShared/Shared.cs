@@ -12,6 +12,15 @@ namespace NoticeShared
         Promotion = 1,    //促銷
         Action = 2,       //活動
         Todo = 3,         //代辦
+        None = NoMessage, //無（NoticeUI 的叫法）
+        Information = 4,  //一般通知
+        Critical = 5,     //緊急通知，先顯示
+        Single = 6,       //多條通知窗口：單條
+        Multi = 7,        //多條通知窗口：多條
+        Risk = 8,         //風險聲明
+        Procedure = 9,    //流程
+        Education = 10,   //教程
+        Feedback = 11,    //反饋
     };
 
     public enum NoticeIcon
@@ -20,7 +29,8 @@ namespace NoticeShared
         Error = 1,          //錯誤
         Warning = 2,        //警告
         Cue = 3,            //事件
-        Proposal = 4       //建議
+        Proposal = 4,      //建議
+        NTDEmail = 5       //NTD 交割郵件
     };
     #endregion
 }

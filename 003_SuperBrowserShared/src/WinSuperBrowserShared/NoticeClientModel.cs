@@ -1,22 +1,26 @@
 using System;
+using System.Diagnostics;
 using System.Net.NetworkInformation;
 using Newtonsoft.Json;
+using NoticeShared.NamedPipe;
 using SuperBrowserShared.Native;
-using NoticeInfo = SuperBrowserShared.Notice.NoticeInfo;
+using NoticeInfo = NoticeShared.NoticeInfo;
 
 namespace WinSuperBrowserShared
 {
 	/// <summary>
-	/// Notice helper that exchanges notices as JSON: it listens on the server pipe and sends on the
-	/// client pipe.
+	/// Notice helper that exchanges notices with the notice popup (NoticeUI) through NoticeShared's
+	/// pipes (AES JSON, '\0'-ended): it listens on the server pipe for the popup's replies
+	/// (MessageDataModel) and sends NoticeInfo on the client pipe, where the popup listens.
 	/// </summary>
 	public class NoticeClientModel : INoticeHelper
 	{
-		public static readonly string noticeAppFileName;
-		private static readonly string noticeClientName;
-		private static readonly string noticeServerName;
+		public static readonly string noticeAppFileName = "NoticeUI.exe";
+		private static readonly string noticeClientName = "notice_ui";
+		private static readonly string noticeServerName = "notice_main";
 		private Action<string, Action<string>> callBack;
-		private NamedPipeServer namedPipeServer;
+		private NoticeShared.NamedPipeServer namedPipeServer;
+		private Process noticeApp;
 		private static NoticeClientModel instance;
 
 		/// <summary>
@@ -40,18 +44,18 @@ namespace WinSuperBrowserShared
 		{
 			if (instance == null)
 				instance = this;
-			namedPipeServer = new NamedPipeServer(noticeServerName, (data, send) =>
+			namedPipeServer = new NoticeShared.NamedPipeServer(noticeServerName, data =>
 			{
-				// Each message must be one complete JSON notice; a malformed one throws inside the
-				// reader task.
-				var info = JsonConvert.DeserializeObject<NoticeInfo>(data);
+				// Each message is one reply of the popup (close, next or a button's callback); an
+				// empty one marks a closed connection.
+				if (string.IsNullOrEmpty(data)) return;
+				var info = JsonConvert.DeserializeObject<MessageDataModel>(data);
 				if (instance != null && instance.callBack != null)
-					instance.callBack(info.content, content =>
+					instance.callBack(info.Callback ?? info.Action, content =>
 					{
-						// The reply carries the original notice details plus the callback's
-						// content.
-						var n = NoticeInfo.MakeComplete(info, content);
-						send(JsonConvert.SerializeObject(n));
+						// The answer carries the original notice details plus the callback's
+						// content, sent to the popup as a notice.
+						Send(new NoticeInfo { Action = info.Action, MessageId = info.MessageId, Title = info.Title, NoticeType = info.MessageType, Content = content });
 					});
 			});
 			namedPipeServer.AsyncStartPipeServer();
@@ -62,23 +66,40 @@ namespace WinSuperBrowserShared
 			namedPipeServer.StopPipeServer();
 		}
 
+		/// <summary>
+		/// Starts the popup: it listens on noticeClientName, replies to clientPipeName (this model's
+		/// server pipe when none is given) and exits with this process.
+		/// </summary>
 		public bool StartApp(string appName, string clientPipeName, int type)
 		{
-			return true;
+			try
+			{
+				noticeApp = Process.Start(appName ?? noticeAppFileName,
+					$"--pipe_server_name={noticeClientName} --pipe_client_name={clientPipeName ?? noticeServerName} --main_process_id={Process.GetCurrentProcess().Id}");
+				return noticeApp != null;
+			}
+			catch (Exception)
+			{
+				return false;
+			}
 		}
 
 		public void StopApp(string appName)
 		{
-
+			if (noticeApp != null && !noticeApp.HasExited)
+				noticeApp.Kill();
+			noticeApp = null;
 		}
 
 		public void Send(NoticeInfo info, int trytime = 5)
 		{
-			// A fresh connection is made and disposed for each notice, with retries set by
-			// trytime.
-			using (NamedPipeClient pipeClient = new NamedPipeClient(noticeClientName, null, true, trytime))
+			// A fresh connection is made and disposed for each notice, tried up to trytime times.
+			for (var i = 0; i < Math.Max(1, trytime); i++)
 			{
-				pipeClient.SendMessageToSelf(JsonConvert.SerializeObject(info));
+				using (var pipeClient = new NoticeShared.NamedPipeClient(noticeClientName))
+				{
+					if (pipeClient.SendMessage(JsonConvert.SerializeObject(info))) return;
+				}
 			}
 		}
 	}

@@ -1,0 +1,24 @@
+using System.Reflection;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using NoticeShared;
+
+namespace NoticeUI
+{
+    /// <summary>
+    /// 活動卡片的檢視模型；沒有圖示時用內嵌的預設圖（resName）
+    /// </summary>
+    public class ActionPageViewModel : BasePageViewModel
+    {
+        public NoticeInfo Info { get; }
+        public ImageSource Icon { get; }
+
+        public ActionPageViewModel(NoticeInfo info, string resName)
+        {
+            Info = info;
+            var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resName);
+            if (stream != null)
+                Icon = BitmapFrame.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
+        }
+    }
+}

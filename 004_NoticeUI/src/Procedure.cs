@@ -1,0 +1,16 @@
+using System;
+using System.Windows.Controls;
+
+namespace NoticeUI
+{
+    /// <summary>
+    /// PageHost 的頁面；顯示後呼叫 onShown（收起上一頁）
+    /// </summary>
+    public class Procedure : ContentControl
+    {
+        public Procedure(Action onShown)
+        {
+            Loaded += (s, e) => onShown?.Invoke();
+        }
+    }
+}
