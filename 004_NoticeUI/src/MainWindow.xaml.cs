@@ -75,9 +75,13 @@ namespace NoticeUI
             object sender,
             MainWindowViewModel.VisibilityEventArgs e)
         {
-            // A hide request only waits for the view model to hide the window.
+            // A hide request slides the window out to its side; the view model hides it afterwards.
             if (e.Visibility != Visibility.Visible)
+            {
+                await mainWindow.SlideAndFadeOutAsync(ViewModel.Position is InitialPosition.LeftTop or InitialPosition.LeftBottom
+                    ? AnimationSlideInDirection.Left : AnimationSlideInDirection.Right, false, e.NoticeInfo?.AnimationDurationSec ?? 0.3f);
                 return;
+            }
             SetLocation();
             ViewModel.IsNowAnimating = true;
             // A NoticeInfo takes priority. A NoticeCore is used only when no NoticeInfo is
@@ -193,15 +197,11 @@ namespace NoticeUI
         }
 
         /// <summary>
-        /// 卡片按下按鈕後：回覆主程序關閉，滑出並隱藏視窗
+        /// 卡片按下按鈕後：同關閉鈕，回覆主程序關閉，滑出並隱藏視窗
         /// </summary>
-        public async void NoticeCloseAnimation()
+        public void NoticeCloseAnimation()
         {
-            ViewModel.CloseCommand.Execute(true);
-            var direction = ViewModel.Position is InitialPosition.LeftTop or InitialPosition.LeftBottom
-                ? AnimationSlideInDirection.Left : AnimationSlideInDirection.Right;
-            await mainWindow.SlideAndFadeOutAsync(direction, false);
-            Hide();
+            ViewModel.CloseCommand.Execute(null);
         }
 
         /// <summary>

@@ -243,10 +243,10 @@ namespace NoticeUI
             Current = lastCritical ?? first;
             CurrentPage = Current.NoticeType;
 
-            // With no '.' in TimeString, x is -1, Substring throws, the empty catch swallows it
+            // With no '.' in TimeString (or none at all), x is -1, Substring throws, the empty catch swallows it
             // and TimeString keeps its old text. With a '.', the text before it is parsed and
             // rewritten: "10:20:30.123" is parsed from "10:20:30".
-            int x = Current.TimeString.IndexOf('.');
+            int x = Current.TimeString?.IndexOf('.') ?? -1;
             try
             {
                 string dateString = Current.TimeString.Substring(0, x);
@@ -336,7 +336,7 @@ namespace NoticeUI
                     break;
             }
 
-            int x = next.TimeString.IndexOf('.');
+            int x = next.TimeString?.IndexOf('.') ?? -1;
             try
             {
                 string dateString = next.TimeString.Substring(0, x);
@@ -373,9 +373,9 @@ namespace NoticeUI
         OnWindowVisibleChanging?.Invoke(this, new VisibilityEventArgs(visibility, SlideSeconds) { NoticeInfo = Current, IsFirst = isFirst });
 
         // The window changes only after the slide time has passed, 2 seconds as set in the
-        // constructor; the continuation stays on the window's thread.
+        // constructor, to the state requested last; the continuation stays on the window's thread.
         await Task.Delay(TimeSpan.FromSeconds(SlideSeconds));
-        ChangeVisibility(visibility);
+        ChangeVisibility(Visibility);
     }
 
     private void ChangeVisibility(Visibility visibility)
