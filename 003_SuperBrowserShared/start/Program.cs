@@ -1,8 +1,10 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Windows.Forms;
 using SuperBrowserShared;
 using SuperBrowserShared.Native;
+using WinSuperBrowserShared;
 
 namespace Entrance
 {
@@ -16,6 +18,8 @@ namespace Entrance
         {
             // The helpers' classes join here as their parts come into the build; until then they stay null.
             NativeIMP.Init(null, null, null, NativeIMP.CreateOpenLoadingWindow(), null, null, null);
+            NativeIMP.SetNoticeHelper(NoticeClientModel.GetInstance());
+            NativeIMP.NoticeHelper.StartApp(Path.Combine(BaseConfig.AppPath, NoticeClientModel.noticeAppFileName), null, 0);
             BaseConfig.RestartApp = () => Process.Start(Application.ExecutablePath);
             var app = new App(isRunWebDriver => BaseConfig.Log.Write("Entrance: created, runwebdriver=" + isRunWebDriver),
                 () => BaseConfig.Log.Write("Entrance: exit"));

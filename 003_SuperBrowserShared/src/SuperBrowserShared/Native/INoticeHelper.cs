@@ -1,8 +1,7 @@
 namespace SuperBrowserShared.Native
 {
     /// <summary>
-    /// 通知助手接口 (implemented by WinSuperBrowserShared.NoticeClientModel). Its
-    /// Send(NoticeInfo, int) joins when the notice type it carries is in the build.
+    /// 通知助手接口 (implemented by WinSuperBrowserShared.NoticeClientModel).
     /// </summary>
     public interface INoticeHelper
     {
@@ -13,5 +12,7 @@ namespace SuperBrowserShared.Native
         bool StartApp(string appName, string clientPipeName, int type);
 
         void StopApp(string appName);
+
+        void Send(NoticeShared.NoticeInfo info, int trytime = 5);
     }
 }

@@ -1,0 +1,55 @@
+using System.Collections.Concurrent;
+using System.Threading;
+using NoticeShared;
+using SuperBrowserShared.Native;
+using WinSuperBrowserShared;
+using Xunit;
+
+namespace Program.Tests.SuperBrowserShared
+{
+    // The popup's hub (NoticeModel) is static: this runs in the notice hub tests' collection.
+    [Collection("NoticeHubTests")]
+    public class NoticeClientModelTests
+    {
+        class Window : INoticeObserver
+        {
+            public readonly BlockingCollection<NoticeInfo> Notices = new BlockingCollection<NoticeInfo>();
+            public void NewNotice(NoticeInfo noticeInfo) => Notices.Add(noticeInfo);
+        }
+
+        // The main program's notice helper (as Entrance sets it) sends a notice to the popup's hub
+        // started on the pipe names StartApp gives it; the popup's close reply reaches the helper's
+        // callback, whose answer goes back to the popup as a notice.
+        [Fact]
+        public void MainProgramNotice_ReachesPopup_AndPopupReplyReachesCallback()
+        {
+            var actions = new BlockingCollection<string>();
+            NativeIMP.SetNoticeHelper(NoticeClientModel.GetInstance((action, answer) => { actions.Add(action); answer("done"); }));
+            NoticeModel.PipeSeverName = "notice_ui";
+            NoticeModel.PipeClientName = "notice_main";
+            NoticeModel.MainExeProcessId = -1;
+            var window = new Window();
+            NoticeModel.AddObserver(window);
+            try
+            {
+                NoticeModel.Start();
+                Thread.Sleep(500);
+                NativeIMP.NoticeHelper.Send(new NoticeInfo { Title = "t1", MessageId = "m1" }, 20);
+                Assert.True(window.Notices.TryTake(out var got, 10000));
+                Assert.Equal("m1", got.MessageId);
+
+                Thread.Sleep(300);
+                Client.UI_Send_Close();
+                Assert.True(actions.TryTake(out var action, 10000));
+                Assert.Equal(Client.CloseAction, action);
+                Assert.True(window.Notices.TryTake(out var answer, 10000));
+                Assert.Equal("done", answer.Content);
+            }
+            finally
+            {
+                NoticeModel.RemoveObserver(window);
+                NativeIMP.NoticeHelper.Stop();
+            }
+        }
+    }
+}
