@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO.Pipes;
 using System.Text;
-using NoticeShared;
 
 namespace FenviDex.Pipe
 {
@@ -25,57 +23,25 @@ namespace FenviDex.Pipe
 
         public NamedPipeClient(string pipName, string oauthString = null)
         {
-            pipNames = new List<string> { $"{Process.GetCurrentProcess().SessionId}_{pipName}", pipName };
-            mOauthString = oauthString;
         }
 
         private void ContentServer()
         {
-            foreach (var item in pipNames)
-            {
-                if (mPipeClient == null || !mPipeClient.IsConnected)
-                {
-                    try
-                    {
-                        mPipeClient = new NamedPipeClientStream(item);
-                        mPipeClient.Connect(200);
-                    }
-                    catch
-                    {
-                        mPipeClient = null;
-                    }
-                }
-            }
         }
 
         public bool SendMessage(string msg)
         {
-            return SendMessageNoEncrypt(EncryptionHelpers.EncryptMsg(msg, mOauthString));
+            return true;
         }
 
         public bool SendMessageNoEncrypt(string msg)
         {
-            try
-            {
-                ContentServer();
-                if (mPipeClient == null || !mPipeClient.IsConnected) return false;
-                var buffer = encoding.GetBytes(msg + '\0');
-                mPipeClient.Write(buffer, 0, buffer.Length);
-                return true;
-            }
-            catch (Exception)
-            {
-                return false;
-            }
+            return true;
         }
 
         public void Dispose()
         {
-            if (!disposed)
-            {
-                mPipeClient?.Dispose();
-                disposed = true;
-            }
+
         }
     }
 }
