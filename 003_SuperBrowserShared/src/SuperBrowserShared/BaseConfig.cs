@@ -77,6 +77,15 @@ namespace SuperBrowserShared
         }
 
         /// <summary>
+        /// Address of the update server's update list (a JSON array of AppEntity entries); empty means none.
+        /// </summary>
+        public static string UpdateUrl
+        {
+            get { return Read("UpdateUrl"); }
+            set { Write("UpdateUrl", value); }
+        }
+
+        /// <summary>
         /// Computer-use sessions of this run, oldest first.
         /// </summary>
         public static ComputerUseTimeList ComputerUseTime { get; } = new ComputerUseTimeList();

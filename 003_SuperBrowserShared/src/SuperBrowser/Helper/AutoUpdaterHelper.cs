@@ -1,7 +1,7 @@
 using Newtonsoft.Json.Linq;
 using System;
+using System.Threading.Tasks;
 using WinSuperBrowserShared.Model.Updater;
-using WinSuperBrowserShared.Util;
 using SuperBrowserShared.Native;
 
 namespace SuperBrowser.Helper
@@ -10,31 +10,39 @@ namespace SuperBrowser.Helper
     {
 
         /// <summary>
-        /// Declared but never assigned, so it stays null throughout.
+        /// Holds the update list of the last check and starts the updater.
         /// </summary>
-        AutoUpdaterModel autoUpdater;
+        AutoUpdaterModel autoUpdater = new AutoUpdaterModel();
 
 
 
         public void OnInit()
         {
+            // Nothing more to set up: the model is made with the helper.
         }
         /// <summary>
-        /// The callback is never invoked, so callers waiting on it never get a result.
+        /// Fetches the update list in the background and calls back with the number of versions it offers
+        /// (-1 when it can't be had); with isNeedUpdate the first one is started at once.
         /// </summary>
         public void CheckNewVersion(bool isAuto, Action<int> callback = null, bool isNeedUpdate = false)
         {
+            Task.Run(() =>
+            {
+                int count = autoUpdater.LoadUpdateInfos();
+                if (isNeedUpdate && count > 0) UpdateVersion((string)autoUpdater.UpdateInfos[0]["Version"], null);
+                callback?.Invoke(count);
+            });
         }
 
         public JArray GetUpdateInfos()
         {
-            // Null means no update list, so callers must check before iterating.
-            return null;
+            // Null until a check has fetched the update list.
+            return autoUpdater.UpdateInfos;
         }
         public bool UpdateVersion(string version, Action<int, double> action)
         {
-            // Reports success for any version without calling the progress action.
-            return true;
+            // Starts the updater for a version of the list; action gets its status and progress.
+            return autoUpdater.Update(version, action);
         }
     }
 }
