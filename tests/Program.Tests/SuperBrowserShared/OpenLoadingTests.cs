@@ -26,7 +26,7 @@ namespace Program.Tests.SuperBrowserShared
         }
 
         [Fact]
-        public void Popup_GetsMessageProgressAndClose_ThenItsHeartbeatPipeDrops()
+        public void Popup_GetsMessageProgressAndClose_ThenItsReplyPipeIsGone()
         {
             var loading = (OpenLoading)NativeIMP.CreateOpenLoadingWindow("core", 1, 10);
             Assert.Same(loading, NativeIMP.OpenLoading);
@@ -45,12 +45,9 @@ namespace Program.Tests.SuperBrowserShared
                         Assert.True(got.TryTake(out var json, 10000));
                         Assert.Equal(expected, json);
                     }
-                    // LoadingUI's heartbeat write fails once the launcher has closed the pipe, and it exits.
-                    Assert.Throws<IOException>(() =>
-                    {
-                        for (var i = 0; i < 50; i++, Thread.Sleep(100))
-                            heartbeat.Write(new byte[] { 1, 0 }, 0, 2);
-                    });
+                    // The launcher no longer serves the reply pipe once closed, so LoadingUI's parent pipe is gone.
+                    using (var again = new NamedPipeClientStream($"{Process.GetCurrentProcess().SessionId}_{loading.ReplyPipeName}"))
+                        Assert.ThrowsAny<Exception>(() => again.Connect(500));
                 }
             }
             finally
