@@ -78,7 +78,7 @@ namespace SuperBrowserCommonShared
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return Version.ToString().Substring(0, Version.ToString().IndexOf('.') + 2);
+                return Version.Major + "." + Version.Minor;
             }
         }
 

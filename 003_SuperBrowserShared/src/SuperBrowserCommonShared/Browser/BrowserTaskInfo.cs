@@ -71,8 +71,7 @@ namespace SuperBrowserCommonShared.Browser
                     this.State = 1;//任务状态
 
                     this.func(this);//运行这个任务
-                    // Runs before this step sets State to 2 itself, so the reported share leaves
-                    // this step out unless func set State to 2.
+                    this.State = 2;
                     this.NotifyFinish();//完成任务后回调
 
                     try
@@ -104,11 +103,6 @@ namespace SuperBrowserCommonShared.Browser
         public bool IsFinish()
         {
             if (this.State == 2)
-            {
-                return true;
-            }
-
-            if (this.State == -1)
             {
                 return true;
             }
@@ -168,8 +162,8 @@ namespace SuperBrowserCommonShared.Browser
         //等待直关联任务完成
         public int WatiTaskByTags(List<string> tags)
         {
-            // Polls until every step whose tag is in tags reports finished, including timed-out or
-            // never-started ones, then checks this step's own dependencies.
+            // Polls until every step whose tag is in tags reports finished, including timed-out
+            // ones, then checks this step's own dependencies.
             while (true)
             {
                 int notFinishTaskCount = this.taskList.Count(t => tags.Contains(t.Tag) && !t.IsFinish());

@@ -91,7 +91,7 @@ namespace SuperBrowserCommonShared.Helpers
             }
         }
 
-        public bool IsConnected { get { return true; } }
+        public bool IsConnected { get { return this.socket != null && this.socket.Connected; } }
 
         // 执行与资源关联的应用程序定义的任务，释放或重置非托管资源。
         public void Dispose()

@@ -12,7 +12,7 @@ namespace SuperBrowserCommonShared.Helpers
     {
         public enum LastInfoType
         {
-            StoreOpenError, ProxyTag, CoreExitCode
+            StoreOpenError, ProxyTag, CoreExitCode, NORMAL
         }
         public static readonly string TAG;
         private static Dictionary<string, Dictionary<LastInfoType, string>> _lastInfo;
@@ -24,7 +24,7 @@ namespace SuperBrowserCommonShared.Helpers
             _lastInfo.Remove(browserId);
         }
 
-        public static void SetLastInfo(string browserid, LastInfoType lastInfoType, int code, string msg)
+        public static void StoreLastInfo(string browserid, LastInfoType lastInfoType, int code, string msg)
         {
             if (!_lastInfo.ContainsKey(browserid))
             {
@@ -34,7 +34,7 @@ namespace SuperBrowserCommonShared.Helpers
             _lastInfo[browserid][lastInfoType] = $"{code}:{msg}";
         }
 
-        public static void SetLastInfo(string browserid, LastInfoType lastInfoType, string errmsg)
+        public static void StoreLastInfo(string browserid, LastInfoType lastInfoType, string errmsg)
         {
             if (!_lastInfo.ContainsKey(browserid))
             {

@@ -138,7 +138,7 @@ namespace SuperBrowserCommonShared.Helpers
                             try
                             {
                                 fs.Close();
-                                File.Delete($"{file}");
+                                File.Delete(Path.Combine(lockfileDir, $"_lock_{file}"));
                                 res = true;
                                 break;
                             }

@@ -8,13 +8,9 @@ using System.Diagnostics;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 using System.Net;
-using SuperBrowserStandardLibraryShared.Helpers;
-using SuperBrowserCommonShared.Databases;
 using System.Runtime.CompilerServices;
-using SuperBrowser.Common.SharedMethodHelpers;
-using SuperBrowserCommonShared.SharedMethodHelpers;
 using Renci.SshNet;
-using SuperBrowserStandardLibraryShared.Extensions;
+using Renci.SshNet.Common;
 
 namespace SuperBrowserCommonShared.Helpers
 {
@@ -168,9 +164,8 @@ namespace SuperBrowserCommonShared.Helpers
             {
                 List<string> cachedSegmentIps = new List<string>();
 
-                // ipMap is indexed from 0 upward, so a slot left empty by a probe without a usable
-                // reply makes ipMap[i] throw once the count has skipped past it.
-                for (var i = 0; i < ipMap.Count; i++)
+                // Slots left empty by a probe without a usable reply are skipped.
+                foreach (var i in ipMap.Keys.OrderBy(k => k).ToList())
                 {
                     var value = ipMap[i];
 

@@ -70,7 +70,7 @@ namespace SuperBrowserCommonShared.Helpers
             }
 
             // The first call for a name records the start; every later call moves end and logs the
-            // cost again. A repeated log then hits the duplicate key in AddLogString.
+            // cost again, replacing the earlier cost in AddLogString.
             if (!logQueue[browserid].ContainsKey(Name))
             {
                 logQueue[browserid][Name] = new LogItem() { key = Name, start = time };
@@ -101,9 +101,8 @@ namespace SuperBrowserCommonShared.Helpers
             {
                 logDic[browserid] = new Dictionary<string, string>();
             }
-            // Dictionary.Add throws ArgumentException when the key already exists for this
-            // browser, so each key can be logged only once per Reset.
-            logDic[browserid].Add(key, v);
+            // A key logged again for this browser keeps the latest value.
+            logDic[browserid][key] = v;
         }
 
         public static void Reset(string browserid)

@@ -7,7 +7,6 @@ using System.IO;
 using System.Text;
 using ICSharpCode.SharpZipLib.Zip.Compression;
 using Newtonsoft.Json;
-using SuperBrowserCommonShared.JsonConverter;
 
 namespace SuperBrowserCommonShared.Helpers
 {
@@ -59,10 +58,10 @@ namespace SuperBrowserCommonShared.Helpers
             MD5CryptoServiceProvider hashAlgorithm = new MD5CryptoServiceProvider();
             return HashEncrypt(hashAlgorithm, input, encoding);
         }
-        public static bool VerifyMD5Value(string input, Encoding encoding) // input 原文
+        public static bool VerifyMD5Value(string input, string hashedText, Encoding encoding) // input 原文, hashedText 为 MD5Encrypt 的结果
         {
             MD5CryptoServiceProvider hashAlgorithm = new MD5CryptoServiceProvider();
-            return VerifyHashValue(hashAlgorithm, input, input, encoding);
+            return VerifyHashValue(hashAlgorithm, input, hashedText, encoding);
         }
 
         public static string SHA1Encrypt(string input, Encoding encoding)  // input 原文 用这个方法来加密
@@ -70,10 +69,10 @@ namespace SuperBrowserCommonShared.Helpers
             SHA1CryptoServiceProvider hashAlgorithm = new SHA1CryptoServiceProvider();
             return HashEncrypt(hashAlgorithm, input, encoding);
         }
-        public static bool VerifySHA1Value(string input, Encoding encoding) // input 原文
+        public static bool VerifySHA1Value(string input, string hashedText, Encoding encoding) // input 原文, hashedText 为 SHA1Encrypt 的结果
         {
             SHA1CryptoServiceProvider hashAlgorithm = new SHA1CryptoServiceProvider();
-            return VerifyHashValue(hashAlgorithm, input, input, encoding);
+            return VerifyHashValue(hashAlgorithm, input, hashedText, encoding);
         }
 
         public static string SHA256Encrypt(string input, Encoding encoding)  // input 原文 用这个方法来加密
@@ -81,10 +80,10 @@ namespace SuperBrowserCommonShared.Helpers
             SHA256CryptoServiceProvider hashAlgorithm = new SHA256CryptoServiceProvider();
             return HashEncrypt(hashAlgorithm, input, encoding);
         }
-        public static bool VerifySHA256Value(string input, Encoding encoding) // input 原文
+        public static bool VerifySHA256Value(string input, string hashedText, Encoding encoding) // input 原文, hashedText 为 SHA256Encrypt 的结果
         {
             SHA256CryptoServiceProvider hashAlgorithm = new SHA256CryptoServiceProvider();
-            return VerifyHashValue(hashAlgorithm, input, input, encoding);
+            return VerifyHashValue(hashAlgorithm, input, hashedText, encoding);
         }
 
         public static string SHA384Encrypt(string input, Encoding encoding)  // input 原文 用这个方法来加密
@@ -92,10 +91,10 @@ namespace SuperBrowserCommonShared.Helpers
             SHA384CryptoServiceProvider hashAlgorithm = new SHA384CryptoServiceProvider();
             return HashEncrypt(hashAlgorithm, input, encoding);
         }
-        public static bool VerifySHA384Value(string input, Encoding encoding) // input 原文
+        public static bool VerifySHA384Value(string input, string hashedText, Encoding encoding) // input 原文, hashedText 为 SHA384Encrypt 的结果
         {
             SHA384CryptoServiceProvider hashAlgorithm = new SHA384CryptoServiceProvider();
-            return VerifyHashValue(hashAlgorithm, input, input, encoding);
+            return VerifyHashValue(hashAlgorithm, input, hashedText, encoding);
         }
 
         public static string SHA512Encrypt(string input, Encoding encoding)  // input 原文 用这个方法来加密
@@ -103,10 +102,10 @@ namespace SuperBrowserCommonShared.Helpers
             SHA512CryptoServiceProvider hashAlgorithm = new SHA512CryptoServiceProvider();
             return HashEncrypt(hashAlgorithm, input, encoding);
         }
-        public static bool VerifySHA512Value(string input, Encoding encoding) // input 原文
+        public static bool VerifySHA512Value(string input, string hashedText, Encoding encoding) // input 原文, hashedText 为 SHA512Encrypt 的结果
         {
             SHA512CryptoServiceProvider hashAlgorithm = new SHA512CryptoServiceProvider();
-            return VerifyHashValue(hashAlgorithm, input, input, encoding);
+            return VerifyHashValue(hashAlgorithm, input, hashedText, encoding);
         }
 
         // HMAC 给数据确认用的  消息验证码
@@ -730,7 +729,7 @@ namespace SuperBrowserCommonShared.Helpers
             var passwordBytes = Encoding.UTF8.GetBytes(passphrase);
             byte[] password = new byte[passwordBytes.Length + 8];//加盐8个字节
             Array.Copy(passwordBytes, 0, password, 0, passwordBytes.Length);
-            Array.Copy(salt, 0, password, salt.Length, 8);
+            Array.Copy(salt, 0, password, passwordBytes.Length, 8);
             MD5 md5 = MD5.Create();
             byte[] currentHash = new byte[0];
             while (concatenatedHashes.Count < 48)

@@ -572,6 +572,52 @@ namespace SuperBrowserCommonShared.Helpers
 
         #endregion
 
+        #region RunSync
+
+        /// <summary>
+        /// 退出中：由退出流程置位，长循环据此提前结束
+        /// </summary>
+        public static bool IsExitting { get; set; }
+
+        /// <summary>
+        /// 主进程用限并发的调度器，其它进程（未 Init）用默认的
+        /// </summary>
+        public static TaskFactory Factory
+        {
+            get
+            {
+                return factory ?? Task.Factory;
+            }
+        }
+
+        /// <summary>
+        /// 同一 tag 的任务依次执行（RunLonly），func 返回的任务完成后才轮到下一个
+        /// </summary>
+        public static Task RunSync(string tag, Func<Task> func = null)
+        {
+            return RunSync(tag, (state) => func?.Invoke(), null);
+        }
+
+        public static Task RunSync(string tag, Func<object, Task> func, object state)
+        {
+            return Factory.StartNew(() => RunLonly(tag, () => func(state)?.Wait()));
+        }
+
+        /// <summary>
+        /// 在独立线程上执行
+        /// </summary>
+        public static Task<bool> RunInThread(string tag, Func<bool> func)
+        {
+            return Task.Factory.StartNew(func, TaskCreationOptions.LongRunning);
+        }
+
+        public static Task ExecuteAsync<T>(Action<T> action, T arg)
+        {
+            return Factory.StartNew(() => action(arg));
+        }
+
+        #endregion
+
         #region AutoTryRun
         public static bool AutoTryRun(Func<bool> func, int sleep = 1000, int count = 3)
         {
@@ -777,7 +823,7 @@ namespace SuperBrowserCommonShared.Helpers
             {
                 var start = Environment.TickCount;
                 while ((this.Any(_ => _.status == 0 && (_.tag == null || _.tag.Equals(ObjectToString(_.tag))))
-                    && ((timeout == 0) || (Environment.TickCount - start < timeout * 10000))))
+                    && ((timeout == 0) || (Environment.TickCount - start < timeout))))
                 {
                     Thread.Sleep(1);
                 }

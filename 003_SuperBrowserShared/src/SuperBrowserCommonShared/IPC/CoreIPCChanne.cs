@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
-using SuperBrowserCommonSharedClient.IPC;
+using SuperBrowserCommonShared.Native;
 namespace SuperBrowserCommonShared.IPC
 {
 	/// <summary>
@@ -11,15 +11,15 @@ namespace SuperBrowserCommonShared.IPC
 	public class CoreIPCChanne
 	{
 		/// <summary>
-		/// Only member typed as the native channel interface; callers go through the static
-		/// wrappers below.
+		/// The channel the host registered with CommonNativeIMP.Init; callers go through the
+		/// static wrappers below, which do nothing (false/null) until then.
 		/// </summary>
 		private static INativeCoreIPCChanne SChanne
 		{
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return null;
+				return CommonNativeIMP.IPCChanne;
 			}
 		}
 		public static bool IsStart
@@ -27,33 +27,38 @@ namespace SuperBrowserCommonShared.IPC
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
-				return default(bool);
+				return SChanne != null && SChanne.IsStart;
 			}
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string GetChannelId()
 		{
-			return null;
+			return SChanne?.GetChannelId();
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void AddObserver(string tag, string name, ICoreIPCChanneObserver observer)
 		{
+			SChanne?.AddObserver(tag, name, observer);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void RemoveObserver(string id)
 		{
+			SChanne?.RemoveObserver(id);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void Start()
 		{
+			SChanne?.Start();
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void Stop()
 		{
+			SChanne?.Stop();
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void ReStart()
 		{
+			SChanne?.ReStart();
 		}
 		/// <summary>
 		/// processId is optional and defaults to null; the same applies to the kill, exit and
@@ -62,22 +67,22 @@ namespace SuperBrowserCommonShared.IPC
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool NotifyAppActive(int? processId = default(int?))
 		{
-			return default(bool);
+			return SendMsgSelf("AppActive", null, processId);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool NotifyApplicationKill(int? processId = default(int?))
 		{
-			return default(bool);
+			return SendMsgSelf("ApplicationKill", null, processId);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool NotifyApplicationExit(int? processId = default(int?))
 		{
-			return default(bool);
+			return SendMsgSelf("ApplicationExit", null, processId);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool NotifyWinMenuHiden(int? processId = default(int?))
 		{
-			return default(bool);
+			return SendMsgSelf("WinMenuHiden", null, processId);
 		}
 		/// <summary>
 		/// jsonData and processId may both be omitted; action alone is enough to call it.
@@ -85,7 +90,7 @@ namespace SuperBrowserCommonShared.IPC
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool SendMsgSelf(string action, JObject jsonData = null, int? processId = default(int?))
 		{
-			return default(bool);
+			return SChanne != null && SChanne.SendMsgSelf(action, jsonData, processId);
 		}
 		/// <summary>
 		/// Returns a Task rather than a bool, unlike the Notify methods, so a caller gets no
@@ -94,7 +99,7 @@ namespace SuperBrowserCommonShared.IPC
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static Task SendMsg(string tag, string action, JObject jsonData = null, string tagex = null)
 		{
-			return null;
+			return SChanne?.SendMsg(tag, action, jsonData, tagex);
 		}
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public CoreIPCChanne()

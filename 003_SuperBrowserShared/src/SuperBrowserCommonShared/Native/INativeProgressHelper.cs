@@ -1,0 +1,9 @@
+namespace SuperBrowserCommonShared.Native
+{
+    /// <summary>
+    /// 进程服务，由宿主通过 CommonNativeIMP.Init 注册
+    /// </summary>
+    public interface INativeProgressHelper
+    {
+    }
+}

@@ -1,0 +1,44 @@
+using System.Text;
+using SuperBrowserCommonShared.Helpers;
+using Xunit;
+
+namespace Program.Tests.SuperBrowserCommonShared
+{
+    public class SecurityHelperTests
+    {
+        [Fact]
+        public void HashIsVerifiedAgainstItsPlainText()
+        {
+            string hash = SecurityHelper.SHA256Encrypt("hello", Encoding.UTF8);
+
+            Assert.True(SecurityHelper.VerifySHA256Value("hello", hash, Encoding.UTF8));
+            Assert.False(SecurityHelper.VerifySHA256Value("hellO", hash, Encoding.UTF8));
+        }
+
+        [Fact]
+        public void AesRoundTrips()
+        {
+            SecurityHelper.Init();
+            const string key = "0123456789abcdef0123456789abcdef-key";
+
+            string cipher = SecurityHelper.AESEncryptString("数据 data", key, 0, 2);
+            Assert.Equal("数据 data", SecurityHelper.AESDecryptString(cipher, key, 0, 2).TrimEnd('\0'));
+
+            string zipped = SecurityHelper.AESEncryptZlibString("{\"a\":1}", key);
+            Assert.Equal("{\"a\":1}", SecurityHelper.AESDecryptZlibString(zipped, key).TrimEnd('\0'));
+
+            string cbc = SecurityHelper.AESEncrypt("plain", "0123456789abcdef0123456789abcdef", "0123456789abcdef");
+            Assert.Equal("plain", SecurityHelper.AESDecrypt(cbc, "0123456789abcdef0123456789abcdef", "0123456789abcdef"));
+        }
+
+        [Fact]
+        public void OpenSslStyleMatchesOpensslKeyDerivation()
+        {
+            // printf 'hello openssl' | openssl enc -aes-256-cbc -md md5 -S 7061737370687261 -pass pass:passphrase-123 | base64
+            string cipher = SecurityHelper.OpenSSLEncrypt("hello openssl", "passphrase-123");
+
+            Assert.Equal("U4BYifaFZqQhmV+RomJmLg==", cipher);
+            Assert.Equal("hello openssl", SecurityHelper.OpenSSLDecrypt(cipher, "passphrase-123"));
+        }
+    }
+}
