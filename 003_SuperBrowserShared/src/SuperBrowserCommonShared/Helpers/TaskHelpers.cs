@@ -635,7 +635,7 @@ namespace SuperBrowserCommonShared.Helpers
         #endregion
 
         #region RunLonly
-        static readonly Dictionary<string, object> lonlyMap = new Dictionary<string, object>();
+        static readonly ConcurrentDictionary<string, object> lonlyMap = new ConcurrentDictionary<string, object>();
 
         public static void RunLonly(string key, Action action)
         {

@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using SuperBrowserCommonShared.Helpers;
 
@@ -29,11 +31,20 @@ namespace SuperBrowserCommonShared.Trailer
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void AddTrailerProcessMainId(int id)
         {
+            lock (sProcessTreeMap)
+            {
+                if (!sProcessTreeMap.ContainsKey(id))
+                    sProcessTreeMap[id] = new List<Process>();
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void RemoveTrailerProcessMainId(int id)
         {
+            lock (sProcessTreeMap)
+            {
+                sProcessTreeMap.Remove(id);
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -54,6 +65,62 @@ namespace SuperBrowserCommonShared.Trailer
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void TrailerProcess()
         {
+            List<int> mainIds;
+            lock (sProcessTreeMap)
+            {
+                mainIds = sProcessTreeMap.Keys.ToList();
+            }
+            if (mainIds.Count == 0)
+                return;
+
+            // Each main id's list is refilled in place with every live descendant, found breadth
+            // first from the parent ids; Process objects are reused from sProcessMap while alive.
+            Dictionary<int, int> parents = ProcessHelpers.GetParentProcessMap();
+            foreach (int mainId in mainIds)
+            {
+                var tree = new List<Process>();
+                var queue = new Queue<int>();
+                queue.Enqueue(mainId);
+                while (queue.Count > 0)
+                {
+                    int parent = queue.Dequeue();
+                    foreach (int child in parents.Where(kv => kv.Value == parent && kv.Key != parent).Select(kv => kv.Key).ToList())
+                    {
+                        Process process = GetProcess(child);
+                        if (process != null && !tree.Contains(process))
+                        {
+                            tree.Add(process);
+                            queue.Enqueue(child);
+                        }
+                    }
+                }
+                lock (sProcessTreeMap)
+                {
+                    if (sProcessTreeMap.TryGetValue(mainId, out List<Process> list))
+                    {
+                        list.Clear();
+                        list.AddRange(tree);
+                    }
+                }
+            }
+        }
+
+        private static Process GetProcess(int id)
+        {
+            lock (sProcessMap)
+            {
+                if (sProcessMap.TryGetValue(id, out Process cached) && !cached.HasExited)
+                    return cached;
+                sProcessMap.Remove(id);
+                try
+                {
+                    return sProcessMap[id] = Process.GetProcessById(id);
+                }
+                catch (ArgumentException)
+                {
+                    return null;
+                }
+            }
         }
     }
 }
