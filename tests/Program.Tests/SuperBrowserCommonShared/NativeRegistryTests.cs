@@ -1,27 +1,22 @@
-using System.Collections.Generic;
-using System.Threading.Tasks;
+using System.Threading;
 using Newtonsoft.Json.Linq;
-using SuperBrowserCommonShared.Browser;
+using SuperBrowser.IPC;
+using SuperBrowser.IPC.Launcher;
 using SuperBrowserCommonShared.IPC;
 using SuperBrowserCommonShared.Native;
 using Xunit;
 
 namespace Program.Tests.SuperBrowserCommonShared
 {
+    [Collection("SuperBrowserCommonShared serial")]
     public class NativeRegistryTests
     {
-        class Channel : INativeCoreIPCChanne
+        class Observer : ICoreIPCChanneObserver
         {
-            public readonly List<string> Sent = new List<string>();
-            public bool IsStart { get; private set; }
-            public string GetChannelId() { return IsStart ? "ch-1" : null; }
-            public void AddObserver(string tag, string name, ICoreIPCChanneObserver observer) { }
-            public void RemoveObserver(string tag) { }
-            public void Start() { IsStart = true; }
-            public void Stop() { IsStart = false; }
-            public void ReStart() { Start(); }
-            public bool SendMsgSelf(string action, JObject jsonData, int? processId) { Sent.Add(action); return IsStart; }
-            public Task SendMsg(string tag, string action, JObject jsonData, string tagex) { Sent.Add(tag + "/" + action); return Task.FromResult(0); }
+            public string Tag;
+            public DataStream Data;
+            public readonly ManualResetEventSlim Got = new ManualResetEventSlim();
+            public void OnIPCMsg(string tag, DataStream dataStream) { Tag = tag; Data = dataStream; Got.Set(); }
         }
 
         class Db : INativeSQLLite
@@ -32,21 +27,46 @@ namespace Program.Tests.SuperBrowserCommonShared
         }
 
         [Fact]
-        public void RegisteredHelpersServeTheFacadeAndEachDatabaseCaller()
+        public void FacadeSendsToItselfThroughTheRegisteredChannel()
         {
-            var channel = new Channel();
-            var prototype = new Db();
-            CommonNativeIMP.Init(channel, null, null, null, null, null, prototype, null);
+            CommonNativeIMP.Init(new WinCoreIPCChanne(), null, null, null, null, null, null, null);
+            Assert.False(CoreIPCChanne.SendMsgSelf("Ping"));
 
-            Assert.False(CoreIPCChanne.NotifyAppActive());
             CoreIPCChanne.Start();
-            Assert.True(CoreIPCChanne.IsStart);
-            Assert.Equal("ch-1", CoreIPCChanne.GetChannelId());
-            Assert.True(CoreIPCChanne.SendMsgSelf("Reload"));
-            CoreIPCChanne.SendMsg("__ch-1__", "Close").Wait();
-            Assert.Equal(new[] { "AppActive", "Reload", "__ch-1__/Close" }, channel.Sent);
+            try
+            {
+                for (int i = 0; i < 100 && !CoreIPCChanne.IsStart; i++)
+                {
+                    Thread.Sleep(50);
+                }
+                string id = CoreIPCChanne.GetChannelId();
+                Assert.NotNull(id);
+
+                var observer = new Observer();
+                CoreIPCChanne.AddObserver("__" + id + "__", "self", observer);
+                Assert.True(CoreIPCChanne.SendMsgSelf("Ping", new JObject { ["x"] = 1, [LauncherConstant.EXTRA_METHOD_EX] = "old" }));
+
+                Assert.True(observer.Got.Wait(5000));
+                var data = JObject.Parse(observer.Data.Data);
+                Assert.Equal("Ping", (string)data["Action"]);
+                Assert.Equal(1, (int)data["x"]);
+                Assert.NotEqual("old", observer.Data.GetHead(LauncherConstant.EXTRA_METHOD_EX));
+            }
+            finally
+            {
+                CoreIPCChanne.Stop();
+            }
+            Assert.False(CoreIPCChanne.IsStart);
+        }
+
+        [Fact]
+        public void EachDatabaseCallerGetsItsOwnConnectedClone()
+        {
+            var prototype = new Db();
+            CommonNativeIMP.Init(null, null, null, null, null, null, prototype, null);
 
             var db = (Db)CommonNativeIMP.OpenSQLLite("a.db");
+
             Assert.NotSame(prototype, db);
             Assert.Equal("a.db", db.Path);
             Assert.Null(prototype.Path);

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Program.Tests.SuperBrowserCommonShared
 {
+    [Collection("SuperBrowserCommonShared serial")]
     public class ProcessTreeTrailerTests
     {
         [Fact]

@@ -85,9 +85,9 @@ namespace SuperBrowser.IPC
         {
             lock (sLockObj)
             {
-                // The form is created with a null name, so the thread receives null as its channel
-                // ID and sChannelId stays null after the BeginInvoke runs.
-                sCurForm = new CPDataChannel(null);
+                // A new channel ID names the form; the thread hands it to sChannelId once the form
+                // runs its message loop.
+                sCurForm = new CPDataChannel(Guid.NewGuid().ToString("N"));
 
                 var thread = new Thread(new ParameterizedThreadStart((channelId) =>
                 {
@@ -99,8 +99,10 @@ namespace SuperBrowser.IPC
                         sCurForm.BeginInvoke(new MethodInvoker(() =>
                         {
                             sChannelId = (string)(channelId);
+                            IsStart = true;
                         }));
                     }
+                    Application.Run();
                 }));
                 // The name is read here while the lock is held; the thread body waits on the same
                 // lock until Run returns.
@@ -116,6 +118,7 @@ namespace SuperBrowser.IPC
             lock (sLockObj)
             {
                 sChannelId = null;
+                IsStart = false;
                 if (sCurForm is CPDataChannel oldForm)
                 {
                     // Closing and disposing must happen on the form's own thread, so they are
@@ -128,6 +131,7 @@ namespace SuperBrowser.IPC
                         }
                         oldForm.Close();
                         oldForm.Dispose();
+                        Application.ExitThread();
                     }));
                     sCurForm = null;
                 }

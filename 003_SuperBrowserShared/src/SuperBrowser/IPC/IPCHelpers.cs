@@ -41,9 +41,7 @@ namespace SuperBrowser.IPC
             cds.lpData = Marshal.AllocHGlobal(cds.cbData);
 
             Marshal.StructureToPtr(cds, cds.lpData, false);
-            // ToInt32 limits the address to 32 bits, so this arithmetic holds only where pointers
-            // fit in an int.
-            Marshal.Copy(jsonStrBytes, 0, new IntPtr(cds.lpData.ToInt32() + size), jsonStrBytes.Length);
+            Marshal.Copy(jsonStrBytes, 0, new IntPtr(cds.lpData.ToInt64() + size), jsonStrBytes.Length);
 
             Win32API.SendMessage(hWnd, IPCConstant.WM_COPYDATA, wParam, cds.lpData);
             // SendMessage blocks until the receiver returns, so the buffer is freed only after it

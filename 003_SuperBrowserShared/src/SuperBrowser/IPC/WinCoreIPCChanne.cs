@@ -3,14 +3,14 @@ using SuperBrowserCommonShared.IPC;
 
 namespace SuperBrowser.IPC
 {
-    //统一的计算机IPC通道
+    //统一的计算机IPC通道（本进程内由 CPDataChannel 承载）
     public class WinCoreIPCChanne : INativeCoreIPCChanne
     {
 
         /// <summary>
         /// 是否启动
         /// </summary>
-        public bool IsStart { get { return true; } }
+        public bool IsStart { get { return CPDataChannel.IsStart; } }
 
         /// <summary>
         /// IPC的类型
@@ -25,6 +25,7 @@ namespace SuperBrowser.IPC
         /// <param name="observer">观察者</param>
         public void AddObserver(string tag, string name, ICoreIPCChanneObserver observer)
         {
+            CPDataChannel.AddObserver(tag, name, observer);
         }
 
         /// <summary>
@@ -33,9 +34,7 @@ namespace SuperBrowser.IPC
         /// <returns>获取成功则返回ID，反之则是null</returns>
         public string GetChannelId()
         {
-            // No channel ID is ever produced here, so callers always receive null and must handle
-            // the "not obtained" case.
-            return null;
+            return CPDataChannel.GetChannelId();
         }
 
         /// <summary>
@@ -44,6 +43,7 @@ namespace SuperBrowser.IPC
         /// <param name="tag">观察者名称</param>
         public void RemoveObserver(string tag)
         {
+            CPDataChannel.RemoveObserver(tag);
         }
 
         /// <summary>
@@ -51,15 +51,12 @@ namespace SuperBrowser.IPC
         /// </summary>
         public void ReStart()
         {
+            CPDataChannel.ReStart();
         }
 
-        /// <summary>
-        /// Returns null rather than a Task, so a caller that awaits or continues on this result
-        /// will throw NullReferenceException.
-        /// </summary>
         public System.Threading.Tasks.Task SendMsg(string tag, string action, JObject jsonData, string tagex)
         {
-            return null;
+            return CPDataChannel.SendMsg(tag, action, jsonData, tagex);
         }
 
         /// <summary>
@@ -70,11 +67,7 @@ namespace SuperBrowser.IPC
         /// <param name="processId">目的进程的编号</param>
         public bool SendMsgSelf(string action, JObject jsonData, int? processId)
         {
-
-            // Always reports success without delivering anything, so a true result does not mean
-            // the message arrived.
-            return true;
-
+            return CPDataChannel.SendMsgSelf(action, jsonData, processId);
         }
 
         /// <summary>
@@ -82,6 +75,7 @@ namespace SuperBrowser.IPC
         /// </summary>
         public void Start()
         {
+            CPDataChannel.Run();
         }
 
         /// <summary>
@@ -89,6 +83,7 @@ namespace SuperBrowser.IPC
         /// </summary>
         public void Stop()
         {
+            CPDataChannel.Stop();
         }
 
 

@@ -1,8 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SuperBrowser.Startup;
 using SuperBrowserCommonShared.IPC;
-using SuperBrowserShared.Util;
 using System.IO.Pipes;
 using System.Threading.Tasks;
 

@@ -73,8 +73,8 @@ namespace SuperBrowserCommonShared.Trailer
             if (mainIds.Count == 0)
                 return;
 
-            // Each main id's list is refilled in place with every live descendant, found breadth
-            // first from the parent ids; Process objects are reused from sProcessMap while alive.
+            // Each main id gets a new list of every live descendant, found breadth first from the
+            // parent ids; Process objects are reused from sProcessMap while alive.
             Dictionary<int, int> parents = ProcessHelpers.GetParentProcessMap();
             foreach (int mainId in mainIds)
             {
@@ -96,11 +96,8 @@ namespace SuperBrowserCommonShared.Trailer
                 }
                 lock (sProcessTreeMap)
                 {
-                    if (sProcessTreeMap.TryGetValue(mainId, out List<Process> list))
-                    {
-                        list.Clear();
-                        list.AddRange(tree);
-                    }
+                    if (sProcessTreeMap.ContainsKey(mainId))
+                        sProcessTreeMap[mainId] = tree;
                 }
             }
         }
