@@ -18,6 +18,7 @@ namespace Entrance
         {
             // The helpers' classes join here as their parts come into the build; until then they stay null.
             NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, NativeIMP.CreateOpenLoadingWindow(), null, null, null);
+            SuperBrowserCommonShared.Native.CommonNativeIMP.Init(null, null, null, null, new WinSuperBrowserShared.RDP.RDPControllerFactory(), null, null, null);
             NativeIMP.SetNoticeHelper(NoticeClientModel.GetInstance());
             NativeIMP.NoticeHelper.StartApp(Path.Combine(BaseConfig.AppPath, NoticeClientModel.noticeAppFileName), null, 0);
             BaseConfig.RestartApp = () => Process.Start(Application.ExecutablePath);

@@ -1,10 +1,10 @@
 using Newtonsoft.Json.Linq;
 using SuperBrowserShared;
 using SuperBrowserShared.RDP;
+using RDPInfo = vps.RDPInfo;
 using System.Management;
 using System.Security.Principal;
 using System.Windows.Forms;
-using WinFormsWebBrowser;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 
 namespace WinSuperBrowserShared

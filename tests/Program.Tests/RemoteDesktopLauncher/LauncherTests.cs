@@ -22,7 +22,7 @@ namespace Program.Tests.RemoteDesktopLauncher
         static (string[] states, JObject last, bool exited) Run(RDPInfo info, int argCount = 2)
         {
             // CodeBase, not Location: the test runner shadow-copies assemblies away from their dependencies.
-            var exe = new Uri(typeof(RDPInfo).Assembly.CodeBase).LocalPath;
+            var exe = new Uri(typeof(RemoteDesktopForm).Assembly.CodeBase).LocalPath;
             var file = Path.GetTempFileName();
             File.WriteAllText(file, JsonConvert.SerializeObject(info));
             var pipe = "rdp_" + Guid.NewGuid().ToString("N");

@@ -1,3 +1,6 @@
+using SuperBrowserShared.RDP;
+using RDPInfo = vps.RDPInfo;
+
 namespace SuperBrowserCommonShared.Native
 {
     /// <summary>
@@ -5,5 +8,8 @@ namespace SuperBrowserCommonShared.Native
     /// </summary>
     public interface IRDPControllerFactory
     {
+        int CheckRDPAuthentication(RDPInfo info);
+
+        IRDPController CreateRDPController(RDPInfo info);
     }
 }

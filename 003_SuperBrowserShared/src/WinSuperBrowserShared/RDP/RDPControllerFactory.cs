@@ -1,6 +1,7 @@
 using SuperBrowserCommonShared.Native;
 using SuperBrowserShared;
 using SuperBrowserShared.RDP;
+using RDPInfo = vps.RDPInfo;
 
 namespace WinSuperBrowserShared.RDP
 {
@@ -15,11 +16,11 @@ namespace WinSuperBrowserShared.RDP
         }
 
         /// <summary>
-        /// Returns null for every input, so callers must handle a missing controller.
+        /// A controller for the node's session; Start runs RemoteDesktopLauncher.exe.
         /// </summary>
         public IRDPController CreateRDPController(RDPInfo info)
         {
-            return null;
+            return new RDPController(info);
         }
     }
 }
