@@ -35,7 +35,8 @@ namespace Program.Tests.SuperBrowserCommonShared
                 {
                     try { if (ProcessHelpers.GetParentProcessMap().TryGetValue(p.Id, out int parent) && parent == shell.Id) p.Kill(); } catch { }
                 }
-                shell.Kill();
+                // The shell ends by itself once its children are killed.
+                try { shell.Kill(); } catch (System.InvalidOperationException) { }
             }
         }
     }
