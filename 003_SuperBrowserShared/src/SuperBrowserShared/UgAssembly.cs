@@ -1,5 +1,5 @@
-using System;
 using System.Text;
+using SuperBrowserCommonShared;
 
 namespace SuperBrowserShared
 {
@@ -24,7 +24,7 @@ namespace SuperBrowserShared
         /// </summary>
         public static long GetTimeStampByMilliseconds()
         {
-            return (long)(DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+            return Util.GetTimeStamp();
         }
     }
 }

@@ -1,5 +1,5 @@
 using System;
-using System.Security.Cryptography;
+using SuperBrowserCommonShared.Helpers;
 
 namespace SuperBrowserShared
 {
@@ -22,10 +22,7 @@ namespace SuperBrowserShared
         /// </summary>
         public static string GetMd5HashFromBytes(string text)
         {
-            if (text == null)
-                return null;
-            using (var md5 = MD5.Create())
-                return BitConverter.ToString(md5.ComputeHash(UgAssembly.Encoding.GetBytes(text))).Replace("-", "").ToLowerInvariant();
+            return text == null ? null : SecurityHelper.GetMD5(text, UgAssembly.Encoding);
         }
     }
 }
