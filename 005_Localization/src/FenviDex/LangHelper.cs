@@ -12,7 +12,7 @@ namespace FenviDex
                 case Res.suffix:
                     return "_old";
                 case Res.pipeName:
-                    return "FenviDex.Updater";
+                    return WinSuperBrowserShared.Model.Updater.AutoUpdaterModel.PipeName;
             }
             return null;
         }

@@ -145,9 +145,11 @@ namespace FenviDex
                     string text = encoding.GetString(readBuffer, 0, num);
                     stringBuilder.Append(text);
                     //请求已完整：马上应答，客户端读完应答后才断开
-                    if (new CompletedData(stringBuilder.ToString()).IsValid())
+                    CompletedData cd = new CompletedData(stringBuilder.ToString());
+                    if (cd.IsValid())
                     {
-                        HandMsg(stringBuilder);
+                        stringBuilder.Clear();
+                        HandCompleteData(cd);
                     }
                 }
 

@@ -20,7 +20,7 @@ namespace WinSuperBrowserShared.Model.Updater
     {
         public static readonly string UpdaterFileName = "FenviDex.exe";
         //FenviDex 升级窗口的管道名
-        private static readonly string PipeName = "FenviDex.Updater";
+        public const string PipeName = "FenviDex.Updater";
 
         //升级信息：AppEntity 形式的条目
         public JArray UpdateInfos { get; private set; }
