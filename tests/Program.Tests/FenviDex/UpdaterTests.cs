@@ -1,11 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
-using System.IO.Compression;
 using System.IO.Pipes;
-using System.Net;
-using System.Net.Sockets;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
@@ -28,8 +24,6 @@ namespace Program.Tests.FenviDex
             try { Directory.Delete(dir, true); } catch (Exception) { }
         }
 
-        private static string Md5(byte[] data) => BitConverter.ToString(MD5.Create().ComputeHash(data)).Replace("-", "").ToLowerInvariant();
-
         private Process StartUpdater(string arg)
         {
             var exe = new Uri(typeof(Updater.LangHelper).Assembly.CodeBase).LocalPath;
@@ -48,45 +42,7 @@ namespace Program.Tests.FenviDex
             }
         }
 
-        // Bundle.zip holding bin/app.txt, served with an MD5 list (zipmd5 given, or the real one) on a loopback port.
-        private HttpListener ServeBundle(string zipMd5, out int port)
-        {
-            byte[] app = Encoding.UTF8.GetBytes("new version");
-            byte[] zip;
-            using (var ms = new MemoryStream())
-            {
-                using (var z = new ZipArchive(ms, ZipArchiveMode.Create, true))
-                using (var s = z.CreateEntry("bin/app.txt").Open()) s.Write(app, 0, app.Length);
-                zip = ms.ToArray();
-            }
-            byte[] md5List = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { zipmd5 = zipMd5 ?? Md5(zip), files = new[] { new { FileName = "bin/app.txt", Md5 = Md5(app) } } }));
-
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            var http = new HttpListener();
-            http.Prefixes.Add($"http://127.0.0.1:{port}/");
-            http.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        var ctx = http.GetContext();
-                        byte[] body = ctx.Request.Url.AbsolutePath.EndsWith(".zip") ? zip : md5List;
-                        ctx.Response.ContentLength64 = body.Length;
-                        ctx.Response.OutputStream.Write(body, 0, body.Length);
-                        ctx.Response.Close();
-                    }
-                }
-                catch (Exception) { }
-            }) { IsBackground = true }.Start();
-            return http;
-        }
-
-        private string UpdateArg(int port, string upload) => EncryptionHelpers.EncryptMsg(JsonConvert.SerializeObject(new AppEntity { UpdateMode = Mode.Client, Version = "2.0", Lan = "English", UploadRootPath = upload, Md5FilePath = $"http://127.0.0.1:{port}/md5.json", DownloadURL = $"http://127.0.0.1:{port}/Bundle.zip" }));
+        private string UpdateArg(string url, string upload) => EncryptionHelpers.EncryptMsg(JsonConvert.SerializeObject(new AppEntity { UpdateMode = Mode.Client, Version = "2.0", Lan = "English", UploadRootPath = upload, Md5FilePath = url + "md5.json", DownloadURL = url + "Bundle.zip" }));
 
         private string FlagPath => Path.Combine(dir, "data", "SuperBrowser", "Config", "Welbenix.txt");
 
@@ -95,9 +51,9 @@ namespace Program.Tests.FenviDex
         public void UpdateWindow_DownloadsChecksUnzipsAndMarksReady()
         {
             string upload = Path.Combine(dir, "install", "2.0");
-            using (var http = ServeBundle(null, out int port))
+            using (var server = new UpdateServer("bin/app.txt"))
             {
-                Assert.Equal(0, RunUpdater(UpdateArg(port, upload)));
+                Assert.Equal(0, RunUpdater(UpdateArg(server.Url, upload)));
             }
 
             Assert.Equal("new version", File.ReadAllText(Path.Combine(upload, "bin", "app.txt")));
@@ -114,8 +70,8 @@ namespace Program.Tests.FenviDex
         {
             string upload = Path.Combine(dir, "install", "2.0");
             int status = 0;
-            using (var http = ServeBundle(new string('0', 32), out int port))
-            using (var p = StartUpdater(UpdateArg(port, upload)))
+            using (var server = new UpdateServer("bin/app.txt", new string('0', 32)))
+            using (var p = StartUpdater(UpdateArg(server.Url, upload)))
             {
                 try
                 {

@@ -58,22 +58,10 @@ namespace Program.Tests.RemoteDesktopLauncher
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            var request = new Task<string>(() =>
-            {
-                using (var c = listener.AcceptTcpClient())
-                {
-                    var s = c.GetStream();
-                    var buf = new byte[4096];
-                    var n = s.Read(buf, 0, buf.Length);
-                    // X.224 connection confirm, then the node ends the session.
-                    s.Write(new byte[] { 3, 0, 0, 11, 6, 0xD0, 0, 0, 0x12, 0x34, 0 }, 0, 11);
-                    return Encoding.ASCII.GetString(buf, 0, n);
-                }
-            }, TaskCreationOptions.LongRunning);
-            request.Start();
+            var request = RdpNode.ServeOnce(listener);
             try
             {
-                var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                var port = RdpNode.Port(listener);
                 // The direct pair points at a port nothing listens on: only the relay pair connects.
                 var r = Run(new RDPInfo { Id = "n1", Ip = "127.0.0.1", Port = 1, TransferIP = "127.0.0.1", TransferPort = port, UserName = "alice", Passwd = "pw", Name = "node" });
 

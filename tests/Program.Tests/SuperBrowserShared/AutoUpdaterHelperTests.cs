@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
-using System.IO.Compression;
-using System.Net;
-using System.Net.Sockets;
-using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using Newtonsoft.Json;
+using Program.Tests.FenviDex;
 using SuperBrowser.Helper;
 using SuperBrowserShared;
 using SuperBrowserShared.Native;
@@ -27,43 +23,13 @@ namespace Program.Tests.SuperBrowserShared
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "autoupd_" + Guid.NewGuid().ToString("N"));
         private readonly string version = "9.0." + Environment.TickCount % 100000;
-        private readonly HttpListener http = new HttpListener();
+        private readonly UpdateServer server = new UpdateServer("app.txt");
         private readonly IAutoUpdaterHelper helper = new AutoUpdaterHelper();
 
         public AutoUpdaterHelperTests()
         {
-            byte[] app = Encoding.UTF8.GetBytes("new version"), zip;
-            using (var ms = new MemoryStream())
-            {
-                using (var z = new ZipArchive(ms, ZipArchiveMode.Create, true))
-                using (var s = z.CreateEntry("app.txt").Open()) s.Write(app, 0, app.Length);
-                zip = ms.ToArray();
-            }
-            Func<byte[], string> md5 = d => BitConverter.ToString(MD5.Create().ComputeHash(d)).Replace("-", "").ToLowerInvariant();
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            string url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
-            byte[] list = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new[] { new { Version = version, UpdateMode = 1, DownloadURL = url + "Bundle.zip", Md5FilePath = url + "md5.json" } }));
-            byte[] md5s = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new { zipmd5 = md5(zip), files = new[] { new { FileName = "app.txt", Md5 = md5(app) } } }));
-            http.Prefixes.Add(url);
-            http.Start();
-            new Thread(() =>
-            {
-                try
-                {
-                    while (true)
-                    {
-                        var ctx = http.GetContext();
-                        string path = ctx.Request.Url.AbsolutePath;
-                        byte[] body = path.EndsWith(".zip") ? zip : path.EndsWith("md5.json") ? md5s : list;
-                        ctx.Response.ContentLength64 = body.Length;
-                        ctx.Response.OutputStream.Write(body, 0, body.Length);
-                        ctx.Response.Close();
-                    }
-                }
-                catch (Exception) { }
-            }) { IsBackground = true }.Start();
+            string url = server.Url;
+            server.List = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(new[] { new { Version = version, UpdateMode = 1, DownloadURL = url + "Bundle.zip", Md5FilePath = url + "md5.json" } }));
             BaseConfig.UpdateUrl = url + "update.json";
         }
 
@@ -71,7 +37,7 @@ namespace Program.Tests.SuperBrowserShared
 
         public void Dispose()
         {
-            http.Close();
+            server.Dispose();
             foreach (var d in new[] { dir, UploadRoot })
                 try { Directory.Delete(d, true); } catch (Exception) { }
         }
@@ -90,7 +56,7 @@ namespace Program.Tests.SuperBrowserShared
             Assert.Equal(1, Check());
             Assert.Equal(version, (string)helper.GetUpdateInfos()[0]["Version"]);
 
-            http.Stop();
+            server.Stop();
             Assert.Equal(-1, Check());
         }
 
