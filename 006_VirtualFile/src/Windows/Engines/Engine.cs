@@ -166,7 +166,7 @@ namespace VirtualFile.Windows.Engines
         public VirtualFile.Windows.FullSync.ExternalDataManager ExternalDataManager(string userFileSystemPath, VirtualFile.Interface.ILogger logger = null)
         {
 
-            return new VirtualFile.Windows.FullSync.ExternalDataManager(userFileSystemPath, logger ?? this.logger);
+            return null;
         }
 
         #region Dispose
