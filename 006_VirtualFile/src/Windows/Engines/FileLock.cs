@@ -115,7 +115,7 @@ namespace VirtualFile.Windows.Engines
         /// </summary>
         internal async Task<bool> EnterAsync(IOperationContext operationContext)
         {
-            if (!System.IO.File.Exists(userFileSystemPath) && !Directory.Exists(userFileSystemPath))
+            if (!VirtualFile.Helper.FileHelper.Exists(userFileSystemPath))
                 return false;
             var shared = Shared;
             try

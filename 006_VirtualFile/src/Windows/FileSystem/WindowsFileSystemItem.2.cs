@@ -12,7 +12,7 @@ namespace VirtualFile.Windows.FileSystem
         /// </summary>
         public WindowsFileSystemItem(Engine engine, string path)
         {
-            if (!System.IO.File.Exists(path) && !Directory.Exists(path))
+            if (!VirtualFile.Helper.FileHelper.Exists(path))
                 throw new FileNotFoundException(path);
             this.engine = engine;
             Path = System.IO.Path.GetFullPath(path);

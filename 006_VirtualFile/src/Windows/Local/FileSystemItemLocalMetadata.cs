@@ -16,10 +16,8 @@ namespace VirtualFile.Windows.Local
         {
             return Task.Run(() =>
             {
-                FileSystemInfo info = Directory.Exists(userFileSystemPath)
-                    ? (FileSystemInfo)new DirectoryInfo(userFileSystemPath)
-                    : new FileInfo(userFileSystemPath);
-                if (!info.Exists)
+                FileSystemInfo info = VirtualFile.Helper.FileHelper.GetFileSystemItem(userFileSystemPath);
+                if (info == null)
                     return null;
                 return (IFileSystemItemMetadata)new FileSystemItemMetadataExt
                 {
