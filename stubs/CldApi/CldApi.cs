@@ -1,7 +1,7 @@
 // Stand-in for Vanara.PInvoke.CldApi, the managed face of the Windows Cloud Filter API (cldapi.dll),
 // which is not served here. Same namespace and names as the calls of 006_VirtualFile, so that code
 // compiles unchanged. Placeholder state is kept per full path in memory (see PlaceholderStore);
-// sync-root connections keep their callback tables. No filter driver exists here: a later driver
+// sync-root connections are kept by key. No filter driver exists here: a later driver
 // raises the callbacks (FETCH_PLACEHOLDERS, FETCH_DATA, ...) and receives CfExecute replies through
 // the Executed event.
 using System;
@@ -304,35 +304,14 @@ namespace Vanara.PInvoke
                 /// <summary>Not in cfapi.h.</summary>
                 public CF_POINTER ParentItemIdentity;
                 public uint ParentItemIdentityLength;
-                /// <summary>Set when the entries came from a TRANSFERPLACEHOLDERS_FLAGS span: a GCHandle to a copy of them.</summary>
-                public IntPtr ManagedArray;
-
                 public static implicit operator TRANSFERPLACEHOLDERS(TRANSFERPLACEHOLDERS_FLAGS f) => new TRANSFERPLACEHOLDERS
                 {
                     Flags = f.Flags,
                     CompletionStatus = f.CompletionStatus,
                     PlaceholderTotalCount = f.PlaceholderTotalCount,
                     PlaceholderCount = f.PlaceholderCount,
-                    ManagedArray = f.ManagedArray,
                 };
 
-                /// <summary>The entries of this transfer, read from the pointer or from the managed copy.</summary>
-                public unsafe CF_PLACEHOLDER_CREATE_INFO[] GetEntries()
-                {
-                    if (ManagedArray != IntPtr.Zero)
-                    {
-                        var handle = GCHandle.FromIntPtr(ManagedArray);
-                        var all = (CF_PLACEHOLDER_CREATE_INFO[])handle.Target;
-                        var n = (int)Math.Min(PlaceholderCount, (uint)all.Length);
-                        var part = new CF_PLACEHOLDER_CREATE_INFO[n];
-                        Array.Copy(all, part, n);
-                        return part;
-                    }
-                    var result = new CF_PLACEHOLDER_CREATE_INFO[PlaceholderArray == IntPtr.Zero ? 0 : PlaceholderCount];
-                    for (var i = 0; i < result.Length; i++)
-                        result[i] = ((CF_PLACEHOLDER_CREATE_INFO*)PlaceholderArray)[i];
-                    return result;
-                }
             }
 
             /// <summary>
@@ -387,19 +366,8 @@ namespace Vanara.PInvoke
                 FileAttributes = i.FileAttributes,
             };
 
-            public static implicit operator FILE_BASIC_INFO(CF_BASIC_INFO i) => new FILE_BASIC_INFO
-            {
-                CreationTime = FileTime(i.CreationTime),
-                LastAccessTime = FileTime(i.LastAccessTime),
-                LastWriteTime = FileTime(i.LastWriteTime),
-                ChangeTime = FileTime(i.ChangeTime),
-                FileAttributes = i.FileAttributes,
-            };
-
             private static long Ticks(System.Runtime.InteropServices.ComTypes.FILETIME t) => ((long)(uint)t.dwHighDateTime << 32) | (uint)t.dwLowDateTime;
 
-            private static System.Runtime.InteropServices.ComTypes.FILETIME FileTime(long t) =>
-                new System.Runtime.InteropServices.ComTypes.FILETIME { dwHighDateTime = (int)(t >> 32), dwLowDateTime = (int)(t & 0xffffffff) };
         }
 
         public struct CF_FS_METADATA

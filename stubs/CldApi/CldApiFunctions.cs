@@ -13,10 +13,9 @@ namespace Vanara.PInvoke
     {
         /// <summary>Reparse tag of a cloud placeholder; the stand-in keeps the in-sync and partial bits in its 0xF000 nibble.</summary>
         public const uint IO_REPARSE_TAG_CLOUD = 0x9000001A;
-        private const uint TagInSync = 0x1000, TagPartial = 0x2000, TagPinned = 0x4000;
+        private const uint TagInSync = 0x1000, TagPartial = 0x2000;
 
-        private static readonly ConcurrentDictionary<long, CF_CALLBACK_REGISTRATION[]> connections = new ConcurrentDictionary<long, CF_CALLBACK_REGISTRATION[]>();
-        private static readonly ConcurrentDictionary<long, string> connectionRoots = new ConcurrentDictionary<long, string>();
+        private static readonly ConcurrentDictionary<long, string> connections = new ConcurrentDictionary<long, string>();
         private static readonly ConcurrentDictionary<IntPtr, string> handles = new ConcurrentDictionary<IntPtr, string>();
         private static long nextKey;
 
@@ -29,8 +28,6 @@ namespace Vanara.PInvoke
             public byte[] Identity = new byte[0];
             public bool InSync;
             public bool Partial;
-            public bool Pinned;
-            public CF_FS_METADATA Metadata;
         }
 
         /// <summary>Placeholders by full path (case-insensitive, as on NTFS).</summary>
@@ -45,15 +42,6 @@ namespace Vanara.PInvoke
             return new SafeHFILE(h, false);
         }
 
-        /// <summary>Stand-in only: the callback table of a connection, for a driver that raises callbacks.</summary>
-        public static CF_CALLBACK_REGISTRATION[] CfGetStandInCallbacks(CF_CONNECTION_KEY key, out string syncRootPath)
-        {
-            syncRootPath = null;
-            if (key.Handle == null || !connections.TryGetValue(key.Handle.Value, out var table)) return null;
-            connectionRoots.TryGetValue(key.Handle.Value, out syncRootPath);
-            return table;
-        }
-
         /// <summary>Stand-in only: fills a FILE_ATTRIBUTE_TAG_INFO for a path, as GetFileInformationByHandleEx would.</summary>
         public static void CfFillStandInAttributeTagInfo(string path, IntPtr buffer)
         {
@@ -61,7 +49,7 @@ namespace Vanara.PInvoke
             if (PlaceholderStore.TryGetValue(Path.GetFullPath(path), out var r))
             {
                 info.FileAttributes |= FileFlagsAndAttributes.FILE_ATTRIBUTE_REPARSE_POINT;
-                info.ReparseTag = (IO_REPARSE_TAG_CLOUD | (r.InSync ? TagInSync : 0) | (r.Partial ? TagPartial : 0) | (r.Pinned ? TagPinned : 0));
+                info.ReparseTag = (IO_REPARSE_TAG_CLOUD | (r.InSync ? TagInSync : 0) | (r.Partial ? TagPartial : 0));
             }
             Marshal.StructureToPtr(info, buffer, false);
         }
@@ -81,14 +69,7 @@ namespace Vanara.PInvoke
         public static HRESULT CfConnectSyncRoot(string SyncRootPath, CF_CALLBACK_REGISTRATION[] CallbackTable, IntPtr CallbackContext, CF_CONNECT_FLAGS ConnectFlags, out CF_CONNECTION_KEY ConnectionKey)
         {
             var key = System.Threading.Interlocked.Increment(ref nextKey);
-            var table = new System.Collections.Generic.List<CF_CALLBACK_REGISTRATION>();
-            foreach (var r in CallbackTable ?? new CF_CALLBACK_REGISTRATION[0])
-            {
-                if (r.Type == CF_CALLBACK_TYPE.CF_CALLBACK_TYPE_NONE) break;
-                table.Add(r);
-            }
-            connections[key] = table.ToArray();
-            connectionRoots[key] = SyncRootPath;
+            connections[key] = SyncRootPath;
             ConnectionKey = new CF_CONNECTION_KEY { Handle = key };
             return HRESULT.S_OK;
         }
@@ -97,7 +78,6 @@ namespace Vanara.PInvoke
         {
             if (ConnectionKey.Handle == null || !connections.TryRemove(ConnectionKey.Handle.Value, out _))
                 return HRESULT.E_INVALIDARG;
-            connectionRoots.TryRemove(ConnectionKey.Handle.Value, out _);
             return HRESULT.S_OK;
         }
 
@@ -146,7 +126,6 @@ namespace Vanara.PInvoke
         public static HRESULT CfUpdatePlaceholder(HFILE FileHandle, CF_FS_METADATA FsMetadata, IntPtr FileIdentity, uint FileIdentityLength, CF_FILE_RANGE[] DehydrateRangeArray, uint DehydrateRangeCount, CF_UPDATE_FLAGS UpdateFlags, ref long UpdateUsn, IntPtr Overlapped = default)
         {
             if (!PlaceholderStore.TryGetValue(PathOf(FileHandle), out var r)) return NotPlaceholder;
-            r.Metadata = FsMetadata;
             r.Identity = UpdateFlags.HasFlag(CF_UPDATE_FLAGS.CF_UPDATE_FLAG_REMOVE_FILE_IDENTITY) ? new byte[0] : Copy(FileIdentity, FileIdentityLength);
             if (UpdateFlags.HasFlag(CF_UPDATE_FLAGS.CF_UPDATE_FLAG_MARK_IN_SYNC)) r.InSync = true;
             if (UpdateFlags.HasFlag(CF_UPDATE_FLAGS.CF_UPDATE_FLAG_CLEAR_IN_SYNC)) r.InSync = false;
@@ -162,7 +141,7 @@ namespace Vanara.PInvoke
             if (InfoBufferLength < offset + r.Identity.Length) return unchecked((HRESULT)(int)0x800700EA); // ERROR_MORE_DATA
             var info = new CF_PLACEHOLDER_BASIC_INFO
             {
-                PinState = r.Pinned ? CF_PIN_STATE.CF_PIN_STATE_PINNED : CF_PIN_STATE.CF_PIN_STATE_UNSPECIFIED,
+                PinState = CF_PIN_STATE.CF_PIN_STATE_UNSPECIFIED,
                 InSyncState = r.InSync ? CF_IN_SYNC_STATE.CF_IN_SYNC_STATE_IN_SYNC : CF_IN_SYNC_STATE.CF_IN_SYNC_STATE_NOT_IN_SYNC,
                 FileIdentityLength = (uint)r.Identity.Length,
             };
@@ -236,7 +215,6 @@ namespace Vanara.PInvoke
                     Identity = Copy(info.FileIdentity, info.FileIdentityLength),
                     InSync = info.Flags.HasFlag(CF_PLACEHOLDER_CREATE_FLAGS.CF_PLACEHOLDER_CREATE_FLAG_MARK_IN_SYNC),
                     Partial = !isDirectory && info.FsMetadata.FileSize > 0,
-                    Metadata = info.FsMetadata,
                 };
                 PlaceholderArray[i].Result = HRESULT.S_OK;
                 EntriesProcessed++;
