@@ -15,15 +15,15 @@ namespace VirtualFile.Windows.Engines
 
         private static FileMetadataInfo WithPath(string path, IFileSystemItemMetadata meta)
         {
-            var info = new FileMetadataInfo(meta ?? new FileSystemItemMetadataExt());
-            var copy = new FileMetadataInfo(FileSystemItemType.File, info.ItemId, info.Data);
+            meta = meta ?? new FileSystemItemMetadataExt();
+            var copy = new FileMetadataInfo(FileSystemItemType.File, meta.FileIdentity, meta.CustomData);
             copy.FileSystemItemMetadata.Name = System.IO.Path.GetFileName(path);
             copy.FileSystemItemMetadata.FullPath = path;
-            copy.FileSystemItemMetadata.Attributes = info.FileSystemItemMetadata.Attributes;
-            copy.FileSystemItemMetadata.FileSize = info.FileSystemItemMetadata.FileSize;
-            copy.FileSystemItemMetadata.CreationTime = info.FileSystemItemMetadata.CreationTime;
-            copy.FileSystemItemMetadata.LastAccessTime = info.FileSystemItemMetadata.LastAccessTime;
-            copy.FileSystemItemMetadata.LastWriteTime = info.FileSystemItemMetadata.LastWriteTime;
+            copy.FileSystemItemMetadata.Attributes = meta.Attributes;
+            copy.FileSystemItemMetadata.FileSize = meta.FileSize;
+            copy.FileSystemItemMetadata.CreationTime = meta.CreationTime;
+            copy.FileSystemItemMetadata.LastAccessTime = meta.LastAccessTime;
+            copy.FileSystemItemMetadata.LastWriteTime = meta.LastWriteTime;
             return copy;
         }
     }
