@@ -17,9 +17,9 @@ namespace NoticeUI {
         public ActionPage() {}
 
         /// <summary>
-        /// The view model argument is accepted but not stored; only the XAML content is built.
+        /// The view model goes to BasePage as the DataContext; the buttons bind its commands.
         /// </summary>
-        public ActionPage(ActionPageViewModel viewModel) {
+        public ActionPage(ActionPageViewModel viewModel) : base(viewModel) {
             InitializeComponent();
         }
 

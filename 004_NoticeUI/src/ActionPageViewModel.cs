@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using NoticeShared;
@@ -12,10 +13,15 @@ namespace NoticeUI
     {
         public NoticeInfo Info { get; }
         public ImageSource Icon { get; }
+        public ICommand PrimaryCommand { get; }
+        public ICommand SecondaryCommand { get; }
 
         public ActionPageViewModel(NoticeInfo info, string resName)
         {
             Info = info;
+            // The buttons' callbacks go back to the main program as the other replies do (MessageDataModel JSON).
+            PrimaryCommand = new RelayCommand(() => NoticeModel.Send(info.GetPrimaryCallback()));
+            SecondaryCommand = new RelayCommand(() => NoticeModel.Send(info.GetSecondaryCallback()));
             var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resName);
             if (stream != null)
                 Icon = BitmapFrame.Create(stream, BitmapCreateOptions.None, BitmapCacheOption.OnLoad);

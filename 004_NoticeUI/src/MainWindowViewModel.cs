@@ -200,7 +200,7 @@ namespace NoticeUI
             Notices = new List<NoticeInfo>();
 
             // Set Commands
-            CloseCommand = new RelayCommand((param) => { Client.UI_Send_Close(); if (param is bool == false) SetVisibility(Visibility.Hidden); });
+            CloseCommand = new RelayCommand((param) => { Client.UI_Send_Close(); Notices.Remove(Current); if (param is bool == false) SetVisibility(Visibility.Hidden); });
             NextCommand = new RelayCommand((param) => { Client.UI_Send_Next(); Next(); });
 
             // Set Other

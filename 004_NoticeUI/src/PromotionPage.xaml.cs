@@ -14,9 +14,9 @@ namespace NoticeUI {
         /// </summary>
         public PromotionPage() {}
         /// <summary>
-        /// The view model argument is accepted but not stored.
+        /// The view model goes to BasePage as the DataContext.
         /// </summary>
-        public PromotionPage(PromotionPageViewModel viewModel) {
+        public PromotionPage(PromotionPageViewModel viewModel) : base(viewModel) {
             InitializeComponent();
         }
     }
