@@ -66,14 +66,17 @@ namespace NoticeShared
 		public void StartPipeServer()
 		{
 			isStop = false;
+			NamedPipeServerStream next = null;
 			while (!isStop)
 			{
 				try
 				{
-					var pipeServer = CreateNamedPipeServerStream();
+					var pipeServer = next ?? CreateNamedPipeServerStream();
+					next = null;
 					//创建命名管道服务成功，
 					pipeServer.WaitForConnection();
-					//等待客户端连接
+					//等待客户端连接；先备好下一个实例，处理本连接期间到来的客户端由它接住，不会落空
+					next = CreateNamedPipeServerStream();
 					HandClientConnection(pipeServer);
 					//等待客户端断开连接
 				}
@@ -83,6 +86,7 @@ namespace NoticeShared
 					if (!isStop) Thread.Sleep(500);
 				}
 			}
+			if (next != null) DistroyObject(next);
 		}
 
 		private void HandClientConnection(NamedPipeServerStream pipeServer)
@@ -170,9 +174,8 @@ namespace NoticeShared
 			lock (serverPool)
 			{
 				isStop = true;
-				for (int i = 0; i < serverPool.Count; i++)
+				foreach (var item in serverPool.ToArray())
 				{
-					var item = serverPool[i];
 					DistroyObject(item);
 				}
 			}
