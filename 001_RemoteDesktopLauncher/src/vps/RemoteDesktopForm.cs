@@ -16,6 +16,7 @@ namespace vps
 
         private RdpClientControl rdp;
         private NamedPipeClient pipe;
+        private bool ended;
 
         public RemoteDesktopForm()
         {
@@ -50,6 +51,8 @@ namespace vps
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
             rdp.Disconnect();
+            // 关闭窗口即结束会话：管道关闭前报告本地断开（已报告过断开则不再报告）
+            Report("disconnected", RdpClientControl.ReasonLocal);
             pipe?.Dispose();
             base.OnFormClosed(e);
         }
@@ -59,6 +62,8 @@ namespace vps
         /// </summary>
         private void Report(string state, int reason)
         {
+            if (ended) return;
+            ended = state == "disconnected";
             pipe?.SendMessage(JsonConvert.SerializeObject(new { id = RDPInfo.Id, state, reason }));
         }
     }

@@ -23,6 +23,7 @@ namespace WinSuperBrowserShared.RDP
         private NoticeShared.NamedPipeServer server;
         private Process launcher;
         private string infoFile;
+        private int ended;
 
         public string State { get; private set; }
 
@@ -49,8 +50,10 @@ namespace WinSuperBrowserShared.RDP
             new Thread(server.StartPipeServer) { IsBackground = true }.Start();
             try
             {
-                launcher = Process.Start(new ProcessStartInfo(exe, $"\"{infoFile}\" {pipe}") { UseShellExecute = false });
-                return true;
+                launcher = new Process { StartInfo = new ProcessStartInfo(exe, $"\"{infoFile}\" {pipe}") { UseShellExecute = false }, EnableRaisingEvents = true };
+                // A launcher that exits before any report never joined the pipe, so no drop tells of it.
+                launcher.Exited += (s, e) => { if (State == null) Gone(); };
+                return launcher.Start();
             }
             catch (Exception e)
             {
@@ -64,7 +67,7 @@ namespace WinSuperBrowserShared.RDP
         {
             if (launcher != null && !launcher.HasExited)
                 launcher.Kill();
-            Stop();
+            Gone();
         }
 
         private void OnReport(string data)
@@ -73,12 +76,27 @@ namespace WinSuperBrowserShared.RDP
             DeleteInfoFile();
             if (data == string.Empty)
             {
-                Stop();
+                Gone();
                 return;
             }
             var report = JObject.Parse(data);
-            State = (string)report["state"];
-            StateChanged?.Invoke(State, (int?)report["reason"] ?? 0);
+            Report((string)report["state"], (int?)report["reason"] ?? 0);
+        }
+
+        private void Report(string state, int reason)
+        {
+            // The session ends once: by the launcher's report or by the launcher going without it.
+            if (state == "disconnected" && Interlocked.Exchange(ref ended, 1) == 1)
+                return;
+            State = state;
+            StateChanged?.Invoke(state, reason);
+        }
+
+        /// <summary>The launcher has gone (closed, exited or its pipe dropped): the session has ended.</summary>
+        private void Gone()
+        {
+            Stop();
+            Report("disconnected", 0);
         }
 
         private void Stop()
