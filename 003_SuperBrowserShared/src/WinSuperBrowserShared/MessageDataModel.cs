@@ -15,7 +15,7 @@ namespace WinSuperBrowserShared
 		/// <summary>
 		/// Starts as Info so a model built without a type still has a usable message type.
 		/// </summary>
-		private SuperBrowserShared.Notice.MessageType messageType = SuperBrowserShared.Notice.MessageType.Info;
+		private NoticeShared.MessageType messageType = NoticeShared.MessageType.Information;
 
 		public string Action
 		{
@@ -69,7 +69,7 @@ namespace WinSuperBrowserShared
 			}
 		}
 
-		public SuperBrowserShared.Notice.MessageType MessageType
+		public NoticeShared.MessageType MessageType
 		{
 			get
 			{

@@ -66,9 +66,8 @@ namespace WinSuperBrowserShared
 
 					if (!mPipeClient.IsConnected)
 						mPipeClient.Connect(1000 * 120);
-					// Message mode has to match the server's message-mode pipe so each write
-					// arrives as one message.
-					mPipeClient.ReadMode = PipeTransmissionMode.Message;
+					// Byte mode, as the server's pipe: each message ends with '\0'.
+					mPipeClient.ReadMode = PipeTransmissionMode.Byte;
 					// The oauth string is sent first on every fresh connection, before any queued
 					// text.
 					if (!string.IsNullOrEmpty(this.mOauthString))
@@ -123,7 +122,7 @@ namespace WinSuperBrowserShared
 			// when nothing was delivered.
 			if (this.mPipeClient == null) return false;
 
-			var buffer = this.encoding.GetBytes(msg);
+			var buffer = this.encoding.GetBytes(msg + "\0");
 			try
 			{
 				this.mPipeClient.Write(buffer, 0, buffer.Length);
@@ -136,7 +135,10 @@ namespace WinSuperBrowserShared
 			}
 		}
 
-		string ReadPipeClient()
+		/// <summary>
+		/// Reads the server's reply to the last message, up to its '\0'.
+		/// </summary>
+		public string ReadPipeClient()
 		{
 			//创建管道读取流对象
 			StreamReader sr = new StreamReader(this.mPipeClient, encoding);
@@ -153,10 +155,9 @@ namespace WinSuperBrowserShared
 					msg.Append(new string(buffer, 0, length));
 					if (length == 0) break;
 				}
-				while (!sr.EndOfStream);
-				//服务端必须断开链接，也就是手机关此句话前的stream，否则不会跳出read一直卡在那里
-				//跳出说明读到内容了，如果一直获取不到内容可能是连接还在运作中
-				return msg.ToString();
+				while (msg[msg.Length - 1] != '\0');
+				//跳出说明读到一条完整的回复，或者服务端已断开
+				return msg.ToString().TrimEnd('\0');
 			}
 			else
 			{
@@ -185,7 +186,9 @@ namespace WinSuperBrowserShared
 					if (mPipeClient.IsConnected && mPipeClient.CanRead)
 					{
 						this.mPipeClient.Flush();
-						this.mPipeClient.WaitForPipeDrain();
+						// Mono can't wait for the drain (PlatformNotSupportedException); the write is flushed.
+						if (Type.GetType("Mono.Runtime") == null)
+							this.mPipeClient.WaitForPipeDrain();
 						this.mPipeClient.Close();
 						this.mPipeClient.Dispose();
 						mPipeClient = null;

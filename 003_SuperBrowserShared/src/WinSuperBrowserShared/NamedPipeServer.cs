@@ -75,26 +75,32 @@ namespace WinSuperBrowserShared
 		}
 		public void AsyncStartPipeServer(int limit = int.MaxValue)
 		{
-			// Only the current Windows user may read or write the pipe.
+			NamedPipeServerStream pipe = NewPipe(limit);
+
+			IAsyncResult iar = pipe.BeginWaitForConnection(AsyncPipConneCallBack, pipe);
+			isStarted = true;
+			Console.WriteLine("start server with piplen " + AllPiple.Count + " pipname is "
+				+ mPipName);
+		}
+
+		/// <summary>
+		/// Byte mode (messages end with '\0'): Mono has no message-mode pipes. On Windows only the
+		/// current user may read or write the pipe; Mono can't take the ACL, so it is left off there.
+		/// </summary>
+		private NamedPipeServerStream NewPipe(int limit = int.MaxValue)
+		{
+			int count = limit == int.MaxValue ? NamedPipeServerStream.MaxAllowedServerInstances : limit;
+			if (Type.GetType("Mono.Runtime") != null)
+				return new NamedPipeServerStream(mPipName, PipeDirection.InOut, count, PipeTransmissionMode.Byte,
+					PipeOptions.Asynchronous | PipeOptions.WriteThrough, pipeBuffLength, pipeBuffLength);
 			PipeSecurity security = new PipeSecurity();
 			SecurityIdentifier idCurrentUser = WindowsIdentity.GetCurrent().User;
 			PipeAccessRule rule = new PipeAccessRule(idCurrentUser, PipeAccessRights.ReadWrite,
 				AccessControlType.Allow);
 			security.SetAccessRule(rule);
-
-			NamedPipeServerStream pipe;
-
-			pipe = new NamedPipeServerStream(mPipName, PipeDirection.InOut,
-				limit == int.MaxValue ? NamedPipeServerStream.MaxAllowedServerInstances : limit,
-				PipeTransmissionMode.Message, PipeOptions.Asynchronous | PipeOptions.WriteThrough, pipeBuffLength,
+			return new NamedPipeServerStream(mPipName, PipeDirection.InOut, count,
+				PipeTransmissionMode.Byte, PipeOptions.Asynchronous | PipeOptions.WriteThrough, pipeBuffLength,
 				pipeBuffLength, security);
-
-			IAsyncResult iar = pipe.BeginWaitForConnection(AsyncPipConneCallBack, pipe);
-			isStarted = true;
-			// A read loop starts on this instance right away, before any client has connected.
-			ui(pipe);
-			Console.WriteLine("start server with piplen " + AllPiple.Count + " pipname is "
-				+ mPipName);
 		}
 
 		/// <summary>
@@ -109,8 +115,6 @@ namespace WinSuperBrowserShared
 			{
 				foreach (var pipe in AllPiple.Keys)
 				{
-					if(pipe.IsConnected)
-						pipe.EndWaitForConnection(null);
 					if (pipe.IsConnected)
 						pipe.Disconnect();
 				}
@@ -133,59 +137,59 @@ namespace WinSuperBrowserShared
 		}
 
 		/// <summary>
-		/// Reads whole messages in 512-byte chunks until the message completes, hands each to the
-		/// receive handler, and stops once the client disconnects with nothing read.
+		/// Reads '\0'-ended messages in 512-byte chunks, hands each to the receive handler, and stops
+		/// once the client disconnects.
 		/// </summary>
 		private void ui(NamedPipeServerStream pipe)
 		{
 			string contentID = Guid.NewGuid().ToString();
 			Task.Factory.StartNew(() =>
 			{
+				var msgBytes = new List<byte>();
+				byte[] tempBytes = new byte[pipeBuffLength];
 				while (pipe != null)
 				{
 					// The read operation will not return until the client has written its message
 					//阻止状态，若客户端没有写入，则停在这里
-					int contentLen = 0;
-					var msgBuilder = new StringBuilder();
-					byte[] tempBytes = new byte[pipeBuffLength];
-					do
-					{
-						contentLen = pipe.Read(tempBytes, 0, tempBytes.Length);
-						// A multibyte UTF-8 character split across two chunks decodes wrongly
-						// here.
-						msgBuilder.Append(this.encoding.GetString(tempBytes, 0, contentLen));
-					}
-					while (pipe.IsConnected && !pipe.IsMessageComplete && contentLen > 0);
+					int contentLen = pipe.Read(tempBytes, 0, tempBytes.Length);
 					// An empty read on a dropped pipe ends the loop for this client.
-					if (contentLen == 0 && !pipe.IsConnected) break;
-					var data = msgBuilder.ToString();
-
-					msgBuilder.Clear();
-					tempBytes = null;
-					if (this.mReceiveAct != null)
-						this.mReceiveAct(data, msg =>
+					if (contentLen == 0) break;
+					// One read may hold several messages or part of one; each ends at a '\0' byte.
+					for (int i = 0; i < contentLen; i++)
+					{
+						if (tempBytes[i] != 0)
 						{
-							// The lock keeps replies from several handlers on one instance from
-							// interleaving bytes.
-							lock (this)
+							msgBytes.Add(tempBytes[i]);
+							continue;
+						}
+						var data = this.encoding.GetString(msgBytes.ToArray());
+						msgBytes.Clear();
+						if (this.mReceiveAct != null)
+							this.mReceiveAct(data, msg =>
 							{
-								var bytes = encoding.GetBytes(msg);
-								pipe.WriteAsync(bytes, 0, bytes.Length);
-								pipe.Flush();
-							}
-						});	//回复客户端
-					if (this.mReceiveCallback != null)
-						this.mReceiveCallback(data, msg =>
-						{
-							lock (this)
+								// The lock keeps replies from several handlers on one instance from
+								// interleaving bytes.
+								lock (this)
+								{
+									var bytes = encoding.GetBytes(msg + "\0");
+									pipe.Write(bytes, 0, bytes.Length);
+									pipe.Flush();
+								}
+							});	//回复客户端
+						if (this.mReceiveCallback != null)
+							this.mReceiveCallback(data, msg =>
 							{
-								var bytes = encoding.GetBytes(msg);
-								pipe.Write(bytes, 0, bytes.Length);
-								pipe.Flush();
-							}
-						});	//回复客户端
+								lock (this)
+								{
+									var bytes = encoding.GetBytes(msg + "\0");
+									pipe.Write(bytes, 0, bytes.Length);
+									pipe.Flush();
+								}
+							});	//回复客户端
+					}
 				}
-				return;
+				AllPiple.TryRemove(pipe, out _);
+				pipe.Dispose();
 			});
 		}
 
@@ -246,47 +250,14 @@ namespace WinSuperBrowserShared
 				return;
 			}
 
-			NamedPipeServerStream pipeClone;
+			if (!this.AllPiple.TryAdd(pipe, contentID))
+				return;
 
-			// The first instance gets no new listener, so a second client can only connect while
-			// another instance is still free.
-			if (AllPiple.Count == 0)
-			{
-				if (this.AllPiple.TryAdd(pipe, contentID))
-				{
-					pipeClone = pipe;
-				}
-				else
-					return;
-			}
-			else
-			{
-				if (this.AllPiple.TryAdd(pipe, contentID))
-				{
-					pipeClone = pipe;
-				}
-				else
-					return;
-
-				Action startServer = () =>
-				{
-					PipeSecurity security = new PipeSecurity();
-					SecurityIdentifier idCurrentUser = WindowsIdentity.GetCurrent().User;
-					PipeAccessRule rule = new PipeAccessRule(idCurrentUser, PipeAccessRights.ReadWrite,
-						AccessControlType.Allow);
-					security.SetAccessRule(rule);
-					// The captured pipe variable is replaced here, so replies in process would go
-					// to the new instance.
-					pipe = new NamedPipeServerStream(mPipName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances,
-						PipeTransmissionMode.Message, PipeOptions.Asynchronous |
-						PipeOptions.WriteThrough, pipeBuffLength, pipeBuffLength, security);
-
-					IAsyncResult iarx = pipe.BeginWaitForConnection(AsyncPipConneCallBack, pipe);
-				};
-				Console.WriteLine("pipє " + AllPiple.Count + " ---------------------- ");
-				startServer();
-			}
-			ui(pipeClone);
+			// Every client gets a new listener, so the next one can connect.
+			NamedPipeServerStream next = NewPipe();
+			next.BeginWaitForConnection(AsyncPipConneCallBack, next);
+			Console.WriteLine("pipє " + AllPiple.Count + " ---------------------- ");
+			ui(pipe);
 		}
 	}
 }

@@ -48,7 +48,7 @@ namespace WinSuperBrowserShared
 				// Each message is one reply of the popup (close, next or a button's callback); an
 				// empty one marks a closed connection.
 				if (string.IsNullOrEmpty(data)) return;
-				var info = JsonConvert.DeserializeObject<NoticeShared.NamedPipe.MessageDataModel>(data);
+				var info = JsonConvert.DeserializeObject<MessageDataModel>(data);
 				if (instance != null && instance.callBack != null)
 					instance.callBack(info.Callback ?? info.Action, content =>
 					{

@@ -33,7 +33,7 @@ namespace Program.Tests.SuperBrowserShared
             loading.ShowMessage("t", "m");
             loading.ShowProcess("t", 40);
             var got = new BlockingCollection<string>();
-            var popup = new NamedPipeServer(loading.LoadingPipeName, got.Add);
+            var popup = new global::NoticeShared.NamedPipeServer(loading.LoadingPipeName, got.Add);
             popup.AsyncStartPipeServer();
             try
             {
