@@ -17,7 +17,7 @@ namespace Entrance
         private static void Main(string[] args)
         {
             // The helpers' classes join here as their parts come into the build; until then they stay null.
-            NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, NativeIMP.CreateOpenLoadingWindow(), null, null, null);
+            NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, NativeIMP.CreateOpenLoadingWindow(), null, null, new WinSuperBrowserShared.NamedPipe.NamePipeHelper());
             SuperBrowserCommonShared.Native.CommonNativeIMP.Init(null, null, null, null, new WinSuperBrowserShared.RDP.RDPControllerFactory(), null, null, null);
             NativeIMP.SetNoticeHelper(NoticeClientModel.GetInstance());
             NativeIMP.NoticeHelper.StartApp(Path.Combine(BaseConfig.AppPath, NoticeClientModel.noticeAppFileName), null, 0);

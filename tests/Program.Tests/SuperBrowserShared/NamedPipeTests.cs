@@ -1,5 +1,6 @@
 using System;
 using WinSuperBrowserShared;
+using WinSuperBrowserShared.NamedPipe;
 using Xunit;
 
 namespace Program.Tests.SuperBrowserShared
@@ -28,6 +29,29 @@ namespace Program.Tests.SuperBrowserShared
             finally
             {
                 server.StopPipeServer();
+            }
+        }
+    
+        // The pipe helper (NativeIMP.NamePipe): a server that answers each message it hears, a
+        // client that sends two in a row and reads both answers.
+        [Fact]
+        public void Helper_ServerAnswersEachMessageOfAClient()
+        {
+            var name = "sb16_helper_" + Guid.NewGuid().ToString("N");
+            var helper = new NamePipeHelper();
+            helper.StartServer(name, pipe => pipe.Lisen(msg => pipe.Send("re:" + msg)));
+            try
+            {
+                var client = helper.StartClient(name);
+                client.Send("a");
+                client.Send("б");
+                Assert.Equal("re:a", client.Recv());
+                Assert.Equal("re:б", client.Recv());
+                ((IDisposable)client).Dispose();
+            }
+            finally
+            {
+                helper.StopServer(name);
             }
         }
     }
