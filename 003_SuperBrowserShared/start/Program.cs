@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
+using SuperBrowserCommonShared.IPC;
 using SuperBrowserShared;
 using SuperBrowserShared.Native;
 using WinSuperBrowserShared;
@@ -18,7 +19,12 @@ namespace Entrance
         {
             // The helpers' classes join here as their parts come into the build; until then they stay null.
             NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, NativeIMP.CreateOpenLoadingWindow(), null, null, new WinSuperBrowserShared.NamedPipe.NamePipeHelper());
-            SuperBrowserCommonShared.Native.CommonNativeIMP.Init(null, null, null, null, new WinSuperBrowserShared.RDP.RDPControllerFactory(), null, null, null);
+            // The IPC channel: the named-pipe one by default (IpcTypeEnum), else the in-process CPData one.
+            var channe = SuperBrowser.IPC.WinPipeIPCChanne.IsIpcDefaultPipe(args)
+                ? (INativeCoreIPCChanne)new SuperBrowser.IPC.WinPipeIPCChanne { IpcType = IpcTypeEnum.NamedPipe }
+                : new SuperBrowser.IPC.WinCoreIPCChanne { IpcType = IpcTypeEnum.CPData };
+            SuperBrowserCommonShared.Native.CommonNativeIMP.Init(channe, null, null, null, new WinSuperBrowserShared.RDP.RDPControllerFactory(), null, null, null);
+            CoreIPCChanne.Start();
             NativeIMP.SetNoticeHelper(NoticeClientModel.GetInstance());
             NativeIMP.NoticeHelper.StartApp(Path.Combine(BaseConfig.AppPath, NoticeClientModel.noticeAppFileName), null, 0);
             BaseConfig.RestartApp = () => Process.Start(Application.ExecutablePath);
@@ -27,6 +33,7 @@ namespace Entrance
             app.OnStartup(args);
             Application.Run();
             app.OnExit();
+            CoreIPCChanne.Stop();
         }
     }
 }

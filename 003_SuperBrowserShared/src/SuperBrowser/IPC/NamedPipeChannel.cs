@@ -44,15 +44,19 @@ namespace SuperBrowser.IPC
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void ReStart()
         {
-
+            Stop();
+            Run();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static string GetChannelId(Nullable<int> processId = null)
         {
-            // Returns null for every processId, including null, so callers must handle a missing
-            // channel id.
-            return null;
+            // The channel id is the pipe name of the process's channel (this one when processId is
+            // null); null while this channel is not running.
+            lock (sLockObj)
+            {
+                return null == sNamedPipeServer ? null : "SuperBrowser_IPC_" + (processId ?? System.Diagnostics.Process.GetCurrentProcess().Id);
+            }
         }
 
         public static bool IsStart
@@ -60,48 +64,116 @@ namespace SuperBrowser.IPC
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get
             {
-                // Always reports started, even though Run does nothing.
-                return true;
+                return null != sNamedPipeServer && sNamedPipeServer.isStarted;
             }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void Run()
         {
+            lock (sLockObj)
+            {
+                sNamedPipeServer = new NamedPipeServer("SuperBrowser_IPC_" + System.Diagnostics.Process.GetCurrentProcess().Id, (data, reply) =>
+                {
+                    // A client sends the service token first on each connection.
+                    if (data != OAUTH_STRING)
+                        NotifyNewMsg(data, null);
+                }, OAUTH_STRING);
+                sNamedPipeServer.AsyncStartPipeServer();
+                sChannelId = GetChannelId();
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void Stop()
         {
+            lock (sLockObj)
+            {
+                sChannelId = null;
+                sNamedPipeServer?.StopPipeServer();
+                sNamedPipeServer = null;
+                foreach (var client in ipcClientDic.Values)
+                    client.Dispose();
+                ipcClientDic.Clear();
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void AddObserver(string tag, string name, ICoreIPCChanneObserver observer)
         {
+            lock (sLockObj)
+            {
+                sNameMap[tag] = name;
+                sObserverMap[name] = observer;
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static void RemoveObserver(string tag)
         {
+            lock (sLockObj)
+            {
+                sNameMap.Remove(tag);
+            }
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static bool SendMsgSelf(string action, JObject jsonData = null, Nullable<int> processId = null)
         {
-            // Always true whatever the action, data or processId; nothing is delivered.
-            return true;
+            jsonData?.Remove(SuperBrowser.IPC.Launcher.LauncherConstant.EXTRA_METHOD_EX);
+            // The "__id__" tag of the channel of process processId (this one when null).
+            var channelId = GetChannelId(processId);
+            return (null != channelId
+                && SendMsg("__" + channelId + "__", action, jsonData, Guid.NewGuid().ToString()) != null);
         }
         
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static Task SendMsg(string targetdId, string action, JObject jsonData = null, string tag = null)
         {
-            // Returns null rather than a Task, so callers must check for null before awaiting.
-            return null;
+            // targetdId is the observer's tag; a "__id__" tag names the channel (process) it lives
+            // in, any other tag lives in this one.
+            var channelId = targetdId.Length > 4 && targetdId.StartsWith("__") && targetdId.EndsWith("__") ? targetdId.Substring(2, targetdId.Length - 4) : sChannelId;
+            var msg = new JObject { ["tag"] = targetdId, ["action"] = action, ["jsonData"] = jsonData, ["tagex"] = tag }.ToString(Formatting.None);
+            return Task.Factory.StartNew(() =>
+            {
+                var client = ipcClientDic.GetOrAdd(channelId, name => new NamedPipeClient(name, OAUTH_STRING, false, 0));
+                client.SendMessage(msg);
+            });
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private static void NotifyNewMsg(object data, object contentID)
         {
+            // As CPDataChannel.NotifyNewMsg, from the JSON that SendMsg wrote.
+            var msg = JObject.Parse((string)data);
+            var from = (string)msg["tag"];
+            ICoreIPCChanneObserver kObserver = null;
+            lock (sLockObj)
+            {
+                if (sNameMap.TryGetValue(from, out var name))
+                    sObserverMap.TryGetValue(name, out kObserver);
+            }
+            var heads = new JObject()
+            {
+                ["Action"] = msg["action"],
+            };
+            if (msg["jsonData"] is JObject jsonData)
+            {
+                foreach (var kv in jsonData)
+                {
+                    if (kv.Key == "Action")
+                    {
+                        continue;
+                    }
+                    heads[kv.Key] = kv.Value;
+                }
+            }
+            var dataStream = new DataStream(heads.ToString(Formatting.None));
+            if (msg["tagex"].Type == JTokenType.String)
+            {
+                dataStream.SetHead(SuperBrowser.IPC.Launcher.LauncherConstant.EXTRA_METHOD_EX, (string)msg["tagex"]);
+            }
+            kObserver?.OnIPCMsg(from, dataStream);
         }
     }
 }

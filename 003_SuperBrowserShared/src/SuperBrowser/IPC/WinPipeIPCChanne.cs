@@ -17,7 +17,7 @@ namespace SuperBrowser.IPC
         /// <summary>
         /// 是否启动
         /// </summary>
-        public bool IsStart { get { return true; } }
+        public bool IsStart { get { return NamedPipeChannel.IsStart; } }
 
         /// <summary>
         /// IPC的类型
@@ -33,6 +33,7 @@ namespace SuperBrowser.IPC
         /// <param name="observer">观察者</param>
         public void AddObserver(string tag, string name, ICoreIPCChanneObserver observer)
         {
+            NamedPipeChannel.AddObserver(tag, name, observer);
         }
 
         /// <summary>
@@ -41,8 +42,7 @@ namespace SuperBrowser.IPC
         /// <returns>获取成功则返回ID，反之则是null</returns>
         public string GetChannelId()
         {
-            // Always null, so callers must treat the channel ID as unavailable.
-            return null;
+            return NamedPipeChannel.GetChannelId();
         }
 
         /// <summary>
@@ -51,6 +51,7 @@ namespace SuperBrowser.IPC
         /// <param name="tag">观察者名称</param>
         public void RemoveObserver(string tag)
         {
+            NamedPipeChannel.RemoveObserver(tag);
         }
 
         /// <summary>
@@ -58,6 +59,7 @@ namespace SuperBrowser.IPC
         /// </summary>
         public void ReStart()
         {
+            NamedPipeChannel.ReStart();
         }
 
         /// <summary>
@@ -78,19 +80,16 @@ namespace SuperBrowser.IPC
 
         public System.Threading.Tasks.Task SendMsg(string tag, string action, JObject jsonData, string tagex)
         {
-            // A null Task is returned, so awaiting it throws NullReferenceException.
-            return null;
+            return NamedPipeChannel.SendMsg(tag, action, jsonData, tagex);
         }
 
       
         /// <summary>
-        /// Reports success for any action, data or process ID, even though nothing is sent.
+        /// 向自身（或编号为 processId 的进程）发送消息
         /// </summary>
         public bool SendMsgSelf(string action, JObject jsonData, int? processId)
         {
-
-            return true;
-
+            return NamedPipeChannel.SendMsgSelf(action, jsonData, processId);
         }
 
         /// <summary>
@@ -98,12 +97,14 @@ namespace SuperBrowser.IPC
         /// </summary>
         public void Start()
         {
+            NamedPipeChannel.Run();
         }
         /// <summary>
         /// 停止
         /// </summary>
         public void Stop()
         {
+            NamedPipeChannel.Stop();
         }
     }
 }
