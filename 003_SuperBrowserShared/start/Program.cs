@@ -25,7 +25,8 @@ namespace Entrance
                 : new SuperBrowser.IPC.WinCoreIPCChanne { IpcType = IpcTypeEnum.CPData };
             SuperBrowserCommonShared.Native.CommonNativeIMP.Init(channe, null, null, null, new WinSuperBrowserShared.RDP.RDPControllerFactory(), null, null, null);
             CoreIPCChanne.Start();
-            NativeIMP.SetNoticeHelper(NoticeClientModel.GetInstance());
+            // The notice helper: ClientNotice sets NoticeClientModel with its callback for the popup's replies.
+            var clientNotice = new WinSuperBrowserShared.Global.ClientNotice();
             NativeIMP.NoticeHelper.StartApp(Path.Combine(BaseConfig.AppPath, NoticeClientModel.noticeAppFileName), null, 0);
             BaseConfig.RestartApp = () => Process.Start(Application.ExecutablePath);
             var app = new App(isRunWebDriver => BaseConfig.Log.Write("Entrance: created, runwebdriver=" + isRunWebDriver),

@@ -63,6 +63,9 @@ namespace WinSuperBrowserShared
 		public void Stop()
 		{
 			namedPipeServer.StopPipeServer();
+			// A stopped helper no longer answers; the next one started becomes the shared instance.
+			if (instance == this)
+				instance = null;
 		}
 
 		/// <summary>

@@ -1,8 +1,10 @@
 using System.Collections.Concurrent;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 using NoticeShared;
 using SuperBrowserShared.Native;
 using WinSuperBrowserShared;
+using WinSuperBrowserShared.Global;
 using Xunit;
 
 namespace Program.Tests.SuperBrowserShared
@@ -49,6 +51,31 @@ namespace Program.Tests.SuperBrowserShared
             {
                 NoticeModel.RemoveObserver(window);
                 NativeIMP.NoticeHelper.Stop();
+            }
+        }
+    
+        // A pushed pop-up notice goes through ClientNotice (as Entrance sets it) to the popup's hub.
+        [Fact]
+        public void PushedPopNotice_ReachesPopupThroughClientNotice()
+        {
+            var clientNotice = new ClientNotice();
+            NoticeModel.PipeSeverName = "notice_ui";
+            NoticeModel.PipeClientName = "notice_main";
+            NoticeModel.MainExeProcessId = -1;
+            var window = new Window();
+            NoticeModel.AddObserver(window);
+            try
+            {
+                NoticeModel.Start();
+                Thread.Sleep(500);
+                clientNotice.OnHasNewPopMsg(new JArray("p1"));
+                Assert.True(window.Notices.TryTake(out var got, 10000));
+                Assert.Equal("p1", got.MessageId);
+            }
+            finally
+            {
+                NoticeModel.RemoveObserver(window);
+                clientNotice.Stop();
             }
         }
     }

@@ -1,12 +1,11 @@
 using Newtonsoft.Json.Linq;
-using SuperBrowserShared.IO;
+using NoticeShared;
 using SuperBrowserShared.Model;
-using SuperBrowserShared.Model.Notice;
 using SuperBrowserShared.Model.Push;
-using SuperBrowserShared.Tool.Status;
-using SuperBrowserShared.Tool.UI;
-using SuperBrowserShared.web;
+using SuperBrowserShared.Native;
 using System;
+using System.Collections.Concurrent;
+using WinSuperBrowserShared.Util;
 
 namespace WinSuperBrowserShared.Global
 {
@@ -18,24 +17,59 @@ namespace WinSuperBrowserShared.Global
     {
         private static readonly string TAG = "ClientNotice";
 
-        public ClientNotice() { }
+        // 已交给通知弹窗的通知：消息 id → 标题
+        private readonly ConcurrentDictionary<string, string> notices = new ConcurrentDictionary<string, string>();
 
-        public void RecoderNotices(string name, string msgId, string msgTitle) { }
+        /// <summary>
+        /// Becomes the notice helper: the popup's replies come back to zk.
+        /// </summary>
+        public ClientNotice()
+        {
+            NativeIMP.SetNoticeHelper(NoticeClientModel.GetInstance(zk));
+        }
 
-        public void Stop() { }
+        /// <summary>
+        /// Records the notice and hands it to the notice popup.
+        /// </summary>
+        public void RecoderNotices(string name, string msgId, string msgTitle)
+        {
+            notices[msgId] = msgTitle;
+            NativeIMP.NoticeHelper?.Send(new NoticeInfo { Action = name, MessageId = msgId, Title = msgTitle, NoticeType = MessageType.Information });
+        }
 
-        private void zk(string msgJson, Action<string> act) { }
+        public void Stop()
+        {
+            notices.Clear();
+            NativeIMP.NoticeHelper?.Stop();
+        }
+
+        /// <summary>
+        /// The popup's reply (close, next or a button's callback); a close ends the recorded notices.
+        /// </summary>
+        private void zk(string msgJson, Action<string> act)
+        {
+            LogUtils.v(TAG, "notice reply: " + msgJson);
+            if (msgJson == Client.CloseAction)
+                notices.Clear();
+        }
 
         public void OnHasNewMsg() { }
 
         /// <summary>
         /// popMsgIds carries the ids of the pop-up messages that were pushed.
         /// </summary>
-        public void OnHasNewPopMsg(JArray popMsgIds) { }
+        public void OnHasNewPopMsg(JArray popMsgIds)
+        {
+            foreach (var id in popMsgIds)
+                RecoderNotices(nameof(OnHasNewPopMsg), (string)id, null);
+        }
 
         public void OnLogin(JObject result) { }
 
-        public void OnLogout(string userId, string type, string msg) { }
+        public void OnLogout(string userId, string type, string msg)
+        {
+            notices.Clear();
+        }
 
         public void OnNewPlugin() { }
 
