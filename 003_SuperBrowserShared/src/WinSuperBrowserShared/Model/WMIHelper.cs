@@ -9,10 +9,10 @@ using System.IO;
 using Microsoft.Win32;
 using System.Threading;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 
 using System.Linq;
 using System.Management.Instrumentation;
-using SuperBrowserShared.Utility;
 using SuperBrowserShared.Model.EnvironmentCheck;
 using SuperBrowserShared.Model;
 using System.Windows;
@@ -78,24 +78,30 @@ namespace WinSuperBrowserShared.Model
         }
 
         /// <summary>
-        /// Returns defValue as it stands and never invokes action, so every public getter built on
-        /// it yields its fallback value and no WMI, registry or drive query runs. Keep each
-        /// fallback a usable value for callers.
+        /// Runs action and returns its result, or defValue when it fails or takes over 10 s (a WMI
+        /// query can hang; Mono has no WMI), so each fallback must be a usable value for callers.
         /// </summary>
         private T CallFunWithTimeOut<T>(Func<T> action, T defValue)
         {
-            return defValue;
+            try
+            {
+                var task = Task.Run(action);
+                return task.Wait(10000) ? task.Result : defValue;
+            }
+            catch (Exception ex)
+            {
+                Util.LogUtils.w(TAG, ex);
+                isWMISatus = false;
+                return defValue;
+            }
         }
-        /// <summary>
-        /// Returns without invoking action, so FindProcessAndChildren leaves its list unchanged.
-        /// </summary>
         private void CallFunWithTimeOut(Action action)
         {
-            return;
+            CallFunWithTimeOut<object>(() => { action(); return null; }, null);
         }
         public uint GetMaxClockSpeed()
         {
-            return CallFunWithTimeOut(delegate ()
+            return CallFunWithTimeOut<uint>(delegate ()
             {
                 uint maxSpeed = 3000;//默认为3000
                 Util.LogUtils.v(TAG, "GetMaxClockSpeed");
@@ -116,7 +122,7 @@ namespace WinSuperBrowserShared.Model
 
         public int GetProcessorCount()
         {
-            return CallFunWithTimeOut<int>(vj, 0);
+            return CallFunWithTimeOut<int>(vj, Environment.ProcessorCount);
         }
         int vj()
         {

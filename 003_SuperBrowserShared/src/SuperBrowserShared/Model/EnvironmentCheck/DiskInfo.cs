@@ -12,6 +12,24 @@ namespace SuperBrowserShared.Model.EnvironmentCheck
         private long freeSpace;
         private long welvoZoUsed;
 
+        public DiskInfo()
+        {
+        }
+
+        public DiskInfo(string diskPath, long diskSize, long diskFreeSpace)
+        {
+            this.diskName = diskPath;
+            this.size = diskSize;
+            this.freeSpace = diskFreeSpace;
+        }
+
+        /// <summary>
+        /// The drive's root path, as WMIHelper names DiskName (and DiskSize, DiskFreeSpace below).
+        /// </summary>
+        public string DiskPath { get { return DiskName; } set { DiskName = value; } }
+        public long DiskSize { get { return Size; } set { Size = value; } }
+        public long DiskFreeSpace { get { return FreeSpace; } set { FreeSpace = value; } }
+
 
         public string DiskName
         {
