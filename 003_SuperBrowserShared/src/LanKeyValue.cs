@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using UILanguage;
 
 public class LanKeyValue
 {
@@ -6,6 +7,7 @@ public class LanKeyValue
 
     private static void Add(LanEnum key, object value)
     {
+        keyPair[key] = value as string;
     }
 
     static LanKeyValue()

@@ -27,6 +27,8 @@ namespace Entrance
             CoreIPCChanne.Start();
             // The notice helper: ClientNotice sets NoticeClientModel with its callback for the popup's replies.
             var clientNotice = new WinSuperBrowserShared.Global.ClientNotice();
+            // The session lock listener: a lock or unlock goes to the IPC channel above.
+            WinSuperBrowserShared.Forms.LockLisenForm.GetInstance();
             NativeIMP.NoticeHelper.StartApp(Path.Combine(BaseConfig.AppPath, NoticeClientModel.noticeAppFileName), null, 0);
             BaseConfig.RestartApp = () => Process.Start(Application.ExecutablePath);
             var app = new App(isRunWebDriver => BaseConfig.Log.Write("Entrance: created, runwebdriver=" + isRunWebDriver),
