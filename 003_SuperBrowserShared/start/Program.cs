@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
+using SuperBrowserCommonShared.IPC;
 using SuperBrowserShared;
 using SuperBrowserShared.Native;
 using WinSuperBrowserShared;
@@ -17,9 +18,17 @@ namespace Entrance
         private static void Main(string[] args)
         {
             // The helpers' classes join here as their parts come into the build; until then they stay null.
-            NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, NativeIMP.CreateOpenLoadingWindow(), null, null, null);
-            SuperBrowserCommonShared.Native.CommonNativeIMP.Init(null, null, null, null, new WinSuperBrowserShared.RDP.RDPControllerFactory(), null, null, null);
-            NativeIMP.SetNoticeHelper(NoticeClientModel.GetInstance());
+            NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, NativeIMP.CreateOpenLoadingWindow(), null, null, new WinSuperBrowserShared.NamedPipe.NamePipeHelper());
+            // The IPC channel: the named-pipe one by default (IpcTypeEnum), else the in-process CPData one.
+            var channe = SuperBrowser.IPC.WinPipeIPCChanne.IsIpcDefaultPipe(args)
+                ? (INativeCoreIPCChanne)new SuperBrowser.IPC.WinPipeIPCChanne { IpcType = IpcTypeEnum.NamedPipe }
+                : new SuperBrowser.IPC.WinCoreIPCChanne { IpcType = IpcTypeEnum.CPData };
+            SuperBrowserCommonShared.Native.CommonNativeIMP.Init(channe, null, null, null, new WinSuperBrowserShared.RDP.RDPControllerFactory(), null, null, null);
+            CoreIPCChanne.Start();
+            // The notice helper: ClientNotice sets NoticeClientModel with its callback for the popup's replies.
+            var clientNotice = new WinSuperBrowserShared.Global.ClientNotice();
+            // The session lock listener: a lock or unlock goes to the IPC channel above.
+            WinSuperBrowserShared.Forms.LockLisenForm.GetInstance();
             NativeIMP.NoticeHelper.StartApp(Path.Combine(BaseConfig.AppPath, NoticeClientModel.noticeAppFileName), null, 0);
             BaseConfig.RestartApp = () => Process.Start(Application.ExecutablePath);
             var app = new App(isRunWebDriver => BaseConfig.Log.Write("Entrance: created, runwebdriver=" + isRunWebDriver),
@@ -27,6 +36,7 @@ namespace Entrance
             app.OnStartup(args);
             Application.Run();
             app.OnExit();
+            CoreIPCChanne.Stop();
         }
     }
 }

@@ -48,7 +48,7 @@ namespace WinSuperBrowserShared
 				// Each message is one reply of the popup (close, next or a button's callback); an
 				// empty one marks a closed connection.
 				if (string.IsNullOrEmpty(data)) return;
-				var info = JsonConvert.DeserializeObject<NoticeShared.NamedPipe.MessageDataModel>(data);
+				var info = JsonConvert.DeserializeObject<MessageDataModel>(data);
 				if (instance != null && instance.callBack != null)
 					instance.callBack(info.Callback ?? info.Action, content =>
 					{
@@ -63,6 +63,9 @@ namespace WinSuperBrowserShared
 		public void Stop()
 		{
 			namedPipeServer.StopPipeServer();
+			// A stopped helper no longer answers; the next one started becomes the shared instance.
+			if (instance == this)
+				instance = null;
 		}
 
 		/// <summary>
