@@ -10,11 +10,7 @@ using System.Linq;
 using Ionic.Zlib;
 using Encoding = System.Text.Encoding;
 using ICSharpCode.SharpZipLib.GZip;
-using SuperBrowserShared.Cache;
-using SuperBrowserShared.HTTP;
-using SuperBrowserShared.Service;
-using SuperBrowserShared.Utils;
-using SuperBrowser.Win;
+using System.Net;
 
 namespace SuperBrowserShared.Network
 {
@@ -54,6 +50,49 @@ namespace SuperBrowserShared.Network
         public BaseHttpDecorator(Func<string, string> getUrlFunc, string modeName = "")
         {
             GetUrlFunc = getUrlFunc;
+        }
+
+        protected BaseHttpDecorator() : this(null)
+        {
+        }
+
+        /// <summary>
+        /// Key that wraps a V100 session key (BaseServerAPI.TEA_KEY).
+        /// </summary>
+        protected static readonly string TEA_KEY = BaseServerAPI.TEA_KEY;
+
+        /// <summary>
+        /// Encrypts a session-encrypted text again with key (AESCryptoUtil), giving a V100 token.
+        /// </summary>
+        public string SpecialEncryptString(string data, string key)
+        {
+            return AESCryptoUtil.EncryptS(data, key);
+        }
+
+        /// <summary>
+        /// Name of the body field that carries the TEA-wrapped session key.
+        /// </summary>
+        public string SecKeyName()
+        {
+            return V100SecKeyDefine.SECKEY;
+        }
+
+        /// <summary>
+        /// Maps the request's address through this decorator's URL function.
+        /// </summary>
+        public void TransferHttpsUrlEncipher(TransferHttpsUrlEncipherRequest request)
+        {
+            request.Path = GetUrl(request.Path);
+        }
+
+        /// <summary>
+        /// Closes the answer; requestKey is the address it came from, instanceFlag the server's name.
+        /// </summary>
+        public void CloseResponse(HttpWebResponse response, string result, Func<string, HttpWebResponse> getResponse, out string instanceFlag, out string requestKey)
+        {
+            instanceFlag = response.Server;
+            requestKey = response.ResponseUri?.ToString();
+            response.Close();
         }
 
         public virtual string DecorateUrl(string url, string method, string oldUrl = null)
@@ -252,6 +291,15 @@ namespace SuperBrowserShared.Network
             data = Regex.Match(data, "(.*)bae6cb6160d6a54b(\\d+)$").Groups[1].Value;
             byte[] buffer = Convert.FromBase64String(data);
             using (ZlibStream stream = new ZlibStream(new MemoryStream(buffer), CompressionMode.Decompress))
+            {
+                return new StreamReader(stream).ReadToEnd();
+            }
+        }
+
+        protected static string SpecialAESDecryptGZipString(string data)
+        {
+            data = Regex.Match(data, "(.*)bae6cb6160d6a54b(\\d+)$").Groups[1].Value;
+            using (GZipInputStream stream = new GZipInputStream(new MemoryStream(Convert.FromBase64String(data))))
             {
                 return new StreamReader(stream).ReadToEnd();
             }

@@ -1,5 +1,3 @@
-using SuperBrowserShared.HTTP;
-using SuperBrowserShared.Network;
 #pragma warning disable CS0436 // 类型与继承的类型重名
 #pragma warning disable CS0433 // 类型已存在
 
@@ -8,6 +6,11 @@ namespace SuperBrowserShared.Network
     public class BaseServerAPI
     {
         private static string _MachineString;
+
+        /// <summary>
+        /// Key that wraps V100 session keys (stand-in value: the vendor's is not in the first commit).
+        /// </summary>
+        public static readonly string TEA_KEY = "sb-tea-key-16byt";
 
         public static void SetMachineString(string machine_string)
         {

@@ -1,7 +1,4 @@
 using Newtonsoft.Json;
-using SuperBrowser.Entity;
-using SuperBrowser.PublicUtils;
-using SuperBrowser.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,7 +42,7 @@ namespace SuperBrowserShared.Network
         }
         private static string SpecialAESEncryptString(object data, object key)
         {
-            return null;
+            return AESCryptoUtil.EncryptS((string)data, (string)key);
         }
         public override string DecorateRequestBody(string url, string method, string body, ref string data, string[][] heads, PaddingMode paddingMode = PaddingMode.Zeros)
         {
@@ -112,9 +109,9 @@ namespace SuperBrowserShared.Network
                 {
                     headerList.Add(responseHeader[0] + " " + responseHeader[1]);
                 }
-                string responseStatusMaessage = Utils.StringUtil.extractString("Status:", "", headerList.ToArray());
-                string httpXCache = Utils.StringUtil.extractString("X-Cache:", "", headerList.ToArray());
-                string httpServer = Utils.StringUtil.extractString("Server:", "", headerList.ToArray());
+                string responseStatusMaessage = StringUtil.extractString("Status:", "", headerList.ToArray());
+                string httpXCache = StringUtil.extractString("X-Cache:", "", headerList.ToArray());
+                string httpServer = StringUtil.extractString("Server:", "", headerList.ToArray());
                 if (responseStatusCode == "404" && responseStatusMaessage.Contains("File not found." )
                     && httpXCache.Contains("MISS from node001") && httpServer.Contains("AIF-ROI"))
                 {
@@ -122,7 +119,7 @@ namespace SuperBrowserShared.Network
                 }
             }
 
-            return null;
+            return responseBody;
         }
 
         public override void OnRequestError(string url, string method, string requestBody, string message, bool timeout,

@@ -1,8 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SuperBrowser.Entity;
-using SuperBrowser.PublicUtils;
-using SuperBrowser.Utils;
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;

@@ -1,11 +1,8 @@
-using SuperBrowser.PublicUtils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Text;
-using System.Web.Security;
-using SuperBrowser.Utils;
 using System.Security.Cryptography;
 
 namespace SuperBrowserShared.Network
@@ -84,15 +81,16 @@ namespace SuperBrowserShared.Network
             responseHeaders = null;
             requestKey = Guid.NewGuid().ToString();
             Logs.v(TAG, "httpRequest method:" + method + ", url:" + url + ", headers:" + headers +
-                "\n  postData:" + postData + ", httpDecorator:" + httpDecorator.GetType().Name);
+                "\n  postData:" + postData + ", httpDecorator:" + httpDecorator?.GetType().Name);
             string absoluteUrl = url;
             if (url.StartsWith("http"))
             {
-                url = url.Substring(url.IndexOf("://") + 3);
+                string scheme = url.Substring(0, url.IndexOf("://") + 3);
+                url = url.Substring(scheme.Length);
                 int dataSource = GetDataSource(headers);
                 int failTryDecreaseCount = GetFailTryCount(headers);
                 Logs.v(TAG, "httpRequest method:" + method + ", url:" + url + ", headers:" + headers + ", dataSource:" + dataSource +
-                    ", failTryCount:" + failTryDecreaseCount + "\n  postData:" + postData + ", httpDecorator:" + httpDecorator.GetType().Name);
+                    ", failTryCount:" + failTryDecreaseCount + "\n  postData:" + postData + ", httpDecorator:" + httpDecorator?.GetType().Name);
 
                 if (httpDecorator != null)
                 {
@@ -108,7 +106,7 @@ namespace SuperBrowserShared.Network
                 if (url.IndexOf("?") == -1)
                 {
                     int g = 0;
-                    var sb = new StringBuilder("https://" + url + "?");
+                    var sb = new StringBuilder(scheme + url + "?");
                     if (method.ToUpper().Equals("GET"))
                     {
                         foreach (var item in param)
@@ -123,7 +121,7 @@ namespace SuperBrowserShared.Network
                 }
                 else
                 {
-                    var sb = new StringBuilder("https://" + url);
+                    var sb = new StringBuilder(scheme + url);
                     if (method.ToUpper().Equals("GET"))
                     {
                         foreach (var item in param)
@@ -150,7 +148,7 @@ namespace SuperBrowserShared.Network
                     }
                 }
 
-                bool isConnectInternet = HandRequest(requestLock, key, method, url, absoluteUrl, postData, headers, httpDecorator, 0, notProxy);
+                bool isConnectInternet = HandRequest(requestLock, key, method, url, absoluteUrl, postData, headers, httpDecorator, 0, out result, out statusCode, out responseHeaders, notProxy);
                 if (requestLock != null)
                 {
                     lock (requestLock)
@@ -224,20 +222,19 @@ namespace SuperBrowserShared.Network
                 }
 
             }
-            result = url;
             return result;
         }
 
         private static bool HandRequest(object requestLock, object key, object method, object url, object absoluteUrl, object postData, object headers,
-            object httpDecorator, int cacheType, bool notProxy = true)
+            object httpDecorator, int cacheType, out string result, out string statusCode, out string[][] responseHeaders, bool notProxy = true)
         {
+            result = null;
+            statusCode = "";
+            responseHeaders = null;
             if (requestLock != null)
             {
                 lock (requestLock)
                 {
-                    string result;
-                    string statusCode = "";
-                    string[][] responseHeaders = null;
                     bool existParentCache = false;
                     try
                     {

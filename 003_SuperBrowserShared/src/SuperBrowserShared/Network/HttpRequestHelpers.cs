@@ -2,10 +2,8 @@
 using System.Security.Cryptography;
 using SuperBrowserShared;
 using SuperBrowserShared.Network;
-using SuperBrowserShared.Cache;
 using Newtonsoft.Json;
 using System.Security.Cryptography.X509Certificates;
-using Fleck;
 
 namespace SuperBrowserShared.Network
 {

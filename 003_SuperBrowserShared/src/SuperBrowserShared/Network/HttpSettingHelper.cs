@@ -1,10 +1,8 @@
 using System.IO;
+using System.Linq;
 using System.Net;
-using SuperBrowserShared.Cache;
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
-using SuperBrowserShared.Plugin;
-using SuperBrowserShared.Plugin.KeyValueImporter;
 
 namespace SuperBrowserShared.Network
 {
@@ -31,11 +29,24 @@ namespace SuperBrowserShared.Network
 
         public static string[][] GetResponseHeaders(HttpWebResponse httpWebResponse)
         {
-            return default(string[][]);
+            return httpWebResponse.Headers.AllKeys.Select(name => new[] { name, httpWebResponse.Headers[name] }).ToArray();
         }
 
+        /// <summary>
+        /// Content-Type, User-Agent and other restricted headers go through their properties; the
+        /// local headers (data source, fail-try count) stay local.
+        /// </summary>
         public static void SetRequestHeaders(HttpWebRequest request, string[][] headers)
         {
+            foreach (var header in headers ?? new string[][] { })
+            {
+                if (header[0] == HttpRequestHelpers.DATA_SOURCE || header[0] == HttpRequestHelpers.FAIL_TRY_COUNT)
+                    continue;
+                if (WebHeaderCollection.IsRestricted(header[0]))
+                    typeof(HttpWebRequest).GetProperty(header[0].Replace("-", ""))?.SetValue(request, header[1]);
+                else
+                    request.Headers[header[0]] = header[1];
+            }
         }
 
         /// <summary>
@@ -43,7 +54,13 @@ namespace SuperBrowserShared.Network
         /// </summary>
         public static HttpWebRequest CreateHttpRequest(string url, string method, bool notProxy = true, int timeout = 15000)
         {
-            return default(HttpWebRequest);
+            var request = (HttpWebRequest)WebRequest.Create(url);
+            request.Method = method.ToUpper();
+            request.Timeout = timeout;
+            request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
+            if (notProxy && SysWebProxyDisabled(url))
+                request.Proxy = null;
+            return request;
         }
 
         /// <summary>
@@ -56,7 +73,8 @@ namespace SuperBrowserShared.Network
 
         public static string GetResponseBody(HttpWebResponse response)
         {
-            return default(string);
+            using (var reader = new StreamReader(response.GetResponseStream()))
+                return reader.ReadToEnd();
         }
 
         /// <summary>

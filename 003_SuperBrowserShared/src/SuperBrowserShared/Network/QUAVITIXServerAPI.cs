@@ -226,14 +226,13 @@ namespace SuperBrowserShared.Network
         }
 
         /// <summary>
-        /// Only the path is taken from the caller; paramData never reaches the request, which
-        /// always goes out with an empty body.
+        /// paramData is a JSON object; its fields go out as the form.
         /// </summary>
         public static string Post(string postUrl, string paramData)
         {
             StringBuilder path = new StringBuilder(URL);
             path.Append(postUrl);
-            Dictionary<string, object> sortedDictionary = new Dictionary<string, object>();
+            Dictionary<string, object> sortedDictionary = JsonEx.parse<Dictionary<string, object>>(paramData);
             Console.WriteLine("path:" + path.ToString());
             string res = HttpPost(path.ToString(), sortedDictionary, out string statusCode, out string requestKey);
             SgLog.Debug(TAG + " WhiteListCheck statusCode : " + statusCode);

@@ -3,8 +3,6 @@ using System.Web;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SuperBrowserCommonShared.Browser;
-using SuperBrowserCommonShared.Models.JsonModels;
-using SuperBrowserCommonShared.Utils;
 using SuperBrowserShared.Native;
 
 namespace SuperBrowserShared.Network

@@ -1,15 +1,9 @@
-using SuperBrowserShared.BrowserFrame.Helper;
-using SuperBrowserShared.Common;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SuperBrowserShared.CBrowser_UI;
-using SuperBrowserShared.CBrowser_UI.Model;
-using SuperBrowserShared.CBrowser_Tools;
 using System.Security.Cryptography;
-using SuperBrowserShared.Network.AsyncHttpUtils;
 
 namespace SuperBrowserShared.Network
 {
@@ -34,7 +28,7 @@ namespace SuperBrowserShared.Network
 		{
 			get
 			{
-                return null;
+                return httpEncipher;
             }
 		}
 

@@ -3,8 +3,6 @@ using System.Collections.Specialized;
 using System.IO.Compression;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Fleck;
-using SuperBrowserShared.Core;
 using System.Net.Sockets;
 using System.Net.Security;
 using System.Security.Cryptography;

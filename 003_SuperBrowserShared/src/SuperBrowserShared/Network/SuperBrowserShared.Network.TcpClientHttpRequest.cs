@@ -256,7 +256,6 @@ namespace SuperBrowserShared.Network
             [MethodImpl(MethodImplOptions.NoInlining)]
             public static int findBytes(byte[] source, byte[] find, int startIndex)
             {
-                int num = 0;
                 if (startIndex < source.Length)
                 {
                     for (int i = startIndex; i < source.Length; i++)
@@ -266,7 +265,6 @@ namespace SuperBrowserShared.Network
                             int num2 = 1;
                             while (find.Length > num2)
                             {
-                                num = num2;
                                 if (i + num2 >= source.Length)
                                 {
                                     return -1;
@@ -281,9 +279,6 @@ namespace SuperBrowserShared.Network
                             {
                                 return i;
                             }
-                            // After a partial match, the scan resumes past the bytes already
-                            // compared.
-                            i += num;
                         }
                     }
                 }

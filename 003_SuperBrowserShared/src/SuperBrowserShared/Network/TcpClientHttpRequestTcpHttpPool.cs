@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Net.Sockets;
-using SuperBrowserShared.Core;
 using Newtonsoft.Json;
 
 namespace SuperBrowserShared.Network
