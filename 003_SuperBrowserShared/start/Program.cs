@@ -25,6 +25,7 @@ namespace Entrance
             var app = new App(isRunWebDriver => BaseConfig.Log.Write("Entrance: created, runwebdriver=" + isRunWebDriver),
                 () => BaseConfig.Log.Write("Entrance: exit"));
             app.OnStartup(args);
+            SuperBrowserShared.Config.ServerApiConfig.Init();
             Application.Run();
             app.OnExit();
         }

@@ -3,9 +3,10 @@
 // request: a PUT stores the body under its path and a GET returns what was stored there (404 when
 // nothing was); a POST is decoded (zlib-packed bodies are unpacked, V100 bodies decrypted with
 // their TEA-wrapped session key, forms and JSON parsed), kept in Received, counted per path and
-// answered with {"code":0,"msg":"ok","count":N,"data":<what was posted>} packed or encrypted the
-// way it came; getImageUploadUrl answers an upload address under /s3/ of this server for the
-// file named in its filter. A body it can't decode gets a 400. Run: VendorServer.exe PORT
+// answered with {"code":0,"msg":"ok","count":N,"data":<what was posted>}, packed when the request
+// was, encrypted with a new TEA-wrapped session key when a V100 body came as application/json;
+// getImageUploadUrl answers an upload address under /s3/ of this server for the file named in its
+// filter. A body it can't decode gets a 400. Run: VendorServer.exe PORT
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -96,7 +97,7 @@ namespace VendorServer
                             : new JObject { { "code", 0 }, { "msg", "ok" }, { "count", counts[path] }, { "data", data } }.ToString();
                         if (packed.Success)
                             reply = BaseHttpDecorator.SpecialAESEncryptZlibString(reply);
-                        if (sessionKey != null)
+                        if (sessionKey != null && (request.ContentType ?? "").StartsWith("application/json"))
                         {
                             var key = new AESCryptoUtil.SecKey();
                             reply = HttpUtility.UrlEncode(key.set(reply));

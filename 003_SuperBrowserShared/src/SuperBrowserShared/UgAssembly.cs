@@ -24,7 +24,7 @@ namespace SuperBrowserShared
         /// </summary>
         public static long GetTimeStampByMilliseconds()
         {
-            return Util.GetTimeStamp();
+            return SuperBrowserCommonShared.Util.GetTimeStamp();
         }
     }
 }

@@ -4,13 +4,16 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using Newtonsoft.Json.Linq;
+using SuperBrowserShared.Config;
 using SuperBrowserShared.Network;
 using Xunit;
 
 namespace Program.Tests.SuperBrowserShared
 {
     // The vendor clients talk to the loopback stand-in (stubs/VendorServer); QUAVITIX and the RPA log
-    // find it through data\manual\devServer.xml under Global.CONFIGPATH, here a temp folder.
+    // find it through data\manual\devServer.xml under Global.CONFIGPATH, here a temp folder, COMM
+    // through the local config file (sysconfig.cfg) that ServerApiConfig reads there.
+    [Collection(nameof(NetworkTests))]
     public class NetworkTests : IDisposable
     {
         private readonly VendorServer.VendorServer server = new VendorServer.VendorServer(47000 + Environment.TickCount % 900);
@@ -60,6 +63,18 @@ namespace Program.Tests.SuperBrowserShared
 
             Assert.Equal("open", (string)JObject.Parse(answer)["data"]["action"]);
             Assert.Equal("tag1", (string)server.Received.Single(r => r.Key == "/rpa/log").Value["tag"]);
+        }
+
+        [Fact]
+        public void CommUploadsBrowsingHistoryToTheConfiguredServer()
+        {
+            File.WriteAllText(Path.Combine(dir, "sysconfig.cfg"), "{\"API_URL_PRE_CONFIG\":{\"COMM\":\"" + server.Url + "\"}}");
+            ServerApiConfig.Init();
+
+            string body = COMMServerAPI.BrowsingHistory("u1", "s1", "10.0.0.1", new[] { new { url = "shop.example" } });
+
+            Assert.Equal("shop.example", (string)JObject.Parse(body)["data"]["history_list"][0]["url"]);
+            Assert.Equal("/logon/0/store/s1/history", server.Received.Single().Key);
         }
 
         [Fact]

@@ -101,7 +101,7 @@ namespace SuperBrowserShared.Config
         private static List<string> apiZips = new List<string>();
         private static string urlTypeZip = "";
         private static List<string> urlTypeZips = new List<string>();
-        private static  bool enableZipData = BaseHttpDecorator.SpecialAESEncryptZlibString(BaseData.GetStringInfo(9246), PaddingMode.Zeros) == BaseData.GetStringInfo(73722);
+        private static  bool enableZipData = BaseHttpDecorator.SpecialAESEncryptZlibString(BaseData.GetStringInfo(9246) ?? "", PaddingMode.Zeros) == BaseData.GetStringInfo(73722);
         #endregion
 
         #region public 
@@ -425,7 +425,7 @@ namespace SuperBrowserShared.Config
                 }
                 return null;
             }
-            JObject netLineInfo = GetNetLineInfo()?.GetValue<JObject>(selectNetLineKey, null);
+            JObject netLineInfo = GetNetLineInfo()?.GetValue<JObject>(selectNetLineKey ?? SelectNetLineKey, null);
             #region 处理校验码，增长云网关采用caldetrowg
             if(netLineInfo!= null && netLineInfo.HasValue("caldetrowg"))
             {
@@ -445,18 +445,18 @@ namespace SuperBrowserShared.Config
             JObject netLineList= new JObject();
             if(GetNetLineInfo()!=null)
             {
-                GetNetLineInfo().GetValue("M"+billType, new JObject()).ToList().ForEach(it =>
+                GetNetLineInfo().GetValue("M"+billType, new JObject()).ToList<KeyValuePair<string, JToken>>().ForEach(it =>
                 {
                     netLineList.Add(it.Key, it.Value);
                     return;
                 });
-                GetNetLineInfo().GetValue("M", new JObject()).ToList().ForEach(it =>
+                GetNetLineInfo().GetValue("M", new JObject()).ToList<KeyValuePair<string, JToken>>().ForEach(it =>
                 {
                     netLineList.Add(it.Key, it.Value);
                     return;
                 });
 
-                GetNetLineInfo().ToList().ForEach(it =>
+                GetNetLineInfo().ToList<KeyValuePair<string, JToken>>().ForEach(it =>
                 {
                     if (!it.Key.StartsWith("M"))
                     {
@@ -660,7 +660,7 @@ namespace SuperBrowserShared.Config
                 //磁盘序列号
                 string diskNo = chanelAndDisk[1];
                 //如果从服务器中获取渠道号不是BiggerYing的情况下
-                if ("BiggerYing".Equals(channelNo = "BiggerYing" ) )
+                if (!"BiggerYing".Equals(channelNo = channelNoByAllId))
                 {
                     //更新到本地
                     tempConfigInfo[Settings.KEY_CHANNEL] = channelNo;
@@ -743,7 +743,7 @@ namespace SuperBrowserShared.Config
             ThreadPool.QueueUserWorkItem((object obj) =>
             {
                 sDefaulNetLineSpeed = TestUrl(sDefaultConfigInfo.SelectToken(Settings.KEY_NET_LINE_CONFIG + ".LINE_LIST.M.浙江宁波移动.test_url")?.ToString());
-                foreach (JProperty item in sConfigInfo.SelectToken(Settings.KEY_NET_LINE_CONFIG + ".LINE_LIST") as JObject ?? new JObject())
+                foreach (JProperty item in (sConfigInfo.SelectToken(Settings.KEY_NET_LINE_CONFIG + ".LINE_LIST") as JObject ?? new JObject()).Properties())
                 {
                     JToken testValue;
                     if (item.Value != null && item.Value is JObject && ((JObject)item.Value).TryGetValue("test_url", out testValue))
@@ -1049,7 +1049,7 @@ namespace SuperBrowserShared.Config
                         {
                             {
                                 "PUBLIC_URL",
-                                string.Format(BaseData.GetStringInfo(5613), UrlMap.ASSETS_DOMAIN_CONFIG)
+                                string.Format(BaseData.GetStringInfo(5613) ?? "", UrlMap.ASSETS_DOMAIN_CONFIG)
                             }
                         }
                     },
@@ -1059,7 +1059,7 @@ namespace SuperBrowserShared.Config
                         {
                             {
                                 "PUBLIC_URL",
-                                string.Format(BaseData.GetStringInfo(5614), UrlMap.ASSETS_DOMAIN_CONFIG)
+                                string.Format(BaseData.GetStringInfo(5614) ?? "", UrlMap.ASSETS_DOMAIN_CONFIG)
                             }
                         }
                     },
@@ -1372,56 +1372,6 @@ namespace SuperBrowserShared.Config
                                 UrlMap.DEFAULT_EVENT_API_URL
                             }
                         }
-                    },
-                    {
-                        "",
-                        new JObject
-                        {
-                            {
-                                "PUBLIC_URL",
-                                UrlMap.DEFAULT_RMS_API_URL
-                            }
-                        }
-                    },
-                    {
-                        "",
-                        new JObject
-                        {
-                            {
-                                "PUBLIC_URL",
-                                UrlMap.DEFAULT_RMS_API_URL2
-                            }
-                        }
-                    },
-                    {
-                        "",
-                        new JObject
-                        {
-                            {
-                                "PUBLIC_URL",
-                                UrlMap.DEFAULT_RMS_API_URL3
-                            }
-                        }
-                    },
-                    {
-                        "",
-                        new JObject
-                        {
-                            {
-                                "PUBLIC_URL",
-                                UrlMap.DEFAULT_SEMS_API_URL
-                            }
-                        }
-                    },
-                    {
-                        "",
-                        new JObject
-                        {
-                            {
-                                "PUBLIC_URL",
-                                UrlMap.DEFAULT_VIPARCH_URL
-                            }
-                        }
                     }
                 };
             #endregion
@@ -1688,7 +1638,6 @@ namespace SuperBrowserShared.Config
             #region 加密通用配置
             JObject generalConfig = new JObject {
                 { "regx_key_use_net_rule", @"tms|coiy"},
-            { "", "172.21."},
             { "", ".10.200"}};
 
       

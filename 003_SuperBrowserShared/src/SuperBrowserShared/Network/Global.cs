@@ -1,4 +1,5 @@
 using System.IO;
+using SuperBrowserShared.Config;
 
 namespace SuperBrowserShared.Network
 {
@@ -12,6 +13,14 @@ namespace SuperBrowserShared.Network
         /// </summary>
         public static string CONFIGPATH = Path.Combine(BaseConfig.AppPath, "Config");
 
-        public static string RPA_LOG_URL => "";
+        public static string RPA_LOG_URL => ServiceUrl(ServerApiConfig.SERVICE_RPALOG);
+
+        /// <summary>
+        /// A service's address in the running config ("" until the local config names the services).
+        /// </summary>
+        public static string ServiceUrl(string service)
+        {
+            return ServerApiConfig.GetApiPreUrlInfo() == null ? "" : ServerApiConfig.GetServerAPIUrl(service);
+        }
     }
 }

@@ -4,6 +4,6 @@ namespace SuperBrowserShared.Network
     {
         public static GlobalConfig Current { get; } = new GlobalConfig();
 
-        public string ServerAPIDomainName => "";
+        public string ServerAPIDomainName => Global.ServiceUrl(Config.ServerApiConfig.SERVICE_QUAVITIX);
     }
 }

@@ -7,7 +7,7 @@ namespace SuperBrowserShared.Network
     /// </summary>
     public static class LocalBathUrl
     {
-        private static string Base => "";
+        private static string Base => Global.ServiceUrl(Config.ServerApiConfig.SERVICE_COMM);
 
         public static string LogonHeatbeat => Base + "/logon/heartbeat/{userid}";
 

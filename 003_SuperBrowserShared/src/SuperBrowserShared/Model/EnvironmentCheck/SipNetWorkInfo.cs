@@ -1,5 +1,3 @@
-using SuperBrowserShared.Utils;
-
 namespace SuperBrowserShared.Model.EnvironmentCheck
 {
     /// <summary>
@@ -25,6 +23,35 @@ namespace SuperBrowserShared.Model.EnvironmentCheck
         private double speed;
         private string error;
         private string id;
+
+        public SipNetWorkInfo()
+        {
+        }
+
+        /// <summary>
+        /// Speed-test entry of one service (ServerApiConfig.SERVICE_*).
+        /// </summary>
+        public SipNetWorkInfo(string service)
+        {
+            Service = service;
+        }
+
+        public string Service { get; }
+
+        /// <summary>
+        /// The service's address in the running config.
+        /// </summary>
+        public string Url => SuperBrowserShared.Config.ServerApiConfig.GetServerAPIUrl(Service);
+
+        /// <summary>
+        /// Set by NotifyReady once the service's speed test has run.
+        /// </summary>
+        public bool Ready { get; private set; }
+
+        public void NotifyReady()
+        {
+            Ready = true;
+        }
 
 
         /// <summary>

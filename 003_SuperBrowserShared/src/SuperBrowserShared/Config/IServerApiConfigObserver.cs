@@ -1,0 +1,10 @@
+namespace SuperBrowserShared.Config
+{
+    /// <summary>
+    /// Hears that the chosen net line changed (ServerApiConfig.SetSelectNetLineKey).
+    /// </summary>
+    public interface IServerApiConfigObserver
+    {
+        void OnNotifyNetLineKeyChange(string key);
+    }
+}
