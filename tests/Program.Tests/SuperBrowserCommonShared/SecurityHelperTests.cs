@@ -29,6 +29,10 @@ namespace Program.Tests.SuperBrowserCommonShared
 
             string cbc = SecurityHelper.AESEncrypt("plain", "0123456789abcdef0123456789abcdef", "0123456789abcdef");
             Assert.Equal("plain", SecurityHelper.AESDecrypt(cbc, "0123456789abcdef0123456789abcdef", "0123456789abcdef"));
+
+            byte[] iv = Encoding.ASCII.GetBytes("0123456789abcdef"), blockKey = Encoding.ASCII.GetBytes("fedcba9876543210");
+            foreach (string text in new[] { "13 bytes text", "forty bytes of plain text over 3 blocks." })
+                Assert.Equal(text, SecurityHelper.AESDecryptString(SecurityHelper.AESEncryptString(text, iv, blockKey), iv, blockKey));
         }
 
         [Fact]

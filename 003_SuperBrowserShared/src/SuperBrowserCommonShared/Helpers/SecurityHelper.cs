@@ -497,23 +497,9 @@ namespace SuperBrowserCommonShared.Helpers
         {
             //需要进行加密的字符串或数据转换为字节数组  
             //字节数组原素完成定长数据配置 需要分组加密
-            var mDataBlocks = new List<byte[]>();
             var mDataBytes = Encoding.UTF8.GetBytes(data);
-            var mm = new MemoryStream();
-            mm.Write(mDataBytes, 0, mDataBytes.Length);
-            var little = mDataBytes.Length % (128 / 8);
-            if (little > 0)
-            {
-                mm.Write(new byte[(128 / 8) - little], 0, (128 / 8) - little);
-            }
-            mm.Position = 0;
-
-            var mDatabuff = new byte[128 / 8];//每组数据字节长度
-            while (mm.Read(mDatabuff, 0, (128 / 8)) > 0)
-            {
-                mDataBlocks.Add(mDatabuff);
-                mDatabuff = new byte[128 / 8];
-            }
+            var mm = new byte[(mDataBytes.Length + 15) / 16 * 16];
+            Array.Copy(mDataBytes, mm, mDataBytes.Length);
 
             var rijndaelManaged = new RijndaelManaged
             {
@@ -524,42 +510,8 @@ namespace SuperBrowserCommonShared.Helpers
                 Key = key,
                 IV = iv
             };
-
-            var index = 0;
-            //返回的字符串
-            var result = "";
-            var mCryptoStream = new MemoryStream();
-            //分组加密后 的存储流
-            var mCryptoBlocks = new MemoryStream();
-            while (index < mDataBlocks.Count) //逐组加密
-            {
-                mCryptoStream.Position = 0;
-                try
-                {
-                    var mEncryptor =
-                        rijndaelManaged.CreateEncryptor(rijndaelManaged.Key, rijndaelManaged.IV);
-
-                    var mCryptStream = new CryptoStream(mCryptoStream, mEncryptor, CryptoStreamMode.Write);
-                    mCryptStream.Write(mDataBlocks[index], 0, mDataBlocks[index].Length);
-                    mCryptoStream.Position = 0;
-
-                    var mout = new byte[128 / 8];
-                    if (mCryptoStream.Read(mout, 0, mout.Length) > 0)
-                    {
-                        mCryptoBlocks.Write(mout, 0, mout.Length);
-                    }
-                    index++;
-                }
-                catch (Exception es)
-                {
-                }
-            }
-
-            //分组加密结果 转换成字符串
-            result = Convert.ToBase64String(mCryptoBlocks.ToArray());
-            mCryptoBlocks.Dispose();
-            mCryptoStream.Dispose();
-            return result;
+            //分组加密（CBC，各组相连）结果 转换成字符串
+            return Convert.ToBase64String(rijndaelManaged.CreateEncryptor().TransformFinalBlock(mm, 0, mm.Length));
         }
 
         /// <summary>
@@ -571,7 +523,7 @@ namespace SuperBrowserCommonShared.Helpers
         /// <returns></returns>
         public static string AESDecryptString(string data, byte[] iv, byte[] key)
         {
-            return DecryptStringFromBytesAes(Convert.FromBase64String(data), key, iv);
+            return DecryptStringFromBytesAes(Convert.FromBase64String(data), key, iv).TrimEnd('\0');
         }
 
         /// <summary>
