@@ -16,7 +16,7 @@ namespace Program.Tests.SuperBrowserShared
     [Collection(nameof(NetworkTests))]
     public class NetworkTests : IDisposable
     {
-        private readonly VendorServer.VendorServer server = new VendorServer.VendorServer(47000 + Environment.TickCount % 900);
+        private readonly VendorServer.VendorServer server = new VendorServer.VendorServer(47000 + (Environment.TickCount & 1023));
         private readonly string dir = Path.Combine(Path.GetTempPath(), "vendor_" + Guid.NewGuid().ToString("N"));
 
         public NetworkTests()

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Text;
+using System.Web.Security;
 using System.Security.Cryptography;
 
 namespace SuperBrowserShared.Network
