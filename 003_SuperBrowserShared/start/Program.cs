@@ -23,7 +23,7 @@ namespace Entrance
             var channe = SuperBrowser.IPC.WinPipeIPCChanne.IsIpcDefaultPipe(args)
                 ? (INativeCoreIPCChanne)new SuperBrowser.IPC.WinPipeIPCChanne { IpcType = IpcTypeEnum.NamedPipe }
                 : new SuperBrowser.IPC.WinCoreIPCChanne { IpcType = IpcTypeEnum.CPData };
-            SuperBrowserCommonShared.Native.CommonNativeIMP.Init(channe, null, null, null, new WinSuperBrowserShared.RDP.RDPControllerFactory(), null, null, null);
+            SuperBrowserCommonShared.Native.CommonNativeIMP.Init(channe, null, null, null, new WinSuperBrowserShared.RDP.RDPControllerFactory(), null, new WinSuperBrowserShared.NativeSQLLite(), null);
             CoreIPCChanne.Start();
             // The notice helper: ClientNotice sets NoticeClientModel with its callback for the popup's replies.
             var clientNotice = new WinSuperBrowserShared.Global.ClientNotice();
@@ -35,6 +35,8 @@ namespace Entrance
                 () => BaseConfig.Log.Write("Entrance: exit"));
             app.OnStartup(args);
             SuperBrowserShared.Config.ServerApiConfig.Init();
+            // The JS-callable modules, registered with the browser host (a stand-in: stubs/CefHost).
+            new CefHost.ModuleHost().RegisterAll(typeof(SuperBrowserShared.Modules.BaseNativeModule).Assembly);
             Application.Run();
             app.OnExit();
             CoreIPCChanne.Stop();

@@ -24,6 +24,8 @@ namespace Program.Tests.SuperBrowserCommonShared
             public string Path;
             public object Clone() { return new Db(); }
             public void ConnectDatabase(string path, string pwd) { Path = path; }
+            public int SqlUpdate(string sql, System.Collections.Generic.Dictionary<string, string> parms) { return 0; }
+            public System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, string>> SqlSelect(string sql, System.Collections.Generic.Dictionary<string, string> parms) { return null; }
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace SuperBrowserCommonShared.IPC
 {
@@ -8,5 +9,11 @@ namespace SuperBrowserCommonShared.IPC
     public interface INativeSQLLite : ICloneable
     {
         void ConnectDatabase(string path, string pwd);
+
+        /// <summary>Runs a statement with named parameters; returns the rows it changed.</summary>
+        int SqlUpdate(string sql, Dictionary<string, string> parms);
+
+        /// <summary>Runs a query with named parameters; each row maps column names to text (null for NULL).</summary>
+        List<Dictionary<string, string>> SqlSelect(string sql, Dictionary<string, string> parms);
     }
 }

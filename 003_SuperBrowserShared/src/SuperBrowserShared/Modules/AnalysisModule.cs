@@ -1,5 +1,4 @@
 using Newtonsoft.Json.Linq;
-using SuperBrowserCommonShared.Core;
 using SuperBrowserCommonShared.Managers;
 using System.Runtime.CompilerServices;
 

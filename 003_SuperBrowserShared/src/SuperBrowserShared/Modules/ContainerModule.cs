@@ -1,10 +1,5 @@
 using Newtonsoft.Json.Linq;
-using Drarotec.Testify.iPSWeb.CJE.Common.Container;
-using Drarotec.Testify.iPSWeb.CJE.Container;
-using Drarotec.Testify.iPSWeb.CJE.Container.Common;
 using Drarotec.Testify.iPSWeb.CJE.Container.Model;
-using Drarotec.Testify.iPSWeb.CJE.Container.Service;
-using Utility = Drarotec.Testify.iPSWeb.CJE.Container.Common.Utility;
 
 namespace SuperBrowserShared.Modules
 {

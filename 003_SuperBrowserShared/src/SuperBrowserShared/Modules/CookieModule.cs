@@ -1,8 +1,6 @@
 using System.Dynamic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SuperBrowserCommonShared.Models.JsonModels;
-using SuperBrowserCommonShared.Utils;
 using SuperBrowserShared.Native;
 
 namespace SuperBrowserShared.Modules

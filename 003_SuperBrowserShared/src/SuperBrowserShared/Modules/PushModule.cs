@@ -1,8 +1,5 @@
 using Newtonsoft.Json.Linq;
 
-using Fleck;
-using static SuperBrowserShared.PushServer;
-
 namespace SuperBrowserShared.Modules
 {
     public class PushModule : BaseNativeModule

@@ -1,8 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SuperBrowserCommonShared.IPC;
-using SuperBrowserCommonShared.Tools;
-using SuperBrowserSharedClient;
 
 namespace SuperBrowserShared.Modules
 {

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SuperBrowserCommonShared.IPC;
-using SuperBrowserCommonShared.Tools;
-using SuperBrowserSharedClient;
 using System;
 
 namespace SuperBrowserShared.Modules
@@ -188,7 +186,14 @@ namespace SuperBrowserShared.Modules
         {
             ThreadManager.GetLogicProcessingInstance().Submit(() =>
             {
-                GetLocalDatabaseHelper(CommonConst.CloudFileDatabase).SqlUpdate(sql, FormatParms(parms));
+                try
+                {
+                    promise.Resolve(GetLocalDatabaseHelper(CommonConst.CloudFileDatabase).SqlUpdate(sql, FormatParms(parms)));
+                }
+                catch (Exception ex)
+                {
+                    promise.Reject(ex.Message);
+                }
             });
         }
 
@@ -239,6 +244,12 @@ namespace SuperBrowserShared.Modules
                 result = manager.GetNativeSQLLite(filename);
             }
             return result;
+        }
+
+        private INativeSQLLite GetLocalSessionDatabaseHelper(string filename)
+        {
+            var manager = NativeSQLliteManager.GetInstance();
+            return manager.GetLocalDatabase(filename) ?? manager.GetNativeSQLLite(filename, true);
         }
         #endregion
     }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using static SuperBrowserShared.Enums;
 using static SuperBrowserShared.Utils;
 
 namespace SuperBrowserShared.Modules

@@ -1,4 +1,3 @@
-using SuperBrowserCommonShared.Core;
 using SuperBrowserCommonShared.Helpers;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;

@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Threading;
+using CefHost;
+using Newtonsoft.Json.Linq;
+using SuperBrowserCommonShared.Native;
+using SuperBrowserShared;
+using SuperBrowserShared.Modules;
+using SuperBrowserShared.Network;
+using Xunit;
+
+namespace Program.Tests.SuperBrowserShared
+{
+    // Modules whose jobs share static state with other tests: the registered SQLite (CommonNativeIMP),
+    // the server address (Global.CONFIGPATH), a started process.
+    [Collection("SuperBrowserCommonShared serial")]
+    public class ModulesSerialTests : IDisposable
+    {
+        private readonly ModuleHost host = new ModuleHost();
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "modules_" + Guid.NewGuid().ToString("N"));
+
+        public ModulesSerialTests()
+        {
+            Directory.CreateDirectory(dir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+        }
+
+        private Promise Call(string module, string method, string args)
+        {
+            Promise promise = host.Call(module, method, args);
+            Assert.True(promise.Wait());
+            return promise;
+        }
+
+        [Fact]
+        public void StorageModule_StoresKeysAndRunsParameterizedSql()
+        {
+            CommonNativeIMP.Init(null, null, null, null, null, null, new WinSuperBrowserShared.NativeSQLLite(), null);
+            NativeSQLliteManager.DatabasePath = dir;
+            host.Register(new StorageModule());
+
+            host.Call("Storage", "SetLocalStorage", "[\"theme\",\"dark\"]");
+            Assert.Equal("dark", (string)Call("Storage", "GetLocalStorage", "[\"theme\"]").Value["value"]);
+            Call("Storage", "RunSql", "[\"CREATE TABLE files (id INTEGER, name TEXT)\", null]");
+            Assert.Equal(1L, (long)Call("Storage", "RunSql", "[\"INSERT INTO files VALUES (@id, @name)\", {\"@id\":1,\"@name\":\"a'b.txt\"}]").Value);
+            Call("Storage", "RunSql", "[\"INSERT INTO files VALUES (@id, @name)\", {\"@id\":2,\"@name\":\"c.txt\"}]");
+            var rows = JArray.Parse((string)Call("Storage", "Select", "[\"SELECT name FROM files WHERE id = @id\", {\"@id\":1}]").Value["rows"]);
+            Assert.Equal("a'b.txt", (string)Assert.Single(rows)["name"]);
+            Assert.NotNull(Call("Storage", "RunSql", "[\"INSERT INTO nowhere VALUES (1)\", null]").Error);
+        }
+
+        [Fact]
+        public void ShopReportModule_PutsTheReportToTheServer()
+        {
+            using (var server = new VendorServer.VendorServer(46000 + (Environment.TickCount & 1023)))
+            {
+                Directory.CreateDirectory(Path.Combine(dir, "data", "manual"));
+                File.WriteAllText(Path.Combine(dir, "data", "manual", "devServer.xml"), "<DevServerInfo><SGBaseApi>" + server.Url + "</SGBaseApi></DevServerInfo>");
+                Global.CONFIGPATH = dir;
+                host.Register(new ShopReportModule());
+
+                JToken data = Call("ShopBugReport", "PluginPeportPut", "[\"E01\",\"shop\",\"trace\",2]").Value;
+                Assert.Equal("shop", (string)data["name"]);
+                Assert.Equal("2", (string)data["type"]);
+            }
+            Assert.Equal(NativeModuleError.API_ERROR, Call("ShopBugReport", "PluginPeportPut", "[\"E01\",\"shop\",\"trace\",2]").Code);
+        }
+
+        [Fact]
+        public void MultipleAppModule_StartsACopyOfTheHelperWithTheLogin()
+        {
+            UIHelper.CachePath = Path.Combine(dir, "helper");
+            UIHelper.TempPath = dir;
+            Directory.CreateDirectory(UIHelper.CachePath);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "cpropassist.exe"), Path.Combine(UIHelper.CachePath, "cpropassist.exe"));
+            host.Register(new MultipleAppModule());
+
+            Assert.True((bool)Call("multipleapp", "OpenApp", "[\"c1\",{\"token\":\"t1\"}]").Value["result"]);
+            string login = Path.Combine(dir, "app", "c1", "login.json");
+            for (int i = 0; i < 100 && !File.Exists(login); i++)
+                Thread.Sleep(100);
+            var started = JObject.Parse(File.ReadAllText(login));
+            Assert.Equal("/mutiple=true", (string)started["args"]);
+            Assert.Equal("t1", (string)started["login"]["token"]);
+            Assert.Equal("启动失败", Call("multipleapp", "OpenApp", "[\"../c2\",{}]").Error);
+        }
+    }
+}
