@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using CefHost;
@@ -6,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using SuperBrowserCommonShared.Native;
 using SuperBrowserShared;
 using SuperBrowserShared.Modules;
+using SuperBrowserShared.Native;
 using SuperBrowserShared.Network;
 using Xunit;
 
@@ -34,6 +36,45 @@ namespace Program.Tests.SuperBrowserShared
             Promise promise = host.Call(module, method, args);
             Assert.True(promise.Wait());
             return promise;
+        }
+
+        // Records what the page's analysis calls reach (NativeIMP's analysis helper; its own class is another issue's).
+        class Analysis : IStatisticsAnalysisHelper
+        {
+            public readonly List<string> Events = new List<string>();
+            public JObject GetClientProperties() => null;
+            public string GetServerUrl(string project) => null;
+            public string GetDeviceId() => null;
+            public void OnEnterApp() { }
+            public void OnEnterBrowser(string browserID) { }
+            public void OnExitApp() { }
+            public void OnExitBrowser(string browserID) { }
+            public void RecordBKMKCkAppCentreEvent() { }
+            public void RecordCkBookmarkEvent(string browserID, JObject recommendBkmk) { }
+            public void RecordCountEvent(string key, JObject data) => Events.Add("count " + key + " " + data["n"]);
+            public void RecordEndTimeEvent(string key, string tag, JObject data, string browserId) => Events.Add("end " + key + " " + tag);
+            public void RecordEnterPageEvent(string key, string tag, JObject data, string browserId) { }
+            public void RecordException(string msg, bool unhandled, Dictionary<string, string> data) { }
+            public void RecordExitPageEvent(string key, string tag, string browserId) { }
+            public void RecordHttpRequestEndEvent(string requestKey, string url, string statusCode, string originalPostData) { }
+            public void RecordHttpRequestStartEvent(string key) { }
+            public void RecordStartTimeEvent(string key, string tag, string browserId) => Events.Add("start " + key + " " + tag);
+            public void SetChannelId(string channelId, string channelType) { }
+        }
+
+        [Fact]
+        public void AnalysisModule_RecordsThePagesEventsThroughTheAnalysisHelper()
+        {
+            var analysis = new Analysis();
+            NativeIMP.Init(null, null, analysis, null, null, null, null);
+            host.RegisterAll(typeof(BaseNativeModule).Assembly);
+
+            host.Call("AnalysisModule", "RecordCountEvent", "[\"open_shop\",{\"n\":3}]");
+            Call("AnalysisModule", "RecordStartTimeEvent", "[\"visit\",\"t1\"]");
+            Call("AnalysisModule", "RecordEndTimeEvent", "[\"visit\",\"t1\",{}]");
+            NativeIMP.Init(null, null, null, null, null, null, null);
+
+            Assert.Equal(new[] { "count open_shop 3", "start visit t1", "end visit t1" }, analysis.Events);
         }
 
         [Fact]

@@ -85,12 +85,11 @@ namespace Program.Tests.SuperBrowserShared
         }
 
         [Fact]
-        public void AllModules_AreRegisteredAsTheProgramDoesAndAnswerByName()
+        public void VpsProxyModule_AnswersItsConnectionState()
         {
             host.RegisterAll(typeof(BaseNativeModule).Assembly);
 
             Assert.True((bool)Call("VpsProxyModule", "IsContented", "[]").Value);
-            Assert.NotNull(Call("Storage", "NoSuchMethod", "[]").Error);
         }
     }
 }

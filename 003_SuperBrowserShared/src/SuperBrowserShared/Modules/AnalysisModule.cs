@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using SuperBrowserCommonShared.Managers;
+using SuperBrowserShared.Native;
 using System.Runtime.CompilerServices;
 
 namespace SuperBrowserShared.Modules
@@ -39,30 +40,39 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void RecordCountEvent(string key, JObject data)
         {
+            NativeIMP.SensorsAnalysisHelper?.RecordCountEvent(key, data);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [NativeMethod]
         public void RecordStartTimeEvent(string key, string tag, IPromise promise)
         {
+            NativeIMP.SensorsAnalysisHelper?.RecordStartTimeEvent(key, tag, null);
+            promise.Resolve(null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [NativeMethod]
         public void RecordEndTimeEvent(string key, string tag, JObject data, IPromise promise)
         {
+            NativeIMP.SensorsAnalysisHelper?.RecordEndTimeEvent(key, tag, data, null);
+            promise.Resolve(null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [NativeMethod]
         public void RecordEnterPageEvent(string key, string tag, JObject data, IPromise promise)
         {
+            NativeIMP.SensorsAnalysisHelper?.RecordEnterPageEvent(key, tag, data, null);
+            promise.Resolve(null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [NativeMethod]
         public void RecordExitPageEvent(string key, string tag, IPromise promise)
         {
+            NativeIMP.SensorsAnalysisHelper?.RecordExitPageEvent(key, tag, null);
+            promise.Resolve(null);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
