@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using CefHost;
 using Newtonsoft.Json.Linq;
@@ -85,7 +86,9 @@ namespace Program.Tests.SuperBrowserShared
             host.Register(new StorageModule());
 
             host.Call("Storage", "SetLocalStorage", "[\"theme\",\"dark\"]");
+            host.Call("Storage", "OnHistoryGarlaTraIdsChange", "[\"7,9\"]");
             Assert.Equal("dark", (string)Call("Storage", "GetLocalStorage", "[\"theme\"]").Value["value"]);
+            Assert.Equal("7,9", (string)host.JSCallbacks.Single(c => c.Key == "global.historyGarlaTraIds.callback_set").Value["storeIds"]);
             Call("Storage", "RunSql", "[\"CREATE TABLE files (id INTEGER, name TEXT)\", null]");
             Assert.Equal(1L, (long)Call("Storage", "RunSql", "[\"INSERT INTO files VALUES (@id, @name)\", {\"@id\":1,\"@name\":\"a'b.txt\"}]").Value);
             Call("Storage", "RunSql", "[\"INSERT INTO files VALUES (@id, @name)\", {\"@id\":2,\"@name\":\"c.txt\"}]");
