@@ -4,6 +4,7 @@ using System.IO;
 using System.Windows.Forms;
 using SuperBrowserCommonShared.IPC;
 using SuperBrowserShared;
+using SuperBrowserShared.IPC;
 using SuperBrowserShared.Native;
 using WinSuperBrowserShared;
 
@@ -31,12 +32,24 @@ namespace Entrance
             WinSuperBrowserShared.Forms.LockLisenForm.GetInstance();
             NativeIMP.NoticeHelper.StartApp(Path.Combine(BaseConfig.AppPath, NoticeClientModel.noticeAppFileName), null, 0);
             BaseConfig.RestartApp = () => Process.Start(Application.ExecutablePath);
-            var app = new App(isRunWebDriver => BaseConfig.Log.Write("Entrance: created, runwebdriver=" + isRunWebDriver),
+            var app = new App(isRunWebDriver =>
+                {
+                    // The task scheduler (TaskHelpers.Run) that the WebSocket channels' sender and loaders run on.
+                    SuperBrowserCommonShared.Helpers.TaskHelpers.Init(isRunWebDriver);
+                    // The AES caches that the plugin channel's messages are encrypted with.
+                    SuperBrowserCommonShared.Helpers.SecurityHelper.Init();
+                    BaseConfig.Log.Write("Entrance: created, runwebdriver=" + isRunWebDriver);
+                },
                 () => BaseConfig.Log.Write("Entrance: exit"));
             app.OnStartup(args);
             SuperBrowserShared.Config.ServerApiConfig.Init();
+            // The local WebSocket channels: browser plugins, and the remote peer / Open API.
+            PluginWSChannel.Start();
+            OpenApiWSChannel.Init();
+            BaseConfig.Log.Write($"Entrance: plugin ws port {PluginWSChannel.GetPort()}, remote ws port {PluginWSChannel.GetRemotPort()}");
             Application.Run();
             app.OnExit();
+            PluginWSChannel.Stop();
             CoreIPCChanne.Stop();
         }
     }

@@ -41,7 +41,23 @@ namespace SuperBrowserShared.IPC
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Client(IWebSocketConnection socket)
         {
-            return;
+            this.socket = new WeakReference<IWebSocketConnection>(socket);
+        }
+
+        /// <summary>
+        /// The connection, or null once it is gone.
+        /// </summary>
+        public IWebSocketConnection WS
+        {
+            get { return socket.TryGetTarget(out var ws) ? ws : null; }
+        }
+
+        /// <summary>
+        /// 放入共用的发送队列，由发送线程按顺序发出
+        /// </summary>
+        internal void Post(string msg)
+        {
+            msgQueue.Enqueue(Tuple.Create(this, msg));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -75,7 +91,7 @@ namespace SuperBrowserShared.IPC
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void Close()
         {
-            return;
+            WS?.Close();
         }
 
         public bool IsAvailable
@@ -91,7 +107,7 @@ namespace SuperBrowserShared.IPC
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Send(string msg)
         {
-            return;
+            WS?.Send(msg);
         }
     }
 }

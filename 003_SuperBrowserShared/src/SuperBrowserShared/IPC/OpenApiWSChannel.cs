@@ -1,6 +1,8 @@
 using Fleck;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SuperBrowserCommonShared.Helpers;
+using SuperBrowserShared.Network;
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -21,8 +23,19 @@ namespace SuperBrowserShared.IPC
 
         private static int sLastLoadTime = 0;
 
+        private static JArray sPresetScripts = new JArray();
+
         public static void Init()
         {
+            GetPresetScripts();
+        }
+
+        /// <summary>
+        /// 发给所有OpenAPI连接（PluginWSChannel的远程端）
+        /// </summary>
+        public static void SendMsgToAll(String msg)
+        {
+            PluginWSChannel.SendMessageRemotAll(msg);
         }
 
         private static String ToBase64String(object data)
@@ -89,7 +102,18 @@ namespace SuperBrowserShared.IPC
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static JArray GetPresetScripts(bool isWait = false)
         {
-            return null;
+            // 十分钟内不重新加载；不等待时先返回已有的，加载在后台进行
+            if (sLastLoadTime == 0 || Environment.TickCount - sLastLoadTime > 10 * 60 * 1000)
+            {
+                sLastLoadTime = Environment.TickCount;
+                var load = TaskHelpers.Run(() =>
+                {
+                    var text = SBAPPServerAPI.GetPresetScripts();
+                    if (!String.IsNullOrEmpty(text)) sPresetScripts = JArray.Parse(text);
+                });
+                if (isWait) load.Wait();
+            }
+            return sPresetScripts;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -97,6 +121,7 @@ namespace SuperBrowserShared.IPC
         {
             String scriptsInfoStr = AESEncryptString(new JObject { { "kernel", pathList }, { "scripts", jsCodeArr } });
             JObject stuff = new JObject { { "api", "setOpenApiScriptsInfo" }, { "scriptsInfo", scriptsInfoStr }, { "browser", browserID } };
+            SendMsgToAll(PackMsg(stuff));
 
         }
 
@@ -105,9 +130,9 @@ namespace SuperBrowserShared.IPC
         {
             msg["requestId"] = requestId;
 
-            // A request id with no recorded client, such as one that failed to parse, is answered
-            // by broadcasting to every connected client.
-            if (!sRequestClientMap.TryGetValue(requestId, out var client))
+            // A request id with no recorded client, such as a missing one, is answered by
+            // broadcasting to every connected client.
+            if (requestId == null || !sRequestClientMap.TryGetValue(requestId, out var client))
             {
                 SendMsgToAll(PackMsg(msg));
             }
@@ -143,13 +168,12 @@ namespace SuperBrowserShared.IPC
                 return false;
             }
 
-            // Despite the name, this only passes a string through unchanged or base64-decodes a
-            // non-string value; no decryption takes place.
-            String requestString = AESDecryptString(metaJson.GetValue("params"));
-
             JObject args = null;
             try
             {
+                // Despite the name, this only passes a string through unchanged or base64-decodes a
+                // non-string value (the JToken "params" always is one); no decryption takes place.
+                String requestString = AESDecryptString(metaJson.GetValue("params"));
                 args = JObject.Parse(requestString);
             }
             catch (Exception ex)
@@ -185,10 +209,11 @@ namespace SuperBrowserShared.IPC
             }
 
             var apiName = (String)metaJson["api"];
-            // Every api name currently ends in the default branch, so each request that gets this
-            // far is answered as unsupported, yet the method still returns true.
             switch (apiName)
             {
+                case "getPresetScripts":
+                    CallbackMsg(reqId, new JObject { { "success", true }, { "data", GetPresetScripts(true) } });
+                    break;
                 default:
                     Debug.WriteLine("xxxxxxxxxxxxxxx4444444");
                     CallbackMsg(reqId, new JObject { { "success", false }, { "text", "Not support:" + apiName } });
@@ -206,10 +231,7 @@ namespace SuperBrowserShared.IPC
                 if (item.Value == client)
                 {
                     Debug.WriteLine("XXXXXOnCloseOpenApiSocket: remove requestId:" + item.Key);
-                    // Only the first request found for this client is removed; any further
-                    // requests it sent stay mapped to it after it disconnects.
                     sRequestClientMap.TryRemove(item.Key, out var ignore);
-                    break;
                 }
             }
         }
