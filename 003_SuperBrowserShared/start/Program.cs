@@ -18,7 +18,8 @@ namespace Entrance
         private static void Main(string[] args)
         {
             // The helpers' classes join here as their parts come into the build; until then they stay null.
-            NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, NativeIMP.CreateOpenLoadingWindow(), null, null, new WinSuperBrowserShared.NamedPipe.NamePipeHelper());
+            var winMenu = SuperBrowser.Model.WinMenu.WinMenu.GetInstance();
+            NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, NativeIMP.CreateOpenLoadingWindow(), null, (IBrowserNotify)winMenu, new WinSuperBrowserShared.NamedPipe.NamePipeHelper());
             // The IPC channel: the named-pipe one by default (IpcTypeEnum), else the in-process CPData one.
             var channe = SuperBrowser.IPC.WinPipeIPCChanne.IsIpcDefaultPipe(args)
                 ? (INativeCoreIPCChanne)new SuperBrowser.IPC.WinPipeIPCChanne { IpcType = IpcTypeEnum.NamedPipe }
@@ -34,6 +35,8 @@ namespace Entrance
             var app = new App(isRunWebDriver => BaseConfig.Log.Write("Entrance: created, runwebdriver=" + isRunWebDriver),
                 () => BaseConfig.Log.Write("Entrance: exit"));
             app.OnStartup(args);
+            // The tray icon with its Enter/Exit menu; Exit ends the message loop through App.ExitApplication.
+            winMenu.Init();
             Application.Run();
             app.OnExit();
             CoreIPCChanne.Stop();
