@@ -24,7 +24,7 @@ namespace Entrance
             var channe = SuperBrowser.IPC.WinPipeIPCChanne.IsIpcDefaultPipe(args)
                 ? (INativeCoreIPCChanne)new SuperBrowser.IPC.WinPipeIPCChanne { IpcType = IpcTypeEnum.NamedPipe }
                 : new SuperBrowser.IPC.WinCoreIPCChanne { IpcType = IpcTypeEnum.CPData };
-            SuperBrowserCommonShared.Native.CommonNativeIMP.Init(channe, null, null, null, new WinSuperBrowserShared.RDP.RDPControllerFactory(), null, null, null);
+            SuperBrowserCommonShared.Native.CommonNativeIMP.Init(channe, new SuperBrowser.Helper.SysInfoHelper(), null, null, new WinSuperBrowserShared.RDP.RDPControllerFactory(), null, null, null);
             CoreIPCChanne.Start();
             // The notice helper: ClientNotice sets NoticeClientModel with its callback for the popup's replies.
             var clientNotice = new WinSuperBrowserShared.Global.ClientNotice();
