@@ -19,7 +19,7 @@ namespace Entrance
         {
             // The helpers' classes join here as their parts come into the build; until then they stay null.
             var winMenu = SuperBrowser.Model.WinMenu.WinMenu.GetInstance();
-            NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, NativeIMP.CreateOpenLoadingWindow(), null, (IBrowserNotify)winMenu, new WinSuperBrowserShared.NamedPipe.NamePipeHelper());
+            NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, NativeIMP.CreateOpenLoadingWindow(), new SuperBrowser.Model.Tools(), (IBrowserNotify)winMenu, new WinSuperBrowserShared.NamedPipe.NamePipeHelper());
             // The IPC channel: the named-pipe one by default (IpcTypeEnum), else the in-process CPData one.
             var channe = SuperBrowser.IPC.WinPipeIPCChanne.IsIpcDefaultPipe(args)
                 ? (INativeCoreIPCChanne)new SuperBrowser.IPC.WinPipeIPCChanne { IpcType = IpcTypeEnum.NamedPipe }
