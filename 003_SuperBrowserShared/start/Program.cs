@@ -19,7 +19,7 @@ namespace Entrance
         {
             // The helpers' classes join here as their parts come into the build; until then they stay null.
             var winMenu = SuperBrowser.Model.WinMenu.WinMenu.GetInstance();
-            NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, NativeIMP.CreateOpenLoadingWindow(), new SuperBrowser.Model.Tools(), (IBrowserNotify)winMenu, new WinSuperBrowserShared.NamedPipe.NamePipeHelper());
+            NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, new SuperBrowser.Helper.SensorsAnalysisHelper(), NativeIMP.CreateOpenLoadingWindow(), new SuperBrowser.Model.Tools(), (IBrowserNotify)winMenu, new WinSuperBrowserShared.NamedPipe.NamePipeHelper());
             // The IPC channel: the named-pipe one by default (IpcTypeEnum), else the in-process CPData one.
             var channe = SuperBrowser.IPC.WinPipeIPCChanne.IsIpcDefaultPipe(args)
                 ? (INativeCoreIPCChanne)new SuperBrowser.IPC.WinPipeIPCChanne { IpcType = IpcTypeEnum.NamedPipe }
@@ -37,7 +37,9 @@ namespace Entrance
             app.OnStartup(args);
             // The tray icon with its Enter/Exit menu; Exit ends the message loop through App.ExitApplication.
             winMenu.Init();
+            NativeIMP.SensorsAnalysisHelper.OnEnterApp();
             Application.Run();
+            NativeIMP.SensorsAnalysisHelper.OnExitApp();
             app.OnExit();
             CoreIPCChanne.Stop();
         }

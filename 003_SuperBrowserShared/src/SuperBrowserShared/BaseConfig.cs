@@ -86,6 +86,15 @@ namespace SuperBrowserShared
         }
 
         /// <summary>
+        /// Address that statistics events are posted to (a JSON array of events); empty means none.
+        /// </summary>
+        public static string SensorsUrl
+        {
+            get { return Read("SensorsUrl"); }
+            set { Write("SensorsUrl", value); }
+        }
+
+        /// <summary>
         /// Computer-use sessions of this run, oldest first.
         /// </summary>
         public static ComputerUseTimeList ComputerUseTime { get; } = new ComputerUseTimeList();

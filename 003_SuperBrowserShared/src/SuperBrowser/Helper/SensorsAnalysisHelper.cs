@@ -3,118 +3,164 @@ using System.Collections.Generic;
 using WinSuperBrowserShared.Model;
 using Newtonsoft.Json;
 using SuperBrowserShared.Native;
-using WinSuperBrowserShared.Model.Setting;
-using SuperBrowser.Global;
+using SuperBrowser.Model;
+using System;
+using System.Collections.Concurrent;
+using System.Windows.Forms;
 using SuperBrowserCommonShared.IPC;
-using WinSuperBrowserShared.Util;
 using SuperBrowserShared;
 
 namespace SuperBrowser.Helper
 {
     /// <summary>
-    /// Every statistics hook is accepted and discarded, so events reach no server and calls have no
-    /// side effects.
+    /// Statistics hooks: each becomes an event of SensorsAnalysisModel, posted to the analytics address.
     /// </summary>
     public class SensorsAnalysisHelper : IStatisticsAnalysisHelper
     {
 
-        /// <summary>
-        /// Static lock and flag are shared by all instances but never read or written by the shown
-        /// members.
-        /// </summary>
         static object loc = new object();
         static bool isInit = false;
 
-        public SensorsAnalysisHelper()
-        {
-        }
+        // 计时事件的开始时间：key + tag → 毫秒
+        static ConcurrentDictionary<string, long> startTimes = new ConcurrentDictionary<string, long>();
 
         /// <summary>
-        /// Null means no client properties, so callers adding them to an event must check for null.
+        /// The first instance fills the client's properties (platform, version, device, OS, screen).
         /// </summary>
+        public SensorsAnalysisHelper()
+        {
+            lock (loc)
+            {
+                if (isInit)
+                    return;
+                isInit = true;
+                var properties = SensorsAnalysisModel.Properties;
+                properties.syleza_platform = "windows";
+                properties.syleza_version = Application.ProductVersion;
+                properties.syleza_product_name = Application.ProductName;
+                properties.syleza_client_device_id = GetDeviceId();
+                properties.syleza_os01 = Environment.OSVersion.Platform.ToString();
+                properties.syleza_os_version01 = Environment.OSVersion.Version.ToString();
+                properties.syleza_screen_width01 = Screen.PrimaryScreen?.Bounds.Width ?? 0;
+                properties.syleza_screen_height01 = Screen.PrimaryScreen?.Bounds.Height ?? 0;
+            }
+        }
+
         public JObject GetClientProperties()
         {
-            return null;
+            return JObject.FromObject(SensorsAnalysisModel.Properties);
         }
 
         public string GetServerUrl(string project)
         {
-            // No URL is built for any project, so any request needing one must handle null.
-            return null;
+            var url = BaseConfig.SensorsUrl;
+            return string.IsNullOrEmpty(url) ? null : url + (url.Contains("?") ? "&" : "?") + "project=" + Uri.EscapeDataString(project ?? "");
         }
 
         public string GetDeviceId()
         {
-            // No device ID is available, so callers must not rely on a stable identifier.
-            return null;
+            return BaseConfig.UUId;
         }
 
         public void OnEnterApp()
         {
+            SensorsAnalysisModel.Track("$AppStart", null);
         }
 
         public void OnEnterBrowser(string browserID)
         {
+            RecordStartTimeEvent("Browser", browserID, browserID);
+            SensorsAnalysisModel.Track("EnterBrowser", Data(null, browserID));
         }
 
+        /// <summary>
+        /// Records the exit and posts every queued event.
+        /// </summary>
         public void OnExitApp()
         {
+            SensorsAnalysisModel.Track("$AppEnd", null);
+            SensorsAnalysisModel.Flush().Wait(10000);
         }
 
         public void OnExitBrowser(string browserID)
         {
+            RecordEndTimeEvent("Browser", browserID, null, browserID);
         }
 
         public void RecordBKMKCkAppCentreEvent()
         {
+            SensorsAnalysisModel.Track("BKMKCkAppCentre", null);
         }
 
         public void RecordCkBookmarkEvent(string browserID, JObject recommendBkmk)
         {
+            SensorsAnalysisModel.Track("CkBookmark", Data(recommendBkmk, browserID));
         }
 
         public void RecordCountEvent(string key, JObject data)
         {
+            SensorsAnalysisModel.Track(key, data);
         }
+
+        /// <summary>
+        /// The event gets event_duration: milliseconds since RecordStartTimeEvent with the same key and tag (0 without one).
+        /// </summary>
         public void RecordEndTimeEvent(string key, string tag, JObject data, string browserId)
         {
+            data = Data(data, browserId);
+            data["event_duration"] = startTimes.TryRemove(key + tag, out var start) ? Environment.TickCount - start : 0;
+            SensorsAnalysisModel.Track(key, data);
         }
 
         public void RecordEnterPageEvent(string key, string tag, JObject data, string browserId)
         {
+            RecordStartTimeEvent(key, tag, browserId);
+            SensorsAnalysisModel.Track(key, Data(data, browserId));
         }
 
-        /// <summary>
-        /// Exceptions and their data are dropped, whether or not they were unhandled.
-        /// </summary>
         public void RecordException(string msg, bool unhandled, Dictionary<string, string> data)
         {
+            var properties = data == null ? new JObject() : JObject.FromObject(data);
+            properties["app_crashed_reason"] = msg;
+            properties["unhandled"] = unhandled;
+            SensorsAnalysisModel.Track("AppCrashed", properties);
         }
 
         public void RecordExitPageEvent(string key, string tag, string browserId)
         {
+            RecordEndTimeEvent(key, tag, new JObject { ["exit"] = true }, browserId);
         }
 
-        /// <summary>
-        /// Start and end calls are not paired, so requestKey needs no matching start call.
-        /// </summary>
         public void RecordHttpRequestEndEvent(string requestKey, string url, string statusCode, string originalPostData)
         {
+            RecordEndTimeEvent("HttpRequest", requestKey, new JObject { ["url"] = url, ["status_code"] = statusCode, ["post_data"] = originalPostData }, null);
         }
 
         public void RecordHttpRequestStartEvent(string key)
         {
+            RecordStartTimeEvent("HttpRequest", key, null);
         }
 
         public void RecordStartTimeEvent(string key, string tag, string browserId)
         {
+            startTimes[key + tag] = Environment.TickCount;
         }
 
         /// <summary>
-        /// The channel ID and type are not stored, so they never appear in later events.
+        /// Later events carry the channel.
         /// </summary>
         public void SetChannelId(string channelId, string channelType)
         {
+            SensorsAnalysisModel.Properties.syleza_channel = channelId;
+            SensorsAnalysisModel.Properties.syleza_channel_type = channelType;
+        }
+
+        private static JObject Data(JObject data, string browserId)
+        {
+            data = data == null ? new JObject() : (JObject)data.DeepClone();
+            if (browserId != null)
+                data["browser_id"] = browserId;
+            return data;
         }
     }
 }

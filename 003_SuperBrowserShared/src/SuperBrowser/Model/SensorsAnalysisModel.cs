@@ -3,7 +3,10 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
+using SuperBrowserShared;
 using SuperBrowserShared.Model;
+using System.Text;
+using System.Threading.Tasks;
 
 namespace SuperBrowser.Model
 {
@@ -29,12 +32,55 @@ namespace SuperBrowser.Model
         [DllImport("core\\syleza_sa_sdk.dll", EntryPoint = "run_sa", CallingConvention = CallingConvention.Cdecl)]
         public static extern int run_sa(byte[] json);
 
+        public static PropertiesModel Properties => propertiesModel;
+
+        /// <summary>
+        /// Queues one event ({"distinct_id", "event", "time", "properties"}: the client's properties and
+        /// data); maxCount queued events are posted together.
+        /// </summary>
+        public static void Track(string eventName, JObject data)
+        {
+            var properties = JObject.FromObject(propertiesModel);
+            if (data != null)
+                properties.Merge(data);
+            var item = new JObject
+            {
+                ["distinct_id"] = propertiesModel.syleza_client_device_id,
+                ["event"] = eventName,
+                ["time"] = DateTimeOffset.Now.ToUnixTimeMilliseconds(),
+                ["properties"] = properties
+            };
+            queue.Enqueue(item.ToString(Formatting.None));
+            if (queue.Count >= maxCount)
+                Flush();
+        }
+
+        /// <summary>
+        /// Posts the queued events as one JSON array to the analytics address (BaseConfig.SensorsUrl),
+        /// off the caller's thread; the returned task ends when the post has been tried.
+        /// </summary>
+        public static Task Flush()
+        {
+            var events = new JArray();
+            lock (lockObj)
+                while (queue.TryDequeue(out var item))
+                    events.Add(JObject.Parse(item));
+            if (events.Count == 0)
+                return Task.FromResult(0);
+            var data = Encoding.UTF8.GetBytes(events.ToString(Formatting.None));
+            return Task.Run(() => HttpUtils.Post(BaseConfig.SensorsUrl, data, "application/json", 2, null, null, UriEncodingName.AnsiX3_41968, 10000, false));
+        }
+
         public void OnLogin(JObject result)
         {
+            propertiesModel.syleza_account_type = result?["account_type"]?.ToString();
+            propertiesModel.syleza_phone_number = result?["phone"]?.ToString();
         }
 
         public void OnLogout(string userId, string type, string msg)
         {
+            Flush();
+            propertiesModel.syleza_account_type = propertiesModel.syleza_phone_number = null;
         }
 
         public void OnPreLogout(string userId, string info)
