@@ -127,19 +127,31 @@ namespace SuperBrowser.Model
     [MethodImpl(MethodImplOptions.NoInlining)]
     public SystemInfo GetSystemInfo()
     {
+      // 各进程的快照：已退出或无权访问的进程略过
       var wmi = WMIHelper.Instance;
-      var processes = Process.GetProcesses();
-      Func<Process, TimeSpan> cpu = p => { try { return p.TotalProcessorTime; } catch (Exception) { return TimeSpan.Zero; } };
-      var before = processes.ToDictionary(p => p.Id, cpu);
+      Func<Process, double> cpu = p => { try { return p.TotalProcessorTime.TotalMilliseconds; } catch (Exception) { return 0; } };
+      var before = Process.GetProcesses().ToDictionary(p => p.Id, cpu);
       var watch = Stopwatch.StartNew();
       System.Threading.Thread.Sleep(500);
-      var used = processes.ToDictionary(p => p.Id, p => (cpu(p) - before[p.Id]).TotalMilliseconds / watch.ElapsedMilliseconds / Environment.ProcessorCount * 100);
-      Func<Process, ProcessInfo> info = p =>
+      var processes = new List<ProcessInfo>();
+      foreach (var p in Process.GetProcesses())
       {
-        string path = null;
-        try { path = p.MainModule.FileName; } catch (Exception) { }
-        return new ProcessInfo { ProcessID = p.Id, ProcessName = p.ProcessName, ProcessorTime = cpu(p).TotalSeconds, WorkingSet = p.WorkingSet64, ProcessPath = path, CpuUsed = Math.Round(used[p.Id], 2),
-          IconBase64 = path == null || !File.Exists(path) ? null : ImgToBase64String(Icon.ExtractAssociatedIcon(path).ToBitmap()) };
+        try
+        {
+          string path = null;
+          try { path = p.MainModule.FileName; } catch (Exception) { }
+          before.TryGetValue(p.Id, out var start);
+          processes.Add(new ProcessInfo { ProcessID = p.Id, ProcessName = p.ProcessName, ProcessorTime = cpu(p) / 1000, WorkingSet = p.WorkingSet64, ProcessPath = path,
+            CpuUsed = Math.Round((cpu(p) - start) / watch.ElapsedMilliseconds / Environment.ProcessorCount * 100, 2) });
+        }
+        catch (Exception)
+        {
+        }
+      }
+      Func<ProcessInfo, ProcessInfo> icon = m =>
+      {
+        try { m.IconBase64 = m.ProcessPath == null ? null : ImgToBase64String(Icon.ExtractAssociatedIcon(m.ProcessPath).ToBitmap()); } catch (Exception) { }
+        return m;
       };
       return new SystemInfo
       {
@@ -147,9 +159,9 @@ namespace SuperBrowser.Model
         PhysicalMemory = wmi.GetPhysicalMemory() * 1024 * 1024,
         MemoryAvailable = wmi.GetMemoryAvailable() * 1024 * 1024,
         ClockSpeed = wmi.GetMaxClockSpeed(),
-        TotalCpuUsed = (float)Math.Round(used.Values.Sum(), 2),
-        HighMemoryProcessInfos = processes.OrderByDescending(p => p.WorkingSet64).Take(5).Select(info).ToList(),
-        HighCpuProcessInfos = processes.OrderByDescending(p => used[p.Id]).Take(5).Select(info).ToList(),
+        TotalCpuUsed = (float)Math.Round(processes.Sum(m => m.CpuUsed), 2),
+        HighMemoryProcessInfos = processes.OrderByDescending(m => m.WorkingSet).Take(5).Select(icon).ToList(),
+        HighCpuProcessInfos = processes.OrderByDescending(m => m.CpuUsed).Take(5).Select(icon).ToList(),
       };
     }
 
