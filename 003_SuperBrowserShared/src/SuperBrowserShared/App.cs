@@ -17,6 +17,11 @@ namespace SuperBrowserShared
     {
         public static bool IsExit { get; private set; }
 
+        /// <summary>
+        /// The dispatcher of the thread that ran OnStartup (the main UI thread).
+        /// </summary>
+        public static Dispatcher MainUiDispatcher { get; private set; }
+
         private static readonly string TAG = "IndexWindow.AddTask";
 
         private static bool mIsRestartApp;
@@ -97,6 +102,7 @@ namespace SuperBrowserShared
         {
             var isRunWebDriver = false;
             var isOpenWorkbench = false;
+            MainUiDispatcher = Dispatcher.CurrentDispatcher;
             AppDomain.CurrentDomain.UnhandledException += HandDomainUnhandledException;
             if (args.Length > 0)
                 foreach (var item in args)
