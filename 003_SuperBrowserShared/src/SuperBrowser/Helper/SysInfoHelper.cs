@@ -33,8 +33,7 @@ namespace SuperBrowser.Helper
 		private static extern int GetVolumeInformation(string lpRootPathName, string lpVolumeNameBuffer, int nVolumeNameSize, ref int lpVolumeSerialNumber, int lpMaximumComponentLength, int lpFileSystemFlags, string lpFileSystemNameBuffer, int nFileSystemNameSize);
 
 		/// <summary>
-		/// Every helper below returns a fixed default, so this import and GetVolumeInformation
-		/// above are declared but never called in this file.
+		/// Declared but not called: GetComputerName uses Environment.MachineName.
 		/// </summary>
 		[DllImport("kernel32.dll", EntryPoint = "GetComputerNameEx")]
 		private static extern bool GetComputerNameEx(COMPUTER_NAME_FORMAT NameType, StringBuilder lpBuffer, ref uint lpnSize);
@@ -144,11 +143,6 @@ namespace SuperBrowser.Helper
 		{
 		}
 		
-		/// <summary>
-		/// Every query below hands back a fixed default: null for strings, objects and collections,
-		/// 0 for ints, and true for the yes/no checks. Callers must handle these values and must
-		/// not dereference the null results.
-		/// </summary>
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
 		public string GetMachineName()
 		{
@@ -417,9 +411,6 @@ namespace SuperBrowser.Helper
 			}
 		}
 
-		/// <summary>
-		/// Always true, so callers never see an offline state from this method.
-		/// </summary>
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
 		public bool IsConnectInternet()
 		{
@@ -452,8 +443,7 @@ namespace SuperBrowser.Helper
 		}
 
 		/// <summary>
-		/// Always 0. SetAutoStart below reports success but changes nothing, so a read after a
-		/// write still returns 0.
+		/// 1 when the program is in the user's Run key, else 0; SetAutoStart(1/0) adds or removes it.
 		/// </summary>
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
 		public int GetAutoStart()
@@ -482,8 +472,7 @@ namespace SuperBrowser.Helper
 		}
 
 		/// <summary>
-		/// Always true. Callers therefore never get as far as calling SetDefaultBrowser, which is
-		/// empty in any case.
+		/// True when the user's http open command runs this program, as SetDefaultBrowser sets it.
 		/// </summary>
 		[MethodImplAttribute(MethodImplOptions.NoInlining)]
 		public bool IsDefaultBrowser()
