@@ -19,12 +19,13 @@ namespace Entrance
         private static void Main(string[] args)
         {
             // The helpers' classes join here as their parts come into the build; until then they stay null.
-            NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, NativeIMP.CreateOpenLoadingWindow(), null, null, new WinSuperBrowserShared.NamedPipe.NamePipeHelper());
+            var winMenu = SuperBrowser.Model.WinMenu.WinMenu.GetInstance();
+            NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, new SuperBrowser.Helper.SensorsAnalysisHelper(), NativeIMP.CreateOpenLoadingWindow(), new SuperBrowser.Model.Tools(), (IBrowserNotify)winMenu, new WinSuperBrowserShared.NamedPipe.NamePipeHelper());
             // The IPC channel: the named-pipe one by default (IpcTypeEnum), else the in-process CPData one.
             var channe = SuperBrowser.IPC.WinPipeIPCChanne.IsIpcDefaultPipe(args)
                 ? (INativeCoreIPCChanne)new SuperBrowser.IPC.WinPipeIPCChanne { IpcType = IpcTypeEnum.NamedPipe }
                 : new SuperBrowser.IPC.WinCoreIPCChanne { IpcType = IpcTypeEnum.CPData };
-            SuperBrowserCommonShared.Native.CommonNativeIMP.Init(channe, null, null, null, new WinSuperBrowserShared.RDP.RDPControllerFactory(), null, new WinSuperBrowserShared.NativeSQLLite(), null);
+            SuperBrowserCommonShared.Native.CommonNativeIMP.Init(channe, new SuperBrowser.Helper.SysInfoHelper(), null, null, new WinSuperBrowserShared.RDP.RDPControllerFactory(), null, new WinSuperBrowserShared.NativeSQLLite(), null);
             CoreIPCChanne.Start();
             // The notice helper: ClientNotice sets NoticeClientModel with its callback for the popup's replies.
             var clientNotice = new WinSuperBrowserShared.Global.ClientNotice();
@@ -49,7 +50,11 @@ namespace Entrance
             PluginWSChannel.Start();
             OpenApiWSChannel.Init();
             BaseConfig.Log.Write($"Entrance: plugin ws port {PluginWSChannel.GetPort()}, remote ws port {PluginWSChannel.GetRemotPort()}");
+            // The tray icon with its Enter/Exit menu; Exit ends the message loop through App.ExitApplication.
+            winMenu.Init();
+            NativeIMP.SensorsAnalysisHelper.OnEnterApp();
             Application.Run();
+            NativeIMP.SensorsAnalysisHelper.OnExitApp();
             app.OnExit();
             PluginWSChannel.Stop();
             CoreIPCChanne.Stop();
