@@ -36,7 +36,10 @@ namespace CefHost
         /// <summary>Registers one instance of every module class of the assembly.</summary>
         public void RegisterAll(Assembly assembly)
         {
-            foreach (Type type in assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(BaseNativeModule)) && !t.IsAbstract))
+            Type[] types;
+            // The assembly also holds WPF views, whose types don't load where WPF is missing (Mono): skip those.
+            try { types = assembly.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types; }
+            foreach (Type type in types.Where(t => t != null && t.IsSubclassOf(typeof(BaseNativeModule)) && !t.IsAbstract))
                 Register((BaseNativeModule)Activator.CreateInstance(type));
         }
 
