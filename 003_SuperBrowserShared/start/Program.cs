@@ -4,6 +4,9 @@ using System.IO;
 using System.Windows.Forms;
 using SuperBrowserCommonShared.IPC;
 using SuperBrowserShared;
+using SuperBrowserShared.Model;
+using SuperBrowserShared.Model.Push;
+using SuperBrowserShared.Model.Push.Data;
 using SuperBrowserShared.Native;
 using WinSuperBrowserShared;
 
@@ -35,6 +38,14 @@ namespace Entrance
                 () => BaseConfig.Log.Write("Entrance: exit"));
             app.OnStartup(args);
             SuperBrowserShared.Config.ServerApiConfig.Init();
+            // Login and push: a login starts the push client (PushModel) and the reminders (TodoNotice); notices and
+            // reminders go to the notice helper. The saved login (Config/login.cfg) is sent again (auto-login).
+            UserModel.AddUserObserver(PushModel.GetInstance());
+            UserModel.AddUserObserver(new TodoNotice());
+            UserModel.AddUserObserver(clientNotice);
+            PushModel.GetInstance().AddPushLisen(PushModel.PUSH_NOTICE, new NomalNotice());
+            SuperBrowserShared.UI.MainWindow.ForcePopupWindow = new SuperBrowserShared.UI.ForcePopupWindow();
+            UserModel.LoginWithLoginInfo();
             Application.Run();
             app.OnExit();
             CoreIPCChanne.Stop();

@@ -6,7 +6,7 @@
 // answered with {"code":0,"msg":"ok","count":N,"data":<what was posted>}, packed when the request
 // was, encrypted with a new TEA-wrapped session key when a V100 body came as application/json;
 // getImageUploadUrl answers an upload address under /s3/ of this server for the file named in its
-// filter. A body it can't decode gets a 400. Run: VendorServer.exe PORT
+// filter. A body it can't decode gets a 400. /erp and /sblogin play the ERP login server (VendorServer.Erp.cs). Run: VendorServer.exe PORT
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,7 +22,7 @@ using SuperBrowserShared.Network.TeaCrypto;
 
 namespace VendorServer
 {
-    public class VendorServer : IDisposable
+    public partial class VendorServer : IDisposable
     {
         public readonly string Url;
 
@@ -94,6 +94,7 @@ namespace VendorServer
                         Received.Add(new KeyValuePair<string, JToken>(path, data));
                         counts[path] = counts.TryGetValue(path, out int count) ? count + 1 : 1;
                         reply = path.EndsWith("/getImageUploadUrl") ? UploadAddress(request.QueryString["filter"])
+                            : path == "/erp" || path == "/sblogin" ? Erp(path, (JObject)data).ToString()
                             : new JObject { { "code", 0 }, { "msg", "ok" }, { "count", counts[path] }, { "data", data } }.ToString();
                         if (packed.Success)
                             reply = BaseHttpDecorator.SpecialAESEncryptZlibString(reply);

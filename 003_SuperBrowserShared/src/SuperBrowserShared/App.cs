@@ -17,6 +17,14 @@ namespace SuperBrowserShared
     {
         public static bool IsExit { get; private set; }
 
+        /// <summary>
+        /// The id of this program's process.
+        /// </summary>
+        public static int AppStartProcessId()
+        {
+            return System.Diagnostics.Process.GetCurrentProcess().Id;
+        }
+
         private static readonly string TAG = "IndexWindow.AddTask";
 
         private static bool mIsRestartApp;

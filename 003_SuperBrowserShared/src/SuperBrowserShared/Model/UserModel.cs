@@ -1,9 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SuperBrowserCommonShared.Browser.BrowserProgress;
 using SuperBrowserCommonShared.Configuration;
 using SuperBrowserCommonShared.Helpers;
-using SuperBrowserCommonShared.Language;
 using SuperBrowserCommonShared.LoggerManage;
 using SuperBrowserCommonShared.Managers;
 using SuperBrowserCommonShared.Networks;
@@ -14,19 +12,16 @@ using System.Collections.Generic;
 using System.Text;
 using System.Runtime.CompilerServices;
 using System.Management;
+using SuperBrowserCommonShared;
 using static SuperBrowserCommonShared.PassLogger;
 using static SuperBrowserCommonShared.Helpers.LastErrorHelper;
 using SuperBrowserShared.Model;
 using static SuperBrowserCommonShared.Helpers.ErpMasterHelper;
-using Talneno.Model;
-using System.Net.Http;
+using SuperBrowserCommonShared.Services;
 using static SuperBrowserCommonShared.Services.WindowActionService;
-using static SuperBrowserShared.SuperBrowserManager;
 using static SuperBrowserCommonShared.Managers.SBWindowFactory;
 using SuperBrowserCommonShared.Extention;
-using SuperBrowserShared.Model.Browser.BrowserProgress;
-using SuperBrowserCommonShared.Browser.JavascriptContext;
-using TalnenoShared;
+using WinSuperBrowserShared.Util;
 
 namespace SuperBrowserShared.Model
 {
@@ -575,7 +570,7 @@ namespace SuperBrowserShared.Model
                         if (EnvironmentSettings.IsSupportNativeOpenWindow) {
                             GetBrower(GlobalManager.ToolsWindowName)?.Close();
                         } else {
-                            System.Windows.Application.Current?.Dispatcher.Invoke(() => {
+                            InvokeOnUiThread(() => {
                                 SBWindow.GetSBWindow(GlobalManager.ToolsWindowName)?.Close();
                             });
                         }
@@ -1095,6 +1090,98 @@ out JObject resultUserInfo)
             }
         }
 
+        #region Session helpers
+        // 登出前的原因（OnPreLogout 的 info）
+        public const string PRE_LOG_OUT_REASON_NORMAL_EXIT = "NormalExit";
+        public const string PRE_LOG_OUT_REASON_OVERDUE = "Overdue";
+        public const string PRE_LOG_OUT_REASON_PASSIVITY = "Passivity";
+        // 被挤下线时告诉观察者的原因
+        public const string INFORM_ACCOUNT_LOGGED_ELSEWHERE = "AccountLoggedElsewhere";
+
+        // 驱动登录：每次都向服务器重新确认；同一账号的登录超过此秒数后重新登录
+        private static bool Need2ReLogin = true;
+        private static readonly double sDriverLoginTimeOut = 30 * 60;
+
+        /// <summary>
+        /// Seconds since the driver login's login_time (unknown: as if timed out).
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static double lastLoginTime2CurrentTime()
+        {
+            return DateTime.TryParse(sDriverLogin?.GetString("login_time"), out DateTime time) ? (DateTime.Now - time).TotalSeconds : double.MaxValue;
+        }
+
+        /// <summary>
+        /// Online unless IsOnline was cleared.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool CheckNoNetwork()
+        {
+            return IsOnline;
+        }
+
+        /// <summary>
+        /// Fills the device id, the MAC (first non-loopback adapter) and the machine name once.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void CheckComputerInfo()
+        {
+            if (!string.IsNullOrEmpty(DeviceId) && !string.IsNullOrEmpty(MachineString))
+                return;
+            DeviceId = DeviceInfo.GetMachineId();
+            MachineName = Environment.MachineName;
+            foreach (var adapter in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
+            {
+                if (adapter.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Loopback && adapter.GetPhysicalAddress().GetAddressBytes().Length > 0)
+                {
+                    MachineString = adapter.GetPhysicalAddress().ToString();
+                    break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The kick-out details of a ChkLog4PC reply ("kickOut": where and when the account logged in
+        /// again), with the reason when it logged in elsewhere.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static JObject GetKickOutInfo(JObject result, bool loggedElsewhere)
+        {
+            var info = result["kickOut"] as JObject ?? new JObject();
+            if (loggedElsewhere)
+                info["msg"] = INFORM_ACCOUNT_LOGGED_ELSEWHERE;
+            return info;
+        }
+
+        /// <summary>
+        /// Runs the action on the WPF application's thread. A method of its own, so that the login's
+        /// completion does not load PresentationFramework (which Mono lacks) unless this runs.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void InvokeOnUiThread(Action action)
+        {
+            System.Windows.Application.Current?.Dispatcher.Invoke(action);
+        }
+
+        /// <summary>
+        /// Advertising conversion upload: the ad service is not part of this build, so nothing is sent.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void UploadConversionData(JObject data)
+        {
+        }
+
+        /// <summary>
+        /// Adds the login's context (company, network ports) to the login record.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void UploadPassLog(PassLogger writer, LaunchContext launchContext)
+        {
+            writer.MessageKV("companyId", launchContext.CompanyId)
+                .Writer($"login [UserId={UserId}] ports {launchContext.NetBeforePort}/{launchContext.NetAfterPort}");
+        }
+        #endregion
+
         #region Event
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static void OnLogin(object result, object erpMode, object requestKey)
@@ -1316,7 +1403,7 @@ out JObject resultUserInfo)
                 {
                     foreach (var observer in observerList)
                     {
-                        observer.OnPreLogout(userId, preLogoutInfo);
+                        observer.OnPreLogout(Convert.ToString(userId), Convert.ToString(preLogoutInfo));
                     }
                 }
             }
@@ -1338,7 +1425,7 @@ out JObject resultUserInfo)
                     {
                         // Observers are called while sLoginLock is held, so an observer that waits
                         // on another thread which then adds or removes observers will deadlock.
-                        observer.OnLogout(Convert.ToString(userId), Convert.ToString(type), isPassivity, Convert.ToString(msg));
+                        observer.OnLogout(Convert.ToString(userId), Convert.ToString(type), Convert.ToString(msg));
                     }
                 }
             }

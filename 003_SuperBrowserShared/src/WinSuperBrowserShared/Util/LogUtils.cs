@@ -27,5 +27,51 @@ namespace WinSuperBrowserShared.Util
         {
             v(typeof(T).Name, msg);
         }
+
+        public static void Debug(string tag, string msg)
+        {
+            v(tag, msg);
+        }
+
+        public static void Warning(string tag, string msg)
+        {
+            v(tag, "W " + msg);
+        }
+
+        public static void Error(string tag, string msg)
+        {
+            v(tag, "E " + msg);
+        }
+
+        public static LogEntry Info(string tag, string msg)
+        {
+            v(tag, msg);
+            return new LogEntry(tag);
+        }
+
+        /// <summary>
+        /// 一条日志的补充信息（.Info(x => x.Url(…))）
+        /// </summary>
+        public class LogEntry
+        {
+            private readonly string tag;
+
+            public LogEntry(string tag)
+            {
+                this.tag = tag;
+            }
+
+            public LogEntry Info(Action<LogEntry> more)
+            {
+                more(this);
+                return this;
+            }
+
+            public LogEntry Url(string url)
+            {
+                v(tag, "url: " + url);
+                return this;
+            }
+        }
     }
 }

@@ -17,5 +17,8 @@ namespace SuperBrowserShared.Model.Push
         {
 
         }
+        public PushData(string requestType, JObject data, Action<JObject> action, bool isLisenRecv) : base(requestType, data, action, isLisenRecv)
+        {
+        }
     }
 }

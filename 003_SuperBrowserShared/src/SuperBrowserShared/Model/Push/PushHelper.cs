@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
-using SuperBrowserShared.Utility;
 using WebSocketSharp;
 
 namespace SuperBrowserShared.Model.Push
@@ -23,6 +22,19 @@ namespace SuperBrowserShared.Model.Push
         private static object push_object;
 
         public PushHelper() { }
+
+        public PushHelper(IPushLisener lisener)
+        {
+            this.lisener = lisener;
+        }
+
+        /// <summary>
+        /// 退出登录：关闭本连接
+        /// </summary>
+        public void OnUnLogin()
+        {
+            socketClient?.Close();
+        }
         /// <summary>
         /// The static lock object is created once per process, before any instance exists; nothing
         /// shown here locks on it.
@@ -46,7 +58,7 @@ namespace SuperBrowserShared.Model.Push
                 // after a later connect replaces the field.
                 var socket = this.socketClient;
                 socket.OnError += (sender, e) => {
-                    lisener.onError(e.Exception.Message);
+                    lisener.OnError(e.Exception.Message);
                 };
 
                 socket.OnOpen += (sender, e) => {
@@ -56,16 +68,16 @@ namespace SuperBrowserShared.Model.Push
                     {
                         socket.Send(entry.Key + ":" + entry.Value);
                     }
-                    lisener.onConnect();
+                    lisener.OnContented();
                 };
 
                 socket.OnClose += (sender, e) => {
                     // A server-side close is reported through onError.
-                    lisener.onError("服务器关闭链接 Reason:" + e.Reason + " code:" + e.Code);
+                    lisener.OnError("服务器关闭链接 Reason:" + e.Reason + " code:" + e.Code);
                 };
 
                 socket.OnMessage += (sender, e) => {
-                    lisener.onMessage(e.Data);
+                    lisener.OnMessage(e.Data);
                 };
                 socket.Connect();
             });

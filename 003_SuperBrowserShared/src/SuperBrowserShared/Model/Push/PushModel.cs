@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 using SuperBrowserShared.Core.Login.Model;
 using SuperBrowserShared.Net.Http;
 using SuperBrowserShared.UI.popmsg;
+using SuperBrowserShared.Network;
 using WebSocketSharp;
 
 namespace SuperBrowserShared.Model.Push
@@ -20,6 +21,20 @@ namespace SuperBrowserShared.Model.Push
     {
 
         private static readonly string TAG = "推送模块";
+
+        // requestType：推送事件名（PUSH_DATA_ALL_PUSH 收全部）
+        public const string PUSH_LOGIN = "LOGIN";
+        public const string PUSH_LOGOUT = "LOGOUT";
+        public const string PUSH_CLOSE = "CLOSE";
+        public const string PUSH_STREAM = "STREAM";
+        public const string PUSH_OPATE = "OPATE";
+        public const string PUSH_OPATE_INOUT = "OPATE_INOUT";
+        public const string PUSH_INOUT = "INOUT";
+        public const string PUSH_ONSAVEPLUGIN = "ONSAVEPLUGIN";
+        public const string PUSH_DATA_ALL_PUSH = "ALL";
+        public const string PUSH_NOTICE = "NOTICE";
+        public const string PUSH_TODO = "TODO";
+        private const long AutoClearCacheTick = 60;
 
         private static PushModel instance;
         private static Object lockobject = new Object();
@@ -92,7 +107,8 @@ namespace SuperBrowserShared.Model.Push
             // second socket.
             if (Status == false) {
                 Console.WriteLine("[Push]Recon(收到登陆通知。触发连接)");
-                LoginSuccess();
+                // 以登录的用户、公司与令牌向推送服务器登录，取得签到令牌后连接
+                Heartbeat(result["userId"]?.ToString(), result["companyId"]?.ToString(), result["userToken"]?.ToString());
             }
         }
         public void OnLogout(string userId, string type, string msg)
@@ -116,6 +132,7 @@ namespace SuperBrowserShared.Model.Push
                     Status = false;
                 }
             }
+            websocket?.Close();
             pushHelper.OnUnLogin();
         }
         public void OnPreLogout(string userId, string info)
@@ -271,9 +288,9 @@ namespace SuperBrowserShared.Model.Push
                 // Sleeps on the websocket event thread, blocking that socket's further events for
                 // the delay.
                 Thread.Sleep(delay);
-                // Reconnects only while the control mode is Admin; otherwise the channel stays
-                // closed.
-                if (WindowsServerHost.GetInstance().ServerSwitch == WindowsServerHost.Status.Admin)
+                // Reconnects only while the control mode is Admin and the close was not our own
+                // (log-out); otherwise the channel stays closed.
+                if (WindowsServerHost.GetInstance().ServerSwitch == WindowsServerHost.Status.Admin && !close_by_self)
                 {
                     Connect();
                 }

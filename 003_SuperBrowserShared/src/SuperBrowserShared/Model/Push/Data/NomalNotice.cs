@@ -8,7 +8,6 @@ namespace SuperBrowserShared.Model.Push.Data
     using Newtonsoft.Json.Linq;
     using Session;
     using System.Collections.Concurrent;
-    using UI.DB;
     using SuperBrowserShared.Notice;
     using Network;
     using System.Text.RegularExpressions;
@@ -27,6 +26,34 @@ namespace SuperBrowserShared.Model.Push.Data
         {
             url_type = "people";
             TAG = "[NomalNotice] ";
+        }
+
+        public NomalNotice() : base(PushModel.PUSH_NOTICE, true)
+        {
+            popMsgList = new List<String>();
+        }
+
+        /// <summary>
+        /// A pushed notice (id, title, content as HTML, message_type, type, url), or only the ids of
+        /// pop-up messages (popMsgIds) to confirm.
+        /// </summary>
+        public override void handlePushEvent(JObject data)
+        {
+            if (data["popMsgIds"] is JArray popMsgIds)
+            {
+                SendToUI(popMsgIds);
+                return;
+            }
+            SendToUI(new NoticeInfo
+            {
+                Id = (string)data["id"],
+                Title = (string)data["title"],
+                Content = ConvertHTML2TextRegex((string)data["content"] ?? ""),
+                Date = (string)data["date"] ?? DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"),
+                OperateUrl = (string)data["url"],
+                MessageType = ConvertMssageType((int?)data["message_type"] ?? 0),
+                Icon = ConvertMssageIcon((string)data["type"])
+            });
         }
 
         public void SendToUI(NoticeInfo info)

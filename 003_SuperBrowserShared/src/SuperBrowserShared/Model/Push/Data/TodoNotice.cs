@@ -6,7 +6,6 @@ using System.Threading;
 
 namespace SuperBrowserShared.Model.Push.Data
 {
-    using UI.DB;
     using Session;
     using SuperBrowserShared.Notice;
 
@@ -22,6 +21,16 @@ namespace SuperBrowserShared.Model.Push.Data
         {
             url_type = "task";
             TAG = "[TodoNotice] ";
+        }
+
+        public TodoNotice() : base(PushModel.PUSH_TODO, true) { }
+
+        /// <summary>
+        /// A pushed reminder (type, id, title, content, taskid; popupType, "1" when absent).
+        /// </summary>
+        public override void handlePushEvent(JObject data)
+        {
+            SendToUI(data, (string)data["popupType"] ?? "1");
         }
 
         /// <summary>
@@ -139,12 +148,12 @@ namespace SuperBrowserShared.Model.Push.Data
 
         public void OnLogin(JObject result)
         {
-
+            PushModel.GetInstance().AddPushLisen(GetEventName(), this);
         }
 
         public void OnLogout(String userId, String type, String msg)
         {
-
+            PushModel.GetInstance().RemovePushLisen(GetEventName(), this);
         }
 
         public void OnPreLogout(string userId, string info)

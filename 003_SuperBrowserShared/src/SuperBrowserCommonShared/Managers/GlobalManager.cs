@@ -1,0 +1,8 @@
+namespace SuperBrowserCommonShared.Managers
+{
+    public static class GlobalManager
+    {
+        public const string MainViewWinName = "MainView";
+        public const string ToolsWindowName = "Tools";
+    }
+}

@@ -1,0 +1,10 @@
+namespace SuperBrowserCommonShared.Managers
+{
+    public enum SBWindowEnum
+    {
+        MAIN,
+        LOGIN,
+        TOOLS_LOGIN,
+        INFO_NOTIFY_CLIENT
+    }
+}

@@ -1,0 +1,7 @@
+namespace SuperBrowserCommonShared.Managers
+{
+    public enum ScreenEndType
+    {
+        CodeOrPwd
+    }
+}

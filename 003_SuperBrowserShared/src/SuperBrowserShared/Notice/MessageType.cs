@@ -1,0 +1,10 @@
+namespace SuperBrowserShared.Notice
+{
+    public enum MessageType
+    {
+        MessageUnknown,
+        MessageOfficalNotice,
+        MessageOpenAPIMessage,
+        MessagePersonalNomalNotice
+    }
+}

@@ -1,0 +1,9 @@
+namespace SuperBrowserShared.Notice
+{
+    public enum NoticeIcon
+    {
+        NoticeOfficialIcon,
+        NoticeMessageIcon,
+        NoticeTaskIcon
+    }
+}

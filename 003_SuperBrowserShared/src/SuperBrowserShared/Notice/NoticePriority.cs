@@ -1,0 +1,7 @@
+namespace SuperBrowserShared.Notice
+{
+    public enum NoticePriority
+    {
+        PriorityNomal
+    }
+}
