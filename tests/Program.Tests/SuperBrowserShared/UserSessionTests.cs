@@ -164,6 +164,23 @@ namespace Program.Tests.SuperBrowserShared
             Assert.Equal(2, servers.Push.SignIns.FindAll(id => id == userId).Count);
         }
 
+        // A completed login is saved (Config/login.cfg); the auto-login sends it again, signing in with
+        // the token the server issued, and the company config comes from the server.
+        [Fact]
+        public void AutoLoginSendsTheSavedLogin_AndCompanyConfigIsFetched()
+        {
+            string token = (string)LogIn("fay")["userToken"];
+
+            UserModel.LoginWithLoginInfo();
+            JToken autoLogin = null;
+            for (int i = 0; i < 50 && autoLogin == null; i++, Thread.Sleep(100))
+                lock (servers.Vendor)
+                    autoLogin = servers.Vendor.Received.FindLast(r => r.Key == "/sblogin" && (string)r.Value["userToken"] == token).Value;
+            Assert.Equal("fay", (string)autoLogin?["username"]);
+
+            Assert.Equal(UserModel.CompanyId, (string)UserModel.GetCompanyConfig(false)["body"]["companyId"]);
+        }
+
         [Fact]
         public void WrongPassword_IsRefused()
         {
