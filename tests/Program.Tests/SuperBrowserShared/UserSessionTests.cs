@@ -152,6 +152,20 @@ namespace Program.Tests.SuperBrowserShared
         }
 
         [Fact]
+        public void SentJson_ReachesThePushServer()
+        {
+            string userId = (string)LogIn("gus")["userId"];
+            WaitSignedIn(userId, true);
+
+            PushModel.GetInstance().SendJobject(new JObject { { "requestType", "BROWSER_OPEN" }, { "browserid", "b7" } });
+            JObject got = null;
+            for (int i = 0; i < 50 && got == null; i++, Thread.Sleep(100))
+                lock (servers.Push)
+                    got = servers.Push.Received.Find(m => (string)m["browserid"] == "b7");
+            Assert.Equal("BROWSER_OPEN", (string)got?["requestType"]);
+        }
+
+        [Fact]
         public void DroppedPushConnection_SignsInAgain()
         {
             string userId = (string)LogIn("cid")["userId"];

@@ -6,8 +6,6 @@ using SuperBrowserShared.Core.Login.Model;
 
 namespace SuperBrowserShared.Net.Http
 {
-    public delegate void HttpCallback(int errCode, string errMsg, object result, object handle);
-
     public static class HttpHandler
     {
         /// <summary>
