@@ -5,6 +5,9 @@ using System.Windows.Forms;
 using SuperBrowserCommonShared.IPC;
 using SuperBrowserShared;
 using SuperBrowserShared.IPC;
+using SuperBrowserShared.Model;
+using SuperBrowserShared.Model.Push;
+using SuperBrowserShared.Model.Push.Data;
 using SuperBrowserShared.Native;
 using WinSuperBrowserShared;
 
@@ -53,6 +56,14 @@ namespace Entrance
             // The tray icon with its Enter/Exit menu; Exit ends the message loop through App.ExitApplication.
             winMenu.Init();
             NativeIMP.SensorsAnalysisHelper.OnEnterApp();
+            // Login and push: a login starts the push client (PushModel) and the reminders (TodoNotice); notices and
+            // reminders go to the notice helper. The saved login (Config/login.cfg) is sent again (auto-login).
+            UserModel.AddUserObserver(PushModel.GetInstance());
+            UserModel.AddUserObserver(new TodoNotice());
+            UserModel.AddUserObserver(clientNotice);
+            PushModel.GetInstance().AddPushLisen(PushModel.PUSH_NOTICE, new NomalNotice());
+            SuperBrowserShared.UI.MainWindow.ForcePopupWindow = new SuperBrowserShared.UI.ForcePopupWindow();
+            UserModel.LoginWithLoginInfo();
             Application.Run();
             NativeIMP.SensorsAnalysisHelper.OnExitApp();
             app.OnExit();

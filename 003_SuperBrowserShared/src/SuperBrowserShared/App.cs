@@ -22,6 +22,14 @@ namespace SuperBrowserShared
         /// </summary>
         public static Dispatcher MainUiDispatcher { get; private set; }
 
+        /// <summary>
+        /// The id of this program's process.
+        /// </summary>
+        public static int AppStartProcessId()
+        {
+            return System.Diagnostics.Process.GetCurrentProcess().Id;
+        }
+
         private static readonly string TAG = "IndexWindow.AddTask";
 
         private static bool mIsRestartApp;

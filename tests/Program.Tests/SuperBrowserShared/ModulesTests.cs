@@ -57,7 +57,7 @@ namespace Program.Tests.SuperBrowserShared
             host.Register(new PushModule());
 
             Assert.True((bool)Call("push", "RegPushEvent", "[\"todo_notice\"]").Value["success"]);
-            Assert.Contains("todo_notice", PushServer.Instance.Events);
+            Assert.Contains("todo_notice", global::SuperBrowserShared.PushServer.Instance.Events);
             Assert.False((bool)Call("push", "GetConnetStatus", "[]").Value["connected"]);
             Assert.NotNull(Call("push", "PushData", "[\"todo_notice\", null]").Error);
         }
