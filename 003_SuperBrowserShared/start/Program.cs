@@ -19,7 +19,7 @@ namespace Entrance
         private static void Main(string[] args)
         {
             // The helpers' classes join here as their parts come into the build; until then they stay null.
-            NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, NativeIMP.CreateOpenLoadingWindow(), null, null, new WinSuperBrowserShared.NamedPipe.NamePipeHelper());
+            NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, NativeIMP.CreateOpenLoadingWindow(), new SuperBrowser.Model.Tools(), null, new WinSuperBrowserShared.NamedPipe.NamePipeHelper());
             // The IPC channel: the named-pipe one by default (IpcTypeEnum), else the in-process CPData one.
             var channe = SuperBrowser.IPC.WinPipeIPCChanne.IsIpcDefaultPipe(args)
                 ? (INativeCoreIPCChanne)new SuperBrowser.IPC.WinPipeIPCChanne { IpcType = IpcTypeEnum.NamedPipe }

@@ -2161,5 +2161,21 @@ namespace SuperBrowserShared.Config
                 urlTypeZips = confList.FirstOrDefault(it => it.StartsWith(BaseData.GetStringInfo(5641)))?.Replace(BaseData.GetStringInfo(5641), "")?.Split('、')?.ToList() ?? urlTypeZips;
             }
         }
+
+        #region the pages' local settings (SystemInfoModule)
+        /// <summary>The browsers' run model that the pages chose, kept in settings.cfg.</summary>
+        public static string GetIsBadPolicy() { return Settings.GetValue<string>("IS_BAD_POLICY", null); }
+
+        public static void SetIsBadPolicy(string model) { Settings.SetValue("IS_BAD_POLICY", model); }
+
+        /// <summary>The user's own API address prefixes (SetCustomApiPreUrl), or null when none is set.</summary>
+        public static JObject GetCustomApiPreUrlInfo() { return sCustomConfigInfo.GetValue<JObject>(Settings.KEY_API_URL_PRE_CONFIG, null); }
+
+        /// <summary>Whether the server's config lets the pages show Amazon payments.</summary>
+        public static bool GetEnableViewAmazonPayment() { return sConfigInfo.GetValue("ENABLE_VIEW_AMAZON_PAYMENT", false); }
+
+        /// <summary>The security page's address from the server's config (null when it gives none).</summary>
+        public static string GetSecurityPageURL() { return sConfigInfo.GetValue<string>("SECURITY_PAGE_URL", null); }
+        #endregion
     }
 }

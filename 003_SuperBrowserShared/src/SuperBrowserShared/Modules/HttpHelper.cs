@@ -48,6 +48,12 @@ namespace SuperBrowserShared.Modules
             return Post("/store/history/set", new JObject { { "data", data } });
         }
 
+        /// <summary>Whether the company's black/white list lets the url be opened (SystemInfoModule.ReloadBlackWhiteList).</summary>
+        public static Task<ApiResult> CheckUrlAccessLimit(string url)
+        {
+            return Post("/url/access/check", new JObject { { "url", url } });
+        }
+
         private static Task<ApiResult> Post(string path, JObject form)
         {
             return Task.Run(() =>

@@ -11,4 +11,13 @@ namespace SuperBrowserShared.Modules
 
         void Reject(int code, string message);
     }
+
+    public static class PromiseExtensions
+    {
+        /// <summary>Resolves the promise with no value.</summary>
+        public static void Resolve(this IPromise promise)
+        {
+            promise.Resolve(null);
+        }
+    }
 }

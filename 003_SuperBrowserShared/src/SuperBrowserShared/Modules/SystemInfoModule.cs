@@ -8,38 +8,18 @@ using System.Net.NetworkInformation;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using MyToolsCefSharp.Base.CommonEnum;
-using MyToolsCefSharp.SyntheticKit;
-using MyToolsCefSharp.WebSocket;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Renci.SshNet;
 using Renci.SshNet.Common;
+using SuperBrowserCommonShared;
 using SuperBrowserShared.CefCore;
-using SuperBrowserShared.CefCore.Model;
-using SuperBrowserShared.Common;
 using SuperBrowserShared.Config;
-using SuperBrowserShared.Core.Common;
-using SuperBrowserShared.Core.Debug;
-using SuperBrowserShared.Core.LevelDB;
-using SuperBrowserShared.Core.Native;
-using SuperBrowserShared.Core.Stores;
-using SuperBrowserShared.Core.WebSocket;
-using SuperBrowserShared.Http.Builder;
-using SuperBrowserShared.Http.Lines;
-using SuperBrowserShared.Http.Service.Environment;
-using SuperBrowserShared.Http.Service.Release;
-using SuperBrowserShared.Http.Task;
-using SuperBrowserShared.Http.Version;
-using SuperBrowserShared.Log;
-using SuperBrowserShared.Main.Windows;
 using SuperBrowserShared.Model;
 using SuperBrowserShared.Model.EnvironmentCheck;
-using SuperBrowserShared.Model.Main;
-using SuperBrowserShared.Model.Http.Lines;
-using SuperBrowserShared.Model.Http.Task;
-using SuperBrowserShared.Utils;
-using SuperBrowserShared.Utils.CommonUtil;
+using SuperBrowserShared.Native;
+using SuperBrowserShared.Network;
+using SuperBrowserShared.Util;
 using RenciSftp = Renci.SshNet.SftpClient;
 
 namespace SuperBrowserShared.Modules
@@ -53,6 +33,11 @@ namespace SuperBrowserShared.Modules
         public override string Name
         {
             get { return "SystemInfoModule"; }
+        }
+
+        public SystemInfoModule()
+        {
+            ServerApiConfig.AddObserver(this);
         }
 
         [NativeMethod]
@@ -94,15 +79,13 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void SetBrowserRunModel(string model)
         {
-            LocalServerApiConfig.GetInstance().SetIsBadPolicy(model);
-
-            LocalServerApiConfig.GetInstance().SaveConfig();
+            ServerApiConfig.SetIsBadPolicy(model);
         }
 
         [NativeMethod]
         public void GetBrowserRunModel(IPromise promise)
         {
-            promise.Resolve(LocalServerApiConfig.GetInstance().GetIsBadPolicy());
+            promise.Resolve(ServerApiConfig.GetIsBadPolicy());
         }
 
         [NativeMethod]
@@ -126,13 +109,14 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void RdpCheck(JObject data, IPromise promise)
         {
-            RdpUtil.RdpCheck(data);
+            promise.Resolve(NativeIMP.Tools.CheckRDP(Utils.GetSafeString(data, "ip"), Utils.GetSafeString(data, "port"), Utils.GetSafeString(data, "username"), Utils.GetSafeString(data, "password")));
         }
 
         [NativeMethod]
         public void CheckLineStatus(IPromise promise)
         {
-            CallPromiseResolve(promise, "in_check", NetLineHttpUtil.GetInstance().DoLinesCheck());
+            ServerApiConfig.TestNetLineListSpeed();
+            CallPromiseResolve(promise, "in_check", ServerApiConfig.GetNetLineInfo());
         }
 
         [NativeMethod]
@@ -144,7 +128,7 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void GetVersion(IPromise promise)
         {
-            var Version = VersionUtils.GetClientCurrentVersion();
+            var Version = ApplicationInfo.Version.ToString();
             promise.Resolve(Version);
         }
 
@@ -200,54 +184,52 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void GetSEMSApiPreUrl(IPromise promise)
         {
-            promise.Resolve(ServerApiContants.GetSEMSApiPreUrl());
+            promise.Resolve(ServerApiConfig.GetApiPreUrlInfo()?.GetValue<string>(ServerApiConfig.SERVICE_SEMS, null));
         }
 
         [NativeMethod]
         public void GetNetLineInfo(IPromise promise)
         {
-            CallPromiseResolve(promise, "in_netLine", NetLineHttpUtil.GetNetLinePackageInfo());
+            CallPromiseResolve(promise, "in_netLine", ServerApiConfig.GetNetLineInfo());
         }
 
         [NativeMethod]
         public void GetApiPreUrlInfo(IPromise promise)
         {
-            var value = LocalServerApiConfig.GetInstance().GetServerApiInfo();
+            var custom = ServerApiConfig.GetCustomApiPreUrlInfo();
 
-            // The payload is an empty object; strictly, the fixed "default" tag and the custom URL
-            // are sent as extra properties, and debug logging is turned off for this call.
+            // The payload is an empty object; strictly (whether the user set his own prefixes), the fixed
+            // "default" tag and the custom prefixes are sent as extra properties, and debug logging is turned off for this call.
             CallPromiseResolve(promise, "in_pre_url", new JObject(), extendPropertyForJsValue:
-                new { strictly = value._strictly, default_url = "default", custom_url = value._customPreUrl }, isDebugLog: false);
+                new { strictly = custom != null, default_url = "default", custom_url = custom }, isDebugLog: false);
         }
 
         [NativeMethod]
         public void SetCustomApiPreUrl(string tag, string url)
         {
-            LocalServerApiConfig.GetInstance().SetCustomPreUrl(tag, url);
+            ServerApiConfig.SetCustomApiPreUrl(tag, url);
         }
 
         [NativeMethod]
         public void SetSelectNetLineKey(string key)
         {
-            NetLineHttpUtil.GetInstance().SetSelectNetLineKey(key);
+            ServerApiConfig.SetSelectNetLineKey(key);
         }
 
         [NativeMethod]
         public void ExitApplication()
         {
             // Stops config-change notifications to this module; the process itself keeps running.
-            ServerApiConfigManager.GetInstance().UnregisterObserver(this);
+            ServerApiConfig.RemoveObserver(this);
         }
         [NativeMethod]
         public void RestartApplication()
         {
-            LogHelper.WriteInfo(new { RestartApplication=123}.ToJson());
+            Logger.Info(new { RestartApplication=123}.ToJSON());
             string path = Process.GetCurrentProcess().MainModule.FileName;
             int id = Process.GetCurrentProcess().Id;
-            // The current executable's path and process id go to RestartApp.exe as two
-            // space-separated arguments; a path containing spaces would split into extra
-            // arguments, because it is not quoted.
-            new Process() { StartInfo = { FileName = "RestartApp.exe", UseShellExecute = true, CreateNoWindow = false, WindowStyle=ProcessWindowStyle.Hidden,WorkingDirectory = AppConstant.ApkPath,Arguments = path + " " + id } }.Start();
+            // The current executable's path (quoted) and process id go to RestartApp.exe as two arguments.
+            new Process() { StartInfo = { FileName = "RestartApp.exe", UseShellExecute = true, CreateNoWindow = false, WindowStyle=ProcessWindowStyle.Hidden,WorkingDirectory = AppConstant.ApkPath,Arguments = "\"" + path + "\" " + id } }.Start();
             //执行完成后关闭当前程序   
             Environment.Exit(0);
         }
@@ -302,18 +284,20 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void CheckNewVersion(IPromise promise)
         {
-            VersionUtils.CheckNewVersionSuper().ContinueWith(task =>
+            var check = new TaskCompletionSource<int>();
+            NativeIMP.UpdaterHelper.CheckNewVersion(false, check.SetResult);
+            check.Task.ContinueWith(task =>
             {
                 // task.Result throws again if the version check faulted, and the promise is then
                 // left unresolved; the same applies to the two continuations below.
-                promise.Resolve(task.Result.ToJson());
+                promise.Resolve(task.Result.ToJSON());
             });
         }
 
         [NativeMethod]
         public void GetUpdateInfos(IPromise promise)
         {
-            VersionUtils.GetUpdateInfosForWeb().ContinueWith((task)=>
+            Task.Run(() => NativeIMP.UpdaterHelper.GetUpdateInfos()).ContinueWith((task)=>
             {
                 promise.Resolve(task.Result);
             });
@@ -323,12 +307,12 @@ namespace SuperBrowserShared.Modules
         public void UpdateVersion(string version,IPromise promise)
         {
            
-            VersionUtils.UpdateVersion(version, (Action<int,double>)((downstate,percentage) =>
+            Task.Run(() => NativeIMP.UpdaterHelper.UpdateVersion(version, (Action<int,double>)((downstate,percentage) =>
             {
                 // Each progress report is forwarded to the page as an "update_web_event" carrying
                 // the download state and percentage.
                 PostUpdateProgress(downstate, percentage);
-            })).ContinueWith((upstate) => { promise.Resolve(upstate.Result); });
+            }))).ContinueWith((upstate) => { promise.Resolve(upstate.Result); });
         }
         private void PostUpdateProgress(int downstate ,double percentage)
         {
@@ -360,7 +344,7 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void GetCanUsedRust(IPromise promise)
         {
-            promise.Resolve(VersionUtils.CanUseRust());
+            promise.Resolve(RustHttpRequestHelpers.Instance != null);
         }
 
         //判断是否需要执行检测流程
@@ -387,14 +371,15 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void StartCheckEnv(IPromise promise)
         {
-
+            CheckSystemInfoModel.Instance().Start();
+            promise.Resolve();
         }
 
         [NativeMethod]
         public void StopCheckEnv(IPromise promise)
         {
             Task.Factory.StartNew(() => {
-                EnvironmentCheckHttpUtil.GetInstance().StopRequest();               
+                CheckSystemInfoModel.Instance().Stop();               
                 promise.Resolve();
             }, new CancellationToken(), TaskCreationOptions.None, CefRenderPool.WorkTaskScheduler);
         }
@@ -408,13 +393,13 @@ namespace SuperBrowserShared.Modules
                 // The cast on a missing "cache" or "nature" key throws inside the task, and the
                 // promise is then never resolved.
                 if ((bool)data["cache"]) {
-                    LogUtil.GetInstance().WriteInfo("优化中，开始清理无用缓存");
+                    Logger.Info("优化中，开始清理无用缓存");
                     // Only the folder cleanup affects the returned status; the "nature" step below
                     // does not change it.
                     status = BROps.CleanLocalFolder();
                 }
                 if ((bool)data["nature"]) {
-                    LogUtil.GetInstance().WriteInfo("优化中，开始清理浏览器缓存");
+                    Logger.Info("优化中，开始清理浏览器缓存");
                     ProfileManager.GetLocalProfiles(false);
                 }
 
@@ -426,13 +411,18 @@ namespace SuperBrowserShared.Modules
         public void ReloadBlackWhiteList(string url, IPromise promise)
         {
             //调取后台接口
-            var result = NetLineHttpUtil.CheckUrlAccessLimit(url);
-            promise.Resolve(result);
+            var result = HttpHelper.CheckUrlAccessLimit(url).Result;
+            promise.Resolve(result?.Data);
         }
 
         public void OnSelectNetLine()
         {
             CallJsMethod("onSelectNetLine");
+        }
+
+        public void OnNotifyNetLineKeyChange(string key)
+        {
+            OnSelectNetLine();
         }
 
         public void OnNetLineInfoChange()
@@ -458,7 +448,7 @@ namespace SuperBrowserShared.Modules
         {
             List<string> macs = GetGroupMacs();
 
-            promise.Resolve(new { code = 0, data = macs, msg = "" }.ToJson());
+            promise.Resolve(new { code = 0, data = macs, msg = "" }.ToJSON());
         }
 
         [NativeMethod]
@@ -617,14 +607,14 @@ namespace SuperBrowserShared.Modules
         public void SetBrowserDataTempSize(JObject jObject, IPromise promise)
         {
             int size = 10;
-            var placeholder = CommonUtil.GetJsonValue(jObject, "placeholder");
+            var placeholder = Utils.GetSafeString(jObject, "placeholder");
             // The "placeholder" value takes priority over "size" whenever it is present; int.Parse
             // throws on a value that is not a whole number. The initial 10 is always overwritten.
             if (placeholder == null) {
-                size = int.Parse(CommonUtil.GetJsonValue(jObject, "size"));
+                size = int.Parse(Utils.GetSafeString(jObject, "size"));
             }
             else {
-                size = int.Parse(CommonUtil.GetJsonValue(jObject, "placeholder"));
+                size = int.Parse(Utils.GetSafeString(jObject, "placeholder"));
             }
            
             SessionConfigManager.Instance().SetMaxsize(size);
@@ -699,14 +689,13 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void isEnableViewAmazonPayment(IPromise promise)
         {
-            promise.Resolve(LocalServerApiConfig.GetInstance().GetEnableViewAmazonPayment());
+            promise.Resolve(ServerApiConfig.GetEnableViewAmazonPayment());
         }
 
         [NativeMethod]
         public void GetWelvozoSecurityPages(IPromise promise)
         {
-            var serverApiConfig = LocalServerApiConfig.GetInstance();
-            var url = serverApiConfig.GetSecurityPageURL();
+            var url = ServerApiConfig.GetSecurityPageURL();
             CallPromiseResolve(promise, "on_welvozo_tasks", new JObject
             {
                   new JProperty("data",new JObject{
@@ -724,23 +713,18 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void CheckProxy(JObject jObject, IPromise promise)
         {
-            var host = CommonUtil.GetJsonValue(jObject, "ip");
-            var port = (CommonUtil.GetJsonValue(jObject, "port"));
-            var username = CommonUtil.GetJsonValue(jObject, "username");
-            var password = CommonUtil.GetJsonValue(jObject, "password");
+            var host = Utils.GetSafeString(jObject, "ip");
+            var port = (Utils.GetSafeString(jObject, "port"));
+            var username = Utils.GetSafeString(jObject, "username");
+            var password = Utils.GetSafeString(jObject, "password");
             Task.Factory.StartNew(() =>
             {
-                SocketHelper.CheckProxyFeasible(new SocketCheckParam
+                var result = NativeIMP.Tools.CheckProxy(host, port, username, password, Utils.GetSafeString(jObject, "type"));
                 {
-                    ProxyHost = host,
-                    ProxyPort = int.Parse(port),
-                    ProxyUsername = username,
-                    ProxyPassword = password
-                }, (messages, statu) =>
-                {
-                    // Status 10035 counts as success here, and only then is errMsg empty and
-                    // errorCode 0; any other status reports the message with errorCode -1.
-                    var flag = statu.Contains("10035");
+                    // ret 0 is success, and only then is errMsg empty and errorCode 0; a failure
+                    // reports its message with errorCode -1.
+                    var flag = (int)result["ret"] == 0;
+                    var messages = (string)result["msg"];
 
                     JsbHttpUtil.PostEventToFe(new HttpParam
                     {
@@ -753,7 +737,7 @@ namespace SuperBrowserShared.Modules
                             data = flag
                         }
                     });
-                });
+                }
             }, new CancellationToken(), TaskCreationOptions.None, CefRenderPool.WorkTaskScheduler);
             // The promise resolves true as soon as the check is queued; the real outcome reaches
             // the page later as an "on_socket_check" event.
@@ -766,10 +750,10 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void CheckRDP(JObject jObject, IPromise promise)
         {
-            var host = CommonUtil.GetJsonValue(jObject, "ip");
-            var port = (CommonUtil.GetJsonValue(jObject, "port"));
-            var username = CommonUtil.GetJsonValue(jObject, "username");
-            var password = CommonUtil.GetJsonValue(jObject, "password");
+            var host = Utils.GetSafeString(jObject, "ip");
+            var port = (Utils.GetSafeString(jObject, "port"));
+            var username = Utils.GetSafeString(jObject, "username");
+            var password = Utils.GetSafeString(jObject, "password");
             Task.Factory.StartNew(() =>
             {
                 // A local port that is already bound is reported with errorCode -2, naming the
@@ -791,15 +775,10 @@ namespace SuperBrowserShared.Modules
                 }
                 else
                 {
-                    SocketHelper.CheckProxyFeasible(new SocketCheckParam
+                    var result = NativeIMP.Tools.CheckProxy(host, port, username, password, Utils.GetSafeString(jObject, "type"));
                     {
-                        ProxyHost = host,
-                        ProxyPort = int.Parse(port),
-                        ProxyUsername = username,
-                        ProxyPassword = password
-                    }, (messages, remoteflg) =>
-                    {
-                        var flag = remoteflg.Contains("10035");
+                        var flag = (int)result["ret"] == 0;
+                        var messages = (string)result["msg"];
 
                         JsbHttpUtil.PostEventToFe(new HttpParam
                         {
@@ -812,7 +791,7 @@ namespace SuperBrowserShared.Modules
                                 data = flag
                             }
                         });
-                    });
+                    }
                 }
             }, new CancellationToken(), TaskCreationOptions.None, CefRenderPool.WorkTaskScheduler);
             // As with CheckProxy, this only acknowledges that the request was queued; results
@@ -871,7 +850,7 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void RecordES(string key, JObject data, IPromise promise)
         {
-            this.WriteLog(new { key = key, data = data });
+            Logger.Info(new { key = key, data = data }.ToJSON());
 
             promise.Resolve();
         }
@@ -969,5 +948,20 @@ namespace SuperBrowserShared.Modules
             promise.Resolve(BROps.RecoverTempFloder());
         }
         #endregion
+    
+        /// <summary>The check's status (NotChecked until it first runs).</summary>
+        private static CheckStatus GetCheckStatus(CheckType checkType)
+        {
+            ICheck check = checkType == CheckType.DISK ? (ICheck)CheckDiskModel.Instance() : CheckSystemInfoModel.Instance();
+            return check?.GetCheckStatus() ?? CheckStatus.NotChecked;
+        }
+
+        /// <summary>The MAC addresses of the machine's network adapters that are up.</summary>
+        private static List<string> GetGroupMacs()
+        {
+            return NetworkInterface.GetAllNetworkInterfaces()
+                .Where(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
+                .Select(n => n.GetPhysicalAddress().ToString()).Where(m => m.Length > 0).Distinct().ToList();
+        }
     }
 }

@@ -1,6 +1,4 @@
 using Newtonsoft.Json.Linq;
-using SuperBrowser.Services.Interface;
-using SuperBrowserShared.Utils;
 using System;
 using System.Security.Principal;
 using System.Threading;

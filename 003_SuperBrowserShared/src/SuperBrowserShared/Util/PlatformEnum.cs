@@ -1,0 +1,9 @@
+namespace SuperBrowserShared.Util
+{
+    public enum PlatformEnum
+    {
+        WINDOWS,
+        ANDROID,
+        UNKNOWN
+    }
+}
