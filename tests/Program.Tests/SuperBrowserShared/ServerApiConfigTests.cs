@@ -30,6 +30,10 @@ namespace Program.Tests.SuperBrowserShared
             notifiedKey = key;
         }
 
+        public void OnNetLineInfoChange() { }
+
+        public void OnSipLineInfoChange() { }
+
         [Fact]
         public void ChannelComesFromTheChannelFile()
         {

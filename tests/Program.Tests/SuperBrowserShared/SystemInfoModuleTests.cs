@@ -93,7 +93,7 @@ namespace Program.Tests.SuperBrowserShared
         public void ChosenNetLine_IsKeptAndThePageIsTold()
         {
             File.WriteAllText(Path.Combine(dir, "sysconfig.cfg"), "{\"NET_LINE_CONFIG\":{\"LINE_LIST\":{" +
-                "\"L1\":{\"caldetrowg\":\"http://127.0.0.1:1/one/\"},\"L2\":{\"caldetrowg\":\"http://127.0.0.1:2/two/\"}}}}");
+                "\"L1\":{\"caldetrowg\":\"http://127.0.0.1:1/one/\",\"test_url\":\"http://127.0.0.1:1/\"},\"L2\":{\"caldetrowg\":\"http://127.0.0.1:2/two/\"}}}}");
             ServerApiConfig.Init();
 
             host.Call("SystemInfoModule", "SetSelectNetLineKey", "[\"L2\"]");
@@ -103,6 +103,10 @@ namespace Program.Tests.SuperBrowserShared
             JToken info = Call("GetNetLineInfo", "[]");
             Assert.Equal("in_netLine", (string)info["type"]);
             Assert.Equal(new[] { "L1", "L2" }, ((JObject)info["data"]).Properties().Select(p => p.Name));
+
+            // the lines' speed test: the page hears when it is done
+            Assert.Equal("in_check", (string)Call("CheckLineStatus", "[]")["type"]);
+            Assert.NotNull(Event("onNetLineInfoChange"));
         }
 
         [Fact]

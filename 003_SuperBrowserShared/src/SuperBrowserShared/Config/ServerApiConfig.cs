@@ -752,6 +752,8 @@ namespace SuperBrowserShared.Config
                     }
                 }
                 sIsTestingNetLineListSpeed = false;
+                foreach (IServerApiConfigObserver observer in sObserverList.ToArray())
+                    observer.OnNetLineInfoChange();
             });
         }
 
@@ -770,6 +772,8 @@ namespace SuperBrowserShared.Config
                     SipSpeed(keyValuePair.Value);
                 }
                 sIsTestingSipLineListSpeed = false;
+                foreach (IServerApiConfigObserver observer in sObserverList.ToArray())
+                    observer.OnSipLineInfoChange();
             });
         }
 
