@@ -139,6 +139,9 @@ namespace Program.Tests.SuperBrowserShared
             for (int i = 0; i < 50 && Directory.GetFileSystemEntries(data).Length > 0; i++)
                 Thread.Sleep(100);
             Assert.Empty(Directory.GetFileSystemEntries(data));
+            File.WriteAllText(Path.Combine(data, "again.txt"), "x");
+            Assert.True((bool)Call("ClearAlwaysOpen", "[]"));
+            Assert.Empty(Directory.GetFileSystemEntries(data));
 
             // a file standing in the cache folder's place isolates it
             Directory.Delete(data);

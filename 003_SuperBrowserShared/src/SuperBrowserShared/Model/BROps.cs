@@ -20,16 +20,20 @@ namespace SuperBrowserShared.Model
         public static bool CleanLocalFolder(bool cleanTemp = true, bool cleanDownload = true, bool cleanBrowserData = false)
         {
             bool done = true;
-            if (cleanTemp) done &= CleanFolder(TempFolder, () => false);
-            if (cleanDownload) done &= CleanFolder(DownloadFolder, () => false);
-            if (cleanBrowserData) done &= CleanFolder(BrowserDataPath, () => false);
+            if (cleanTemp) done &= CleanFolder(TempFolder);
+            if (cleanDownload) done &= CleanFolder(DownloadFolder);
+            if (cleanBrowserData) done &= CleanFolder(BrowserDataPath);
             return done;
         }
 
-        /// <summary>Empties the browser data cache while keep() is false; stops, false, once it says keep.</summary>
-        public static bool CleanLisenceAlwaysFile(Func<bool> keep)
+        /// <summary>Empties the browser data cache, once more each time again() says a clear was asked for meanwhile.</summary>
+        public static bool CleanLisenceAlwaysFile(Func<bool> again)
         {
-            return CleanFolder(BrowserDataPath, keep);
+            bool done;
+            do
+                done = CleanFolder(BrowserDataPath);
+            while (again());
+            return done;
         }
 
         /// <summary>The browser data cache's size in MB.</summary>
@@ -62,15 +66,13 @@ namespace SuperBrowserShared.Model
             }
         }
 
-        private static bool CleanFolder(string path, Func<bool> keep)
+        private static bool CleanFolder(string path)
         {
             if (!Directory.Exists(path))
                 return true;
             bool done = true;
             foreach (FileSystemInfo entry in new DirectoryInfo(path).GetFileSystemInfos())
             {
-                if (keep())
-                    return false;
                 try
                 {
                     if (entry is DirectoryInfo dir) dir.Delete(true); else entry.Delete();

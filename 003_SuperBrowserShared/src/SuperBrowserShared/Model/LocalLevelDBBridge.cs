@@ -22,10 +22,13 @@ namespace SuperBrowserShared.Model
             return Settings.GetValue<string>("LocalData." + key, null);
         }
 
-        /// <summary>Whether a page asked to keep the always-open files ("alwaysOpen" set).</summary>
+        /// <summary>Whether a page asked for another clear while one ran ("alwaysOpen" set); the request is taken.</summary>
         public bool IsAlwaysOpen()
         {
-            return !string.IsNullOrEmpty(GetData("alwaysOpen"));
+            if (string.IsNullOrEmpty(GetData("alwaysOpen")))
+                return false;
+            SaveData("alwaysOpen", null);
+            return true;
         }
     }
 }
