@@ -52,17 +52,6 @@ namespace Program.Tests.SuperBrowserShared
         }
 
         [Fact]
-        public void PushModule_RegistersEventsAndAnswersTheConnectionState()
-        {
-            host.Register(new PushModule());
-
-            Assert.True((bool)Call("push", "RegPushEvent", "[\"todo_notice\"]").Value["success"]);
-            Assert.Contains("todo_notice", global::SuperBrowserShared.PushServer.Instance.Events);
-            Assert.False((bool)Call("push", "GetConnetStatus", "[]").Value["connected"]);
-            Assert.NotNull(Call("push", "PushData", "[\"todo_notice\", null]").Error);
-        }
-
-        [Fact]
         public void ContainerModule_StartsAndQuitsTheStoreOnThePagesUrl()
         {
             host.Register(new ContainerModule());

@@ -151,18 +151,29 @@ namespace Program.Tests.SuperBrowserShared
             Assert.EndsWith("value=42", reminder.Action);
         }
 
+        // A page's push module, called through the browser host stand-in, answers the connection's
+        // state and sends through the signed-in connection; after the logout it sends nothing.
         [Fact]
-        public void SentJson_ReachesThePushServer()
+        public void PushModule_SendsThroughTheSignedInConnection()
         {
-            string userId = (string)LogIn("gus")["userId"];
+            var host = new CefHost.ModuleHost();
+            host.Register(new global::SuperBrowserShared.Modules.PushModule());
+            JObject reply = LogIn("gus");
+            string userId = (string)reply["userId"];
             WaitSignedIn(userId, true);
 
-            PushModel.GetInstance().SendJobject(new JObject { { "requestType", "BROWSER_OPEN" }, { "browserid", "b7" } });
+            Assert.True((bool)host.Call("push", "GetConnetStatus", "[]").Value["connected"]);
+            Assert.True((bool)host.Call("push", "PushData", "[\"BROWSER_OPEN\", {\"browserid\":\"b7\"}]").Value["sended"]);
             JObject got = null;
             for (int i = 0; i < 50 && got == null; i++, Thread.Sleep(100))
                 lock (servers.Push)
                     got = servers.Push.Received.Find(m => (string)m["browserid"] == "b7");
             Assert.Equal("BROWSER_OPEN", (string)got?["requestType"]);
+
+            session = null;
+            UserModel.Logout(reply, false, out _, UserModel.PRE_LOG_OUT_REASON_NORMAL_EXIT);
+            Assert.False((bool)host.Call("push", "GetConnetStatus", "[]").Value["connected"]);
+            Assert.False((bool)host.Call("push", "PushData", "[\"BROWSER_OPEN\", {\"browserid\":\"b8\"}]").Value["sended"]);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using Newtonsoft.Json.Linq;
+using SuperBrowserShared.Model.Push;
 
 namespace SuperBrowserShared.Modules
 {
@@ -14,7 +15,7 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void GetConnetStatus(IPromise promise)
         {
-            PushServer.Instance.GetConnetStatus((status) =>
+            PushModel.GetInstance().GetConnetStatus((status) =>
             {
                 promise.Resolve(new
                 {
@@ -26,7 +27,7 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void RegPushEvent(string eventName, IPromise promise)
         {
-            PushServer.Instance.RegPushEvent(eventName);
+            PushModel.GetInstance().RegPushEvent(eventName);
             promise.Resolve(new
             {
                 success = true
@@ -36,7 +37,7 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void PushData(string eventName, JObject data, IPromise promise)
         {
-            PushServer.Instance.SendMessage(eventName,data.ToString(),true, (send) =>
+            PushModel.GetInstance().SendMessage(eventName,data.ToString(),true, (send) =>
             {
                 promise.Resolve(new
                 {

@@ -542,6 +542,33 @@ namespace SuperBrowserShared.Model.Push
             }).BeginInvoke(null, null);
         }
 
+        // 页面的 push 模块（PushModule）：连接状态、注册事件、发送
+        public void GetConnetStatus(Action<bool> callback)
+        {
+            callback(Status);
+        }
+
+        public void RegPushEvent(string eventName)
+        {
+            AddPushLisen(eventName, new PushData(eventName, true));
+        }
+
+        /// <summary>
+        /// Sends the page's data (a JSON object) with eventName as its requestType; false when not
+        /// signed in. No answer comes back on this connection, so needAnswer is not waited on.
+        /// </summary>
+        public void SendMessage(string eventName, string data, bool needAnswer, Action<bool> callback)
+        {
+            bool signedIn = Status;
+            if (signedIn)
+            {
+                JObject json = JObject.Parse(data);
+                json["requestType"] = eventName;
+                SendJobject(json);
+            }
+            callback(signedIn);
+        }
+
         public void AddPushLisen(IPushObject obj)
         {
             this.AddPushLisen(PushModel.PUSH_DATA_ALL_PUSH, obj);
