@@ -21,6 +21,10 @@ namespace NoticeShared
         Procedure = 9,    //流程
         Education = 10,   //教程
         Feedback = 11,    //反饋
+        MessageUnknown = NoMessage,      //無（推送消息的叫法）
+        MessageOfficalNotice = 12,       //推送：官方公告
+        MessageOpenAPIMessage = 13,      //推送：Open API 消息
+        MessagePersonalNomalNotice = 14, //推送：個人通知
     };
 
     public enum NoticeIcon

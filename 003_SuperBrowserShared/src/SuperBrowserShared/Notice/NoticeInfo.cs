@@ -1,3 +1,5 @@
+using MessageType = NoticeShared.MessageType;
+
 namespace SuperBrowserShared.Notice
 {
     /// <summary>

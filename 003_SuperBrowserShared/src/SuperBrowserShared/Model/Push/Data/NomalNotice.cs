@@ -9,6 +9,7 @@ namespace SuperBrowserShared.Model.Push.Data
     using Session;
     using System.Collections.Concurrent;
     using SuperBrowserShared.Notice;
+    using MessageType = NoticeShared.MessageType;
     using Network;
     using System.Text.RegularExpressions;
     using System.Xml.Linq;

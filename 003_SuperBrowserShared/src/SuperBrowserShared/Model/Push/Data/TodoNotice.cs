@@ -8,6 +8,7 @@ namespace SuperBrowserShared.Model.Push.Data
 {
     using Session;
     using SuperBrowserShared.Notice;
+    using MessageType = NoticeShared.MessageType;
 
     public class TodoNotice : PushDataBase<TodoNotice>, IUserObserver
     {
