@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -9,7 +10,9 @@ using System.Threading.Tasks;
 using CefHost;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Microsoft.Win32;
 using Program.Tests.FenviDex;
+using SuperBrowserCommonShared.Native;
 using SuperBrowserShared;
 using SuperBrowserShared.Config;
 using SuperBrowserShared.Model.EnvironmentCheck;
@@ -21,7 +24,8 @@ using Xunit;
 namespace Program.Tests.SuperBrowserShared
 {
     // SystemInfoModule called through the browser host stand-in as a page calls it. Its settings (settings.cfg under
-    // Global.CONFIGPATH) and folders (UIHelper.TempPath) are in a temp folder; NativeIMP gets the real tools and updater.
+    // Global.CONFIGPATH) and folders (UIHelper.TempPath) are in a temp folder; NativeIMP gets the real tools and updater,
+    // CommonNativeIMP the real system helper (SysInfoHelper), as Entrance hands them on.
     [Collection("SuperBrowserCommonShared serial")]
     public class SystemInfoModuleTests : IDisposable
     {
@@ -36,6 +40,7 @@ namespace Program.Tests.SuperBrowserShared
             UIHelper.TempPath = dir;
             Settings.Init();
             NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, null, new SuperBrowser.Model.Tools(), null, null);
+            CommonNativeIMP.Init(null, new SuperBrowser.Helper.SysInfoHelper(), null, null, null, null, null, null);
             host.Register(new SystemInfoModule());
         }
 
@@ -43,6 +48,7 @@ namespace Program.Tests.SuperBrowserShared
         {
             host.Call("SystemInfoModule", "ExitApplication", "[]");
             NativeIMP.Init(null, null, null, null, null, null, null);
+            CommonNativeIMP.Init(null, null, null, null, null, null, null, null);
             Global.CONFIGPATH = oldConfig;
             UIHelper.TempPath = oldTemp;
             Settings.Init();
@@ -191,6 +197,40 @@ namespace Program.Tests.SuperBrowserShared
                 Assert.Equal("9.9.1", (string)Call("GetUpdateInfos", "[]")[0]["Version"]);
                 Assert.False((bool)Call("UpdateVersion", "[\"0.1\"]"));
             }
+        }
+
+        // Auto-start is the program's entry in the user's Run key, added and removed.
+        [Fact]
+        public void AutoStart_IsRegisteredAndRemoved()
+        {
+            Call("SetAutoStart", "[1]");
+            Assert.Equal(1, (int)Call("GetAutoStart", "[]"));
+            Call("SetAutoStart", "[0]");
+            Assert.Equal(0, (int)Call("GetAutoStart", "[]"));
+        }
+
+        [Fact]
+        public void DefaultBrowser_IsSetForThisProgram()
+        {
+            try
+            {
+                host.Call("SystemInfoModule", "SetDefaultBrowser", "[]"); // no promise
+                Assert.True((bool)Call("GetIsDefaultBrowser", "[]"));
+            }
+            finally
+            {
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\Classes\http", false);
+                Registry.CurrentUser.DeleteSubKeyTree(@"Software\Classes\https", false);
+            }
+        }
+
+        [Fact]
+        public void Macs_AreTheNetworkAdapters()
+        {
+            JObject answer = JObject.Parse((string)Call("GetMacs", "[]"));
+            Assert.Equal(0, (int)answer["code"]);
+            Assert.Equal(NetworkInterface.GetAllNetworkInterfaces().Count(n => n.NetworkInterfaceType != NetworkInterfaceType.Loopback && n.GetPhysicalAddress().GetAddressBytes().Length == 6), answer["data"].Count());
+            Assert.All(answer["data"], m => Assert.Matches("^([0-9A-F]{2}-){5}[0-9A-F]{2}$", (string)m));
         }
     }
 }

@@ -426,7 +426,7 @@ namespace SuperBrowser.Helper
 			using (var store = new X509Store(StoreName.Root, StoreLocation.CurrentUser))
 			{
 				store.Open(OpenFlags.ReadWrite);
-				foreach (var file in Directory.Exists(dir) ? Directory.GetFiles(dir, "*.c*") : new string[0])
+				foreach (var file in Directory.Exists(dir) ? Directory.GetFiles(dir).Where(f => f.EndsWith(".crt") || f.EndsWith(".cer")) : new string[0])
 				{
 					var cert = new X509Certificate2(file);
 					store.Add(cert);

@@ -29,10 +29,6 @@ namespace SuperBrowserShared.Config
 
         public void SetRustStatus(int value) { Settings.SetValue("RustStatus", value); }
 
-        public int GetAutoStart() { return Settings.GetValue("AutoStart", 2); }
-
-        public void SetAutoStart(int value) { Settings.SetValue("AutoStart", value); }
-
         public int GetAutoCheckNewVersion() { return Settings.GetValue("AutoCheckNewVersion", 1); }
 
         public void SetAutoCheckNewVersion(int value) { Settings.SetValue("AutoCheckNewVersion", value); }

@@ -13,6 +13,7 @@ using Newtonsoft.Json.Linq;
 using Renci.SshNet;
 using Renci.SshNet.Common;
 using SuperBrowserCommonShared;
+using SuperBrowserCommonShared.Native;
 using SuperBrowserShared.CefCore;
 using SuperBrowserShared.Config;
 using SuperBrowserShared.Model;
@@ -237,14 +238,14 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void GetIsDefaultBrowser(IPromise promise)
         {
-            promise.Resolve(RegeditUtil.IsDefaultBrowser());
+            promise.Resolve(CommonNativeIMP.SysInfoHelper.IsDefaultBrowser());
         }
 
 
         [NativeMethod]
         public void SetDefaultBrowser()
         {
-            RegeditUtil.SetDefaultBrowser();
+            CommonNativeIMP.SysInfoHelper.SetDefaultBrowser();
         }
 
         [NativeMethod]
@@ -435,7 +436,7 @@ namespace SuperBrowserShared.Modules
         {
             Task.Factory.StartNew(() =>
             {
-                promise.Resolve(RLeSignUp.CreateServer().DoLocalCertificatAuthentAddCert());
+                promise.Resolve(CommonNativeIMP.SysInfoHelper.AddCert());
             }, new CancellationToken(), TaskCreationOptions.None, CefRenderPool.WorkTaskScheduler);
         }
 
@@ -446,7 +447,7 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void GetMacs(IPromise promise)
         {
-            List<string> macs = GetGroupMacs();
+            var macs = CommonNativeIMP.SysInfoHelper.GetMacs();
 
             promise.Resolve(new { code = 0, data = macs, msg = "" }.ToJSON());
         }
@@ -454,13 +455,13 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void GetAutoStart(IPromise promise)
         {
-            promise.Resolve(SessionConfigManager.Instance().GetAutoStart());
+            promise.Resolve(CommonNativeIMP.SysInfoHelper.GetAutoStart());
         }
 
         [NativeMethod]
         public void SetAutoStart(int type, IPromise promise)
         {
-            SessionConfigManager.Instance().SetAutoStart(type);
+            CommonNativeIMP.SysInfoHelper.SetAutoStart(type);
             promise.Resolve(true);
         }
 
@@ -954,14 +955,6 @@ namespace SuperBrowserShared.Modules
         {
             ICheck check = checkType == CheckType.DISK ? (ICheck)CheckDiskModel.Instance() : CheckSystemInfoModel.Instance();
             return check?.GetCheckStatus() ?? CheckStatus.NotChecked;
-        }
-
-        /// <summary>The MAC addresses of the machine's network adapters that are up.</summary>
-        private static List<string> GetGroupMacs()
-        {
-            return NetworkInterface.GetAllNetworkInterfaces()
-                .Where(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
-                .Select(n => n.GetPhysicalAddress().ToString()).Where(m => m.Length > 0).Distinct().ToList();
         }
     }
 }
