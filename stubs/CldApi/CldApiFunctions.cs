@@ -1,6 +1,6 @@
 // Stand-in for the functions of Vanara.PInvoke.CldApi (cldapi.dll) that 006_VirtualFile calls.
-// Placeholders live in PlaceholderStore, keyed by full path; handles reach a path through the
-// handles opened with CfOpenStandInHandle, else through Kernel32.GetFinalPathNameByHandle.
+// Placeholders live in PlaceholderStore, keyed by full path; a handle reaches its path through
+// Kernel32.GetFinalPathNameByHandle (the kernel32 stand-in in stubs/Kernel32 outside Windows).
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -16,7 +16,6 @@ namespace Vanara.PInvoke
         private const uint TagInSync = 0x1000, TagPartial = 0x2000;
 
         private static readonly ConcurrentDictionary<long, string> connections = new ConcurrentDictionary<long, string>();
-        private static readonly ConcurrentDictionary<IntPtr, string> handles = new ConcurrentDictionary<IntPtr, string>();
         private static long nextKey;
 
         /// <summary>Raised on every CfExecute with the reply, so a driver can complete the request it raised.</summary>
@@ -34,34 +33,24 @@ namespace Vanara.PInvoke
         public static readonly ConcurrentDictionary<string, PlaceholderRecord> PlaceholderStore =
             new ConcurrentDictionary<string, PlaceholderRecord>(StringComparer.OrdinalIgnoreCase);
 
-        /// <summary>Stand-in only: a handle on a path that the functions below resolve without kernel32.</summary>
-        public static SafeHFILE CfOpenStandInHandle(string path)
-        {
-            var h = new IntPtr(0x10000 + System.Threading.Interlocked.Increment(ref nextKey));
-            handles[h] = Path.GetFullPath(path);
-            return new SafeHFILE(h, false);
-        }
+        private delegate uint TagResolver([MarshalAs(UnmanagedType.LPUTF8Str)] string path);
+        private static readonly TagResolver tagOf = TagOf;
 
-        /// <summary>Stand-in only: fills a FILE_ATTRIBUTE_TAG_INFO for a path, as GetFileInformationByHandleEx would.</summary>
-        public static void CfFillStandInAttributeTagInfo(string path, IntPtr buffer)
-        {
-            var info = new FILE_ATTRIBUTE_TAG_INFO { FileAttributes = (FileFlagsAndAttributes)File.GetAttributes(path) };
-            if (PlaceholderStore.TryGetValue(Path.GetFullPath(path), out var r))
-            {
-                info.FileAttributes |= FileFlagsAndAttributes.FILE_ATTRIBUTE_REPARSE_POINT;
-                info.ReparseTag = (IO_REPARSE_TAG_CLOUD | (r.InSync ? TagInSync : 0) | (r.Partial ? TagPartial : 0));
-            }
-            Marshal.StructureToPtr(info, buffer, false);
-        }
+        /// <summary>Stand-in only (kernel32 stand-in, stubs/Kernel32): the reparse tag GetFileInformationByHandleEx reports for a path.</summary>
+        [DllImport("kernel32.dll")]
+        private static extern void CfStandInSetTagResolver(TagResolver resolver);
+
+        static CldApi() => CfStandInSetTagResolver(tagOf);
+
+        private static uint TagOf(string path) => PlaceholderStore.TryGetValue(Path.GetFullPath(path), out var r)
+            ? IO_REPARSE_TAG_CLOUD | (r.InSync ? TagInSync : 0) | (r.Partial ? TagPartial : 0) : 0;
 
         private static string PathOf(HFILE h)
         {
-            var ptr = h.DangerousGetHandle();
-            if (handles.TryGetValue(ptr, out var p)) return p;
             var sb = new System.Text.StringBuilder(1024);
             GetFinalPathNameByHandle(h, sb, (uint)sb.Capacity, FinalPathNameOptions.FILE_NAME_NORMALIZED);
             var s = sb.ToString();
-            return s.StartsWith(@"\\?\") ? s.Substring(4) : s;
+            return Path.GetFullPath(s.StartsWith(@"\\?\") ? s.Substring(4) : s);
         }
 
         private static HRESULT NotPlaceholder => unchecked((HRESULT)(int)0x80070178); // ERROR_NOT_A_CLOUD_FILE

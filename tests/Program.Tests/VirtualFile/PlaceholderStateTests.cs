@@ -1,10 +1,8 @@
 using System;
 using System.IO;
-using System.Runtime.InteropServices;
-using Vanara.PInvoke;
+using VirtualFile.Windows.Placeholder;
 using Xunit;
 using static Vanara.PInvoke.CldApi;
-using static Vanara.PInvoke.Kernel32;
 
 namespace Program.Tests.VirtualFile
 {
@@ -12,16 +10,8 @@ namespace Program.Tests.VirtualFile
     {
         private static CF_PLACEHOLDER_STATE State(string path)
         {
-            var buffer = Marshal.AllocHGlobal(Marshal.SizeOf<FILE_ATTRIBUTE_TAG_INFO>());
-            try
-            {
-                CfFillStandInAttributeTagInfo(path, buffer);
-                return CfGetPlaceholderStateFromFileInfo(buffer, FILE_INFO_BY_HANDLE_CLASS.FileAttributeTagInfo);
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(buffer);
-            }
+            using var handle = path.GetSafeHandle();
+            return (CF_PLACEHOLDER_STATE)PlaceholderItem.GetState(handle);
         }
 
         [Fact]
@@ -31,7 +21,7 @@ namespace Program.Tests.VirtualFile
             try
             {
                 Assert.Equal(CF_PLACEHOLDER_STATE.CF_PLACEHOLDER_STATE_NO_STATES, State(path));
-                using var handle = CfOpenStandInHandle(path);
+                using var handle = path.GetSafeHandle();
 
                 CfConvertToPlaceholder(handle, IntPtr.Zero, 0, CF_CONVERT_FLAGS.CF_CONVERT_FLAG_MARK_IN_SYNC, out _).ThrowIfFailed();
                 Assert.Equal(CF_PLACEHOLDER_STATE.CF_PLACEHOLDER_STATE_PLACEHOLDER | CF_PLACEHOLDER_STATE.CF_PLACEHOLDER_STATE_IN_SYNC, State(path));
