@@ -310,6 +310,7 @@ namespace Vanara.PInvoke
                     CompletionStatus = f.CompletionStatus,
                     PlaceholderTotalCount = f.PlaceholderTotalCount,
                     PlaceholderCount = f.PlaceholderCount,
+                    PlaceholderArray = f.ManagedArray == IntPtr.Zero ? IntPtr.Zero : GCHandle.FromIntPtr(f.ManagedArray).AddrOfPinnedObject(),
                 };
 
             }
@@ -329,7 +330,7 @@ namespace Vanara.PInvoke
                 public Span<CF_PLACEHOLDER_CREATE_INFO> PlaceholderArray
                 {
                     get => ManagedArray == IntPtr.Zero ? Span<CF_PLACEHOLDER_CREATE_INFO>.Empty : (CF_PLACEHOLDER_CREATE_INFO[])GCHandle.FromIntPtr(ManagedArray).Target;
-                    set => ManagedArray = GCHandle.ToIntPtr(GCHandle.Alloc(value.ToArray()));
+                    set => ManagedArray = GCHandle.ToIntPtr(GCHandle.Alloc(value.ToArray(), GCHandleType.Pinned));
                 }
             }
 

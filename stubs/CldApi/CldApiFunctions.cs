@@ -15,7 +15,8 @@ namespace Vanara.PInvoke
         public const uint IO_REPARSE_TAG_CLOUD = 0x9000001A;
         private const uint TagInSync = 0x1000, TagPartial = 0x2000;
 
-        private static readonly ConcurrentDictionary<long, string> connections = new ConcurrentDictionary<long, string>();
+        private static readonly ConcurrentDictionary<long, (string Root, CF_CALLBACK_REGISTRATION[] Callbacks, FileSystemWatcher Watcher)> connections =
+            new ConcurrentDictionary<long, (string Root, CF_CALLBACK_REGISTRATION[] Callbacks, FileSystemWatcher Watcher)>();
         private static long nextKey;
 
         /// <summary>Raised on every CfExecute with the reply, so a driver can complete the request it raised.</summary>
@@ -27,6 +28,8 @@ namespace Vanara.PInvoke
             public byte[] Identity = new byte[0];
             public bool InSync;
             public bool Partial;
+            /// <summary>The logical size of a partial file, whose bytes stay with the provider.</summary>
+            public long Size;
         }
 
         /// <summary>Placeholders by full path (case-insensitive, as on NTFS).</summary>
@@ -58,16 +61,31 @@ namespace Vanara.PInvoke
         public static HRESULT CfConnectSyncRoot(string SyncRootPath, CF_CALLBACK_REGISTRATION[] CallbackTable, IntPtr CallbackContext, CF_CONNECT_FLAGS ConnectFlags, out CF_CONNECTION_KEY ConnectionKey)
         {
             var key = System.Threading.Interlocked.Increment(ref nextKey);
-            connections[key] = SyncRootPath;
+            // As the filter sees every delete and rename under the root, the placeholders' records go or follow.
+            var watcher = new FileSystemWatcher(SyncRootPath) { IncludeSubdirectories = true };
+            watcher.Deleted += (s, e) => MoveRecords(e.FullPath, null);
+            watcher.Renamed += (s, e) => MoveRecords(e.OldFullPath, e.FullPath);
+            watcher.EnableRaisingEvents = true;
+            connections[key] = (Path.GetFullPath(SyncRootPath), CallbackTable, watcher);
             ConnectionKey = new CF_CONNECTION_KEY { Handle = key };
             return HRESULT.S_OK;
         }
 
         public static HRESULT CfDisconnectSyncRoot(CF_CONNECTION_KEY ConnectionKey)
         {
-            if (ConnectionKey.Handle == null || !connections.TryRemove(ConnectionKey.Handle.Value, out _))
+            if (ConnectionKey.Handle == null || !connections.TryRemove(ConnectionKey.Handle.Value, out var connection))
                 return HRESULT.E_INVALIDARG;
+            connection.Watcher.Dispose();
             return HRESULT.S_OK;
+        }
+
+        /// <summary>The records of an item and what it holds move to a new path, or go (newPath null).</summary>
+        private static void MoveRecords(string path, string newPath)
+        {
+            path = Path.GetFullPath(path);
+            foreach (var key in PlaceholderStore.Keys)
+                if ((key == path || key.StartsWith(path + Path.DirectorySeparatorChar)) && PlaceholderStore.TryRemove(key, out var record) && newPath != null)
+                    PlaceholderStore[Path.GetFullPath(newPath) + key.Substring(path.Length)] = record;
         }
 
         /// <summary>Hands a reply to the connection; an unknown connection key fails as on Windows.</summary>
@@ -77,6 +95,7 @@ namespace Vanara.PInvoke
                 return HRESULT.E_INVALIDARG;
             if (OpInfo.Type == CF_OPERATION_TYPE.CF_OPERATION_TYPE_TRANSFER_PLACEHOLDERS)
                 OpParams.TransferPlaceholders.EntriesProcessed = OpParams.TransferPlaceholders.PlaceholderCount;
+            Complete(in OpInfo, ref OpParams);
             Executed?.Invoke(OpInfo, OpParams);
             return HRESULT.S_OK;
         }
@@ -197,14 +216,16 @@ namespace Vanara.PInvoke
                     continue;
                 }
                 var isDirectory = ((System.IO.FileAttributes)info.FsMetadata.BasicInfo.FileAttributes).HasFlag(System.IO.FileAttributes.Directory);
-                if (isDirectory) Directory.CreateDirectory(path);
-                else using (File.Create(path)) { }
+                // Recorded first, so the new item is never seen without its placeholder state.
                 PlaceholderStore[Path.GetFullPath(path)] = new PlaceholderRecord
                 {
                     Identity = Copy(info.FileIdentity, info.FileIdentityLength),
                     InSync = info.Flags.HasFlag(CF_PLACEHOLDER_CREATE_FLAGS.CF_PLACEHOLDER_CREATE_FLAG_MARK_IN_SYNC),
                     Partial = !isDirectory && info.FsMetadata.FileSize > 0,
+                    Size = info.FsMetadata.FileSize,
                 };
+                if (isDirectory) Directory.CreateDirectory(path);
+                else using (File.Create(path)) { }
                 PlaceholderArray[i].Result = HRESULT.S_OK;
                 EntriesProcessed++;
             }

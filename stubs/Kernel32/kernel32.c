@@ -106,8 +106,8 @@ int GetFileInformationByHandleEx(intptr_t h, int infoClass, void *buffer, uint32
 /* Vanara asks this to tell a 64-bit system: one (any error but ERROR_CALL_NOT_IMPLEMENTED), with no WOW64 folder. */
 uint32_t GetSystemWow64Directory(char *buffer, uint32_t size) { errno = 0; return 0; }
 
-/* No message tables or modules here: callers fall back to the code itself. */
-int FormatMessage(uint32_t flags, void *source, uint32_t id, uint32_t language, void *buffer, uint32_t size, void *args) { return 0; }
+/* No message tables or modules here: ERROR_MR_MID_NOT_FOUND, and callers fall back to the code itself. */
+int FormatMessage(uint32_t flags, void *source, uint32_t id, uint32_t language, void *buffer, uint32_t size, void *args) { errno = 317; return 0; }
 intptr_t LoadLibraryEx(const char *name, intptr_t file, uint32_t flags) { return 0; }
 int FreeLibrary(intptr_t module) { return 1; }
 

@@ -11,6 +11,14 @@ namespace VirtualFile.Windows.Context
     {
         private bool isError;
 
+        /// <summary>
+        /// A refusal (ReportStatus with an error code) is sent as the acknowledgement itself.
+        /// </summary>
+        internal DeleteConfirmationResultContext(CF_CALLBACK_INFO callback, VirtualFile.Windows.Engines.Engine engine) : base(callback, engine)
+        {
+            operationType = CF_OPERATION_TYPE.CF_OPERATION_TYPE_ACK_DELETE;
+        }
+
         public void ReturnConfirmationResult()
         {
             if (!this.isError)

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Runtime.InteropServices;
 using VirtualFile.Interface.File;
 using VirtualFile.Interface.ResultContext;
+using VirtualFile.Windows.Engines;
 using Vanara.PInvoke;
 using static Vanara.PInvoke.CldApi;
 
@@ -13,6 +16,10 @@ namespace VirtualFile.Windows.Context
     internal class FolderListingResultContext : ResultContext, IFolderListingResultContext
     {
         private readonly string rootPath;
+
+        internal FolderListingResultContext(CF_CALLBACK_INFO callback, Engine engine) : base(callback, engine)
+        {
+        }
 
         public void ReturnChildren(IFileSystemItemMetadata[] aChildrenBlock, long childrenTotalCount)
         {
@@ -31,10 +38,10 @@ namespace VirtualFile.Windows.Context
                 var remainder = total % maxEntries;
                 // A partial batch at the end adds one more CfExecute call.
                 count = remainder == 0 ? count : count + 1;
-                // With no remainder, the last batch is a full one.
-                remainder = remainder == 0 ? maxEntries : remainder;
+                // With no remainder, the last batch is a full one; an empty folder gets one empty batch.
+                remainder = remainder == 0 && total > 0 ? maxEntries : remainder;
+                count = Math.Max(count, 1);
 
-                // With an empty block, count is 0, so no transfer call is made at all.
                 for (var part = 0; part < count; part++)
                 {
                     // Only the last batch uses the remainder size.
@@ -42,6 +49,7 @@ namespace VirtualFile.Windows.Context
 
                     // Array block to pass to CfExecute
                     CF_PLACEHOLDER_CREATE_INFO[] placeHolder = new CF_PLACEHOLDER_CREATE_INFO[createCount];
+                    var pins = new List<GCHandle>();
 
                     // i indexes the whole input and x indexes the current batch. Both advance
                     // together.
@@ -51,14 +59,15 @@ namespace VirtualFile.Windows.Context
                         // FileSystemItemMetadataExt.
                         var childInfo = (FileSystemItemMetadataExt)aChildrenBlock[i];
 
-                        // The name and identity pointers are pinned only inside these fixed
-                        // blocks, while the array stores them for the later CfExecute call.
-                        fixed (char* ptrRelativeFileName = childInfo.FileNameRelative)
-                            fixed (byte* ptrItemId = childInfo.ItemId)
+                        // The name and identity stay pinned until the batch has been sent.
+                        var name = GCHandle.Alloc((childInfo.FileNameRelative + "\0").ToCharArray(), GCHandleType.Pinned);
+                        var itemId = GCHandle.Alloc(childInfo.ItemId, GCHandleType.Pinned);
+                        pins.Add(name);
+                        pins.Add(itemId);
                             {
-                                placeHolder[x].FileIdentity = (void*)ptrItemId;
+                                placeHolder[x].FileIdentity = itemId.AddrOfPinnedObject();
                                 placeHolder[x].FileIdentityLength = (uint)childInfo.ItemId.Length;
-                                placeHolder[x].RelativeFileName = ptrRelativeFileName;
+                                placeHolder[x].RelativeFileName = (char*)name.AddrOfPinnedObject();
                                 // SUPERSEDE replaces an existing placeholder of the same name.
                                 // MARK_IN_SYNC marks the new item as already synchronized.
                                 placeHolder[x].Flags = CF_PLACEHOLDER_CREATE_FLAGS.CF_PLACEHOLDER_CREATE_FLAG_MARK_IN_SYNC | CF_PLACEHOLDER_CREATE_FLAGS.CF_PLACEHOLDER_CREATE_FLAG_SUPERSEDE;
@@ -75,10 +84,17 @@ namespace VirtualFile.Windows.Context
 
                     }
 
-                    // DISABLE_ON_DEMAND_POPULATION tells the filter the listing is complete, so it
-                    // does not ask for this folder again. This flag is sent with every batch. The
-                    // returned entriesProcessed is not used.
-                    ReportStatus(placeHolder, createCount, CF_OPERATION_TRANSFER_PLACEHOLDERS_FLAGS.CF_OPERATION_TRANSFER_PLACEHOLDERS_FLAG_DISABLE_ON_DEMAND_POPULATION, Vanara.PInvoke.NTStatus.STATUS_SUCCESS, out var entriesProcessed);
+                    // DISABLE_ON_DEMAND_POPULATION, with the last batch, tells the filter the listing is
+                    // complete, so it does not ask for this folder again. The returned entriesProcessed
+                    // is not used.
+                    try
+                    {
+                        ReportStatus(placeHolder, createCount, part == count - 1 ? CF_OPERATION_TRANSFER_PLACEHOLDERS_FLAGS.CF_OPERATION_TRANSFER_PLACEHOLDERS_FLAG_DISABLE_ON_DEMAND_POPULATION : CF_OPERATION_TRANSFER_PLACEHOLDERS_FLAGS.CF_OPERATION_TRANSFER_PLACEHOLDERS_FLAG_NONE, Vanara.PInvoke.NTStatus.STATUS_SUCCESS, out var entriesProcessed);
+                    }
+                    finally
+                    {
+                        pins.ForEach(pin => pin.Free());
+                    }
                 }
 
             }

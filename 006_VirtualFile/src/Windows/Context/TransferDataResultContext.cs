@@ -13,6 +13,10 @@ namespace VirtualFile.Windows.Context
     {
         protected readonly CF_CALLBACK_PARAMETERS.FETCHDATA fetchdata;
 
+        internal TransferDataResultContext(CF_CALLBACK_INFO callback, Engine engine) : base(callback, engine)
+        {
+        }
+
         public void ReturnData(byte[] buffer, long offset, long length)
         {
             NTStatus status = NTStatus.STATUS_SUCCESS;

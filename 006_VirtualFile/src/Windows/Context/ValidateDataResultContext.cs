@@ -14,6 +14,10 @@ namespace VirtualFile.Windows.Context
         private readonly CF_CALLBACK_PARAMETERS.VALIDATEDATA validate;
         private bool explicitHydration;
 
+        internal ValidateDataResultContext(CF_CALLBACK_INFO callback, Engine engine) : base(callback, engine)
+        {
+        }
+
         /// <summary>
         /// This always reports explicit hydration, independent of the field.
         /// </summary>

@@ -42,6 +42,7 @@ namespace VirtualFile.Windows.Engines
             this.settings = settings;
             this.logger = logger ?? new VirtualFile.Common.Windows.Logger(GetType().Name);
             this.safeLock = new SafeFileLock(this.logger);
+            this.provider = new SyncProvider(this, settings?.UserFileSystemRootPath, this.logger);
         }
 
         /// <summary>
@@ -107,14 +108,24 @@ namespace VirtualFile.Windows.Engines
         /// </summary>
         public abstract Task<bool> FilterAsync(OperationType operationType, string userFileSystemPath, string userFileSystemNewPath = null, VirtualFile.Interface.OperationContext.IOperationContext operationContext = null);
 
+        /// <summary>
+        /// Registers the sync root and connects it to the Cloud Filter API.
+        /// </summary>
         public virtual void Start()
         {
-
+            State = EngineState.Starting;
+            RegisterSyncRootAsync();
+            provider.Start();
+            State = EngineState.Running;
+            LogMessage("Started", settings.UserFileSystemRootPath);
         }
 
         public virtual void Stop()
         {
-
+            State = EngineState.Stopping;
+            provider.Stop();
+            State = EngineState.Stopped;
+            LogMessage("Stopped", settings.UserFileSystemRootPath);
         }
 
         private bool isDispose = false;
@@ -126,9 +137,14 @@ namespace VirtualFile.Windows.Engines
 
         public abstract VirtualFile.Interface.IClientNotificationsWindows ClientNotifications(string userFileSystemPath, VirtualFile.Interface.ILogger logger);
 
+        /// <summary>
+        /// The sync root is registered once, under an id made from its folder.
+        /// </summary>
         private void RegisterSyncRootAsync()
         {
-
+            var root = settings.UserFileSystemRootPath;
+            if (!VirtualFile.Helper.Registrar.IsRegistered(root))
+                VirtualFile.Helper.Registrar.RegisterAsync(GetType().Name + "!" + root, root, System.IO.Path.GetFileName(root.TrimEnd(System.IO.Path.DirectorySeparatorChar)));
         }
 
         protected virtual void OnStateChanged(StateChangeEventArgs e)
@@ -175,8 +191,9 @@ namespace VirtualFile.Windows.Engines
         {
             if (!isDispose)
             {
-                if (disposing)
+                if (disposing && State == EngineState.Running)
                 {
+                    Stop();
                 }
 
                 isDispose = true;

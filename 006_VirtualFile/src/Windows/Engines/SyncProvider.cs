@@ -14,6 +14,7 @@ using VirtualFile.Interface;
 using VirtualFile.Interface.File;
 using VirtualFile.Windows.Remote;
 using VirtualFile.Windows.Engines;
+using VirtualFile.Windows.Placeholder;
 
 namespace VirtualFile.Windows.Engines
 {
@@ -298,7 +299,7 @@ namespace VirtualFile.Windows.Engines
 
             // A fresh context for each request. The Add and Remove calls below act only on this
             // instance.
-            var context = new FolderListingResultContext();
+            var context = new FolderListingResultContext(CallbackInfo, engine);
 
             try
             {
@@ -308,9 +309,7 @@ namespace VirtualFile.Windows.Engines
 
                 this.logger.Info($"listing: {path}");
 
-                // NOTE: In interop, we use snapshot ending by '/' to represent folder, otherwise patch errors.
-                if (path.EndsWith("/")
-                    || path.EndsWith("\\"))
+                if (fileSystemItemMetadata.type == FileSystemItemType.Folder)
                 {
                     FolderMetadataInfo folderMetadata = new FolderMetadataInfo(fileSystemItemMetadata);
 
@@ -330,65 +329,17 @@ namespace VirtualFile.Windows.Engines
                 // The remote children of the item, used to build the placeholders sent below.
                 IList<IFileSystemItem> listing = await this.engine.ListAsync(fileSystemItem);
 
-                /*
-                 * When requesting files placeholders, pass in as many as possible
-                */
+                context.Add(path);
 
-                CldApi.CF_PLACEHOLDER_CREATE_INFO[] createInfoArray = listing.ToArray().CreatePlaceholders();
+                Debug.WriteLine($"OnFetchPlaceholders: The CFSDK requesting files within {path}...");
 
-                string directory = CallbackInfo.NormalizedPath;
-
-                // An empty or blank normalized path means the sync root itself, which is written
-                // here as a single backslash.
-                if (string.IsNullOrWhiteSpace(directory) == true)
-                {
-                    directory = "\\";
-                }
-
-                context.Add(directory);
-
-                Debug.WriteLine($"OnFetchPlaceholders: The CFSDK requesting files within {directory}...");
-
-                // Each CfExecute sends at most WIN10_MAX_ENUM_ENTRIES_COUNT entries, along with
-                // the total still expected. For example, with a limit of 100 and 250 entries, the
-                // first call sends 100 with a total of 250. The total then drops to 150 and the
-                // array loses its first 100 items.
-                uint totalEntriesCount = (uint)createInfoArray.Length;
-
-                uint processedEntriesCount = 0;
-
-                // MARK_FIRST_PLACEHOLDER_AS_LAST and DISABLE_ON_DEMAND_POPULATION are set on every
-                // slice, so the folder is marked fully populated once the transfer completes.
-                while (CldApi.CfExecute(
-                            callbackInfo: CallbackInfo,
-                            parameters: new CldApi.CF_OPERATION_PARAMETERS
-                            {
-                                ParamSize = (uint)Marshal.SizeOf<CldApi.CF_OPERATION_PARAMETERS.TRANSFERPLACEHOLDERS_FLAGS>(),
-                                TransferPlaceholders = new CldApi.CF_OPERATION_PARAMETERS.TRANSFERPLACEHOLDERS_FLAGS()
-                                {
-                                    Flags = CldApi.CF_OPERATION_TRANSFER_PLACEHOLDERS_FLAGS.CF_OPERATION_TRANSFER_PLACEHOLDERS_FLAG_MARK_FIRST_PLACEHOLDER_AS_LAST |
-                                    CldApi.CF_OPERATION_TRANSFER_PLACEHOLDERS_FLAGS.CF_OPERATION_TRANSFER_PLACEHOLDERS_FLAG_DISABLE_ON_DEMAND_POPULATION,
-                                    CompletionStatus = NTStatus.STATUS_SUCCESS,
-                                    PlaceholderArray = createInfoArray.AsMemory((int)processedEntriesCount).Span,
-                                    PlaceholderTotalCount = totalEntriesCount,
-                                    PlaceholderCount = (uint)Math.Min(createInfoArray.Length, context.WIN10_MAX_ENUM_ENTRIES_COUNT)
-                                }
-                            }))
-                {
-                    context.Remove(context.Count - 1, 1);
-
-                    // Advances past the slice that was just accepted.
-                    processedEntriesCount += context.WIN10_MAX_ENUM_ENTRIES_COUNT;
-
-                    totalEntriesCount -= context.WIN10_MAX_ENUM_ENTRIES_COUNT;
-
-                    // Drops the items already sent, so the next slice starts at the next item not
-                    // yet sent.
-                    createInfoArray = createInfoArray.Skip((int)context.WIN10_MAX_ENUM_ENTRIES_COUNT).Take(int.MaxValue).ToArray();
-                }
+                // The children go back in batches (ReturnChildren), the last one marking the folder
+                // populated.
+                context.ReturnChildren(listing.Select(item => item.Meta).ToArray(), listing.Count);
             }
-            catch (COMException ex)
+            catch (Exception ex)
             {
+                engine.LogError(ex.Message, path, null, ex);
                 Debug.WriteLine($"OnFetchPlaceholders: Loop {path}.");
 
                 // An HResult of 0 is treated as a cancellation. The context is cleared and no
@@ -410,7 +361,7 @@ namespace VirtualFile.Windows.Engines
                         TransferPlaceholders = new CldApi.CF_OPERATION_PARAMETERS.TRANSFERPLACEHOLDERS_FLAGS
                         {
                             Flags = CldApi.CF_OPERATION_TRANSFER_PLACEHOLDERS_FLAGS.CF_OPERATION_TRANSFER_PLACEHOLDERS_FLAG_NONE,
-                            CompletionStatus = (NTStatus)ex.ErrorCode,
+                            CompletionStatus = (NTStatus)ex.HResult,
                             PlaceholderTotalCount = -1,
                             PlaceholderCount = 0
                         }
@@ -459,6 +410,8 @@ namespace VirtualFile.Windows.Engines
             string path = GetFullPath(CallbackInfo.NormalizedPath, CallbackInfo.VolumeDosName);
             try
             {
+                // The listing is no longer waited for.
+                ResultContext.EndTransfer(path);
             }
             catch(Exception ex)
             {
@@ -490,7 +443,7 @@ namespace VirtualFile.Windows.Engines
         {
             // A fresh context for each request. The path is added after the copy and removed in
             // finally.
-            var context = new TransferDataResultContext();
+            var context = new TransferDataResultContext(CallbackInfo, engine);
             string path = GetFullPath(CallbackInfo.NormalizedPath, CallbackInfo.VolumeDosName);
 
             try
@@ -545,13 +498,6 @@ namespace VirtualFile.Windows.Engines
                 // exit.
                 context.Add(path);
 
-                // The buffer size comes from the operation context, so reads from the source match
-                // the chunk size used for transfer.
-                await context.OpenSourceForReadAsync(
-                    fileMetadata.FileSystemItemMetadata.FullPath,
-                    fileMetadata.FileSystemItemMetadata.Size,
-                    bufferSize: operationContext.InfamousBufferSize());
-
                 this.logger.Info($"File Transfer: {fileMetadata.FileSystemItemMetadata.FullPath}");
 
                 // Commits the data before progress is reported, so the 100% report below follows a
@@ -560,16 +506,20 @@ namespace VirtualFile.Windows.Engines
 
                 this.logger.Info($"File Transfer Has Been Committed: {fileMetadata.FileSystemItemMetadata.FullPath}");
 
-                // Reports the full file size, which the platform reads as complete hydration.
-                context.ReportProgress(fileMetadata.FileSystemItemMetadata.Size);
+                // Reports the bytes up to the end of the range against the file size; complete
+                // once the range reaches the end of the file.
+                context.ReportProgress(CallbackInfo.FileSize, CallbackParameters.FetchData.RequiredFileOffset + CallbackParameters.FetchData.RequiredLength);
 
-                this.logger.Info($"File Progress Has Been Reported At 100%: {fileMetadata.FileSystemItemMetadata.FullPath}");
+                this.logger.Info($"File Progress Has Been Reported: {fileMetadata.FileSystemItemMetadata.FullPath}");
             }
-            catch (COMException ex)
+            catch (Exception ex)
             {
                 Debug.WriteLine($"OnFetchData Caught Error. {ex.Message}");
 
-                this.logger.Info($"OnFetchData Error: {ex.Message}");
+                engine.LogError(ex.Message, path, null, ex);
+
+                // The reading process gets an error instead of waiting for data that won't come.
+                new WindowsOperationContext(CallbackInfo, CallbackParameters).AbortDataRequest(CallbackInfo, CallbackParameters);
             }
             finally
             {
@@ -598,6 +548,8 @@ namespace VirtualFile.Windows.Engines
             try
             {
                 FileMetadataInfo fileSystemItemMetadata = CreateFileSystemItemMetadata(CallbackInfo);
+                // The data is no longer waited for.
+                ResultContext.EndTransfer(path);
             }
             catch (COMException ex)
             {
@@ -635,7 +587,7 @@ namespace VirtualFile.Windows.Engines
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async void OnValidateData(CldApi.CF_CALLBACK_INFO CallbackInfo, CldApi.CF_CALLBACK_PARAMETERS CallbackParameters)
         {
-            var context = new ValidateDataResultContext();
+            var context = new ValidateDataResultContext(CallbackInfo, engine);
             string path = GetFullPath(CallbackInfo.NormalizedPath, CallbackInfo.VolumeDosName);
 
             try
@@ -678,19 +630,19 @@ namespace VirtualFile.Windows.Engines
                 }
                 context.Add(path);
 
-                await context.OpenSourceForReadAsync(
-                    fileMetadata.FileSystemItemMetadata.FullPath,
-                    fileMetadata.FileSystemItemMetadata.Size,
-                    bufferSize: operationContext.InfamousBufferSize());
-
                 this.logger.Info($"File Validation: {fileMetadata.FileSystemItemMetadata.FullPath}");
+
+                // Valid when the remote storage holds the whole range.
+                context.ReturnValidationResult(CallbackParameters.ValidateData.RequiredFileOffset, CallbackParameters.ValidateData.RequiredLength,
+                    ((Stream)operationContext).Length == CallbackParameters.ValidateData.RequiredLength);
                 
                 this.logger.Info($"File Data Has Been Committed: {fileMetadata.FileSystemItemMetadata.FullPath}");
 
                 this.logger.Info($"File Progress Has Been Reported At 100%: {fileMetadata.FileSystemItemMetadata.FullPath}");
             }
-            catch (COMException ex)
+            catch (Exception ex)
             {
+                context.ReturnValidationResult(CallbackParameters.ValidateData.RequiredFileOffset, CallbackParameters.ValidateData.RequiredLength, false);
                 // An HResult of 0 is logged as a cancel. Any other code is logged as an error.
                 if (ex.HResult == 0)
                 {
@@ -728,7 +680,7 @@ namespace VirtualFile.Windows.Engines
         {
             string path = GetFullPath(CallbackInfo.NormalizedPath, CallbackInfo.VolumeDosName);
 
-            var context = new DeleteConfirmationResultContext();
+            var context = new DeleteConfirmationResultContext(CallbackInfo, engine);
 
             try
             {
@@ -757,16 +709,26 @@ namespace VirtualFile.Windows.Engines
 
                 }
 
-                // The remote delete is awaited inside the try, so its failures are logged here
-                // rather than escaping.
+                // A delete the settings forbid is refused in the acknowledgement.
+                if (await this.engine.FilterAsync(OperationType.Delete, path))
+                {
+                    context.ReportStatus("Delete is not permitted.", (uint)UnityWrapper.NtStatus.STATUS_ACCESS_DENIED);
+                    return;
+                }
+
+                // The remote delete is awaited inside the try, so its failures are logged and
+                // refused here rather than escaping.
                 await this.engine.DeleteAsync(fileSystemItem);
 
+                context.ReturnConfirmationResult();
             }
             catch (Exception ex)
             {
-                this.logger.Error(ex.StackTrace);
+                this.engine.LogError(ex.Message, path, null, ex);
 
                 Debug.WriteLine($">>>>>OnNotifyDelete: {ex.Message}");
+
+                context.ReportStatus(ex.Message, (uint)UnityWrapper.NtStatus.STATUS_UNSUCCESSFUL);
             }
         }
 
@@ -880,9 +842,11 @@ namespace VirtualFile.Windows.Engines
                 // content is dropped.
                 updateOperationContext.UpdateFile(fileMetadata.FileSystemItemMetadata.Size);
             }
-            catch (COMException ex)
+            catch (Exception ex)
             {
                 Debug.WriteLine($"OnNotifyDehydrate: cancelling hydration of {path} file...");
+                this.engine.LogError(ex.Message, path, null, ex);
+                new UpdateOperationContext(CallbackInfo, CallbackParameters).EventCancelled();
             }
             finally
             {
@@ -1083,8 +1047,7 @@ namespace VirtualFile.Windows.Engines
         }
 
         /// <summary>
-        /// Builds the old and new items for a rename. The remote move happens later, in
-        /// OnNotifyRenameCompletion.
+        /// Moves the item on the remote side and acknowledges the rename, or refuses it.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async void OnNotifyRename(CldApi.CF_CALLBACK_INFO CallbackInfo, CldApi.CF_CALLBACK_PARAMETERS CallbackParameters)
@@ -1092,7 +1055,7 @@ namespace VirtualFile.Windows.Engines
             string path = GetFullPath(CallbackInfo.NormalizedPath, CallbackInfo.VolumeDosName);
             // The target path goes through the same volume-based path builder as the source path.
             string newPath = GetFullPath(CallbackParameters.Rename.TargetPath.ToString(), CallbackInfo.VolumeDosName);
-            var context = new RenameConfirmationResultContext();
+            var context = new RenameConfirmationResultContext(CallbackInfo, engine);
             try
             {
                 FileMetadataInfo fileMetadata = CreateFileSystemItemMetadata(CallbackInfo);
@@ -1122,11 +1085,23 @@ namespace VirtualFile.Windows.Engines
                 // The new item reuses the old item's metadata under the new path as its identity.
                 IFile newFile = new File(new Identity<string>(newPath), fileSystemItem.Meta);
 
+                // A rename the settings forbid is refused in the acknowledgement.
+                if (await this.engine.FilterAsync(OperationType.Move, path, newPath))
+                {
+                    context.ReportStatus("Rename is not permitted.", (uint)UnityWrapper.NtStatus.STATUS_ACCESS_DENIED);
+                    return;
+                }
+
+                // The remote side moves first, so a failed move refuses the local rename.
+                await this.engine.MoveAsync(oldFile, newFile);
+
+                context.ReturnConfirmationResult();
             }
             catch (Exception ex)
             {
-                this.logger.Error(ex.StackTrace);
+                this.engine.LogError(ex.Message, path, newPath, ex);
                 Debug.WriteLine($"OnNotifyRename: {ex.Message}");
+                context.ReportStatus(ex.Message, (uint)UnityWrapper.NtStatus.STATUS_UNSUCCESSFUL);
             }
         }
 
@@ -1144,7 +1119,7 @@ namespace VirtualFile.Windows.Engines
         }
 
         /// <summary>
-        /// Moves the item on the remote side after the local rename has completed.
+        /// The local rename has completed (the remote move was done before it was acknowledged).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private async void OnNotifyRenameCompletion(CldApi.CF_CALLBACK_INFO CallbackInfo, CldApi.CF_CALLBACK_PARAMETERS CallbackParameters)
@@ -1163,16 +1138,8 @@ namespace VirtualFile.Windows.Engines
                 // here.
                 IFileSystemItem fileSystemItem = new FileItem(fileMetadata);
 
-                IFile oldFile = (IFile)this.engine.Get(fileSystemItem);
-                IFile newFile = new File(new Identity<string>(newPath), fileSystemItem.Meta);
-                // Runs only after the platform confirmed the local rename, so a failed local
-                // rename never reaches the remote side.
-                await this.engine.MoveAsync(oldFile, newFile);
-
                 context.OldPath = oldPath;
                 context.NewPath = newPath; 
-                // Runs only after MoveAsync succeeded. A failed move skips this and is logged
-                // below.
                 context.Remove();
             }
             catch (Exception ex)

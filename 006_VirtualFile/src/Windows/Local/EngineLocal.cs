@@ -10,35 +10,44 @@ namespace VirtualFile.Windows.Local
     /// <summary>
     /// 本地模拟
     /// </summary>
-    public abstract class EngineLocal : Engine
+    public partial class EngineLocal : Engine
     {
         /// <summary>
         /// 文件监视
         /// </summary>
-        private readonly UserFileSystemMonitor fileWatcher;
+        private UserFileSystemMonitor fileWatcher;
+
+        public EngineLocal(Settings settings, ILogger logger = null) : base(settings, logger)
+        {
+            pathMapping = new MappingLocal(this, settings.UserFileSystemRootPath, settings.RemoteStorageRootPath);
+        }
 
         /// <inheritdoc />
         public override void Start()
         {
+            base.Start();
+            fileWatcher = new UserFileSystemMonitor(settings.UserFileSystemRootPath, this, logger);
+            StartRemoteMonitor();
         }
 
         /// <inheritdoc />
         public override void Stop()
         {
+            fileWatcher?.Dispose();
+            remoteWatcher?.Dispose();
+            base.Stop();
         }
 
         /// <inheritdoc />
         public override IServerNotifications ServerNotifications(string userFileSystemPath)
         {
-            // This local engine provides no server notifications; callers must handle null.
-            return null;
+            return new ServerNotifications(userFileSystemPath);
         }
 
         /// <inheritdoc />
         public override IClientNotificationsWindows ClientNotifications(string userFileSystemPath, ILogger logger)
         {
-            // No client notifications either, so callers get null here too.
-            return null;
+            return new VirtualFile.Windows.Remote.ClientNotificationsWindows(userFileSystemPath, this, logger);
         }
     }
 }

@@ -9,6 +9,7 @@ namespace VirtualFile.Windows.Placeholder
         {
             STATUS_SUCCESS = 0x00000000,
             STATUS_UNSUCCESSFUL = 0xC0000001,
+            STATUS_ACCESS_DENIED = 0xC0000022,
             STATUS_DEVICE_NOT_CONNECTED = 0xC000009D,
             STATUS_CLOUD_FILE_REQUEST_CANCELED = 0xC000CF18
         }

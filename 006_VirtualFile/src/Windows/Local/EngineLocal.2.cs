@@ -1,0 +1,249 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using VirtualFile.Helper;
+using VirtualFile.Interface.File;
+using VirtualFile.Interface.OperationContext;
+using VirtualFile.Windows.Engines;
+using VirtualFile.Windows.FileSystem;
+using VirtualFile.Windows.Placeholder;
+
+namespace VirtualFile.Windows.Local
+{
+    /// <summary>
+    /// The remote operations over the service folder (MappingLocal), and the watcher that brings the
+    /// folder's own changes to the user file system.
+    /// </summary>
+    public partial class EngineLocal
+    {
+        private FileSystemWatcherQueued remoteWatcher;
+
+        /// <summary>
+        /// Service folder paths this engine changed itself: the watcher's event for each is its own echo.
+        /// </summary>
+        private readonly ConcurrentDictionary<string, bool> ownChanges = new ConcurrentDictionary<string, bool>();
+
+        /// <summary>
+        /// The service folder's path of an item of the user file system; own marks a change this engine
+        /// is about to make there.
+        /// </summary>
+        private string Remote(string userFileSystemPath, bool own = false)
+        {
+            var remote = pathMapping.MapPath(userFileSystemPath.Substring(settings.UserFileSystemRootPath.TrimEnd(Path.DirectorySeparatorChar).Length));
+            if (own)
+                ownChanges[remote] = true;
+            return remote;
+        }
+
+        /// <summary>
+        /// The user file system's path of an item of the service folder.
+        /// </summary>
+        private string Local(string remoteStorageUri)
+        {
+            var relative = pathMapping.ReverseMapPath(remoteStorageUri);
+            return relative == null ? null : settings.UserFileSystemRootPath.TrimEnd(Path.DirectorySeparatorChar) + relative.Replace('/', Path.DirectorySeparatorChar);
+        }
+
+        private static IFileSystemItem Item(FileSystemItemMetadataExt meta)
+        {
+            var info = new FileMetadataInfo(meta);
+            return info.type == FileSystemItemType.Folder ? new FolderItem(new FolderMetadataInfo(info)) : (IFileSystemItem)new FileItem(info);
+        }
+
+        public override async Task<IFileSystemItem> GetFileSystemItemAsync(string userFileSystemPath, FileSystemItemType itemType, byte[] itemId = null)
+        {
+            var meta = await pathMapping.ReverseMapItemAsync(Remote(userFileSystemPath));
+            meta.FullPath = userFileSystemPath;
+            return Item(meta);
+        }
+
+        /// <summary>
+        /// True when the settings forbid the operation: it is filtered out and not done.
+        /// </summary>
+        public override Task<bool> FilterAsync(OperationType operationType, string userFileSystemPath, string userFileSystemNewPath = null, IOperationContext operationContext = null)
+        {
+            switch (operationType)
+            {
+                case OperationType.Delete: return Task.FromResult(!settings.CanDelete);
+                case OperationType.Move: return Task.FromResult(!settings.CanRename);
+                case OperationType.Create:
+                case OperationType.Update: return Task.FromResult(!settings.CanUpload);
+                default: return Task.FromResult(false);
+            }
+        }
+
+        public override async Task<IList<IFileSystemItem>> ListAsync(IFileSystemItem folder)
+        {
+            var list = new List<IFileSystemItem>();
+            foreach (var entry in Directory.EnumerateFileSystemEntries(Remote(folder.FullPath)))
+                list.Add(Item(await pathMapping.ReverseMapItemAsync(entry)));
+            return list;
+        }
+
+        public override IFileSystemItem Get(IFileSystemItem item, long offset = 0, long length = 0)
+        {
+            return new Engines.File(new Identity<string>(item.FullPath), item.Meta);
+        }
+
+        public override Stream getFile(IFileSystemItem item, long offset, long length)
+        {
+            using (var stream = new FileStream(Remote(item.FullPath), FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+            {
+                var buffer = new byte[Math.Max(0, Math.Min(length, stream.Length - offset))];
+                stream.Seek(offset, SeekOrigin.Begin);
+                for (int read, done = 0; done < buffer.Length; done += read)
+                    if ((read = stream.Read(buffer, done, buffer.Length - done)) == 0) break;
+                return new MemoryStream(buffer);
+            }
+        }
+
+        public override bool NeedFetchData(long offset, long length)
+        {
+            return length > 0;
+        }
+
+        public override Task acquireLockAsync(IFileSystemItem item)
+        {
+            return FileLock.GetLock(item.FullPath).EnterAsync(null);
+        }
+
+        public override Task MoveAsync(IFile oldFile, IFile newFile)
+        {
+            var source = Remote(oldFile.FullPath, true);
+            if (Directory.Exists(source))
+                Directory.Move(source, Remote(newFile.FullPath, true));
+            else
+                System.IO.File.Move(source, Remote(newFile.FullPath, true));
+            return Task.CompletedTask;
+        }
+
+        public override Task MoveAsync(IFileSystemItem item, WindowsFileSystemItem targetParent, string targetName)
+        {
+            return MoveAsync(new Engines.File(new Identity<string>(item.FullPath), item.Meta),
+                new Engines.File(new Identity<string>(Path.Combine(targetParent.Path, targetName)), item.Meta));
+        }
+
+        public override Task DeleteAsync(IFileSystemItem item)
+        {
+            return DeleteAsync(item.FullPath);
+        }
+
+        public override Task DeleteAsync(string userFileSystemPath)
+        {
+            FileHelper.Delete(Remote(userFileSystemPath, true));
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Copies a local file (or makes a local folder) in the service folder. A partial placeholder
+        /// holds no local data: there is nothing to send.
+        /// </summary>
+        public override async Task<bool> CreateAsync(string userFileSystemPath)
+        {
+            if (await FilterAsync(OperationType.Create, userFileSystemPath) || !FileHelper.Exists(userFileSystemPath))
+                return false;
+            if ((PlaceholderItem.GetItem(userFileSystemPath).GetState() & PlaceholderState.Partial) != 0)
+                return true;
+            if (FileHelper.IsFolder(userFileSystemPath))
+                Directory.CreateDirectory(Remote(userFileSystemPath, true));
+            else
+                System.IO.File.Copy(userFileSystemPath, Remote(userFileSystemPath, true), true);
+            return true;
+        }
+
+        public override async Task<IFileSystemItem> CreateAsync(WindowsFileSystemItem item, IFileSystemItemMetadata metadata)
+        {
+            await CreateAsync(item.Path);
+            return await GetFileSystemItemAsync(item.Path, FileHelper.GetItemType(item.Path));
+        }
+
+        public override Task<bool> UpdateAsync(string userFileSystemPath)
+        {
+            return CreateAsync(userFileSystemPath);
+        }
+
+        public override async Task UploadAsync(WindowsFileSystemItem item, Stream content, IOperationContext operationContext = null)
+        {
+            using (var remote = System.IO.File.Create(Remote(item.Path, true)))
+                await content.CopyToAsync(remote);
+        }
+
+        public override Task<IFileSystemItem> GetItemByIDAsync(string userFileSystemPath, FileSystemItemType itemType, byte[] itemId)
+        {
+            return GetFileSystemItemAsync(userFileSystemPath, itemType, itemId);
+        }
+
+        public override Task<IFileSystemItem> GetItemByPathAsync(string userFileSystemPath)
+        {
+            return GetFileSystemItemAsync(userFileSystemPath, FileHelper.GetItemType(userFileSystemPath));
+        }
+
+        public override Task CreateOrUpdateAsync(string userFileSystemPath)
+        {
+            return CreateAsync(userFileSystemPath);
+        }
+
+        public override IDisposable BeginOperationScope()
+        {
+            return new FileLock(null, settings.UserFileSystemRootPath, logger);
+        }
+
+        /// <summary>
+        /// Items added, deleted or moved in the service folder by others become placeholders, go or move
+        /// in the user file system; a change this engine made itself finds the local side done already.
+        /// </summary>
+        private void StartRemoteMonitor()
+        {
+            remoteWatcher = new FileSystemWatcherQueued(settings.RemoteStorageRootPath, "*.*") { IncludeSubdirectories = true };
+            remoteWatcher.Created += async (s, e) => await OnRemoteChange(() => OnRemoteCreated(e.FullPath), e.FullPath);
+            remoteWatcher.Deleted += async (s, e) => await OnRemoteChange(() => OnRemoteDeleted(e.FullPath), e.FullPath);
+            remoteWatcher.Renamed += async (s, e) => await OnRemoteChange(() => OnRemoteRenamed(e.OldFullPath, e.FullPath), e.OldFullPath, e.FullPath);
+            remoteWatcher.Start();
+        }
+
+        private async Task OnRemoteChange(Func<Task> change, string remoteStorageUri, string newRemoteStorageUri = null)
+        {
+            if (ownChanges.TryRemove(remoteStorageUri, out _) | (newRemoteStorageUri != null && ownChanges.TryRemove(newRemoteStorageUri, out _)))
+                return;
+            try
+            {
+                await change();
+            }
+            catch (Exception ex)
+            {
+                LogError(ex.Message, remoteStorageUri, null, ex);
+            }
+        }
+
+        private async Task OnRemoteCreated(string remoteStorageUri)
+        {
+            var local = Local(remoteStorageUri);
+            if (local == null || FileHelper.Exists(local) || !Directory.Exists(Path.GetDirectoryName(local)))
+                return;
+            var meta = await pathMapping.ReverseMapItemAsync(remoteStorageUri);
+            await ServerNotifications(Path.GetDirectoryName(local)).CreateAsync(new IFileSystemItemMetadata[] { meta.Fmtdata });
+            LogMessage("Created from the remote storage", local);
+        }
+
+        private async Task OnRemoteDeleted(string remoteStorageUri)
+        {
+            var local = Local(remoteStorageUri);
+            if (local == null || !FileHelper.Exists(local))
+                return;
+            await ServerNotifications(local).DeleteAsync();
+            LogMessage("Deleted in the remote storage", local);
+        }
+
+        private async Task OnRemoteRenamed(string oldRemoteStorageUri, string remoteStorageUri)
+        {
+            var local = Local(oldRemoteStorageUri);
+            var newLocal = Local(remoteStorageUri);
+            if (local == null || newLocal == null || !FileHelper.Exists(local) || FileHelper.Exists(newLocal))
+                return;
+            await ServerNotifications(local).MoveToAsync(newLocal);
+            LogMessage("Moved in the remote storage", local, newLocal);
+        }
+    }
+}

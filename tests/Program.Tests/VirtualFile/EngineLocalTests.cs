@@ -1,0 +1,120 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Threading;
+using Vanara.PInvoke;
+using VirtualFile;
+using VirtualFile.Helper;
+using VirtualFile.Windows.Local;
+using VirtualFile.Windows.Placeholder;
+using Xunit;
+using static Vanara.PInvoke.CldApi;
+using File = System.IO.File;
+
+namespace Program.Tests.VirtualFile
+{
+    /// <summary>
+    /// The local engine over a remote folder Store/ (two files and a subfolder), driven through the
+    /// Cloud Filter stand-in's driver as the kernel filter would.
+    /// </summary>
+    public class EngineLocalTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "vf-engine-" + Guid.NewGuid().ToString("N"));
+        private readonly string user, store;
+        private readonly EngineLocal engine;
+        private readonly List<EngineState> states = new List<EngineState>();
+
+        public EngineLocalTests() : this(true)
+        {
+        }
+
+        private EngineLocalTests(bool canDelete)
+        {
+            user = Path.Combine(dir, "User");
+            store = Path.Combine(dir, "Store");
+            Directory.CreateDirectory(user);
+            Directory.CreateDirectory(Path.Combine(store, "sub"));
+            File.WriteAllText(Path.Combine(store, "a.txt"), "0123456789");
+            File.WriteAllText(Path.Combine(store, "b.txt"), "hello");
+            engine = new EngineLocal(new Settings { UserFileSystemRootPath = user, RemoteStorageRootPath = store, CanDelete = canDelete });
+            engine.StateChanged += (s, e) => states.Add(e.NewState);
+            engine.Start();
+        }
+
+        public void Dispose()
+        {
+            engine.Dispose();
+            Directory.Delete(dir, true);
+        }
+
+        private static void WaitFor(Func<bool> condition)
+        {
+            for (var i = 0; i < 100 && !condition(); i++)
+                Thread.Sleep(100);
+            Assert.True(condition());
+        }
+
+        [Fact]
+        public void Start_registers_and_connects_the_sync_root_and_Stop_ends_it()
+        {
+            Assert.Equal("Starting,Running", string.Join(",", states));
+            Assert.True(Registrar.IsRegistered(user));
+            engine.Stop();
+            Assert.Equal(EngineState.Stopped, engine.State);
+            Assert.Throws<InvalidOperationException>(() => CfDriverListFolder(user));
+        }
+
+        [Fact]
+        public void A_listing_creates_the_placeholders_and_a_read_returns_the_remote_bytes_at_the_offset()
+        {
+            CfDriverListFolder(user);
+            Assert.True(PlaceholderItem.IsPlaceholder(Path.Combine(user, "a.txt")));
+            Assert.True(PlaceholderItem.IsPlaceholder(Path.Combine(user, "b.txt")));
+            Assert.True(Directory.Exists(Path.Combine(user, "sub")));
+
+            Assert.Equal("3456", Encoding.ASCII.GetString(CfDriverRead(Path.Combine(user, "a.txt"), 3, 4)));
+        }
+
+        [Fact]
+        public void A_rename_and_a_delete_reach_the_remote_folder_and_are_acknowledged()
+        {
+            CfDriverListFolder(user);
+            Assert.Equal(NTStatus.STATUS_SUCCESS, CfDriverRename(Path.Combine(user, "b.txt"), Path.Combine(user, "c.txt")));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(store, "c.txt")));
+            Assert.False(File.Exists(Path.Combine(store, "b.txt")));
+
+            Assert.Equal(NTStatus.STATUS_SUCCESS, CfDriverDelete(Path.Combine(user, "a.txt")));
+            Assert.False(File.Exists(Path.Combine(store, "a.txt")));
+            Assert.False(File.Exists(Path.Combine(user, "a.txt")));
+        }
+
+        [Fact]
+        public void A_delete_the_permissions_forbid_is_refused()
+        {
+            using (var locked = new EngineLocalTests(false))
+            {
+                CfDriverListFolder(locked.user);
+                Assert.NotEqual(NTStatus.STATUS_SUCCESS, CfDriverDelete(Path.Combine(locked.user, "a.txt")));
+                Assert.True(File.Exists(Path.Combine(locked.store, "a.txt")));
+                Assert.True(File.Exists(Path.Combine(locked.user, "a.txt")));
+            }
+        }
+
+        [Fact]
+        public void A_file_added_to_the_remote_folder_appears_as_a_placeholder()
+        {
+            File.WriteAllText(Path.Combine(store, "new.txt"), "new");
+            var local = Path.Combine(user, "new.txt");
+            WaitFor(() => File.Exists(local) && PlaceholderItem.IsPlaceholder(local));
+        }
+
+        [Fact]
+        public void A_file_made_locally_reaches_the_remote_folder()
+        {
+            File.WriteAllText(Path.Combine(user, "local.txt"), "mine");
+            var remote = Path.Combine(store, "local.txt");
+            WaitFor(() => File.Exists(remote) && File.ReadAllText(remote) == "mine");
+        }
+    }
+}
