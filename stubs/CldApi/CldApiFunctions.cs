@@ -63,8 +63,8 @@ namespace Vanara.PInvoke
             var key = System.Threading.Interlocked.Increment(ref nextKey);
             // As the filter sees every delete and rename under the root, the placeholders' records go or follow.
             var watcher = new FileSystemWatcher(SyncRootPath) { IncludeSubdirectories = true };
-            watcher.Deleted += (s, e) => MoveRecords(e.FullPath, null);
-            watcher.Renamed += (s, e) => MoveRecords(e.OldFullPath, e.FullPath);
+            watcher.Deleted += (s, e) => { if (!File.Exists(e.FullPath) && !Directory.Exists(e.FullPath)) MoveRecords(e.FullPath, null); };
+            watcher.Renamed += (s, e) => { if (!File.Exists(e.OldFullPath) && !Directory.Exists(e.OldFullPath)) MoveRecords(e.OldFullPath, e.FullPath); };
             watcher.EnableRaisingEvents = true;
             connections[key] = (Path.GetFullPath(SyncRootPath), CallbackTable, watcher);
             ConnectionKey = new CF_CONNECTION_KEY { Handle = key };
@@ -226,6 +226,8 @@ namespace Vanara.PInvoke
                 };
                 if (isDirectory) Directory.CreateDirectory(path);
                 else using (File.Create(path)) { }
+                if (info.FsMetadata.BasicInfo.LastWriteTime > 0)
+                    File.SetLastWriteTimeUtc(path, DateTime.FromFileTimeUtc(info.FsMetadata.BasicInfo.LastWriteTime));
                 PlaceholderArray[i].Result = HRESULT.S_OK;
                 EntriesProcessed++;
             }

@@ -21,9 +21,10 @@ namespace VirtualFile.Windows.Local
         private FileSystemWatcherQueued remoteWatcher;
 
         /// <summary>
-        /// Service folder paths this engine changed itself: the watcher's event for each is its own echo.
+        /// Service folder paths this engine changed itself, and when: the watcher's events on them in the
+        /// next seconds are its own echo.
         /// </summary>
-        private readonly ConcurrentDictionary<string, bool> ownChanges = new ConcurrentDictionary<string, bool>();
+        private readonly ConcurrentDictionary<string, DateTime> ownChanges = new ConcurrentDictionary<string, DateTime>();
 
         /// <summary>
         /// The service folder's path of an item of the user file system; own marks a change this engine
@@ -33,7 +34,7 @@ namespace VirtualFile.Windows.Local
         {
             var remote = pathMapping.MapPath(userFileSystemPath.Substring(settings.UserFileSystemRootPath.TrimEnd(Path.DirectorySeparatorChar).Length));
             if (own)
-                ownChanges[remote] = true;
+                ownChanges[remote] = DateTime.UtcNow;
             return remote;
         }
 
@@ -137,17 +138,19 @@ namespace VirtualFile.Windows.Local
         }
 
         /// <summary>
-        /// Copies a local file (or makes a local folder) in the service folder. A partial placeholder
-        /// holds no local data: there is nothing to send.
+        /// Copies a local file (or makes a local folder) in the service folder. A placeholder in sync, or
+        /// partial (no local data), and a file not newer than the remote one have nothing to send.
         /// </summary>
         public override async Task<bool> CreateAsync(string userFileSystemPath)
         {
             if (await FilterAsync(OperationType.Create, userFileSystemPath) || !FileHelper.Exists(userFileSystemPath))
                 return false;
-            if ((PlaceholderItem.GetItem(userFileSystemPath).GetState() & PlaceholderState.Partial) != 0)
+            if ((PlaceholderItem.GetItem(userFileSystemPath).GetState() & (PlaceholderState.Partial | PlaceholderState.InSync)) != 0)
                 return true;
             if (FileHelper.IsFolder(userFileSystemPath))
                 Directory.CreateDirectory(Remote(userFileSystemPath, true));
+            else if (System.IO.File.Exists(Remote(userFileSystemPath)) && System.IO.File.GetLastWriteTimeUtc(userFileSystemPath) <= System.IO.File.GetLastWriteTimeUtc(Remote(userFileSystemPath)))
+                return true;
             else
                 System.IO.File.Copy(userFileSystemPath, Remote(userFileSystemPath, true), true);
             return true;
@@ -191,21 +194,27 @@ namespace VirtualFile.Windows.Local
         }
 
         /// <summary>
-        /// Items added, deleted or moved in the service folder by others become placeholders, go or move
-        /// in the user file system; a change this engine made itself finds the local side done already.
+        /// Items added, changed, deleted or moved in the service folder by others become placeholders (again),
+        /// go or move in the user file system; the changes this engine made itself are left out.
         /// </summary>
         private void StartRemoteMonitor()
         {
             remoteWatcher = new FileSystemWatcherQueued(settings.RemoteStorageRootPath, "*.*") { IncludeSubdirectories = true };
             remoteWatcher.Created += async (s, e) => await OnRemoteChange(() => OnRemoteCreated(e.FullPath), e.FullPath);
+            remoteWatcher.Changed += async (s, e) => await OnRemoteChange(() => OnRemoteCreated(e.FullPath), e.FullPath);
             remoteWatcher.Deleted += async (s, e) => await OnRemoteChange(() => OnRemoteDeleted(e.FullPath), e.FullPath);
             remoteWatcher.Renamed += async (s, e) => await OnRemoteChange(() => OnRemoteRenamed(e.OldFullPath, e.FullPath), e.OldFullPath, e.FullPath);
             remoteWatcher.Start();
         }
 
+        private bool IsOwnChange(string remoteStorageUri)
+        {
+            return remoteStorageUri != null && ownChanges.TryGetValue(remoteStorageUri, out var time) && DateTime.UtcNow - time < TimeSpan.FromSeconds(2);
+        }
+
         private async Task OnRemoteChange(Func<Task> change, string remoteStorageUri, string newRemoteStorageUri = null)
         {
-            if (ownChanges.TryRemove(remoteStorageUri, out _) | (newRemoteStorageUri != null && ownChanges.TryRemove(newRemoteStorageUri, out _)))
+            if (IsOwnChange(remoteStorageUri) || IsOwnChange(newRemoteStorageUri))
                 return;
             try
             {
@@ -220,8 +229,15 @@ namespace VirtualFile.Windows.Local
         private async Task OnRemoteCreated(string remoteStorageUri)
         {
             var local = Local(remoteStorageUri);
-            if (local == null || FileHelper.Exists(local) || !Directory.Exists(Path.GetDirectoryName(local)))
+            if (local == null || !Directory.Exists(Path.GetDirectoryName(local)))
                 return;
+            if (FileHelper.Exists(local))
+            {
+                // A file's placeholder that holds no local change is made again from the changed item.
+                if (FileHelper.IsFolder(local) || (PlaceholderItem.GetItem(local).GetState() & PlaceholderState.InSync) == 0)
+                    return;
+                await ServerNotifications(local).DeleteAsync();
+            }
             var meta = await pathMapping.ReverseMapItemAsync(remoteStorageUri);
             await ServerNotifications(Path.GetDirectoryName(local)).CreateAsync(new IFileSystemItemMetadata[] { meta.Fmtdata });
             LogMessage("Created from the remote storage", local);
