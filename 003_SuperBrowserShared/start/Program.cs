@@ -20,6 +20,7 @@ namespace Entrance
             NativeIMP.Init(new SuperBrowser.Helper.AutoUpdaterHelper(), null, null, NativeIMP.CreateOpenLoadingWindow(), null, null, null);
             SuperBrowserCommonShared.Native.CommonNativeIMP.Init(null, null, null, null, new WinSuperBrowserShared.RDP.RDPControllerFactory(), null, null, null);
             NativeIMP.SetNoticeHelper(NoticeClientModel.GetInstance());
+            NativeIMP.SetMelroNex(new WinSuperBrowserShared.Model.MelronexModel());
             NativeIMP.NoticeHelper.StartApp(Path.Combine(BaseConfig.AppPath, NoticeClientModel.noticeAppFileName), null, 0);
             BaseConfig.RestartApp = () => Process.Start(Application.ExecutablePath);
             var app = new App(isRunWebDriver => BaseConfig.Log.Write("Entrance: created, runwebdriver=" + isRunWebDriver),

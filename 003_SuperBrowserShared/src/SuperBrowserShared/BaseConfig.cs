@@ -86,6 +86,16 @@ namespace SuperBrowserShared
         }
 
         /// <summary>
+        /// Address of the server the VirtualFile host serves the user's files from (MelronexModel); empty means
+        /// the built-in one.
+        /// </summary>
+        public static string MelronexUrl
+        {
+            get { return Read("MelronexUrl"); }
+            set { Write("MelronexUrl", value); }
+        }
+
+        /// <summary>
         /// Computer-use sessions of this run, oldest first.
         /// </summary>
         public static ComputerUseTimeList ComputerUseTime { get; } = new ComputerUseTimeList();

@@ -112,9 +112,23 @@ namespace Program.Tests.VirtualFile
         [Fact]
         public void A_file_made_locally_reaches_the_remote_folder()
         {
-            File.WriteAllText(Path.Combine(user, "local.txt"), "mine");
             var remote = Path.Combine(store, "local.txt");
-            WaitFor(() => File.Exists(remote) && File.ReadAllText(remote) == "mine");
+            // Mono checks file sharing after opening: the engine's read of the new file may refuse the write.
+            WaitFor(() => Write(Path.Combine(user, "local.txt"), "mine") && File.Exists(remote) && File.ReadAllText(remote) == "mine");
+        }
+
+        private static bool Write(string path, string text)
+        {
+            try
+            {
+                if (!File.Exists(path))
+                    File.WriteAllText(path, text);
+                return true;
+            }
+            catch (IOException)
+            {
+                return false;
+            }
         }
     }
 }

@@ -1,8 +1,13 @@
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SuperBrowserShared;
 using SuperBrowserShared.Native;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Threading.Tasks;
-using WinSuperBrowserShared.Model.Native;
+using NamedPipeClient = NoticeShared.NamedPipeClient;
+using NamedPipeServer = NoticeShared.NamedPipeServer;
 
 namespace WinSuperBrowserShared.Model
 {
@@ -12,14 +17,13 @@ namespace WinSuperBrowserShared.Model
         private static string serviceUrl { get; }
 
         /// <summary>
-        /// Every path property returns null, so callers must check for null before building paths
-        /// from them.
+        /// The VirtualFile engine's host program, beside the main program.
         /// </summary>
         public static string MelronexAppPath
         {
             get
             {
-                return null;
+                return Path.Combine(BaseConfig.AppPath, "MelroNex.exe");
             }
         }
 
@@ -31,11 +35,14 @@ namespace WinSuperBrowserShared.Model
             }
         }
 
+        /// <summary>
+        /// Prefix of each user's host pipe.
+        /// </summary>
         private static string ClientName
         {
             get
             {
-                return null;
+                return "melronex_";
             }
         }
 
@@ -49,6 +56,7 @@ namespace WinSuperBrowserShared.Model
 
         public MelronexModel()
         {
+            pipeClients = new Dictionary<string, NamedPipeClient>();
         }
 
         private static string logFile
@@ -103,29 +111,60 @@ namespace WinSuperBrowserShared.Model
         private Dictionary<string, NamedPipeClient> pipeClients;
 
         /// <summary>
-        /// Start, Refresh and Stop accept their arguments and return at once, so callers get no
-        /// session and no error.
+        /// Starts the user's host (one a user, on its own pipe) and has it serve rootPath from the server
+        /// (BaseConfig.MelronexUrl when set, else serviceUrl) with the user's permission.
         /// </summary>
         public void Start(string usname, string showname, string rootPath, JObject permission)
         {
-            return;
+            if (!pipeClients.ContainsKey(usname))
+            {
+                Process.Start(new ProcessStartInfo(MelronexAppPath, ClientName + usname) { UseShellExecute = false });
+                pipeClients[usname] = new NamedPipeClient(ClientName + usname);
+            }
+            SendToMelroNex(usname, new DataInfo
+            {
+                Type = 0,
+                AppName = AppName,
+                UserName = usname,
+                DiscName = showname,
+                serverUrl = string.IsNullOrEmpty(BaseConfig.MelronexUrl) ? serviceUrl : BaseConfig.MelronexUrl,
+                localPath = rootPath,
+                serverDataPath = usname,
+                heads = new Dictionary<string, string>(),
+                permission = permission
+            });
         }
 
         public void Refresh(string usname)
         {
-            return;
+            if (pipeClients.ContainsKey(usname))
+                SendToMelroNex(usname, new DataInfo { Type = 1, UserName = usname });
         }
 
+        /// <summary>
+        /// The user's host stops its engine and ends.
+        /// </summary>
         public void Stop(string usname)
         {
-            return;
+            if (!pipeClients.TryGetValue(usname, out var client))
+                return;
+            SendToMelroNex(usname, new DataInfo { Type = 2, UserName = usname }).Wait();
+            pipeClients.Remove(usname);
+            client.Dispose();
         }
 
+        /// <summary>
+        /// The host listens once it has started, so a message is tried again for up to 10 s.
+        /// </summary>
         private Task SendToMelroNex(string usname, DataInfo info)
         {
-            // This returns null rather than a completed task, so awaiting the result throws a
-            // NullReferenceException.
-            return null;
+            var client = pipeClients[usname];
+            var message = JsonConvert.SerializeObject(info);
+            return Task.Run(async () =>
+            {
+                for (var i = 0; i < 50 && !client.SendMessage(message); i++)
+                    await Task.Delay(200);
+            });
         }
     }
 }

@@ -147,13 +147,22 @@ namespace VirtualFile.Windows.Local
                 return false;
             if ((PlaceholderItem.GetItem(userFileSystemPath).GetState() & (PlaceholderState.Partial | PlaceholderState.InSync)) != 0)
                 return true;
-            if (FileHelper.IsFolder(userFileSystemPath))
-                Directory.CreateDirectory(Remote(userFileSystemPath, true));
-            else if (System.IO.File.Exists(Remote(userFileSystemPath)) && System.IO.File.GetLastWriteTimeUtc(userFileSystemPath) <= System.IO.File.GetLastWriteTimeUtc(Remote(userFileSystemPath)))
+            try
+            {
+                if (FileHelper.IsFolder(userFileSystemPath))
+                    Directory.CreateDirectory(Remote(userFileSystemPath, true));
+                else if (System.IO.File.Exists(Remote(userFileSystemPath)) && System.IO.File.GetLastWriteTimeUtc(userFileSystemPath) <= System.IO.File.GetLastWriteTimeUtc(Remote(userFileSystemPath)))
+                    return true;
+                else
+                    System.IO.File.Copy(userFileSystemPath, Remote(userFileSystemPath, true), true);
                 return true;
-            else
-                System.IO.File.Copy(userFileSystemPath, Remote(userFileSystemPath, true), true);
-            return true;
+            }
+            catch (IOException ex)
+            {
+                // Still being written: the next change sends it.
+                LogError(ex.Message, userFileSystemPath, null, ex);
+                return false;
+            }
         }
 
         public override async Task<IFileSystemItem> CreateAsync(WindowsFileSystemItem item, IFileSystemItemMetadata metadata)

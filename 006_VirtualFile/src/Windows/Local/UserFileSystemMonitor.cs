@@ -3,6 +3,7 @@ namespace VirtualFile.Windows.Local
     using System;
     using System.IO;
     using System.Threading.Tasks;
+    using Helper;
     using Interface;
     using Interface.File;
     using Placeholder;
@@ -60,8 +61,9 @@ namespace VirtualFile.Windows.Local
 
         private async void OnCreate(object obj, FileSystemEventArgs e)
         {
-            // Events queued before Dispose can still arrive; they are dropped once disposed.
-            if (this.isdispose)
+            // Events queued before Dispose can still arrive; they are dropped once disposed, and so are
+            // those of an item that is gone again.
+            if (this.isdispose || !FileHelper.Exists(e.FullPath))
             {
                 return;
             }
@@ -95,7 +97,7 @@ namespace VirtualFile.Windows.Local
 
         private async void OnChanged(object obj, FileSystemEventArgs e)
         {
-            if (this.isdispose)
+            if (this.isdispose || !FileHelper.Exists(e.FullPath))
             {
                 return;
             }
