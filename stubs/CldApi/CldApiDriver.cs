@@ -32,12 +32,14 @@ namespace Vanara.PInvoke
         public static void CfDriverListFolder(string folder) =>
             Wait(Raise(CF_CALLBACK_TYPE.CF_CALLBACK_TYPE_FETCH_PLACEHOLDERS, folder, new CF_CALLBACK_PARAMETERS()), "listing");
 
-        /// <summary>Reads a byte range of a placeholder: FETCH_DATA; returns the bytes sent back.</summary>
+        /// <summary>Reads a byte range of a placeholder: FETCH_DATA; returns the bytes sent back, or fails as the request did.</summary>
         public static byte[] CfDriverRead(string path, long offset, long length)
         {
             var p = new CF_CALLBACK_PARAMETERS { FetchData = new CF_CALLBACK_PARAMETERS.FETCHDATA { RequiredFileOffset = offset, RequiredLength = length } };
             var r = Raise(CF_CALLBACK_TYPE.CF_CALLBACK_TYPE_FETCH_DATA, path, p, offset, length);
             Wait(r, "data");
+            // A failed or cancelled request fails the read, as the reading process would see it.
+            if (r.Status != NTStatus.STATUS_SUCCESS) throw new IOException($"Reading {path} failed: {r.Status}.");
             return r.Data;
         }
 
@@ -83,8 +85,10 @@ namespace Vanara.PInvoke
             var r = Raise(CF_CALLBACK_TYPE.CF_CALLBACK_TYPE_NOTIFY_DEHYDRATE, path, new CF_CALLBACK_PARAMETERS());
             Wait(r, "dehydrate acknowledgement");
             if (r.Status != NTStatus.STATUS_SUCCESS) return r.Status;
-            if (PlaceholderStore.TryGetValue(Path.GetFullPath(path), out var record)) record.Partial = true;
+            if (Record(path) is PlaceholderRecord record) record.Partial = true;
+            var written = File.GetLastWriteTimeUtc(path);
             File.WriteAllBytes(path, new byte[0]);
+            File.SetLastWriteTimeUtc(path, written);
             Raise(CF_CALLBACK_TYPE.CF_CALLBACK_TYPE_NOTIFY_DEHYDRATE_COMPLETION, path, new CF_CALLBACK_PARAMETERS());
             return r.Status;
         }
@@ -113,7 +117,8 @@ namespace Vanara.PInvoke
                 var key = Interlocked.Increment(ref nextKey);
                 var request = new Request { Path = path, Offset = offset, Length = length, Data = new byte[length] };
                 requests[key] = request;
-                var identity = PlaceholderStore.TryGetValue(path, out var record) ? record.Identity : new byte[0];
+                var record = Record(path);
+                var identity = record?.Identity ?? new byte[0];
                 var pin = GCHandle.Alloc(identity, GCHandleType.Pinned);
                 var info = new CF_CALLBACK_INFO
                 {
@@ -170,14 +175,16 @@ namespace Vanara.PInvoke
                         break;
                     }
                     Marshal.Copy(d.Buffer, r.Data, (int)(d.Offset - r.Offset), (int)d.Length);
-                    // The filter writes the data into the placeholder; one covering the whole file is hydrated.
+                    // The filter writes the data into the placeholder, keeping its times; one covering the whole file is hydrated.
+                    var written = File.GetLastWriteTimeUtc(r.Path);
                     using (var file = new FileStream(r.Path, FileMode.Open, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete))
                     {
                         file.Seek(d.Offset, SeekOrigin.Begin);
                         file.Write(r.Data, (int)(d.Offset - r.Offset), (int)d.Length);
                     }
+                    File.SetLastWriteTimeUtc(r.Path, written);
                     if ((r.Received += d.Length) < r.Length) break;
-                    if (r.Offset == 0 && PlaceholderStore.TryGetValue(r.Path, out var hydrated) && r.Length >= hydrated.Size) hydrated.Partial = false;
+                    if (r.Offset == 0 && Record(r.Path) is PlaceholderRecord hydrated && r.Length >= hydrated.Size) hydrated.Partial = false;
                     Finish(info, r);
                     break;
                 case CF_OPERATION_TYPE.CF_OPERATION_TYPE_ACK_DATA:

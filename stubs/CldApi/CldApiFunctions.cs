@@ -15,8 +15,8 @@ namespace Vanara.PInvoke
         public const uint IO_REPARSE_TAG_CLOUD = 0x9000001A;
         private const uint TagInSync = 0x1000, TagPartial = 0x2000;
 
-        private static readonly ConcurrentDictionary<long, (string Root, CF_CALLBACK_REGISTRATION[] Callbacks, FileSystemWatcher Watcher)> connections =
-            new ConcurrentDictionary<long, (string Root, CF_CALLBACK_REGISTRATION[] Callbacks, FileSystemWatcher Watcher)>();
+        private static readonly ConcurrentDictionary<long, (string Root, CF_CALLBACK_REGISTRATION[] Callbacks)> connections =
+            new ConcurrentDictionary<long, (string Root, CF_CALLBACK_REGISTRATION[] Callbacks)>();
         private static long nextKey;
 
         /// <summary>Raised on every CfExecute with the reply, so a driver can complete the request it raised.</summary>
@@ -30,6 +30,8 @@ namespace Vanara.PInvoke
             public bool Partial;
             /// <summary>The logical size of a partial file, whose bytes stay with the provider.</summary>
             public long Size;
+            /// <summary>The item's inode (0 until first seen): a record whose path now names another item is stale.</summary>
+            public ulong Inode;
         }
 
         /// <summary>Placeholders by full path (case-insensitive, as on NTFS).</summary>
@@ -43,9 +45,28 @@ namespace Vanara.PInvoke
         [DllImport("kernel32.dll")]
         private static extern void CfStandInSetTagResolver(TagResolver resolver);
 
+        /// <summary>Stand-in only (kernel32 stand-in): the inode of a path, 0 when there is none.</summary>
+        [DllImport("kernel32.dll")]
+        private static extern ulong CfStandInInode([MarshalAs(UnmanagedType.LPUTF8Str)] string path);
+
+        /// <summary>
+        /// The record of the item at the path, as the filter keeps it with the item: a record left by an item
+        /// deleted there goes. (An item moved by others than the driver loses its record.)
+        /// </summary>
+        private static PlaceholderRecord Record(string path)
+        {
+            if (path == null || !PlaceholderStore.TryGetValue(path = Path.GetFullPath(path), out var r)) return null;
+            var inode = CfStandInInode(path);
+            if (inode == 0) return null;
+            if (r.Inode == 0) r.Inode = inode;
+            if (r.Inode == inode) return r;
+            PlaceholderStore.TryRemove(path, out _);
+            return null;
+        }
+
         static CldApi() => CfStandInSetTagResolver(tagOf);
 
-        private static uint TagOf(string path) => PlaceholderStore.TryGetValue(Path.GetFullPath(path), out var r)
+        private static uint TagOf(string path) => Record(path) is PlaceholderRecord r
             ? IO_REPARSE_TAG_CLOUD | (r.InSync ? TagInSync : 0) | (r.Partial ? TagPartial : 0) : 0;
 
         private static string PathOf(HFILE h)
@@ -53,7 +74,7 @@ namespace Vanara.PInvoke
             var sb = new System.Text.StringBuilder(1024);
             GetFinalPathNameByHandle(h, sb, (uint)sb.Capacity, FinalPathNameOptions.FILE_NAME_NORMALIZED);
             var s = sb.ToString();
-            return Path.GetFullPath(s.StartsWith(@"\\?\") ? s.Substring(4) : s);
+            return s == "" ? null : Path.GetFullPath(s.StartsWith(@"\\?\") ? s.Substring(4) : s);
         }
 
         private static HRESULT NotPlaceholder => unchecked((HRESULT)(int)0x80070178); // ERROR_NOT_A_CLOUD_FILE
@@ -61,21 +82,15 @@ namespace Vanara.PInvoke
         public static HRESULT CfConnectSyncRoot(string SyncRootPath, CF_CALLBACK_REGISTRATION[] CallbackTable, IntPtr CallbackContext, CF_CONNECT_FLAGS ConnectFlags, out CF_CONNECTION_KEY ConnectionKey)
         {
             var key = System.Threading.Interlocked.Increment(ref nextKey);
-            // As the filter sees every delete and rename under the root, the placeholders' records go or follow.
-            var watcher = new FileSystemWatcher(SyncRootPath) { IncludeSubdirectories = true };
-            watcher.Deleted += (s, e) => { if (!File.Exists(e.FullPath) && !Directory.Exists(e.FullPath)) MoveRecords(e.FullPath, null); };
-            watcher.Renamed += (s, e) => { if (!File.Exists(e.OldFullPath) && !Directory.Exists(e.OldFullPath)) MoveRecords(e.OldFullPath, e.FullPath); };
-            watcher.EnableRaisingEvents = true;
-            connections[key] = (Path.GetFullPath(SyncRootPath), CallbackTable, watcher);
+            connections[key] = (Path.GetFullPath(SyncRootPath), CallbackTable);
             ConnectionKey = new CF_CONNECTION_KEY { Handle = key };
             return HRESULT.S_OK;
         }
 
         public static HRESULT CfDisconnectSyncRoot(CF_CONNECTION_KEY ConnectionKey)
         {
-            if (ConnectionKey.Handle == null || !connections.TryRemove(ConnectionKey.Handle.Value, out var connection))
+            if (ConnectionKey.Handle == null || !connections.TryRemove(ConnectionKey.Handle.Value, out _))
                 return HRESULT.E_INVALIDARG;
-            connection.Watcher.Dispose();
             return HRESULT.S_OK;
         }
 
@@ -124,7 +139,7 @@ namespace Vanara.PInvoke
             ConvertUsn = 0;
             var path = PathOf(FileHandle);
             if (!File.Exists(path) && !Directory.Exists(path)) return HRESULT.E_INVALIDARG;
-            var r = PlaceholderStore.GetOrAdd(path, _ => new PlaceholderRecord());
+            var r = PlaceholderStore[path] = new PlaceholderRecord();
             r.Identity = Copy(FileIdentity, FileIdentityLength);
             r.InSync = ConvertFlags.HasFlag(CF_CONVERT_FLAGS.CF_CONVERT_FLAG_MARK_IN_SYNC);
             if (ConvertFlags.HasFlag(CF_CONVERT_FLAGS.CF_CONVERT_FLAG_DEHYDRATE) && File.Exists(path)) r.Partial = true;
@@ -133,7 +148,7 @@ namespace Vanara.PInvoke
 
         public static HRESULT CfUpdatePlaceholder(HFILE FileHandle, CF_FS_METADATA FsMetadata, IntPtr FileIdentity, uint FileIdentityLength, CF_FILE_RANGE[] DehydrateRangeArray, uint DehydrateRangeCount, CF_UPDATE_FLAGS UpdateFlags, ref long UpdateUsn, IntPtr Overlapped = default)
         {
-            if (!PlaceholderStore.TryGetValue(PathOf(FileHandle), out var r)) return NotPlaceholder;
+            if (!(Record(PathOf(FileHandle)) is PlaceholderRecord r)) return NotPlaceholder;
             r.Identity = UpdateFlags.HasFlag(CF_UPDATE_FLAGS.CF_UPDATE_FLAG_REMOVE_FILE_IDENTITY) ? new byte[0] : Copy(FileIdentity, FileIdentityLength);
             if (UpdateFlags.HasFlag(CF_UPDATE_FLAGS.CF_UPDATE_FLAG_MARK_IN_SYNC)) r.InSync = true;
             if (UpdateFlags.HasFlag(CF_UPDATE_FLAGS.CF_UPDATE_FLAG_CLEAR_IN_SYNC)) r.InSync = false;
@@ -144,7 +159,7 @@ namespace Vanara.PInvoke
         public static HRESULT CfGetPlaceholderInfo(HFILE FileHandle, CF_PLACEHOLDER_INFO_CLASS InfoClass, IntPtr InfoBuffer, uint InfoBufferLength, out uint ReturnedLength)
         {
             ReturnedLength = 0;
-            if (!PlaceholderStore.TryGetValue(PathOf(FileHandle), out var r)) return NotPlaceholder;
+            if (!(Record(PathOf(FileHandle)) is PlaceholderRecord r)) return NotPlaceholder;
             var offset = Marshal.OffsetOf(typeof(CF_PLACEHOLDER_BASIC_INFO), "FileIdentity").ToInt32();
             if (InfoBufferLength < offset + r.Identity.Length) return unchecked((HRESULT)(int)0x800700EA); // ERROR_MORE_DATA
             var info = new CF_PLACEHOLDER_BASIC_INFO
@@ -176,7 +191,7 @@ namespace Vanara.PInvoke
 
         public static HRESULT CfSetInSyncState(HFILE FileHandle, CF_IN_SYNC_STATE InSyncState, CF_SET_IN_SYNC_FLAGS InSyncFlags, IntPtr InSyncUsn = default)
         {
-            if (!PlaceholderStore.TryGetValue(PathOf(FileHandle), out var r)) return NotPlaceholder;
+            if (!(Record(PathOf(FileHandle)) is PlaceholderRecord r)) return NotPlaceholder;
             r.InSync = InSyncState == CF_IN_SYNC_STATE.CF_IN_SYNC_STATE_IN_SYNC;
             return HRESULT.S_OK;
         }
@@ -185,7 +200,7 @@ namespace Vanara.PInvoke
         public static HRESULT CfDehydratePlaceholder(HFILE FileHandle, long StartingOffset, long Length, CF_DEHYDRATE_FLAGS DehydrateFlags, IntPtr Overlapped = default)
         {
             var path = PathOf(FileHandle);
-            if (!PlaceholderStore.TryGetValue(path, out var r)) return NotPlaceholder;
+            if (!(Record(path) is PlaceholderRecord r)) return NotPlaceholder;
             if (!File.Exists(path)) return HRESULT.E_INVALIDARG;
             r.Partial = true;
             return HRESULT.S_OK;
@@ -194,7 +209,7 @@ namespace Vanara.PInvoke
         public static HRESULT CfRevertPlaceholder(HFILE FileHandle, CF_REVERT_FLAGS RevertFlags, IntPtr Overlapped = default)
         {
             var path = PathOf(FileHandle);
-            if (!PlaceholderStore.TryGetValue(path, out var r)) return NotPlaceholder;
+            if (!(Record(path) is PlaceholderRecord r)) return NotPlaceholder;
             if (r.Partial) return unchecked((HRESULT)(int)0x8007017C); // ERROR_CLOUD_FILE_INVALID_REQUEST: hydrate first
             PlaceholderStore.TryRemove(path, out _);
             return HRESULT.S_OK;

@@ -2,7 +2,8 @@
  * can't make on Linux (CreateFile, GetFileInformationByHandleEx, GetFileSizeEx, GetFinalPathNameByHandle,
  * CloseHandle, FormatMessage, RtlNtStatusToDosError). Built as libkernel32.so and libntdll.so, which Mono
  * finds beside the assemblies for "kernel32.dll" and "ntdll.dll". A handle is an index into a table of
- * paths; the cloud reparse tag of a placeholder comes from the Cloud Filter stand-in (CfStandInSetTagResolver). */
+ * paths; the cloud reparse tag of a placeholder comes from the Cloud Filter stand-in (CfStandInSetTagResolver), which
+ * tells its placeholders by inode (CfStandInInode). */
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
@@ -17,6 +18,12 @@ static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static uint32_t (*tag_of)(const char *path);
 
 void CfStandInSetTagResolver(uint32_t (*resolver)(const char *)) { tag_of = resolver; }
+
+uint64_t CfStandInInode(const char *path)
+{
+    struct stat st;
+    return stat(path, &st) == 0 ? (uint64_t)st.st_ino : 0;
+}
 
 static const char *path_of(intptr_t h)
 {

@@ -6,6 +6,7 @@ using System.Threading;
 using Vanara.PInvoke;
 using VirtualFile;
 using VirtualFile.Helper;
+using VirtualFile.Windows.Engines;
 using VirtualFile.Windows.Local;
 using VirtualFile.Windows.Placeholder;
 using Xunit;
@@ -48,11 +49,45 @@ namespace Program.Tests.VirtualFile
             Directory.Delete(dir, true);
         }
 
+        /// <summary>
+        /// A read the engine cancels because the file just changed (the listing's own events) is read again.
+        /// </summary>
+        private static byte[] Read(string path, long offset, long length)
+        {
+            for (var i = 0; ; i++)
+            {
+                try
+                {
+                    return CfDriverRead(path, offset, length);
+                }
+                catch (IOException) when (i < 5)
+                {
+                    Thread.Sleep(200);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Mono checks file sharing after opening, so a file the engine is copying may refuse a read or
+        /// write for a moment: that counts as not yet. A condition that writes is met once the effect is
+        /// seen (and written again each second): the engine's watchers may start after the first write.
+        /// </summary>
         private static void WaitFor(Func<bool> condition)
         {
-            for (var i = 0; i < 100 && !condition(); i++)
-                Thread.Sleep(100);
-            Assert.True(condition());
+            var done = false;
+            for (var i = 0; i < 100 && !done; i++)
+            {
+                try
+                {
+                    done = condition();
+                }
+                catch (IOException)
+                {
+                }
+                if (!done)
+                    Thread.Sleep(100);
+            }
+            Assert.True(done);
         }
 
         [Fact]
@@ -73,7 +108,32 @@ namespace Program.Tests.VirtualFile
             Assert.True(PlaceholderItem.IsPlaceholder(Path.Combine(user, "b.txt")));
             Assert.True(Directory.Exists(Path.Combine(user, "sub")));
 
-            Assert.Equal("3456", Encoding.ASCII.GetString(CfDriverRead(Path.Combine(user, "a.txt"), 3, 4)));
+            Assert.Equal("3456", Encoding.ASCII.GetString(Read(Path.Combine(user, "a.txt"), 3, 4)));
+        }
+
+        [Fact]
+        public void A_whole_read_hydrates_the_file_which_validates_and_dehydrates_again()
+        {
+            CfDriverListFolder(user);
+            var a = Path.Combine(user, "a.txt");
+            Read(a, 0, 10);
+            Assert.Equal("0123456789", File.ReadAllText(a));
+            Assert.Equal(NTStatus.STATUS_SUCCESS, CfDriverValidate(a, 0, 10));
+
+            Assert.Equal(NTStatus.STATUS_SUCCESS, CfDriverDehydrate(a));
+            Assert.Equal(0, new FileInfo(a).Length);
+            Assert.NotEqual(0u, (uint)(PlaceholderItem.GetItem(a).GetState() & PlaceholderState.Partial));
+        }
+
+        [Fact]
+        public void Opening_a_file_takes_its_lock_and_closing_it_gives_it_back()
+        {
+            CfDriverListFolder(user);
+            var a = Path.Combine(user, "a.txt");
+            CfDriverOpen(a);
+            WaitFor(() => FileLock.GetLock(a).IsActive);
+            CfDriverClose(a, false);
+            WaitFor(() => !FileLock.GetLock(a).IsActive);
         }
 
         [Fact]
@@ -104,31 +164,27 @@ namespace Program.Tests.VirtualFile
         [Fact]
         public void A_file_added_to_the_remote_folder_appears_as_a_placeholder()
         {
-            File.WriteAllText(Path.Combine(store, "new.txt"), "new");
             var local = Path.Combine(user, "new.txt");
-            WaitFor(() => File.Exists(local) && PlaceholderItem.IsPlaceholder(local));
+            var tries = 0;
+            WaitFor(() =>
+            {
+                if (tries++ % 10 == 0)
+                    File.WriteAllText(Path.Combine(store, "new.txt"), "new");
+                return File.Exists(local) && PlaceholderItem.IsPlaceholder(local);
+            });
         }
 
         [Fact]
         public void A_file_made_locally_reaches_the_remote_folder()
         {
             var remote = Path.Combine(store, "local.txt");
-            // Mono checks file sharing after opening: the engine's read of the new file may refuse the write.
-            WaitFor(() => Write(Path.Combine(user, "local.txt"), "mine") && File.Exists(remote) && File.ReadAllText(remote) == "mine");
-        }
-
-        private static bool Write(string path, string text)
-        {
-            try
+            var tries = 0;
+            WaitFor(() =>
             {
-                if (!File.Exists(path))
-                    File.WriteAllText(path, text);
-                return true;
-            }
-            catch (IOException)
-            {
-                return false;
-            }
+                if (tries++ % 10 == 0)
+                    File.WriteAllText(Path.Combine(user, "local.txt"), "mine");
+                return File.Exists(remote) && File.ReadAllText(remote) == "mine";
+            });
         }
     }
 }

@@ -145,23 +145,31 @@ namespace VirtualFile.Windows.Local
         {
             if (await FilterAsync(OperationType.Create, userFileSystemPath) || !FileHelper.Exists(userFileSystemPath))
                 return false;
-            if ((PlaceholderItem.GetItem(userFileSystemPath).GetState() & (PlaceholderState.Partial | PlaceholderState.InSync)) != 0)
+            if (((PlaceholderItem.GetItem(userFileSystemPath)?.GetState() ?? PlaceholderState.Invalid) & (PlaceholderState.Partial | PlaceholderState.InSync)) != 0)
                 return true;
-            try
+            // A file still being written can't be read yet: it is tried again for a while.
+            for (var attempt = 1; ; attempt++)
             {
-                if (FileHelper.IsFolder(userFileSystemPath))
-                    Directory.CreateDirectory(Remote(userFileSystemPath, true));
-                else if (System.IO.File.Exists(Remote(userFileSystemPath)) && System.IO.File.GetLastWriteTimeUtc(userFileSystemPath) <= System.IO.File.GetLastWriteTimeUtc(Remote(userFileSystemPath)))
+                try
+                {
+                    if (FileHelper.IsFolder(userFileSystemPath))
+                        Directory.CreateDirectory(Remote(userFileSystemPath, true));
+                    else if (System.IO.File.Exists(Remote(userFileSystemPath)) && System.IO.File.GetLastWriteTimeUtc(userFileSystemPath) <= System.IO.File.GetLastWriteTimeUtc(Remote(userFileSystemPath)))
+                        return true;
+                    else
+                        System.IO.File.Copy(userFileSystemPath, Remote(userFileSystemPath, true), true);
                     return true;
-                else
-                    System.IO.File.Copy(userFileSystemPath, Remote(userFileSystemPath, true), true);
-                return true;
-            }
-            catch (IOException ex)
-            {
-                // Still being written: the next change sends it.
-                LogError(ex.Message, userFileSystemPath, null, ex);
-                return false;
+                }
+                catch (IOException ex) when (attempt < 20)
+                {
+                    logger.LogMessage(ex.Message, userFileSystemPath);
+                    await Task.Delay(100);
+                }
+                catch (IOException ex)
+                {
+                    LogError(ex.Message, userFileSystemPath, null, ex);
+                    return false;
+                }
             }
         }
 
@@ -209,10 +217,11 @@ namespace VirtualFile.Windows.Local
         private void StartRemoteMonitor()
         {
             remoteWatcher = new FileSystemWatcherQueued(settings.RemoteStorageRootPath, "*.*") { IncludeSubdirectories = true };
-            remoteWatcher.Created += async (s, e) => await OnRemoteChange(() => OnRemoteCreated(e.FullPath), e.FullPath);
-            remoteWatcher.Changed += async (s, e) => await OnRemoteChange(() => OnRemoteCreated(e.FullPath), e.FullPath);
-            remoteWatcher.Deleted += async (s, e) => await OnRemoteChange(() => OnRemoteDeleted(e.FullPath), e.FullPath);
-            remoteWatcher.Renamed += async (s, e) => await OnRemoteChange(() => OnRemoteRenamed(e.OldFullPath, e.FullPath), e.OldFullPath, e.FullPath);
+            // One change at a time, in the order they came.
+            remoteWatcher.Created += (s, e) => OnRemoteChange(() => OnRemoteCreated(e.FullPath), e.FullPath).Wait();
+            remoteWatcher.Changed += (s, e) => OnRemoteChange(() => OnRemoteCreated(e.FullPath), e.FullPath).Wait();
+            remoteWatcher.Deleted += (s, e) => OnRemoteChange(() => OnRemoteDeleted(e.FullPath), e.FullPath).Wait();
+            remoteWatcher.Renamed += (s, e) => OnRemoteChange(() => OnRemoteRenamed(e.OldFullPath, e.FullPath), e.OldFullPath, e.FullPath).Wait();
             remoteWatcher.Start();
         }
 
@@ -243,7 +252,7 @@ namespace VirtualFile.Windows.Local
             if (FileHelper.Exists(local))
             {
                 // A file's placeholder that holds no local change is made again from the changed item.
-                if (FileHelper.IsFolder(local) || (PlaceholderItem.GetItem(local).GetState() & PlaceholderState.InSync) == 0)
+                if (FileHelper.IsFolder(local) || ((PlaceholderItem.GetItem(local)?.GetState() ?? PlaceholderState.Unknown) & PlaceholderState.InSync) == 0)
                     return;
                 await ServerNotifications(local).DeleteAsync();
             }

@@ -31,8 +31,9 @@ namespace VirtualFile.Windows.Local
             var filter = Directory.Exists(path) ? "*.*" : Path.GetFileName(path);
 
             this.queue = new FileSystemWatcherQueued(Directory.Exists(path) ? path : Path.GetDirectoryName(path), filter);
-            this.queue.Created += this.OnCreate;
-            this.queue.Changed += this.OnChanged;
+            // One event at a time; a failing one is reported through Error.
+            this.queue.Created += (s, e) => this.OnCreate(s, e).Wait();
+            this.queue.Changed += (s, e) => this.OnChanged(s, e).Wait();
             this.queue.Error += this.OnError;
             this.queue.NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.Attributes | NotifyFilters.FileName | NotifyFilters.DirectoryName;
             this.queue.IncludeSubdirectories = true;
@@ -59,7 +60,7 @@ namespace VirtualFile.Windows.Local
             this.queue.EnableRaisingEvents = true;
         }
 
-        private async void OnCreate(object obj, FileSystemEventArgs e)
+        private async Task OnCreate(object obj, FileSystemEventArgs e)
         {
             // Events queued before Dispose can still arrive; they are dropped once disposed, and so are
             // those of an item that is gone again.
@@ -95,7 +96,7 @@ namespace VirtualFile.Windows.Local
             placeholderItem.UpdateSyncStatus(inSync, refreshIcon: true);
         }
 
-        private async void OnChanged(object obj, FileSystemEventArgs e)
+        private async Task OnChanged(object obj, FileSystemEventArgs e)
         {
             if (this.isdispose || !FileHelper.Exists(e.FullPath))
             {
@@ -161,8 +162,6 @@ namespace VirtualFile.Windows.Local
             }
 
             this.queue.Error -= this.OnError;
-            this.queue.Changed -= this.OnChanged;
-            this.queue.Created -= this.OnCreate;
 
             this.queue.Dispose();
 

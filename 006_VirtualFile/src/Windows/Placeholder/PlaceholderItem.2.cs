@@ -88,8 +88,15 @@ namespace VirtualFile.Windows.Placeholder
         /// </summary>
         public void UpdateSyncStatus(bool? inSync, bool refreshIcon = false)
         {
-            if (inSync.HasValue && IsPlaceholder(Path))
-                SetInSync(inSync.Value);
+            try
+            {
+                if (inSync.HasValue && IsPlaceholder(Path))
+                    SetInSync(inSync.Value);
+            }
+            catch (System.ComponentModel.Win32Exception) when (!VirtualFile.Helper.FileHelper.Exists(Path))
+            {
+                // The item went meanwhile: nothing is left to mark.
+            }
         }
 
         internal static string Key(string path) => System.IO.Path.GetFullPath(path);
