@@ -162,7 +162,7 @@ namespace Program.Tests.VirtualFile
         }
 
         [Fact]
-        public void A_file_added_to_the_remote_folder_appears_as_a_placeholder()
+        public void A_file_added_moved_and_deleted_in_the_remote_folder_is_so_locally()
         {
             var local = Path.Combine(user, "new.txt");
             var tries = 0;
@@ -172,6 +172,11 @@ namespace Program.Tests.VirtualFile
                     File.WriteAllText(Path.Combine(store, "new.txt"), "new");
                 return File.Exists(local) && PlaceholderItem.IsPlaceholder(local);
             });
+
+            File.Move(Path.Combine(store, "new.txt"), Path.Combine(store, "moved.txt"));
+            WaitFor(() => File.Exists(Path.Combine(user, "moved.txt")) && !File.Exists(local));
+            File.Delete(Path.Combine(store, "moved.txt"));
+            WaitFor(() => !File.Exists(Path.Combine(user, "moved.txt")));
         }
 
         [Fact]

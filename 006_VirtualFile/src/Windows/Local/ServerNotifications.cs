@@ -133,7 +133,7 @@ namespace VirtualFile.Windows.Local
             var userFileSystemFile = Path.GetFileName(userFileSystemNewPath);
 
             // When the target is an existing directory the item is moved inside it under its own
-            // name; otherwise the target is taken as the full new path.
+            // name; otherwise the target is taken as the full new path (of a folder or a file).
             if (Directory.Exists(userFileSystemNewPath))
             {
                 // this directory (without base directory)
@@ -144,6 +144,12 @@ namespace VirtualFile.Windows.Local
                 directoryInfo.MoveTo(newDirectory);
 
                 // What was kept for the old path goes once the item has moved.
+                PlaceholderFile.Delete(this.userFileSystemPath);
+            }
+            else if (Directory.Exists(this.userFileSystemPath))
+            {
+                Directory.Move(this.userFileSystemPath, userFileSystemNewPath);
+
                 PlaceholderFile.Delete(this.userFileSystemPath);
             }
             else
