@@ -50,11 +50,18 @@ namespace MelroNex
                 stopped.Set();
                 return;
             }
+            var server = new Uri((string)info["serverUrl"]);
+            if (!server.IsFile)
+            {
+                // The WebDAV engine (006 src/Windows/Remote) is not built: only a folder is served.
+                Console.Error.WriteLine("MelroNex: no engine for " + server);
+                return;
+            }
             var permission = info["permission"] as JObject;
             engine = new EngineLocal(new Settings
             {
                 UserFileSystemRootPath = (string)info["localPath"],
-                RemoteStorageRootPath = Path.Combine(new Uri((string)info["serverUrl"]).LocalPath, (string)info["serverDataPath"] ?? ""),
+                RemoteStorageRootPath = Path.Combine(server.LocalPath, (string)info["serverDataPath"] ?? ""),
                 CanRename = (bool?)permission?["rename"] ?? true,
                 CanUpload = (bool?)permission?["upload"] ?? true,
                 CanDelete = (bool?)permission?["delete"] ?? true,
