@@ -34,6 +34,8 @@ namespace Entrance
             var clientNotice = new WinSuperBrowserShared.Global.ClientNotice();
             // The session lock listener: a lock or unlock goes to the IPC channel above.
             WinSuperBrowserShared.Forms.LockLisenForm.GetInstance();
+            // The VirtualFile engine's host (MelroNex.exe beside this exe), started per user by MelronexModel.
+            NativeIMP.SetMelroNex(new WinSuperBrowserShared.Model.MelronexModel());
             NativeIMP.NoticeHelper.StartApp(Path.Combine(BaseConfig.AppPath, NoticeClientModel.noticeAppFileName), null, 0);
             BaseConfig.RestartApp = () => Process.Start(Application.ExecutablePath);
             var app = new App(isRunWebDriver =>

@@ -1,6 +1,6 @@
 // Stand-in for the functions of Vanara.PInvoke.CldApi (cldapi.dll) that 006_VirtualFile calls.
-// Placeholders live in PlaceholderStore, keyed by full path; handles reach a path through the
-// handles opened with CfOpenStandInHandle, else through Kernel32.GetFinalPathNameByHandle.
+// Placeholders live in PlaceholderStore, keyed by full path; a handle reaches its path through
+// Kernel32.GetFinalPathNameByHandle (the kernel32 stand-in in stubs/Kernel32 outside Windows).
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -15,8 +15,8 @@ namespace Vanara.PInvoke
         public const uint IO_REPARSE_TAG_CLOUD = 0x9000001A;
         private const uint TagInSync = 0x1000, TagPartial = 0x2000;
 
-        private static readonly ConcurrentDictionary<long, string> connections = new ConcurrentDictionary<long, string>();
-        private static readonly ConcurrentDictionary<IntPtr, string> handles = new ConcurrentDictionary<IntPtr, string>();
+        private static readonly ConcurrentDictionary<long, (string Root, CF_CALLBACK_REGISTRATION[] Callbacks)> connections =
+            new ConcurrentDictionary<long, (string Root, CF_CALLBACK_REGISTRATION[] Callbacks)>();
         private static long nextKey;
 
         /// <summary>Raised on every CfExecute with the reply, so a driver can complete the request it raised.</summary>
@@ -28,40 +28,53 @@ namespace Vanara.PInvoke
             public byte[] Identity = new byte[0];
             public bool InSync;
             public bool Partial;
+            /// <summary>The logical size of a partial file, whose bytes stay with the provider.</summary>
+            public long Size;
+            /// <summary>The item's inode (0 until first seen): a record whose path now names another item is stale.</summary>
+            public ulong Inode;
         }
 
         /// <summary>Placeholders by full path (case-insensitive, as on NTFS).</summary>
         public static readonly ConcurrentDictionary<string, PlaceholderRecord> PlaceholderStore =
             new ConcurrentDictionary<string, PlaceholderRecord>(StringComparer.OrdinalIgnoreCase);
 
-        /// <summary>Stand-in only: a handle on a path that the functions below resolve without kernel32.</summary>
-        public static SafeHFILE CfOpenStandInHandle(string path)
+        private delegate uint TagResolver([MarshalAs(UnmanagedType.LPUTF8Str)] string path);
+        private static readonly TagResolver tagOf = TagOf;
+
+        /// <summary>Stand-in only (kernel32 stand-in, stubs/Kernel32): the reparse tag GetFileInformationByHandleEx reports for a path.</summary>
+        [DllImport("kernel32.dll")]
+        private static extern void CfStandInSetTagResolver(TagResolver resolver);
+
+        /// <summary>Stand-in only (kernel32 stand-in): the inode of a path, 0 when there is none.</summary>
+        [DllImport("kernel32.dll")]
+        private static extern ulong CfStandInInode([MarshalAs(UnmanagedType.LPUTF8Str)] string path);
+
+        /// <summary>
+        /// The record of the item at the path, as the filter keeps it with the item: a record left by an item
+        /// deleted there goes. (An item moved by others than the driver loses its record.)
+        /// </summary>
+        private static PlaceholderRecord Record(string path)
         {
-            var h = new IntPtr(0x10000 + System.Threading.Interlocked.Increment(ref nextKey));
-            handles[h] = Path.GetFullPath(path);
-            return new SafeHFILE(h, false);
+            if (path == null || !PlaceholderStore.TryGetValue(path = Path.GetFullPath(path), out var r)) return null;
+            var inode = CfStandInInode(path);
+            if (inode == 0) return null;
+            if (r.Inode == 0) r.Inode = inode;
+            if (r.Inode == inode) return r;
+            PlaceholderStore.TryRemove(path, out _);
+            return null;
         }
 
-        /// <summary>Stand-in only: fills a FILE_ATTRIBUTE_TAG_INFO for a path, as GetFileInformationByHandleEx would.</summary>
-        public static void CfFillStandInAttributeTagInfo(string path, IntPtr buffer)
-        {
-            var info = new FILE_ATTRIBUTE_TAG_INFO { FileAttributes = (FileFlagsAndAttributes)File.GetAttributes(path) };
-            if (PlaceholderStore.TryGetValue(Path.GetFullPath(path), out var r))
-            {
-                info.FileAttributes |= FileFlagsAndAttributes.FILE_ATTRIBUTE_REPARSE_POINT;
-                info.ReparseTag = (IO_REPARSE_TAG_CLOUD | (r.InSync ? TagInSync : 0) | (r.Partial ? TagPartial : 0));
-            }
-            Marshal.StructureToPtr(info, buffer, false);
-        }
+        static CldApi() => CfStandInSetTagResolver(tagOf);
+
+        private static uint TagOf(string path) => Record(path) is PlaceholderRecord r
+            ? IO_REPARSE_TAG_CLOUD | (r.InSync ? TagInSync : 0) | (r.Partial ? TagPartial : 0) : 0;
 
         private static string PathOf(HFILE h)
         {
-            var ptr = h.DangerousGetHandle();
-            if (handles.TryGetValue(ptr, out var p)) return p;
             var sb = new System.Text.StringBuilder(1024);
             GetFinalPathNameByHandle(h, sb, (uint)sb.Capacity, FinalPathNameOptions.FILE_NAME_NORMALIZED);
             var s = sb.ToString();
-            return s.StartsWith(@"\\?\") ? s.Substring(4) : s;
+            return s == "" ? null : Path.GetFullPath(s.StartsWith(@"\\?\") ? s.Substring(4) : s);
         }
 
         private static HRESULT NotPlaceholder => unchecked((HRESULT)(int)0x80070178); // ERROR_NOT_A_CLOUD_FILE
@@ -69,7 +82,7 @@ namespace Vanara.PInvoke
         public static HRESULT CfConnectSyncRoot(string SyncRootPath, CF_CALLBACK_REGISTRATION[] CallbackTable, IntPtr CallbackContext, CF_CONNECT_FLAGS ConnectFlags, out CF_CONNECTION_KEY ConnectionKey)
         {
             var key = System.Threading.Interlocked.Increment(ref nextKey);
-            connections[key] = SyncRootPath;
+            connections[key] = (Path.GetFullPath(SyncRootPath), CallbackTable);
             ConnectionKey = new CF_CONNECTION_KEY { Handle = key };
             return HRESULT.S_OK;
         }
@@ -81,6 +94,15 @@ namespace Vanara.PInvoke
             return HRESULT.S_OK;
         }
 
+        /// <summary>The records of an item and what it holds move to a new path, or go (newPath null).</summary>
+        private static void MoveRecords(string path, string newPath)
+        {
+            path = Path.GetFullPath(path);
+            foreach (var key in PlaceholderStore.Keys)
+                if ((key == path || key.StartsWith(path + Path.DirectorySeparatorChar)) && PlaceholderStore.TryRemove(key, out var record) && newPath != null)
+                    PlaceholderStore[Path.GetFullPath(newPath) + key.Substring(path.Length)] = record;
+        }
+
         /// <summary>Hands a reply to the connection; an unknown connection key fails as on Windows.</summary>
         public static HRESULT CfExecute(in CF_OPERATION_INFO OpInfo, ref CF_OPERATION_PARAMETERS OpParams)
         {
@@ -88,6 +110,7 @@ namespace Vanara.PInvoke
                 return HRESULT.E_INVALIDARG;
             if (OpInfo.Type == CF_OPERATION_TYPE.CF_OPERATION_TYPE_TRANSFER_PLACEHOLDERS)
                 OpParams.TransferPlaceholders.EntriesProcessed = OpParams.TransferPlaceholders.PlaceholderCount;
+            Complete(in OpInfo, ref OpParams);
             Executed?.Invoke(OpInfo, OpParams);
             return HRESULT.S_OK;
         }
@@ -116,7 +139,7 @@ namespace Vanara.PInvoke
             ConvertUsn = 0;
             var path = PathOf(FileHandle);
             if (!File.Exists(path) && !Directory.Exists(path)) return HRESULT.E_INVALIDARG;
-            var r = PlaceholderStore.GetOrAdd(path, _ => new PlaceholderRecord());
+            var r = PlaceholderStore[path] = new PlaceholderRecord();
             r.Identity = Copy(FileIdentity, FileIdentityLength);
             r.InSync = ConvertFlags.HasFlag(CF_CONVERT_FLAGS.CF_CONVERT_FLAG_MARK_IN_SYNC);
             if (ConvertFlags.HasFlag(CF_CONVERT_FLAGS.CF_CONVERT_FLAG_DEHYDRATE) && File.Exists(path)) r.Partial = true;
@@ -125,7 +148,7 @@ namespace Vanara.PInvoke
 
         public static HRESULT CfUpdatePlaceholder(HFILE FileHandle, CF_FS_METADATA FsMetadata, IntPtr FileIdentity, uint FileIdentityLength, CF_FILE_RANGE[] DehydrateRangeArray, uint DehydrateRangeCount, CF_UPDATE_FLAGS UpdateFlags, ref long UpdateUsn, IntPtr Overlapped = default)
         {
-            if (!PlaceholderStore.TryGetValue(PathOf(FileHandle), out var r)) return NotPlaceholder;
+            if (!(Record(PathOf(FileHandle)) is PlaceholderRecord r)) return NotPlaceholder;
             r.Identity = UpdateFlags.HasFlag(CF_UPDATE_FLAGS.CF_UPDATE_FLAG_REMOVE_FILE_IDENTITY) ? new byte[0] : Copy(FileIdentity, FileIdentityLength);
             if (UpdateFlags.HasFlag(CF_UPDATE_FLAGS.CF_UPDATE_FLAG_MARK_IN_SYNC)) r.InSync = true;
             if (UpdateFlags.HasFlag(CF_UPDATE_FLAGS.CF_UPDATE_FLAG_CLEAR_IN_SYNC)) r.InSync = false;
@@ -136,7 +159,7 @@ namespace Vanara.PInvoke
         public static HRESULT CfGetPlaceholderInfo(HFILE FileHandle, CF_PLACEHOLDER_INFO_CLASS InfoClass, IntPtr InfoBuffer, uint InfoBufferLength, out uint ReturnedLength)
         {
             ReturnedLength = 0;
-            if (!PlaceholderStore.TryGetValue(PathOf(FileHandle), out var r)) return NotPlaceholder;
+            if (!(Record(PathOf(FileHandle)) is PlaceholderRecord r)) return NotPlaceholder;
             var offset = Marshal.OffsetOf(typeof(CF_PLACEHOLDER_BASIC_INFO), "FileIdentity").ToInt32();
             if (InfoBufferLength < offset + r.Identity.Length) return unchecked((HRESULT)(int)0x800700EA); // ERROR_MORE_DATA
             var info = new CF_PLACEHOLDER_BASIC_INFO
@@ -168,7 +191,7 @@ namespace Vanara.PInvoke
 
         public static HRESULT CfSetInSyncState(HFILE FileHandle, CF_IN_SYNC_STATE InSyncState, CF_SET_IN_SYNC_FLAGS InSyncFlags, IntPtr InSyncUsn = default)
         {
-            if (!PlaceholderStore.TryGetValue(PathOf(FileHandle), out var r)) return NotPlaceholder;
+            if (!(Record(PathOf(FileHandle)) is PlaceholderRecord r)) return NotPlaceholder;
             r.InSync = InSyncState == CF_IN_SYNC_STATE.CF_IN_SYNC_STATE_IN_SYNC;
             return HRESULT.S_OK;
         }
@@ -177,7 +200,7 @@ namespace Vanara.PInvoke
         public static HRESULT CfDehydratePlaceholder(HFILE FileHandle, long StartingOffset, long Length, CF_DEHYDRATE_FLAGS DehydrateFlags, IntPtr Overlapped = default)
         {
             var path = PathOf(FileHandle);
-            if (!PlaceholderStore.TryGetValue(path, out var r)) return NotPlaceholder;
+            if (!(Record(path) is PlaceholderRecord r)) return NotPlaceholder;
             if (!File.Exists(path)) return HRESULT.E_INVALIDARG;
             r.Partial = true;
             return HRESULT.S_OK;
@@ -186,7 +209,7 @@ namespace Vanara.PInvoke
         public static HRESULT CfRevertPlaceholder(HFILE FileHandle, CF_REVERT_FLAGS RevertFlags, IntPtr Overlapped = default)
         {
             var path = PathOf(FileHandle);
-            if (!PlaceholderStore.TryGetValue(path, out var r)) return NotPlaceholder;
+            if (!(Record(path) is PlaceholderRecord r)) return NotPlaceholder;
             if (r.Partial) return unchecked((HRESULT)(int)0x8007017C); // ERROR_CLOUD_FILE_INVALID_REQUEST: hydrate first
             PlaceholderStore.TryRemove(path, out _);
             return HRESULT.S_OK;
@@ -208,14 +231,18 @@ namespace Vanara.PInvoke
                     continue;
                 }
                 var isDirectory = ((System.IO.FileAttributes)info.FsMetadata.BasicInfo.FileAttributes).HasFlag(System.IO.FileAttributes.Directory);
-                if (isDirectory) Directory.CreateDirectory(path);
-                else using (File.Create(path)) { }
+                // Recorded first, so the new item is never seen without its placeholder state.
                 PlaceholderStore[Path.GetFullPath(path)] = new PlaceholderRecord
                 {
                     Identity = Copy(info.FileIdentity, info.FileIdentityLength),
                     InSync = info.Flags.HasFlag(CF_PLACEHOLDER_CREATE_FLAGS.CF_PLACEHOLDER_CREATE_FLAG_MARK_IN_SYNC),
                     Partial = !isDirectory && info.FsMetadata.FileSize > 0,
+                    Size = info.FsMetadata.FileSize,
                 };
+                if (isDirectory) Directory.CreateDirectory(path);
+                else using (File.Create(path)) { }
+                if (info.FsMetadata.BasicInfo.LastWriteTime > 0)
+                    File.SetLastWriteTimeUtc(path, DateTime.FromFileTimeUtc(info.FsMetadata.BasicInfo.LastWriteTime));
                 PlaceholderArray[i].Result = HRESULT.S_OK;
                 EntriesProcessed++;
             }
