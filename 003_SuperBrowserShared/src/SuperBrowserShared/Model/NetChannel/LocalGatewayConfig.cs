@@ -156,5 +156,16 @@ namespace SuperBrowserShared.Model.NetChannel
 
 		[JsonProperty("local_remote_dns_server")]
 		public string LocalRemoteDnsServer { get; set; }
+
+		public string GetForwardedUserName() { return LocalProxyInfo?.Username; }
+
+		public string GetForwardedPassword() { return LocalProxyInfo?.Password; }
+
+		public int GetForwardedPort() { return ForwardListenPort; }
+
+		/// <summary>
+		/// retry_mode 1: the gateway asks the channel to (re)connect at once.
+		/// </summary>
+		public bool IsRestart() { return RetryMode == 1; }
 	}
 }

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using SuperBrowserShared.Common;
-using SuperBrowserShared.Common.util;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Linq;
@@ -68,6 +66,20 @@ namespace SuperBrowserShared.Model.NetChannel
         #region StartUp
 
         /// <summary>
+        /// Starts the channel (SSH tunnels connect now), keeps it and its endpoint for the browser.
+        /// </summary>
+        private static NetModel StartChannel<T>(INetChannel netChannel, string browserId)
+        {
+            var netModel = netChannel.Start(startSshServer: true);
+            if (netModel != null && !netModel.IsError)
+            {
+                mNetChannelDic[browserId] = netChannel;
+                SaveLocalInfo(browserId, netModel);
+            }
+            return netModel;
+        }
+
+        /// <summary>
         /// Never throws: any failure is logged and returned as a model with IsError set, so callers
         /// must check IsError rather than catch.
         /// </summary>
@@ -81,7 +93,7 @@ namespace SuperBrowserShared.Model.NetChannel
             }
             catch (Exception exception)
             {
-                MyLog.e(NetChannelManager.TAG, exception.Message + "::" + exception.StackTrace);
+                LogUtil.E(NetChannelManager.TAG, exception.Message + "::" + exception.StackTrace);
                 result = new NetModel
                 {
                     IsError = true,

@@ -11,6 +11,7 @@ namespace SuperBrowserShared.Model.NetChannel
     /// </summary>
     public class NetModel
     {
+        public const string PROTOCOL_BASE_SOFTWARE_TYPE_SOCKS5 = "socks5";
 
 
         /// <summary>

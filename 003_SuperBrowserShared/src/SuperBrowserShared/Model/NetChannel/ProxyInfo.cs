@@ -28,11 +28,45 @@ namespace SuperBrowserShared.Model.NetChannel
         [JsonProperty("proxy_id")]
         public int ProxyId { get; set; } = 0;
 
+        public ProxyInfo()
+        {
+        }
+
+        public ProxyInfo(string scheme, string ip, int port, string username, string password)
+        {
+            Scheme = scheme;
+            Ip = ip;
+            Port = port;
+            Username = username;
+            Password = password;
+        }
+
+        /// <summary>
+        /// 代理协议（helper 代理：socks5、tunnel、http）
+        /// </summary>
+        [JsonProperty("scheme")]
+        public string Scheme { get; set; }
+
+        /// <summary>
+        /// 是否允许切换备用代理
+        /// </summary>
+        [JsonProperty("is_proxy_switch")]
+        public bool IsProxySwitch { get; set; }
+
+        /// <summary>
+        /// scheme://username:password@ip:port
+        /// </summary>
+        public string ToUriString()
+        {
+            var auth = string.IsNullOrEmpty(Username) ? "" : System.Uri.EscapeDataString(Username) + ":" + System.Uri.EscapeDataString(Password ?? "") + "@";
+            return Scheme + "://" + auth + Ip + ":" + Port;
+        }
+
         /// <summary>
         /// 代理类型
         /// </summary>
         [JsonProperty("proxy_type")]
-        public int? ProxyType { get; set; }
+        public string ProxyType { get; set; }
 
         /// <summary>
         /// 代理Ip 

@@ -11,11 +11,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SuperBrowserShared.Config;
-using SuperBrowserShared.HttpSSHLib.Model;
-using SuperBrowserShared.Lib;
-using SuperBrowserShared.Model.NetChannel.Base;
-using SuperBrowserShared.Public;
-using static SuperBrowserShared.Public.CustomLog;
 namespace SuperBrowserShared.Model.NetChannel.Channel
 {
     public class GroupChannel : NetChannelBase

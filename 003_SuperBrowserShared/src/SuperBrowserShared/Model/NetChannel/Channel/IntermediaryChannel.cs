@@ -2,21 +2,10 @@ using System;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using System.Security.Cryptography.X509Certificates;
-using SuperBrowserShared.Logger;
 using Renci.SshNet;
 using Renci.SshNet.Common;
-using SuperBrowser.Desktop.Module;
-using SuperBrowser.Desktop.ViewModel;
 using Titanium.Web.Proxy.EventArguments;
 using Titanium.Web.Proxy;
-using Titanium.Web.Proxy.Models;
-using Fleck;
-using SuperBrowser.Desktop.Container;
-using Titanium.Web.Proxy.Network.Tcp.Proxy;
-using Titanium.Web.Proxy.Network;
-using Titanium.Web.Proxy.Network.Tcp;
-using Titanium.Web.Proxy.Helpers;
-using Titanium.Web.Proxy.Shared;
 
 
 namespace SuperBrowserShared.Model.NetChannel.Channel

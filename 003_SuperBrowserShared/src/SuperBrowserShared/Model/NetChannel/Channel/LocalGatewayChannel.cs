@@ -4,11 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO.Compression;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using SuperBrowser.Config;
-using SuperBrowser.Model.NetChannel.Model;
-using SuperBrowser.Util;
 using SuperBrowserShared.Native;
-using SuperBrowserShared.Res;
 using SuperBrowserShared.Util;
 
 namespace SuperBrowserShared.Model.NetChannel.Channel

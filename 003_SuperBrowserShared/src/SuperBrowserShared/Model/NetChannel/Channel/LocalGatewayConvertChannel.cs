@@ -1,24 +1,11 @@
-using Titanium.Web.Proxy.EventArguments;
-using SuperBrowser.Utils;
-using SuperBrowser.Proxy;
 using SuperBrowser;
 using System.Net.Sockets;
-using Titanium.Web.Proxy.Helpers;
-using static SuperBrowserShared.Scripts.NetScript;
-using SuperBrowserShared.iface;
-using Titanium.Web.Proxy.Network;
-using Titanium.Web.Proxy.Models;
-using Titanium.Web.Proxy.Network.Tcp;
-using Titanium.Web.Proxy;
-using Titanium.Web.Proxy.Shared;
 using SuperBrowserShared.Model;
 using Renci.SshNet;
 using System.Management;
 using SuperBrowserShared.Model.NetChannel.Channel;
-using SuperBrowserShared.Enum;
 using System.Net.Http;
 using System.IO.Compression;
-using SuperBrowserShared.Utils;
 
 namespace SuperBrowserShared.Model.NetChannel.Channel
 {

@@ -23,6 +23,34 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
         {
         }
 
+        protected NetChannelBase()
+        {
+        }
+
+        public SpareProxyConfig SpareProxyConfig { get; set; }
+
+        public LocalGatewayConfig LocalGatewayConfig { get; set; }
+
+        /// <summary>
+        /// A channel with the base behaviour only: the browser goes out by its own proxy settings.
+        /// </summary>
+        public static NetChannelBase NewBaseChannelInstance(string browserId)
+        {
+            return new BaseChannel();
+        }
+
+        /// <summary>
+        /// Stops every channel the manager keeps.
+        /// </summary>
+        public static void Clear()
+        {
+            NetChannelManager.Moinitr();
+        }
+
+        private sealed class BaseChannel : NetChannelBase
+        {
+        }
+
         public Boolean isChannelBaseProxyTag(String tag) { return true; }
         /// <summary>
         /// query defaults to an empty string, so callers without a query can omit it.

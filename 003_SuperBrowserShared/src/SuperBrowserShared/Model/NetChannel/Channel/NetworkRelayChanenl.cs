@@ -8,17 +8,8 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Web;
-using Fleck;
 using Renci.SshNet;
 using Renci.SshNet.Common;
-using SuperBrowserModel.Bean;
-using SuperBrowserShared.Common.Common.Algorithm;
-using SuperBrowserShared.Common.ConStants;
-using SuperBrowserShared.Model.Channel;
-using SuperBrowserShared.Model.Channel.NetBanlance;
-using SuperBrowserShared.Model.NetChannel.Server;
-using SuperBrowserShared.Model.NetChannel.Util;
-using SuperBrowserSharedClass.Common.NetModelHelper;
 
 namespace SuperBrowserShared.Model.NetChannel.Channel
 {

@@ -1,12 +1,5 @@
 using System.Management;
 using Newtonsoft.Json;
-using SuperBrowserShared.Dao;
-using SuperBrowserShared.Model.ChannelApi;
-using SuperBrowserShared.Model.NetChannel.ChannelWrapper;
-using SuperBrowserShared.Model.Setting;
-using SuperBrowserShared.Utils;
-using SuperBrowserShared.Vpn.Api;
-using SuperBrowserShared.Vpn.Api.Model;
 
 namespace SuperBrowserShared.Model.NetChannel.Channel
 {

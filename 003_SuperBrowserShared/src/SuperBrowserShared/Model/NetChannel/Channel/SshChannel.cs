@@ -30,6 +30,20 @@ namespace SuperBrowserShared.Model.NetChannel.Channel {
         private LocalGatewayConfig mlocalGatewayConfig;
 
 
+        /// <summary>
+        /// The SSH server is the proxy's ip and ssh_port/ssh_username/ssh_password; the SOCKS
+        /// listener is the machine's local IPv4 address and the gateway config's forwarded port.
+        /// </summary>
+        public SshChannel(ProxyInfo proxyInfo, LocalGatewayConfig localGatewayConfig) {
+            this.mSshIp = proxyInfo.Ip;
+            this.mSshPort = int.Parse(proxyInfo.SshPort);
+            this.mSshUsername = proxyInfo.SshUsername;
+            this.mSshPassword = proxyInfo.SshPassword;
+            this.mlocalGatewayConfig = localGatewayConfig;
+            this.mIp = IPTools.GetLocalIPV4Address();
+            this.mPort = localGatewayConfig.GetForwardedPort();
+        }
+
         public string ForwardedUserName {
             get { return mForwardedUserName; }
             set { mForwardedUserName = value; }

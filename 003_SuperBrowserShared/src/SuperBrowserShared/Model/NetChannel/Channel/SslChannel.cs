@@ -3,9 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
-using Fleck;
 using Renci.SshNet;
-using SuperBrowserShared.Service;
 
 namespace SuperBrowserShared.Model.NetChannel.Channel {
     public partial class SslChannel : NetChannelBase {

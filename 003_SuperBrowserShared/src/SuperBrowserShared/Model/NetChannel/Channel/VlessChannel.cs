@@ -1,10 +1,3 @@
-using SuperBrowserShared.Dao;
-using SuperBrowserShared.Model.ChannelApi;
-using SuperBrowserShared.Model.NetChannel.ChannelWrapper;
-using SuperBrowserShared.Model.Setting;
-using SuperBrowserShared.Utils;
-using SuperBrowserShared.Vpn.Api;
-using SuperBrowserShared.Vpn.Api.Model;
 
 namespace SuperBrowserShared.Model.NetChannel.Channel
 {

@@ -1,0 +1,63 @@
+using SuperBrowserShared.Model.NetChannel;
+using SuperBrowserShared.Model.NetChannel.Channel;
+using Xunit;
+
+namespace Program.Tests.SuperBrowserShared
+{
+    // The proxy channels run against a real OpenSSH server on loopback (SshServer).
+    public class NetChannelTests : IClassFixture<SshServer>
+    {
+        private readonly SshServer ssh;
+
+        public NetChannelTests(SshServer ssh)
+        {
+            this.ssh = ssh;
+        }
+
+        private ProxyInfo SshProxy(string password)
+        {
+            return new ProxyInfo { Ip = "127.0.0.1", SshPort = ssh.Port.ToString(), SshUsername = SshServer.User, SshPassword = password };
+        }
+
+        [Fact]
+        public void SshChannelOpensASocksEndpointThatReachesTheWebServer()
+        {
+            var config = new LocalGatewayConfig { ForwardListenPort = SshServer.FreePort(), LocalProxyInfo = new LocalProxyInfo { Username = "u", Password = "p" } };
+            var netModel = NetChannelManager.Start(new SshChannel(SshProxy(SshServer.Password), config), "ssh-browser-21");
+            try
+            {
+                Assert.False(netModel.IsError, netModel.ErrorMsg);
+                var uri = NetChannelManager.GetStartUpUri("ssh-browser-21");
+                Assert.Equal(("socks5", config.ForwardListenPort, "u"), (uri.Scheme, uri.Port, uri.Username));
+                Assert.EndsWith("hello /through-ssh", ssh.GetThroughSocks(uri.Ip, uri.Port, "/through-ssh"));
+            }
+            finally
+            {
+                NetChannelManager.Stop("ssh-browser-21");
+            }
+        }
+
+        [Fact]
+        public void FactoryPicksTheSuperProxyTunnelByTypeAndTheManagerGivesItsTargetList()
+        {
+            Configure.Current.SpareProxies.Add(new SpareProxyInfo { Ip = "127.0.0.1", Port = "3128", Username = "relay", Password = "r" });
+            var proxy = Newtonsoft.Json.JsonConvert.DeserializeObject<ProxyInfo>("{\"proxy_type\":\"sp\",\"ip\":\"10.0.0.9\",\"port\":8080,\"username\":\"t\",\"password\":\"tp\"}");
+            var channel = NetChannelFactory.Create(proxy, "sp-browser-21", false, null, null, false);
+            var netModel = NetChannelManager.Start(channel, "sp-browser-21");
+            Assert.Equal(("127.0.0.1", 3128, "relay"), (netModel.Ip, netModel.Port, netModel.Username));
+            var target = Assert.Single(NetChannelManager.GetStartUpProxyUrl("sp-browser-21"));
+            Assert.Equal(("10.0.0.9", 8080, "t", "tp"), (target.Ip, target.Port, target.Username, target.Password));
+            Assert.Same(channel, NetChannelManager.FindNetChannel("sp-browser-21", typeof(HttpTunnelChannel)));
+        }
+
+        [Fact]
+        public void SshChannelWithAWrongPasswordFailsWithItsError()
+        {
+            var config = new LocalGatewayConfig { ForwardListenPort = SshServer.FreePort() };
+            var netModel = NetChannelManager.Start(new SshChannel(SshProxy("wrong"), config), "ssh-wrong-21");
+            Assert.True(netModel.IsError);
+            Assert.Contains("denied", netModel.ErrorMsg);
+            Assert.Null(NetChannelManager.GetStartUpUri("ssh-wrong-21"));
+        }
+    }
+}

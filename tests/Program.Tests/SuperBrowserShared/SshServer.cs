@@ -1,0 +1,114 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+
+namespace Program.Tests.SuperBrowserShared
+{
+    // A real OpenSSH server (Debian's openssh-server) on a free loopback port, with a test user that
+    // logs in by password, and a loopback web server that answers "hello <path>".
+    public sealed class SshServer : IDisposable
+    {
+        public const string User = "sbchannel21";
+        public const string Password = "channel-pass-21";
+        public readonly int Port = FreePort();
+        public readonly int WebPort = FreePort();
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "sshd_" + Guid.NewGuid().ToString("N"));
+        private readonly Process sshd;
+        private readonly HttpListener web = new HttpListener();
+
+        public SshServer()
+        {
+            Directory.CreateDirectory(dir);
+            if (Run("id", User) != 0)
+            {
+                Run("useradd", "-M -s /bin/sh " + User);
+            }
+            Run("sh", $"-c \"echo {User}:{Password} | chpasswd\"");
+            Directory.CreateDirectory("/run/sshd");
+            Run("ssh-keygen", $"-q -t ed25519 -N \"\" -f {dir}/host_key");
+            File.WriteAllText(Path.Combine(dir, "sshd_config"), $"ListenAddress 127.0.0.1\nPort {Port}\nHostKey {dir}/host_key\nPidFile {dir}/pid\n" +
+                "PasswordAuthentication yes\nKbdInteractiveAuthentication no\nUsePAM no\nAllowTcpForwarding yes\n");
+            sshd = Process.Start(new ProcessStartInfo("/usr/sbin/sshd", $"-D -e -f {dir}/sshd_config") { UseShellExecute = false, RedirectStandardError = true });
+            sshd.ErrorDataReceived += (s, e) => { };
+            sshd.BeginErrorReadLine();
+            web.Prefixes.Add($"http://127.0.0.1:{WebPort}/");
+            web.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+            for (int i = 0; i < 50 && !CanConnect(Port); i++) Thread.Sleep(100);
+        }
+
+        private void Serve()
+        {
+            while (web.IsListening)
+            {
+                try
+                {
+                    var context = web.GetContext();
+                    var body = Encoding.UTF8.GetBytes("hello " + context.Request.Url.AbsolutePath);
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+                catch (Exception) { }
+            }
+        }
+
+        // GET http://127.0.0.1:WebPort/path through a SOCKS5 endpoint (no auth); the response text.
+        public string GetThroughSocks(string host, int port, string path)
+        {
+            using (var client = new TcpClient(host, port))
+            {
+                var s = client.GetStream();
+                s.ReadTimeout = 5000;
+                s.Write(new byte[] { 5, 1, 0 }, 0, 3);
+                ReadExactly(s, 2);
+                s.Write(new byte[] { 5, 1, 0, 1, 127, 0, 0, 1, (byte)(WebPort >> 8), (byte)WebPort }, 0, 10);
+                var reply = ReadExactly(s, 10);
+                if (reply[1] != 0) return "socks error " + reply[1];
+                var request = Encoding.ASCII.GetBytes($"GET {path} HTTP/1.0\r\nHost: 127.0.0.1\r\n\r\n");
+                s.Write(request, 0, request.Length);
+                return new StreamReader(s).ReadToEnd();
+            }
+        }
+
+        private static byte[] ReadExactly(Stream s, int n)
+        {
+            var b = new byte[n];
+            for (int r = 0; r < n;) r += s.Read(b, r, n - r);
+            return b;
+        }
+
+        public static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        private static bool CanConnect(int port)
+        {
+            try { using (new TcpClient("127.0.0.1", port)) return true; } catch (SocketException) { return false; }
+        }
+
+        private static int Run(string file, string args)
+        {
+            using (var p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+            {
+                p.WaitForExit();
+                return p.ExitCode;
+            }
+        }
+
+        public void Dispose()
+        {
+            web.Close();
+            try { sshd.Kill(); } catch (InvalidOperationException) { }
+            Directory.Delete(dir, true);
+        }
+    }
+}
