@@ -10,7 +10,7 @@ namespace SuperBrowserShared.Model
     {
         public static readonly LogUtil Instance = new LogUtil();
 
-        public static string GetCurDateTime() { return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"); }
+        public static string GetCurDateTime(string format = "yyyy-MM-dd HH:mm:ss.fff") { return DateTime.Now.ToString(format); }
 
         public static void D(string tag, string msg) { LogUtils.v(tag, msg); }
 

@@ -5,6 +5,7 @@ using SuperBrowserCommonShared.Browser;
 using SuperBrowserShared;
 using SuperBrowserShared.Model;
 using SuperBrowserShared.Native;
+using SuperBrowserShared.Network;
 using SuperBrowserShared.Util;
 using System;
 using System.Collections.Generic;
@@ -1167,18 +1168,28 @@ namespace SuperBrowserShared.Model
         [MethodImpl(MethodImplOptions.NoInlining)]
         public void Start()
         {
-            // Returns immediately while a process is recorded. mProcess is assigned on the
-            // background thread, so a second Start issued before that thread runs can launch
-            // another core.
+            // Returns immediately while a process is recorded.
             if(mProcess!= null)
             {
                 return;
             }
 
+            // The core serves its inbound on a free local port and its pipe under a name made of
+            // that port (its argument); once it runs, the client connects and configures it.
+            pacPort = GetFreePort();
+            pacUrl = "127.0.0.1:" + pacPort;
+            ClearPipeClients();
+            startAction = () =>
+            {
+                ConnectPipe();
+                enable_proxy = SendStartCore(namePipe) && SendStartAccelerationMode(namePipe);
+            };
+
             LogUtil.Instance.Info(TAG, $"StartPipe1");
             ProcessStartInfo processStartInfo = new ProcessStartInfo();
             LogUtil.Instance.Info(TAG, $"StartPipe2");
             processStartInfo.FileName = process_path;
+            processStartInfo.Arguments = pipeClientName;
             LogUtil.Instance.Info(TAG, $"StartPipe3{process_path}");
             //不使用cmd.exe来执行二进制程序，捕获线程Start()返回
             processStartInfo.UseShellExecute = false;
@@ -1186,11 +1197,11 @@ namespace SuperBrowserShared.Model
             processStartInfo.CreateNoWindow = true;
             processStartInfo.WorkingDirectory = System.AppDomain.CurrentDomain.BaseDirectory;
             LogUtil.Instance.Info(TAG, $"StartPipe{Environment.StackTrace}");
+            mProcess = Process.Start(processStartInfo);
             Thread thread = new Thread(() => 
             {
                 // The process is bound to a job so that it ends with the client. startAction runs
                 // only after the launch, on this same background thread.
-                mProcess = Process.Start(processStartInfo);
                 ProcessUtil.BindProcessToJob(mProcess);
                 if (startAction != null)
                     startAction();

@@ -22,5 +22,22 @@ namespace SuperBrowserShared.Native
         void StopServer(string name);
 
         bool CheckCertSign(string[] signs = null);
+
+        /// <summary>
+        /// This pipe becomes a client of the server pipe name (not connected when it isn't there).
+        /// </summary>
+        void Connect(string name);
+
+        /// <summary>
+        /// Send; false when the pipe is not connected or the write fails.
+        /// </summary>
+        bool SendData(string data);
+
+        /// <summary>
+        /// Recv; null when the pipe is not connected or closed.
+        /// </summary>
+        string ReceiveData();
+
+        void Close();
     }
 }

@@ -8,5 +8,25 @@ namespace SuperBrowserShared.Network
         {
             return JObject.Parse(text);
         }
+
+        public static string ToJson(object value)
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(value);
+        }
+
+        /// <summary>
+        /// null for empty or unreadable JSON.
+        /// </summary>
+        public static T FromJson<T>(string json)
+        {
+            try
+            {
+                return string.IsNullOrEmpty(json) ? default(T) : Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json);
+            }
+            catch (Newtonsoft.Json.JsonException)
+            {
+                return default(T);
+            }
+        }
     }
 }

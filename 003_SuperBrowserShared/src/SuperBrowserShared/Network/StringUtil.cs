@@ -31,5 +31,22 @@ namespace SuperBrowserShared.Network
             int index = end.Length > 0 ? text.IndexOf(end) : -1;
             return (index >= 0 ? text.Substring(0, index) : text).Trim();
         }
+
+        /// <summary>
+        /// path when the file is there and (unless check is false) its MD5 is hash; else null.
+        /// </summary>
+        public static string MD5Compare(string hash, string path, bool check = true)
+        {
+            if (!System.IO.File.Exists(path))
+                return null;
+            if (!check)
+                return path;
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            using (var file = System.IO.File.OpenRead(path))
+            {
+                var fileHash = System.BitConverter.ToString(md5.ComputeHash(file)).Replace("-", "");
+                return string.Equals(fileHash, hash, System.StringComparison.OrdinalIgnoreCase) ? path : null;
+            }
+        }
     }
 }

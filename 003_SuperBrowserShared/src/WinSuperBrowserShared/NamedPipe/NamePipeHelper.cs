@@ -214,6 +214,37 @@ namespace WinSuperBrowserShared.NamedPipe
         {
             namedPipe?.Dispose();
         }
+        public void Connect(string name)
+        {
+            namedPipe = (StartClient(name) as NamePipeHelper)?.namedPipe;
+            pipeNameString = name;
+        }
+
+        public bool SendData(string data)
+        {
+            if (!IsConnected)
+                return false;
+            try
+            {
+                Send(data);
+                return true;
+            }
+            catch (System.IO.IOException)
+            {
+                return false;
+            }
+        }
+
+        public string ReceiveData()
+        {
+            return IsConnected ? Recv() : null;
+        }
+
+        public void Close()
+        {
+            Dispose();
+        }
+
         public bool CheckCertSign(string[] signs = null) 
         {
             return true;

@@ -1,0 +1,10 @@
+namespace SuperBrowserCommonShared.Browser
+{
+    /// <summary>
+    /// A browser session's data; only the members called so far.
+    /// </summary>
+    public interface IBrowserDataProvider
+    {
+        string GetBrowserCPDataTag();
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using SuperBrowserShared.Model;
+using SuperBrowserShared.Util;
+using Xunit;
+
+namespace Program.Tests.SuperBrowserShared
+{
+    // PacGatewayMode starts the gateway core stand-in (stubs/GatewayCore, copied to where the client
+    // keeps core.exe) and drives it over its pipe; the stand-in logs what it receives.
+    public class PacGatewayModeTests : IClassFixture<SshServer>
+    {
+        private readonly SshServer web;
+
+        public PacGatewayModeTests(SshServer web)
+        {
+            this.web = web;
+        }
+
+        [Fact]
+        public void CoreIsConfiguredOverItsPipeForwardsAndRemovesABrowsersRules()
+        {
+            var dir = PathUtil.GetCurrentDirectoryXBit("");
+            Directory.CreateDirectory(dir);
+            foreach (var file in new[] { "core.exe", "Newtonsoft.Json.dll" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(dir, file), true);
+            var log = Path.Combine(TempDataManager.SuperBrowserWorkbenchFolder(ProductDefine.product_code), "core_log.txt");
+            File.Delete(log);
+            var pac = PacGatewayMode.GetInstance();
+            pac.Start();
+            pac.Start();
+            try
+            {
+                for (int i = 0; i < 150 && !pac.enable_proxy; i++) Thread.Sleep(100);
+                Assert.True(pac.enable_proxy);
+                Assert.True(pac.TestSpeed(pac.namePipe));
+                var port = int.Parse(pac.pacUrl.Split(':')[1]);
+                Assert.EndsWith("hello /via-core", web.GetThroughSocks("127.0.0.1", port, "/via-core"));
+
+                ProductDefine.global_web_url = "http://" + pac.pacUrl + "/";
+                PacGatewayMode.RemoveAllGateway("tag-21", 7);
+                var lines = File.ReadAllLines(log);
+                Assert.Equal(new[] { "StartCore", "StartAccelerationMode", "TestSpeed" }, lines.Where(l => l.StartsWith("PIPE ")).Select(l => l.Split(' ')[1]));
+                var removed = Assert.Single(lines, l => l.StartsWith("API /v1/browser/removeProxy "));
+                Assert.Contains("\"BrowserCPDataTag\": \"tag-21\"", removed);
+            }
+            finally
+            {
+                pac.Stop();
+                ProductDefine.global_web_url = null;
+            }
+        }
+
+        [Fact]
+        public void BrowserLaunchConfigCarriesTheGatewayPathOnlyWhenEnabled()
+        {
+            var config = PacGatewayMode.GetGatewayConfigForBrowser(null, true);
+            Assert.Equal(PacGatewayMode.WorkbenchNetPath, (string)config["gateway_net_path"]);
+            Assert.StartsWith(Path.Combine(Folder.GetWorkbenchNetPath(), "SuperBrowser_v"), PacGatewayMode.WorkbenchNetPath);
+            Assert.True((bool)config["go_url_read_only"]);
+            Assert.Null(PacGatewayMode.GetGatewayConfigForBrowser(null, false)["gateway_net_path"]);
+        }
+    }
+}
