@@ -38,6 +38,30 @@ namespace Program.Tests.SuperBrowserShared
         }
 
         [Fact]
+        public void RelayChainOpensALocalEndpointThroughItsUpstreamToTheSshChannel()
+        {
+            var config = new LocalGatewayConfig { ForwardListenPort = SshServer.FreePort() };
+            var sshModel = NetChannelManager.Start(new SshChannel(SshProxy(SshServer.Password), config), "relay-ssh-21");
+            var upstream = new StandIn.Forwarder("127.0.0.1", 0);
+            ProxyServerResourceCollection.mIpResources.Add(new ProxyModel { IP = "127.0.0.1", Port = upstream.Port.ToString() });
+            var relay = new NetworkRelayChanenl { BrowserId = "relay-browser-21" };
+            try
+            {
+                Assert.Null(relay.Start("socks5", sshModel.Ip, sshModel.Port, "isselfvps=true", "p"));
+                var local = Assert.Single(relay.GetStartUpProxyUrl());
+                Assert.Equal("127.0.0.1", local.Ip);
+                Assert.EndsWith("hello /through-relay", ssh.GetThroughSocks(local.Ip, local.Port, "/through-relay"));
+                Assert.Equal(1, NetworkRelayChanenl.GetLineType("relay-browser-21"));
+            }
+            finally
+            {
+                relay.Stop();
+                NetChannelManager.Stop("relay-ssh-21");
+                ProxyServerResourceCollection.mIpResources.Clear();
+            }
+        }
+
+        [Fact]
         public void FactoryPicksTheSuperProxyTunnelByTypeAndTheManagerGivesItsTargetList()
         {
             Configure.Current.SpareProxies.Add(new SpareProxyInfo { Ip = "127.0.0.1", Port = "3128", Username = "relay", Password = "r" });
