@@ -23,7 +23,8 @@ namespace Program.Tests.SuperBrowserShared
         public void SshChannelOpensASocksEndpointThatReachesTheWebServer()
         {
             var config = new LocalGatewayConfig { ForwardListenPort = SshServer.FreePort(), LocalProxyInfo = new LocalProxyInfo { Username = "u", Password = "p" } };
-            var netModel = NetChannelManager.Start(new SshChannel(SshProxy(SshServer.Password), config), "ssh-browser-21");
+            var channel = new SshChannel(SshProxy(SshServer.Password), config);
+            var netModel = NetChannelManager.Start(channel, "ssh-browser-21");
             try
             {
                 Assert.False(netModel.IsError, netModel.ErrorMsg);
@@ -34,6 +35,7 @@ namespace Program.Tests.SuperBrowserShared
             finally
             {
                 NetChannelManager.Stop("ssh-browser-21");
+                channel.Stop();
             }
         }
 
@@ -41,7 +43,8 @@ namespace Program.Tests.SuperBrowserShared
         public void RelayChainOpensALocalEndpointThroughItsUpstreamToTheSshChannel()
         {
             var config = new LocalGatewayConfig { ForwardListenPort = SshServer.FreePort() };
-            var sshModel = NetChannelManager.Start(new SshChannel(SshProxy(SshServer.Password), config), "relay-ssh-21");
+            var sshChannel = new SshChannel(SshProxy(SshServer.Password), config);
+            var sshModel = NetChannelManager.Start(sshChannel, "relay-ssh-21");
             var upstream = new StandIn.Forwarder("127.0.0.1", 0);
             ProxyServerResourceCollection.mIpResources.Add(new ProxyModel { IP = "127.0.0.1", Port = upstream.Port.ToString() });
             var relay = new NetworkRelayChanenl { BrowserId = "relay-browser-21" };
@@ -57,6 +60,8 @@ namespace Program.Tests.SuperBrowserShared
             {
                 relay.Stop();
                 NetChannelManager.Stop("relay-ssh-21");
+                sshChannel.Stop();
+                upstream.Stop();
                 ProxyServerResourceCollection.mIpResources.Clear();
             }
         }
@@ -78,7 +83,9 @@ namespace Program.Tests.SuperBrowserShared
         public void SshChannelWithAWrongPasswordFailsWithItsError()
         {
             var config = new LocalGatewayConfig { ForwardListenPort = SshServer.FreePort() };
-            var netModel = NetChannelManager.Start(new SshChannel(SshProxy("wrong"), config), "ssh-wrong-21");
+            var channel = new SshChannel(SshProxy("wrong"), config);
+            var netModel = NetChannelManager.Start(channel, "ssh-wrong-21");
+            channel.Stop();
             Assert.True(netModel.IsError);
             Assert.Contains("denied", netModel.ErrorMsg);
             Assert.Null(NetChannelManager.GetStartUpUri("ssh-wrong-21"));

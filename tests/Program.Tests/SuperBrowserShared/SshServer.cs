@@ -9,16 +9,17 @@ using System.Threading;
 namespace Program.Tests.SuperBrowserShared
 {
     // A real OpenSSH server (Debian's openssh-server) on a free loopback port, with a test user that
-    // logs in by password, and a loopback web server that answers "hello <path>".
+    // logs in by password, and a loopback web server (the forwarder stand-in's plain-path side) that
+    // answers "hello <path>".
     public sealed class SshServer : IDisposable
     {
         public const string User = "sbchannel21";
         public const string Password = "channel-pass-21";
         public readonly int Port = FreePort();
-        public readonly int WebPort = FreePort();
+        private readonly StandIn.Forwarder web = new StandIn.Forwarder("127.0.0.1", 0) { Api = (method, path, body) => "hello " + path };
+        public int WebPort => web.Port;
         private readonly string dir = Path.Combine(Path.GetTempPath(), "sshd_" + Guid.NewGuid().ToString("N"));
         private readonly Process sshd;
-        private readonly HttpListener web = new HttpListener();
 
         public SshServer()
         {
@@ -32,28 +33,8 @@ namespace Program.Tests.SuperBrowserShared
             Run("ssh-keygen", $"-q -t ed25519 -N \"\" -f {dir}/host_key");
             File.WriteAllText(Path.Combine(dir, "sshd_config"), $"ListenAddress 127.0.0.1\nPort {Port}\nHostKey {dir}/host_key\nPidFile {dir}/pid\n" +
                 "PasswordAuthentication yes\nKbdInteractiveAuthentication no\nUsePAM no\nAllowTcpForwarding yes\n");
-            sshd = Process.Start(new ProcessStartInfo("/usr/sbin/sshd", $"-D -e -f {dir}/sshd_config") { UseShellExecute = false, RedirectStandardError = true });
-            sshd.ErrorDataReceived += (s, e) => { };
-            sshd.BeginErrorReadLine();
-            web.Prefixes.Add($"http://127.0.0.1:{WebPort}/");
-            web.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
+            sshd = Process.Start(new ProcessStartInfo("/usr/sbin/sshd", $"-D -E {dir}/sshd.log -f {dir}/sshd_config") { UseShellExecute = false });
             for (int i = 0; i < 50 && !CanConnect(Port); i++) Thread.Sleep(100);
-        }
-
-        private void Serve()
-        {
-            while (web.IsListening)
-            {
-                try
-                {
-                    var context = web.GetContext();
-                    var body = Encoding.UTF8.GetBytes("hello " + context.Request.Url.AbsolutePath);
-                    context.Response.OutputStream.Write(body, 0, body.Length);
-                    context.Response.Close();
-                }
-                catch (Exception) { }
-            }
         }
 
         // GET http://127.0.0.1:WebPort/path through a SOCKS5 endpoint (no auth); the response text.
@@ -106,8 +87,8 @@ namespace Program.Tests.SuperBrowserShared
 
         public void Dispose()
         {
-            web.Close();
-            try { sshd.Kill(); } catch (InvalidOperationException) { }
+            web.Stop();
+            try { sshd.Kill(); sshd.WaitForExit(); } catch (InvalidOperationException) { }
             Directory.Delete(dir, true);
         }
     }
