@@ -6,5 +6,7 @@ namespace SuperBrowserCommonShared.Browser
     public interface IBrowserDataProvider
     {
         string BrowserId { get; }
+
+        string GetBrowserCPDataTag();
     }
 }
