@@ -10,12 +10,12 @@ namespace MelroNex
     /// <summary>
     /// Host of the VirtualFile engine: MelroNex.exe PIPE. It takes the main program's DataInfo JSON on pipe
     /// PIPE (NoticeShared's pipe): Type 0 starts the engine on localPath over the remote storage (serverUrl, a
-    /// file: address of a folder here, with serverDataPath) with the user's permission, 1 starts it again,
+    /// file: address of a folder or an http: WebDAV server, with serverDataPath) with the user's permission, 1 starts it again,
     /// 2 stops it and ends the host.
     /// </summary>
     internal static class Program
     {
-        private static EngineLocal engine;
+        private static VirtualFile.Windows.Engines.Engine engine;
         private static readonly ManualResetEvent stopped = new ManualResetEvent(false);
 
         private static void Main(string[] args)
@@ -51,21 +51,18 @@ namespace MelroNex
                 return;
             }
             var server = new Uri((string)info["serverUrl"]);
-            if (!server.IsFile)
-            {
-                // The WebDAV engine (006 src/Windows/Remote) is not built: only a folder is served.
-                Console.Error.WriteLine("MelroNex: no engine for " + server);
-                return;
-            }
             var permission = info["permission"] as JObject;
-            engine = new EngineLocal(new Settings
+            var settings = new Settings
             {
                 UserFileSystemRootPath = (string)info["localPath"],
-                RemoteStorageRootPath = Path.Combine(server.LocalPath, (string)info["serverDataPath"] ?? ""),
+                // A folder (file:) is served by the local engine, a WebDAV server (http:) by the remote one.
+                RemoteStorageRootPath = server.IsFile ? Path.Combine(server.LocalPath, (string)info["serverDataPath"] ?? "")
+                    : server.AbsoluteUri.TrimEnd('/') + "/" + ((string)info["serverDataPath"] ?? "").Trim('/'),
                 CanRename = (bool?)permission?["rename"] ?? true,
                 CanUpload = (bool?)permission?["upload"] ?? true,
                 CanDelete = (bool?)permission?["delete"] ?? true,
-            });
+            };
+            engine = server.IsFile ? new EngineLocal(settings) : (VirtualFile.Windows.Engines.Engine)new VirtualFile.Windows.Remote.EngineRemote(settings);
             engine.Start();
         }
     }

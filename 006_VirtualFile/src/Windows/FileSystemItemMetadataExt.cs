@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text;
 using VirtualFile.Windows.FileSystem;
@@ -27,6 +28,23 @@ namespace VirtualFile.Windows
         /// FileSize under the other name the files use.
         /// </summary>
         public long Size { get => FileSize; set => FileSize = value; }
+
+        /// <summary>
+        /// The names the WebDAV mapping (MappingRemote) fills: the remote address, and the fields above under other names.
+        /// </summary>
+        public string Uri { get; set; }
+        public string ItemName { get => Name; set => Name = value; }
+        public DateTime CreationTimeUtc { get => CreationTime; set => CreationTime = value; }
+        public DateTime LastWriteTimeUtc { get => LastWriteTime; set => LastWriteTime = value; }
+        public DateTime LastAccessTimeUtc { get => LastAccessTime; set => LastAccessTime = value; }
+        public DateTime LastMetadataChangeTimeUtc { get => ChangeTime; set => ChangeTime = value; }
+        public DateTime ChangeTimeUtc { get => ChangeTime; set => ChangeTime = value; }
+        public bool IsDirectory { get => (Attributes & FileAttributes.Directory) != 0; set => Attributes = value ? Attributes | FileAttributes.Directory : Attributes & ~FileAttributes.Directory; }
+        public bool IsRegularFile { get => !IsDirectory; set => IsDirectory = !value; }
+        public bool IsArchive { get => (Attributes & FileAttributes.Archive) != 0; set => Attributes = value ? Attributes | FileAttributes.Archive : Attributes & ~FileAttributes.Archive; }
+        public PlaceholderState PlaceholderState { get; set; }
+        public long AllocationSize { get; set; }
+        public object ExtendedItemInfo { get; set; }
 
         /// <summary>
         /// Name of the placeholder in its folder: the name info, else the item's file name, else Name.

@@ -17,14 +17,14 @@ namespace VirtualFile.Windows.Local
         private readonly FileSystemWatcherQueued queue;
 
         // Engine
-        private readonly EngineLocal engine;
+        private readonly Engines.Engine engine;
 
         // logger
         private readonly ILogger logger;
 
         private bool isdispose;
 
-        internal UserFileSystemMonitor(string path, EngineLocal engine, ILogger logger)
+        internal UserFileSystemMonitor(string path, Engines.Engine engine, ILogger logger)
         {
             // For a directory every entry is watched; for a file the watcher watches its parent
             // folder, filtered to that file's name.

@@ -2,6 +2,7 @@ using System;
 using VirtualFile.Interface;
 using VirtualFile.Windows.FileSystem;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace VirtualFile.Windows.Remote
@@ -14,14 +15,30 @@ namespace VirtualFile.Windows.Remote
     {
         private readonly EngineRemote engine;
 
-        public string localRoot { get; }
+        public string localRoot => engine.settings.UserFileSystemRootPath;
 
-        public string serviceRoot { get; }
+        public string serviceRoot => engine.settings.RemoteStorageRootPath.TrimEnd('/');
 
         internal MappingRemote(EngineRemote engine) { this.engine = engine; }
 
-        public string MapPath(string userFileSystemPath) { return default(string); }
-        public string ReverseMapPath(string remoteStorageUri) { return default(string); }
+        /// <summary>
+        /// The server address of a path relative to the sync root (each name escaped).
+        /// </summary>
+        public string MapPath(string userFileSystemPath)
+        {
+            var names = userFileSystemPath.Replace(Path.DirectorySeparatorChar, '/').Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+            return serviceRoot + string.Concat(names.Select(n => "/" + Uri.EscapeDataString(n)));
+        }
+
+        /// <summary>
+        /// The path relative to the sync root ("/a/b.txt") of a server address or path, null outside the root.
+        /// </summary>
+        public string ReverseMapPath(string remoteStorageUri)
+        {
+            var root = new Uri(serviceRoot + "/").AbsolutePath;
+            var path = new Uri(new Uri(serviceRoot + "/"), remoteStorageUri).AbsolutePath.TrimEnd('/') + "/";
+            return path.StartsWith(root) ? Uri.UnescapeDataString(path.Substring(root.Length - 1).TrimEnd('/')) : null;
+        }
 
         public async Task<FileSystemItemMetadataExt> ReverseMapItemAsync(string remoteStorageUri)
         {
@@ -49,7 +66,8 @@ namespace VirtualFile.Windows.Remote
                 ChangeTimeUtc = response[0].LastModifiedDate,
                 AllocationSize = response[0].Size,
                 IsArchive = false,
-                ExtendedItemInfo = null
+                ExtendedItemInfo = null,
+                ETag = response[0].ETag
             };
         }
 
@@ -65,7 +83,7 @@ namespace VirtualFile.Windows.Remote
             return
                 System.IO.File.GetLastWriteTimeUtc(userFileSystemPath) != remoteStorageItemMetadata.LastWriteTimeUtc ||
                 System.IO.File.GetCreationTimeUtc(userFileSystemPath) != remoteStorageItemMetadata.CreationTimeUtc ||
-                new System.IO.FileInfo(userFileSystemPath).Length != remoteStorageItemMetadata.Size ||
+                (Directory.Exists(userFileSystemPath) ? 0 : new System.IO.FileInfo(userFileSystemPath).Length) != remoteStorageItemMetadata.Size ||
                 (System.IO.File.GetAttributes(userFileSystemPath) & System.IO.FileAttributes.Directory) != 0 !=
                 remoteStorageItemMetadata.IsDirectory;
         }

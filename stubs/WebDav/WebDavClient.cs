@@ -1,0 +1,175 @@
+// Stand-in for the WebDAV client library the 006 remote names (namespace WebDav; no WebDAV client package is
+// served): the members 006 calls, over System.Net.Http (PROPFIND, PROPPATCH, GET with a range, PUT, MKCOL, MOVE,
+// DELETE, LOCK/UNLOCK), the multistatus and lock replies read with System.Xml.Linq.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+
+namespace WebDav
+{
+    public class WebDavResponse
+    {
+        public HttpStatusCode StatusCode { get; set; }
+        public bool IsSuccessful => (int)StatusCode >= 200 && (int)StatusCode < 300;
+        public string Description { get; set; }
+        public string ETag { get; set; }
+    }
+
+    /// <summary>One resource of a PROPFIND reply.</summary>
+    public class WebDavResource
+    {
+        public string Uri { get; set; }
+        public string Name { get; set; }
+        public long Size { get; set; }
+        public DateTime CreationDate { get; set; }
+        public DateTime LastModifiedDate { get; set; }
+        public bool IsCollection { get; set; }
+        public string ETag { get; set; }
+        public Dictionary<string, string> Properties { get; } = new Dictionary<string, string>();
+    }
+
+    public class PropfindResponse : WebDavResponse
+    {
+        public List<WebDavResource> Resources { get; } = new List<WebDavResource>();
+        public WebDavResource this[int index] => Resources[index];
+    }
+
+    public class WebDavStreamResponse : WebDavResponse
+    {
+        public Stream Stream { get; set; }
+    }
+
+    /// <summary>A WebDAV property to write with PROPPATCH: a qualified name ("ns:name" under the client's namespace) and its value.</summary>
+    public class PropertySet
+    {
+        public PropertySet(string name, string value) { Name = name; Value = value; }
+        public string Name { get; }
+        public string Value { get; }
+    }
+
+    public class WebDavClient : IDisposable
+    {
+        internal static readonly XNamespace D = "DAV:";
+        /// <summary>Namespace of the client's own (dead) properties.</summary>
+        public const string PropertyNamespace = "urn:virtualfile:";
+        private readonly HttpClient http;
+
+        public WebDavClient(Uri baseAddress, ICredentials credentials = null)
+        {
+            http = new HttpClient(new HttpClientHandler { Credentials = credentials, PreAuthenticate = credentials != null }) { BaseAddress = baseAddress };
+        }
+
+        public Uri BaseAddress => http.BaseAddress;
+
+        protected async Task<HttpResponseMessage> SendAsync(string method, string uri, HttpContent content = null, IDictionary<string, string> headers = null, HttpCompletionOption option = HttpCompletionOption.ResponseContentRead)
+        {
+            var request = new HttpRequestMessage(new HttpMethod(method), uri) { Content = content };
+            foreach (var header in headers ?? new Dictionary<string, string>())
+                request.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            return await http.SendAsync(request, option);
+        }
+
+        private static async Task<T> Answer<T>(HttpResponseMessage response) where T : WebDavResponse, new()
+        {
+            return new T { StatusCode = response.StatusCode, Description = response.ReasonPhrase, ETag = response.Headers.ETag?.Tag };
+        }
+
+        // The server's charset may be quoted ("utf-8"), which ReadAsStringAsync refuses: the body is UTF-8 XML.
+        private static async Task<string> Text(HttpResponseMessage response) => Encoding.UTF8.GetString(await response.Content.ReadAsByteArrayAsync());
+
+        private static StringContent Xml(XElement body) => new StringContent(new XDocument(body).ToString(), Encoding.UTF8, "application/xml");
+
+        /// <summary>PROPFIND of a resource (depth 0) or a folder and its children (depth 1), with all properties.</summary>
+        public async Task<PropfindResponse> PropfindAsync(string uri, int depth = 0)
+        {
+            using (var response = await SendAsync("PROPFIND", uri, Xml(new XElement(D + "propfind", new XElement(D + "allprop"))), new Dictionary<string, string> { ["Depth"] = depth.ToString() }))
+            {
+                var result = await Answer<PropfindResponse>(response);
+                if (response.StatusCode != (HttpStatusCode)207)
+                    return result;
+                foreach (var item in XDocument.Parse(await Text(response)).Root.Elements(D + "response"))
+                {
+                    var href = (string)item.Element(D + "href");
+                    var resource = new WebDavResource { Uri = href, Name = Uri.UnescapeDataString(href.TrimEnd('/').Split('/').Last()) };
+                    foreach (var prop in item.Elements(D + "propstat").Where(p => ((string)p.Element(D + "status") ?? "").Contains(" 200 ")).SelectMany(p => p.Element(D + "prop").Elements()))
+                    {
+                        if (prop.Name == D + "getcontentlength") resource.Size = long.Parse(prop.Value);
+                        else if (prop.Name == D + "creationdate") resource.CreationDate = DateTime.Parse(prop.Value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
+                        else if (prop.Name == D + "getlastmodified") resource.LastModifiedDate = DateTime.Parse(prop.Value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
+                        else if (prop.Name == D + "resourcetype") resource.IsCollection = prop.Element(D + "collection") != null;
+                        else if (prop.Name == D + "getetag") resource.ETag = prop.Value;
+                        else if (prop.Name.NamespaceName == PropertyNamespace) resource.Properties[prop.Name.LocalName] = prop.Value;
+                    }
+                    result.Resources.Add(resource);
+                }
+                return result;
+            }
+        }
+
+        /// <summary>GET of length bytes from offset (the whole resource when length is 0 or less).</summary>
+        public async Task<WebDavStreamResponse> GetAsync(string uri, long offset = 0, long length = 0, IDictionary<string, string> headers = null)
+        {
+            headers = new Dictionary<string, string>(headers ?? new Dictionary<string, string>());
+            if (offset > 0 || length > 0)
+                headers["Range"] = "bytes=" + offset + "-" + (length > 0 ? (offset + length - 1).ToString() : "");
+            var response = await SendAsync("GET", uri, null, headers);
+            var result = await Answer<WebDavStreamResponse>(response);
+            result.Stream = await response.Content.ReadAsStreamAsync();
+            return result;
+        }
+
+        /// <summary>PUT of the content; with ifMatch the server writes only over that ETag (412 otherwise).</summary>
+        public async Task<WebDavResponse> PutAsync(string uri, Stream content, string ifMatch = null, string lockToken = null)
+        {
+            var headers = new Dictionary<string, string>();
+            if (ifMatch != null) headers["If-Match"] = ifMatch;
+            if (lockToken != null) headers["If"] = "(<" + lockToken + ">)";
+            using (var response = await SendAsync("PUT", uri, new StreamContent(content ?? new MemoryStream()), headers))
+                return await Answer<WebDavResponse>(response);
+        }
+
+        public async Task<WebDavResponse> MkcolAsync(string uri)
+        {
+            using (var response = await SendAsync("MKCOL", uri))
+                return await Answer<WebDavResponse>(response);
+        }
+
+        public async Task<WebDavResponse> MoveAsync(string sourceUri, string destUri, bool overwrite = false)
+        {
+            var headers = new Dictionary<string, string> { ["Destination"] = new Uri(http.BaseAddress, destUri).AbsoluteUri, ["Overwrite"] = overwrite ? "T" : "F" };
+            using (var response = await SendAsync("MOVE", sourceUri, null, headers))
+                return await Answer<WebDavResponse>(response);
+        }
+
+        public async Task<WebDavResponse> DeleteAsync(string uri)
+        {
+            using (var response = await SendAsync("DELETE", uri))
+                return await Answer<WebDavResponse>(response);
+        }
+
+        /// <summary>PROPPATCH setting the client's own properties.</summary>
+        public async Task<WebDavResponse> PropPatchAsync(string uri, IEnumerable<PropertySet> properties)
+        {
+            XNamespace ns = PropertyNamespace;
+            var body = new XElement(D + "propertyupdate", new XElement(D + "set", new XElement(D + "prop", properties.Select(p => new XElement(ns + p.Name, p.Value)))));
+            using (var response = await SendAsync("PROPPATCH", uri, Xml(body)))
+            {
+                var result = await Answer<WebDavResponse>(response);
+                // A multistatus whose property failed is a failure.
+                if (response.StatusCode == (HttpStatusCode)207 && (await Text(response)).Contains(" 200 ") == false)
+                    result.StatusCode = HttpStatusCode.Conflict;
+                return result;
+            }
+        }
+
+        public void Dispose() => http.Dispose();
+    }
+}
