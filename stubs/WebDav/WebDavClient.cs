@@ -11,6 +11,8 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
+using System.Threading;
+using System.Xml;
 using System.Xml.Linq;
 
 namespace WebDav
@@ -45,6 +47,48 @@ namespace WebDav
     public class WebDavStreamResponse : WebDavResponse
     {
         public Stream Stream { get; set; }
+        public HttpResponseMessage Response { get; set; }
+    }
+
+    public class GetFileParameters
+    {
+        public Dictionary<string, string> Headers { get; } = new Dictionary<string, string>();
+    }
+
+    public static class DocumentPropertiesOld
+    {
+        public enum LockScopes { Exclusive, Shared }
+    }
+
+    public class ActiveLock
+    {
+        public XmlElement Lockscope { get; set; }
+        public XmlElement Owner { get; set; }
+        public string Timeout { get; set; }
+        public string Depth { get; set; }
+        public string Locktype { get; set; }
+    }
+
+    public class LockInfo
+    {
+        public ActiveLock ActiveLock { get; set; }
+    }
+
+    public class LockToken
+    {
+        public string Token { get; set; }
+    }
+
+    /// <summary>The lock a LOCK was granted: its token and the server's active lock.</summary>
+    public class WebDavSession
+    {
+        public LockToken LockToken { get; set; }
+        public LockInfo LockInfo { get; set; }
+    }
+
+    public class LockResponse : WebDavResponse
+    {
+        public WebDavSession WebDavSession { get; set; }
     }
 
     /// <summary>A WebDAV property to write with PROPPATCH: a qualified name ("ns:name" under the client's namespace) and its value.</summary>
@@ -168,6 +212,60 @@ namespace WebDav
                     result.StatusCode = HttpStatusCode.Conflict;
                 return result;
             }
+        }
+
+        /// <summary>GET with the parameters' headers (a Range among them), the body left to read.</summary>
+        public async Task<WebDavStreamResponse> DownloadFileAsync(string uri, GetFileParameters parameters, CancellationToken cancellationToken)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, uri);
+            foreach (var header in parameters.Headers)
+                request.Headers.TryAddWithoutValidation(header.Key, header.Value);
+            var response = await http.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
+            var result = await Answer<WebDavStreamResponse>(response);
+            result.Response = response;
+            result.Stream = await response.Content.ReadAsStreamAsync();
+            return result;
+        }
+
+        private static XmlElement Element(XElement element) => element == null ? null : (XmlElement)new XmlDocument().ReadNode(element.CreateReader());
+
+        /// <summary>LOCK of a resource (depth 0) for timeoutSeconds.</summary>
+        public async Task<LockResponse> LockAsync(string uri, DocumentPropertiesOld.LockScopes scope, uint timeoutSeconds)
+        {
+            var body = new XElement(D + "lockinfo",
+                new XElement(D + "lockscope", new XElement(D + (scope == DocumentPropertiesOld.LockScopes.Exclusive ? "exclusive" : "shared"))),
+                new XElement(D + "locktype", new XElement(D + "write")),
+                new XElement(D + "owner", Environment.UserName));
+            var headers = new Dictionary<string, string> { ["Timeout"] = "Second-" + timeoutSeconds, ["Depth"] = "0" };
+            using (var response = await SendAsync("LOCK", uri, Xml(body), headers))
+            {
+                var result = await Answer<LockResponse>(response);
+                if (!result.IsSuccessful)
+                    return result;
+                var active = XDocument.Parse(await Text(response)).Descendants(D + "activelock").First();
+                result.WebDavSession = new WebDavSession
+                {
+                    LockToken = new LockToken { Token = response.Headers.TryGetValues("Lock-Token", out var token) ? token.First().Trim('<', '>') : (string)active.Element(D + "locktoken")?.Element(D + "href") },
+                    LockInfo = new LockInfo
+                    {
+                        ActiveLock = new ActiveLock
+                        {
+                            Lockscope = Element(active.Element(D + "lockscope")),
+                            Owner = Element(active.Element(D + "owner")),
+                            Timeout = (string)active.Element(D + "timeout"),
+                            Depth = (string)active.Element(D + "depth"),
+                            Locktype = active.Element(D + "locktype")?.Elements().FirstOrDefault()?.Name.LocalName
+                        }
+                    }
+                };
+                return result;
+            }
+        }
+
+        public async Task<WebDavResponse> UnlockAsync(string uri, string lockToken)
+        {
+            using (var response = await SendAsync("UNLOCK", uri, null, new Dictionary<string, string> { ["Lock-Token"] = "<" + lockToken + ">" }))
+                return await Answer<WebDavResponse>(response);
         }
 
         public void Dispose() => http.Dispose();

@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Text;
 using Vanara.PInvoke;
+using System.Net;
 using VirtualFile;
+using VirtualFile.Windows;
+using VirtualFile.Windows.FileSystem;
 using VirtualFile.Windows.Placeholder;
 using VirtualFile.Windows.Remote;
 using Xunit;
@@ -25,8 +28,12 @@ namespace Program.Tests.VirtualFile
         public EngineRemoteTests()
         {
             store = Path.Combine(server.Data, "alice");
-            Directory.CreateDirectory(Path.Combine(store, "sub"));
-            File.WriteAllText(Path.Combine(store, "a.txt"), "0123456789");
+            using (var dav = new WebDav.WebDavClient(new Uri(server.Url)))
+            {
+                dav.MkcolAsync("alice").Wait();
+                dav.MkcolAsync("alice/sub").Wait();
+                dav.PutAsync("alice/a.txt", new MemoryStream(Encoding.ASCII.GetBytes("0123456789"))).Wait();
+            }
             Directory.CreateDirectory(user);
             engine = new EngineRemote(new Settings { UserFileSystemRootPath = user, RemoteStorageRootPath = server.Url + "alice" });
             engine.Start();
@@ -47,6 +54,60 @@ namespace Program.Tests.VirtualFile
             Assert.True(Directory.Exists(Path.Combine(user, "sub")));
 
             Assert.Equal("3456", Encoding.ASCII.GetString(CfDriverRead(Path.Combine(user, "a.txt"), 3, 4)));
+        }
+    
+        [Fact]
+        public void A_rename_and_a_delete_reach_the_server()
+        {
+            CfDriverListFolder(user);
+            Assert.Equal(NTStatus.STATUS_SUCCESS, CfDriverRename(Path.Combine(user, "a.txt"), Path.Combine(user, "c.txt")));
+            Assert.Equal("0123456789", File.ReadAllText(Path.Combine(store, "c.txt")));
+            Assert.False(File.Exists(Path.Combine(store, "a.txt")));
+
+            Assert.Equal(NTStatus.STATUS_SUCCESS, CfDriverDelete(Path.Combine(user, "sub")));
+            Assert.False(Directory.Exists(Path.Combine(store, "sub")));
+        }
+
+        private HttpStatusCode PutElsewhere()
+        {
+            var put = WebRequest.Create(server.Url + "alice/a.txt");
+            put.Method = "PUT";
+            using (var body = put.GetRequestStream())
+                body.Write(new byte[] { 1 }, 0, 1);
+            try
+            {
+                using (var response = (HttpWebResponse)put.GetResponse())
+                    return response.StatusCode;
+            }
+            catch (WebException e) when (e.Response != null)
+            {
+                return ((HttpWebResponse)e.Response).StatusCode;
+            }
+        }
+
+        [Fact]
+        public void A_locked_file_is_locked_on_the_server_until_it_is_unlocked()
+        {
+            var item = engine.CreateFileSystemItemLock(Path.Combine(user, "a.txt"));
+            item.LockAsync(LockMode.Locked).Wait();
+            Assert.Equal(LockMode.Locked, item.GetLockModeAsync().Result);
+            Assert.Equal((HttpStatusCode)423, PutElsewhere());
+
+            item.UnlockAsync().Wait();
+            Assert.Equal(LockMode.Unlocked, item.GetLockModeAsync().Result);
+            Assert.Equal(HttpStatusCode.NoContent, PutElsewhere());
+        }
+
+        [Fact]
+        public void A_write_on_the_state_last_seen_reaches_the_server_and_one_on_a_stale_ETag_is_refused()
+        {
+            var item = (VirtualFileLock)engine.CreateFileSystemItemLock(Path.Combine(user, "a.txt"));
+            var etag = ((FileSystemItemMetadata)item.Meta).ETag;
+            item.WriteAsync(new FileMetadata { ETag = etag }, new MemoryStream(Encoding.ASCII.GetBytes("mine"))).Wait();
+            Assert.Equal("mine", File.ReadAllText(Path.Combine(store, "a.txt")));
+
+            Assert.ThrowsAny<Exception>(() => { item.WriteAsync(new FileMetadata { ETag = etag }, new MemoryStream(Encoding.ASCII.GetBytes("stale"))).Wait(); });
+            Assert.Equal("mine", File.ReadAllText(Path.Combine(store, "a.txt")));
         }
     }
 }

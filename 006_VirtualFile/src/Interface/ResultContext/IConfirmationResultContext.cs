@@ -5,5 +5,9 @@ namespace VirtualFile.Interface.ResultContext
         void ReturnConfirmationResult();
 
         void ReturnErrorResult();
+
+        PartialConfirmationResult PartialMoveResult { get; }
+
+        PartialConfirmationResult Partialdeletion { get; }
     }
 }

@@ -43,6 +43,10 @@ namespace VirtualFile.Windows.Context
             }
         }
 
+        public VirtualFile.Interface.ResultContext.PartialConfirmationResult PartialMoveResult { get; set; }
+
+        public VirtualFile.Interface.ResultContext.PartialConfirmationResult Partialdeletion { get; set; }
+
         public void ReturnErrorResult()
         {
             // Suppresses the acknowledgement; call this before ReturnConfirmationResult or it has

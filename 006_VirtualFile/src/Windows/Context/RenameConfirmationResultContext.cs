@@ -41,6 +41,10 @@ namespace VirtualFile.Windows.Context
             }
         }
 
+        public VirtualFile.Interface.ResultContext.PartialConfirmationResult PartialMoveResult { get; set; }
+
+        public VirtualFile.Interface.ResultContext.PartialConfirmationResult Partialdeletion { get; set; }
+
         public void ReturnErrorResult()
         {
             // Must run before ReturnConfirmationResult to suppress the acknowledgement.

@@ -31,6 +31,8 @@ namespace VirtualFile.Windows.Context
             
         }
 
+        public bool IsValid { get; set; }
+
         public void ReturnValidationResult(long offset, long length, bool valid)
         {
             // An invalid range is reported as STATUS_INVALID_PARAMETER. Any other outcome is

@@ -37,6 +37,26 @@ namespace VirtualFile.Windows.Remote
 
         public string UserFileSystemRootPath => settings.UserFileSystemRootPath;
 
+        public string RemoteRootPath => settings.RemoteStorageRootPath;
+
+        /// <summary>
+        /// The lock state of the remote items, by remote path (Engine.ExternalDataManager(path) under another name).
+        /// </summary>
+        public new VirtualFile.Windows.FullSync.ExternalDataManager ExternalDataManager { get; } = new VirtualFile.Windows.FullSync.ExternalDataManager();
+
+        /// <summary>
+        /// Held while an item's lock state is written.
+        /// </summary>
+        public System.Threading.SemaphoreSlim LockWorkingCopyStateLock { get; } = new System.Threading.SemaphoreSlim(1, 1);
+
+        /// <summary>
+        /// The item (file) of the user file system path, whose moves, deletes and locks go to the server.
+        /// </summary>
+        public VirtualFileSystemItemLock CreateFileSystemItemLock(string userFileSystemPath)
+        {
+            return new VirtualFileLock(userFileSystemPath, this, logger);
+        }
+
         /// <summary>
         /// The server address of an item of the user file system.
         /// </summary>

@@ -46,6 +46,8 @@ namespace VirtualFile.Windows.Remote
             if (remoteStorageUri == null) throw new ArgumentNullException("remoteStorageUri");
             WebDav.PropfindResponse response;
             response = await engine.dav.PropfindAsync(remoteStorageUri);
+            // The server state seen last (its ETag), which a write must be based on.
+            VirtualFile.Windows.FullSync.ExternalDataManager.SetLocalFileStateIdentifier(ReverseMapPath(remoteStorageUri), response[0].ETag);
 
             // Only the first entry of the PROPFIND response is read, so an empty response throws.
             // Creation and write times are converted to UTC, but ChangeTimeUtc keeps the value as

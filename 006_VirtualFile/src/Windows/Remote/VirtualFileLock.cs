@@ -2,13 +2,8 @@ using System;
 using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
-using VirtualFile.Collections;
-using VirtualFile.Common;
-using VirtualFile.Common.Path;
-using VirtualFile.Device.File;
 using VirtualFile.Exceptions;
-using VirtualFile.Exceptions.File;
-using VirtualFile.Extensions.File;
+using VirtualFile.Extensions;
 using VirtualFile.Interface.File;
 using VirtualFile.Interface.OperationContext;
 using VirtualFile.Interface.ResultContext;
@@ -24,8 +19,7 @@ namespace VirtualFile.Windows.Remote {
         }
 
         /// <summary>
-        /// Always downloads the whole remote file; offset is not sent, and only up to length bytes
-        /// are copied into output.
+        /// Downloads length bytes from offset (a ranged GET) into output.
         /// </summary>
         public async Task ReadAsync(Stream output, long offset, long length, ITransferDataOperationContext operationContext, ITransferDataResultContext resultContext) {
             GetFileParameters getFileParameters = new GetFileParameters();
@@ -33,6 +27,7 @@ namespace VirtualFile.Windows.Remote {
             // copy instead of current server content.
             getFileParameters.Headers["Cache-Control"] = "no-cache";
             getFileParameters.Headers["Pragma"] = "no-cache";
+            getFileParameters.Headers["Range"] = $"bytes={offset}-{offset + length - 1}";
 
             WebDavStreamResponse response = await WebDavClient.DownloadFileAsync(ItemPath.MakeAbsolute(Config.RemoteRootPath), getFileParameters, operationContext.CancellationToken);
 

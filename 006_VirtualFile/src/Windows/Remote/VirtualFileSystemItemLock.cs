@@ -3,6 +3,8 @@ using VirtualFile.Interface;
 using System.Threading.Tasks;
 using VirtualFile.Interface.File;
 using VirtualFile.Windows.FullSync;
+using OperationContext = VirtualFile.Interface.OperationContext;
+using ResultContext = VirtualFile.Interface.ResultContext;
 
 namespace VirtualFile.Windows.Remote
 {
@@ -10,7 +12,7 @@ namespace VirtualFile.Windows.Remote
     /// Base for a single file or folder of the mirrored drive. Each move, delete or lock is applied
     /// on the WebDAV server first, and lock state is mirrored locally, keyed by the remote path.
     /// </summary>
-    public abstract class VirtualFileSystemItemLock : IFileSystemItem, ILock
+    public abstract partial class VirtualFileSystemItemLock : IFileSystemItem, ILock
     {
         protected readonly string UserFileSystemPathRoot;
         protected readonly string UserFileSystemPath;
@@ -226,7 +228,7 @@ namespace VirtualFile.Windows.Remote
                         oldLockManager = new LockManager(Logger.Tag, externalDataManager, RemoteStoragePath);
                     }
                     if (oldLockManager.ServerLockInfo != null)
-                        await Engine.WebDav.UnlockAsync(RemoteStoragePath, newServerLockInfo);
+                        await Engine.WebDav.UnlockAsync(RemoteStoragePath, oldLockManager.ServerLockInfo);
                     // Server lock info is stored before the lock mode. A reader that sees the new
                     // mode therefore also finds the token needed to unlock it.
                     await oldLockManager.SetServerLockInfo(newServerLockInfo, writeToStorage: true);
