@@ -109,5 +109,16 @@ namespace Program.Tests.VirtualFile
             Assert.ThrowsAny<Exception>(() => { item.WriteAsync(new FileMetadata { ETag = etag }, new MemoryStream(Encoding.ASCII.GetBytes("stale"))).Wait(); });
             Assert.Equal("mine", File.ReadAllText(Path.Combine(store, "a.txt")));
         }
+    
+        [Fact]
+        public void A_file_and_a_folder_made_locally_reach_the_server()
+        {
+            Directory.CreateDirectory(Path.Combine(user, "dir"));
+            File.WriteAllText(Path.Combine(user, "local.txt"), "mine");
+            for (var i = 0; i < 50 && !(Directory.Exists(Path.Combine(store, "dir")) && File.Exists(Path.Combine(store, "local.txt")) && File.ReadAllText(Path.Combine(store, "local.txt")) == "mine"); i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.True(Directory.Exists(Path.Combine(store, "dir")));
+            Assert.Equal("mine", File.ReadAllText(Path.Combine(store, "local.txt")));
+        }
     }
 }
