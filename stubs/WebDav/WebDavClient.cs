@@ -1,6 +1,6 @@
 // Stand-in for the WebDAV client library the 006 remote names (namespace WebDav; no WebDAV client package is
-// served): the members 006 calls, over System.Net.Http (PROPFIND, PROPPATCH, GET with a range, PUT, MKCOL, MOVE,
-// DELETE, LOCK/UNLOCK), the multistatus and lock replies read with System.Xml.Linq.
+// served): the members 006 calls, over System.Net.Http (PROPFIND, GET with a range, PUT, MKCOL, MOVE, DELETE,
+// LOCK/UNLOCK), the multistatus and lock replies read with System.Xml.Linq.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -35,7 +35,6 @@ namespace WebDav
         public DateTime LastModifiedDate { get; set; }
         public bool IsCollection { get; set; }
         public string ETag { get; set; }
-        public Dictionary<string, string> Properties { get; } = new Dictionary<string, string>();
     }
 
     public class PropfindResponse : WebDavResponse
@@ -91,19 +90,9 @@ namespace WebDav
         public WebDavSession WebDavSession { get; set; }
     }
 
-    /// <summary>A WebDAV property to write with PROPPATCH: a qualified name ("ns:name" under the client's namespace) and its value.</summary>
-    public class PropertySet
-    {
-        public PropertySet(string name, string value) { Name = name; Value = value; }
-        public string Name { get; }
-        public string Value { get; }
-    }
-
     public class WebDavClient : IDisposable
     {
         internal static readonly XNamespace D = "DAV:";
-        /// <summary>Namespace of the client's own (dead) properties.</summary>
-        public const string PropertyNamespace = "urn:virtualfile:";
         private readonly HttpClient http;
 
         public WebDavClient(Uri baseAddress, ICredentials credentials = null)
@@ -150,7 +139,6 @@ namespace WebDav
                         else if (prop.Name == D + "getlastmodified") resource.LastModifiedDate = DateTime.Parse(prop.Value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
                         else if (prop.Name == D + "resourcetype") resource.IsCollection = prop.Element(D + "collection") != null;
                         else if (prop.Name == D + "getetag") resource.ETag = prop.Value;
-                        else if (prop.Name.NamespaceName == PropertyNamespace) resource.Properties[prop.Name.LocalName] = prop.Value;
                     }
                     result.Resources.Add(resource);
                 }
@@ -197,21 +185,6 @@ namespace WebDav
         {
             using (var response = await SendAsync("DELETE", uri))
                 return await Answer<WebDavResponse>(response);
-        }
-
-        /// <summary>PROPPATCH setting the client's own properties.</summary>
-        public async Task<WebDavResponse> PropPatchAsync(string uri, IEnumerable<PropertySet> properties)
-        {
-            XNamespace ns = PropertyNamespace;
-            var body = new XElement(D + "propertyupdate", new XElement(D + "set", new XElement(D + "prop", properties.Select(p => new XElement(ns + p.Name, p.Value)))));
-            using (var response = await SendAsync("PROPPATCH", uri, Xml(body)))
-            {
-                var result = await Answer<WebDavResponse>(response);
-                // A multistatus whose property failed is a failure.
-                if (response.StatusCode == (HttpStatusCode)207 && (await Text(response)).Contains(" 200 ") == false)
-                    result.StatusCode = HttpStatusCode.Conflict;
-                return result;
-            }
         }
 
         /// <summary>GET with the parameters' headers (a Range among them), the body left to read.</summary>
