@@ -1,0 +1,124 @@
+using System;
+using System.IO;
+using System.Text;
+using Vanara.PInvoke;
+using System.Net;
+using VirtualFile;
+using VirtualFile.Windows;
+using VirtualFile.Windows.FileSystem;
+using VirtualFile.Windows.Placeholder;
+using VirtualFile.Windows.Remote;
+using Xunit;
+using static Vanara.PInvoke.CldApi;
+using File = System.IO.File;
+
+namespace Program.Tests.VirtualFile
+{
+    /// <summary>
+    /// The WebDAV engine over the loopback WebDAV server's folder alice/ (a file and a subfolder), driven through
+    /// the Cloud Filter stand-in's driver as the kernel filter would.
+    /// </summary>
+    public class EngineRemoteTests : IDisposable
+    {
+        private readonly DavServer server = new DavServer();
+        private readonly string user = Path.Combine(Path.GetTempPath(), "vf-remote-" + Guid.NewGuid().ToString("N"));
+        private readonly string store;
+        private readonly EngineRemote engine;
+
+        public EngineRemoteTests()
+        {
+            store = Path.Combine(server.Data, "alice");
+            using (var dav = new WebDav.WebDavClient(new Uri(server.Url)))
+            {
+                dav.MkcolAsync("alice").Wait();
+                dav.MkcolAsync("alice/sub").Wait();
+                dav.PutAsync("alice/a.txt", new MemoryStream(Encoding.ASCII.GetBytes("0123456789"))).Wait();
+            }
+            Directory.CreateDirectory(user);
+            engine = new EngineRemote(new Settings { UserFileSystemRootPath = user, RemoteStorageRootPath = server.Url + "alice" });
+            engine.Start();
+        }
+
+        public void Dispose()
+        {
+            engine.Dispose();
+            server.Dispose();
+            Directory.Delete(user, true);
+        }
+
+        [Fact]
+        public void A_listing_creates_the_placeholders_and_a_read_returns_the_server_bytes_at_the_offset()
+        {
+            CfDriverListFolder(user);
+            Assert.True(PlaceholderItem.IsPlaceholder(Path.Combine(user, "a.txt")));
+            Assert.True(Directory.Exists(Path.Combine(user, "sub")));
+
+            Assert.Equal("3456", Encoding.ASCII.GetString(CfDriverRead(Path.Combine(user, "a.txt"), 3, 4)));
+        }
+    
+        [Fact]
+        public void A_rename_and_a_delete_reach_the_server()
+        {
+            CfDriverListFolder(user);
+            Assert.Equal(NTStatus.STATUS_SUCCESS, CfDriverRename(Path.Combine(user, "a.txt"), Path.Combine(user, "c.txt")));
+            Assert.Equal("0123456789", File.ReadAllText(Path.Combine(store, "c.txt")));
+            Assert.False(File.Exists(Path.Combine(store, "a.txt")));
+
+            Assert.Equal(NTStatus.STATUS_SUCCESS, CfDriverDelete(Path.Combine(user, "sub")));
+            Assert.False(Directory.Exists(Path.Combine(store, "sub")));
+        }
+
+        private HttpStatusCode PutElsewhere()
+        {
+            var put = WebRequest.Create(server.Url + "alice/a.txt");
+            put.Method = "PUT";
+            using (var body = put.GetRequestStream())
+                body.Write(new byte[] { 1 }, 0, 1);
+            try
+            {
+                using (var response = (HttpWebResponse)put.GetResponse())
+                    return response.StatusCode;
+            }
+            catch (WebException e) when (e.Response != null)
+            {
+                return ((HttpWebResponse)e.Response).StatusCode;
+            }
+        }
+
+        [Fact]
+        public void A_locked_file_is_locked_on_the_server_until_it_is_unlocked()
+        {
+            var item = engine.CreateFileSystemItemLock(Path.Combine(user, "a.txt"));
+            item.LockAsync(LockMode.Locked).Wait();
+            Assert.Equal(LockMode.Locked, item.GetLockModeAsync().Result);
+            Assert.Equal((HttpStatusCode)423, PutElsewhere());
+
+            item.UnlockAsync().Wait();
+            Assert.Equal(LockMode.Unlocked, item.GetLockModeAsync().Result);
+            Assert.Equal(HttpStatusCode.NoContent, PutElsewhere());
+        }
+
+        [Fact]
+        public void A_write_on_the_state_last_seen_reaches_the_server_and_one_on_a_stale_ETag_is_refused()
+        {
+            var item = (VirtualFileLock)engine.CreateFileSystemItemLock(Path.Combine(user, "a.txt"));
+            var etag = ((FileSystemItemMetadata)item.Meta).ETag;
+            item.WriteAsync(new FileMetadata { ETag = etag }, new MemoryStream(Encoding.ASCII.GetBytes("mine"))).Wait();
+            Assert.Equal("mine", File.ReadAllText(Path.Combine(store, "a.txt")));
+
+            Assert.ThrowsAny<Exception>(() => { item.WriteAsync(new FileMetadata { ETag = etag }, new MemoryStream(Encoding.ASCII.GetBytes("stale"))).Wait(); });
+            Assert.Equal("mine", File.ReadAllText(Path.Combine(store, "a.txt")));
+        }
+    
+        [Fact]
+        public void A_file_and_a_folder_made_locally_reach_the_server()
+        {
+            Directory.CreateDirectory(Path.Combine(user, "dir"));
+            File.WriteAllText(Path.Combine(user, "local.txt"), "mine");
+            for (var i = 0; i < 50 && !(Directory.Exists(Path.Combine(store, "dir")) && File.Exists(Path.Combine(store, "local.txt")) && File.ReadAllText(Path.Combine(store, "local.txt")) == "mine"); i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.True(Directory.Exists(Path.Combine(store, "dir")));
+            Assert.Equal("mine", File.ReadAllText(Path.Combine(store, "local.txt")));
+        }
+    }
+}
