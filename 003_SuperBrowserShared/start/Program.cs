@@ -49,6 +49,8 @@ namespace Entrance
                 () => BaseConfig.Log.Write("Entrance: exit"));
             app.OnStartup(args);
             SuperBrowserShared.Config.ServerApiConfig.Init();
+            // The browser manager: rotates the window logs and crash dumps, closes browsers left opening; its poll runs from here.
+            BrowserManagerModel.Init();
             // The JS-callable modules, registered with the browser host (a stand-in: stubs/CefHost).
             new CefHost.ModuleHost().RegisterAll(typeof(SuperBrowserShared.Modules.BaseNativeModule).Assembly);
             // The local WebSocket channels: browser plugins, and the remote peer / Open API.

@@ -7,6 +7,11 @@ namespace SuperBrowserCommonShared.Browser
     {
         string BrowserId { get; }
 
+        /// <summary>issue 23: the running profile and its debugging endpoint</summary>
+        BrowserProgress.BrowserProfile Profile { get; set; }
+
+        BrowserDebugInfo aBh { get; }
+
         string GetBrowserCPDataTag();
     }
 }

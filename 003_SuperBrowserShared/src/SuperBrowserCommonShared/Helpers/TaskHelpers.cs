@@ -394,7 +394,7 @@ namespace SuperBrowserCommonShared.Helpers
         /// Runs queued tasks in FIFO order on thread-pool threads, with at most
         /// maxDegreeOfParallelism workers at a time.
         /// </summary>
-        private class LimitedConcurrencyLevelTaskScheduler : TaskScheduler
+        public class LimitedConcurrencyLevelTaskScheduler : TaskScheduler
         {
             [ThreadStatic]
             private static bool _currentThreadIsProcessingItems;

@@ -2,16 +2,10 @@ using Fleck;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SuperBrowser.Model;
-using SuperBrowser.PageData.Storage;
 using SuperBrowserCommonShared;
 using SuperBrowserCommonShared.Browser;
-using SuperBrowserCommonShared.Browser.Cef;
-using SuperBrowserCommonShared.Browser.CefProcessExtension;
-using SuperBrowserCommonShared.Browser.Chromium;
-using SuperBrowserCommonShared.Browser.VPN;
-using SuperBrowserCommonShared.Cef.Callback;
 using SuperBrowserCommonShared.Helpers;
-using SuperBrowserCommonShared.TimeTask;
+using static SuperBrowserCommonShared.Helpers.TaskHelpers;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -247,6 +241,20 @@ namespace SuperBrowserShared.Model
             }
 
             return num;
+        }
+
+        // 浏览器已退出：移出登记（及打开队列）
+        public static void RemoveBrowserProfile(BrowserProgress.BrowserProfile profile)
+        {
+            lock (sBrowserProfileList)
+            {
+                sBrowserProfileList.Remove(profile);
+            }
+
+            lock (openBrowserQueue)
+            {
+                openBrowserQueue.RemoveAll(it => it.BrowserId == profile.BrowserId && it.Duplicate == profile.Duplicate);
+            }
         }
 
         // 获取用户脚本
@@ -879,6 +887,11 @@ namespace SuperBrowserShared.Model
             if (runType == (int)BrowserTypeEnum.Standard)
             {
                 browserDataProvider2 = CreateDataProvider(browserId, runType, starInfo, coreType, duplicate);
+                browserDataProvider2.Profile.DataProvider = browserDataProvider2;
+                lock (sBrowserProfileList)
+                {
+                    sBrowserProfileList.Add(browserDataProvider2.Profile);
+                }
                 TaskHelpers.RunSync("_06");
                 browserMsg = BrowserClassifyUtil.CreateBrowserMsg(browserDataProvider2);
                 process = CreateBrowserProgress(browserDataProvider2);
@@ -1000,6 +1013,7 @@ namespace SuperBrowserShared.Model
                             RemoveCloseingBrowserQueue(browserDataProvider3.Profile);
                             sInteriorBrowserObserver.OnCloseBrowser(browserDataProvider3, browserDataProvider3.Profile.CloseExitState);
                             PostBrowserWaitQueue(browserDataProvider3.Profile);
+                            RemoveBrowserProfile(browserDataProvider3.Profile);
                             FindBrowserDataProvider(browserDataProvider3.Profile.BrowserId);
                             BrowserProgress.BrowserProfile[] array = null;
                             lock (sBrowserProfileList)

@@ -1,4 +1,6 @@
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SuperBrowserCommonShared.Browser;
 using System;
 using System.Text;
 
@@ -182,6 +184,32 @@ namespace SuperBrowserShared.Model
             set { _enableNoSandbox = value; }
 
         }
+        // issue 23: the names the manager reads (PascalCase over the camelCase keys above) and what it sets before a launch
+        [JsonIgnore] public CoreType CoreType { get { return (CoreType)coreType; } set { coreType = (int)value; } }
+        [JsonIgnore] public string LaunchUrl { get { return launchUrl; } set { launchUrl = value; } }
+        [JsonIgnore] public bool IsNewTab { get { return isNewTab; } set { isNewTab = value; } }
+        public string BrowserId;
+        public JObject ProxyInfo;
+        public string AppExePath;
+        public string SyAppPath;
+        public string UserDataPath;
+        public bool UserDataPathIsDef;
+        public int Closeie;
+        public string VPNUnique;
+        public JObject globalSetting;
+        public object DomainWhiteRules;
+        public string ResourceHashVersion;
+        public string ExchangeNodeUrl;
+        public int EasyOpenType;
+        public bool APIClearUserDataKeepCookie;
+        public bool APIClearUserDataKeepCookieSID;
+        public JObject APIClearUserDataInfo;
+        public JObject clearTypes;
+        public bool clear_history;
+        public bool clear_cache;
+        public bool clear_cookie;
+        public string clearUserDataString;
+
         /// <summary>
         /// Only launchUrl is set here; every other setting keeps its field default.
         /// </summary>

@@ -1,0 +1,11 @@
+namespace SuperBrowserCommonShared.Browser
+{
+    /// <summary>
+    /// A browser's debugging endpoint on 127.0.0.1 (IBrowserDataProvider.aBh).
+    /// </summary>
+    public class BrowserDebugInfo
+    {
+        /// <summary>debugging port</summary>
+        public int avK;
+    }
+}

@@ -1,0 +1,25 @@
+namespace SuperBrowserCommonShared.Browser
+{
+    /// <summary>
+    /// The data of one browser started through the CEF/Chromium core (made by REBundle).
+    /// </summary>
+    public class Cef_DataProvider : IBrowserDataProvider
+    {
+        public object BrowserIdData;
+        public int RunType;
+        public object StarInfo;
+        public System.Drawing.Rectangle WorkingArea;
+        public int BrowserType;
+
+        public BrowserProgress.BrowserProfile Profile { get; set; }
+
+        public BrowserDebugInfo aBh { get; } = new BrowserDebugInfo();
+
+        public string BrowserId => Profile?.BrowserId ?? BrowserIdData?.ToString();
+
+        public string GetBrowserCPDataTag()
+        {
+            return $"{BrowserId}_{Profile?.Duplicate}";
+        }
+    }
+}

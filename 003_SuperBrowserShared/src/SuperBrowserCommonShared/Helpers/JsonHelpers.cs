@@ -1,0 +1,10 @@
+namespace SuperBrowserCommonShared.Helpers
+{
+    public static class JsonHelpers
+    {
+        public static bool DeleteJsonFile(string path)
+        {
+            return FileHelpers.DeleteFile(path);
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace SuperBrowserCommonShared.Helpers
+{
+    public static class TimeHelpers
+    {
+        // 当前时间戳（毫秒）
+        public static long awr()
+        {
+            return DateTimeOffset.Now.ToUnixTimeMilliseconds();
+        }
+    }
+}

@@ -1,0 +1,90 @@
+using Newtonsoft.Json.Linq;
+using SuperBrowserCommonShared.Browser;
+using SuperBrowserCommonShared.Helpers;
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+
+namespace SuperBrowserShared.Model
+{
+    /// <summary>
+    /// Builds a browser's command line and the listeners of its process; lists the running providers.
+    /// </summary>
+    public static class BrowserClassifyUtil
+    {
+        public static BrowserMsg CreateBrowserMsg(IBrowserDataProvider dataProvider)
+        {
+            BrowserProgress.BrowserProfile profile = dataProvider.Profile;
+            StarBrowseInfo info = profile.StarBrowseInfo;
+            int port = info.debuggPort > 0 ? info.debuggPort : DebuggingPortManager.CreatePort($"{profile.BrowserId}_{profile.Duplicate}_{TimeHelpers.awr()}");
+            dataProvider.aBh.avK = port;
+            string args = $"--user-data-dir=\"{info.UserDataPath}\" --remote-debugging-port={port} --browser-id={profile.BrowserId}";
+            if (!string.IsNullOrEmpty(info.LaunchUrl))
+            {
+                args += " \"" + info.LaunchUrl + "\"";
+            }
+
+            return new BrowserMsg { ExePath = info.AppExePath, Arguments = args, DebuggingPort = port };
+        }
+
+        // 进程退出
+        public static Action<BrowserProgress, int> aAO(object dataProvider)
+        {
+            IBrowserDataProvider provider = (IBrowserDataProvider)dataProvider;
+            return (progress, code) =>
+            {
+                provider.Profile.CloseExitState = code;
+                LogHelpers.Info().Message($"browser {provider.BrowserId} exited {code}").Print();
+            };
+        }
+
+        // 进程输出
+        public static Action<string> aAP(object dataProvider)
+        {
+            IBrowserDataProvider provider = (IBrowserDataProvider)dataProvider;
+            return line => LogHelpers.Info().Source(provider.BrowserId).Message(line).Print();
+        }
+
+        // 进程已启动：记录进程，保存状态，告知观察者
+        public static Action<BrowserProgress> aAQ(object dataProvider)
+        {
+            IBrowserDataProvider provider = (IBrowserDataProvider)dataProvider;
+            return progress =>
+            {
+                BrowserProgress.BrowserProfile profile = provider.Profile;
+                profile.Process = progress;
+                profile.SetProcessIdAndHandle(progress.Process.Id, progress.Process.Handle);
+                profile.awC = TimeHelpers.awr();
+                profile.Status = (short)BrowserProgress.BrowserStatus.Running;
+                BrowserManageProgressModel.SaveState(profile, 1);
+            };
+        }
+
+        public static IBrowserDataProvider[] GetBrowserDataProvider(string browserId, bool onlyRunning, bool withWorkbench = true)
+        {
+            List<IBrowserDataProvider> list = new List<IBrowserDataProvider>();
+            BrowserManagerModel.EachProgressProfile(profile =>
+            {
+                if ((browserId == null || profile.BrowserId == browserId) && (!onlyRunning || profile.Pid > 0) && (withWorkbench || profile.BrowserId != "-1"))
+                {
+                    list.Add(profile.DataProvider);
+                }
+            });
+            return list.ToArray();
+        }
+
+        // 观察者所在的浏览器（工作台）
+        public static IBrowserDataProvider analyticalBrowser(Type observerType)
+        {
+            return BrowserManagerModel.FindBrowserDataProvider("-1");
+        }
+
+        public static TextEnum GetLangeageEnumByBroer(int browserId)
+        {
+            return TextEnum.SB_ToolTip;
+        }
+    }
+}

@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using SuperBrowserCommonShared.Browser;
+using SuperBrowserShared.Model;
+using Xunit;
+
+namespace Program.Tests.SuperBrowserShared
+{
+    // BrowserManagerModel launches the browser core stand-in (stubs/BrowserCore, browser.exe, put where the
+    // client keeps its cores) for profiles made here, finds, lists, closes and clears them.
+    public class BrowserManagerModelTests
+    {
+        private static bool Wait(Func<bool> done)
+        {
+            for (int i = 0; i < 150 && !done(); i++) Thread.Sleep(100);
+            return done();
+        }
+
+        [Fact]
+        public void OpensListsFindsClosesAndClearsProfilesThroughTheCore()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "bm23_" + Guid.NewGuid().ToString("N"));
+            SuperBrowserAppInfo.Root = Path.Combine(root, "data");
+            SuperBrowserAppInfo.CoreRoot = Path.Combine(root, "cores");
+            string core = Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1");
+            Directory.CreateDirectory(core);
+            XToolStatus.Reset();
+            BrowserManagerModel.Init();
+
+            // no core installed: the launch fails with its toast
+            Assert.False(BrowserManagerModel.OpenWebBrowser("7100", REBundle.awB, new StarBrowseInfo { UserDataPath = "7100" }));
+            Assert.Equal("PI005", BrowserManageProgressModel.Toasts.Last());
+
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "browser.exe"), Path.Combine(core, "browser.exe"));
+            Assert.True(BrowserManagerModel.OpenWebBrowser("7101", REBundle.awB, new StarBrowseInfo("about:blank") { UserDataPath = "7101" }));
+            Assert.True(BrowserManagerModel.OpenWebBrowser("7102", REBundle.awB, new StarBrowseInfo { UserDataPath = "7102" }));
+            var ids = new[] { "7101", "7102" };
+            Assert.True(Wait(() => ids.All(id => BrowserManagerModel.FindBrowserProfile(id, 0)?.Pid > 0)));
+            Assert.Subset(BrowserManagerModel.GetAllBorwserIds().ToHashSet(), ids.ToHashSet());
+
+            int port = BrowserManagerModel.FindBrowserDebuggPortById("7102", 0);
+            string version = null;
+            Assert.True(Wait(() => { try { version = new WebClient().DownloadString($"http://127.0.0.1:{port}/json/version"); return true; } catch (WebException) { return false; } }));
+            Assert.Contains(Path.Combine(SuperBrowserAppInfo.aEK, "7102"), version.Replace("\\\\", "\\"));
+
+            BrowserManagerModel.CloseWebBrowser("7101", 0);
+            Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7101", 0) == null));
+            Assert.NotNull(BrowserManagerModel.FindBrowserProfile("7102", 0));
+
+            string data = Path.Combine(SuperBrowserAppInfo.aEK, "7102");
+            Assert.True(Directory.Exists(Path.Combine(data, "Default")));
+            Assert.True(BrowserManagerModel.ClearBrowserUserData("7102", 0, true, out string status));
+            Assert.Equal("scripts  5", status);
+            Assert.False(Directory.Exists(Path.Combine(data, "Default")));
+
+            // a browser that dies is noticed and dropped
+            System.Diagnostics.Process.GetProcessById((int)BrowserManagerModel.FindBrowserProfile("7102", 0).Pid).Kill();
+            Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7102", 0) == null));
+            Assert.Empty(BrowserManagerModel.GetAllBorwserIds().Intersect(ids));
+        }
+    }
+}
