@@ -329,9 +329,9 @@ namespace SuperBrowserShared.Model
                 long num2 = 1073741824L;
                 try
                 {
-                    // Sorted oldest first by creation time, so the files kept are the earliest
-                    // ones and the ones past the cap are the newest.
-                    List<FileInfo> list2 = new DirectoryInfo(SuperBrowserAppInfo.aEn).GetFiles().OrderBy((FileInfo it) => it.CreationTime).ToList();
+                    // Sorted newest first by creation time, so the files kept are the latest
+                    // ones and the ones past the cap are the oldest.
+                    List<FileInfo> list2 = new DirectoryInfo(SuperBrowserAppInfo.aEn).GetFiles().OrderByDescending((FileInfo it) => it.CreationTime).ToList();
                     List<Task> list3 = new List<Task>();
                     long num3 = 0L;
                     foreach (FileInfo item in list2)

@@ -52,16 +52,8 @@ namespace SuperBrowserShared.Model
             }
             else
             {
-                // A Chrome user agent containing "Safari" but not "Edge" is classed as Safari;
-                // only the rest count as Blink.
-                if (this.uaString.Contains("Safari") && !this.uaString.Contains("Edge"))
-                {
-                    coreType = CoreType.Safari;
-                }
-                else
-                {
-                    coreType = CoreType.Blink;
-                }
+                // Every Chrome user agent (Edge's too) also carries "Safari": all are Blink.
+                coreType = CoreType.Blink;
             }
 
             if (strver != null)
@@ -74,14 +66,14 @@ namespace SuperBrowserShared.Model
             }
 
             // A single pattern yields the NT version, the platform text, the architecture and the
-            // WOW flag. The same pattern is reused below with different group indexes, so it must
-            // stay identical in all four calls.
+            // WOW flag. The same pattern is reused below with different group indexes (.NET numbers the
+            // two unnamed groups first: platform 4, arch 5, wow 6, model 7), so it must stay identical in all four calls.
             if (this.uaString.ParseValueFromRegex(@"\(Windows NT (?<ver>(\d{1,2}\.\d{1,2}|\d{2}))(?<platform>[^;|\)]*);(?<arch>[^_|;|\)]*)[^;|\)]*;(?<wow>[^;|\)]*)(\)|;)", out strver, RegexOptions.IgnoreCase))
             {
                 systemVersion = Version.Parse(strver);
-                platform = this.uaString.ParseValueFromRegex(@"\(Windows NT (?<ver>(\d{1,2}\.\d{1,2}|\d{2}))(?<platform>[^;|\)]*);(?<arch>[^_|;|\)]*)[^;|\)]*;(?<wow>[^;|\)]*)(\)|;)", 7).Trim();
-                bitness = this.uaString.ParseValueFromRegex(@"\(Windows NT (?<ver>(\d{1,2}\.\d{1,2}|\d{2}))(?<platform>[^;|\)]*);(?<arch>[^_|;|\)]*)[^;|\)]*;(?<wow>[^;|\)]*)(\)|;)", 1).Trim();
-                wow64 = this.uaString.ParseValueFromRegex(@"\(Windows NT (?<ver>(\d{1,2}\.\d{1,2}|\d{2}))(?<platform>[^;|\)]*);(?<arch>[^_|;|\)]*)[^;|\)]*;(?<wow>[^;|\)]*)(\)|;)", 9).Trim().ToLowerInvariant().Equals("wow64");
+                platform = this.uaString.ParseValueFromRegex(@"\(Windows NT (?<ver>(\d{1,2}\.\d{1,2}|\d{2}))(?<platform>[^;|\)]*);(?<arch>[^_|;|\)]*)[^;|\)]*;(?<wow>[^;|\)]*)(\)|;)", 4).Trim();
+                bitness = this.uaString.ParseValueFromRegex(@"\(Windows NT (?<ver>(\d{1,2}\.\d{1,2}|\d{2}))(?<platform>[^;|\)]*);(?<arch>[^_|;|\)]*)[^;|\)]*;(?<wow>[^;|\)]*)(\)|;)", 5).Trim();
+                wow64 = this.uaString.ParseValueFromRegex(@"\(Windows NT (?<ver>(\d{1,2}\.\d{1,2}|\d{2}))(?<platform>[^;|\)]*);(?<arch>[^_|;|\)]*)[^;|\)]*;(?<wow>[^;|\)]*)(\)|;)", 6).Trim().ToLowerInvariant().Equals("wow64");
                 // The mobile flag is set only for these three exact platform texts, compared in
                 // lower case.
                 isMobile = platform.ToLowerInvariant().Equals("(rim tablet os") || platform.ToLowerInvariant().Equals("мобильная") || platform.ToLowerInvariant().Equals("compatible");
@@ -94,7 +86,7 @@ namespace SuperBrowserShared.Model
             // unlike the lower-cased checks above.
             if (platform == "(rim tablet os")
             {
-                model = this.uaString.ParseValueFromRegex(@"\(Windows NT (?<ver>(\d{1,2}\.\d{1,2}|\d{2}))(?<platform>[^;|\)]*);(?<arch>[^_|;|\)]*)[^;|\)]*;(?<wow>[^;|\)]*);[^/]*\((?<model>[^;|\)]*)(\)|;)", 11).Trim();
+                model = this.uaString.ParseValueFromRegex(@"\(Windows NT (?<ver>(\d{1,2}\.\d{1,2}|\d{2}))(?<platform>[^;|\)]*);(?<arch>[^_|;|\)]*)[^;|\)]*;(?<wow>[^;|\)]*);[^/]*\((?<model>[^;|\)]*)(\)|;)", 7).Trim();
             }
 
             #endregion
@@ -153,8 +145,7 @@ namespace SuperBrowserShared.Model
             data.Add("platformVersion", ver);
             data.Add("architecture", bitness);
             data.Add("model", "");
-            // Mobile is always false here, whatever isMobile holds.
-            data.Add("mobile", false);
+            data.Add("mobile", isMobile);
             return data;
         }
     }
