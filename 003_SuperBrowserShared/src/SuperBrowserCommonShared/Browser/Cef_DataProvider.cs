@@ -21,5 +21,11 @@ namespace SuperBrowserCommonShared.Browser
         {
             return $"{BrowserId}_{Profile?.Duplicate}";
         }
+
+        // 退出时保留的 cookie 名：启动设置里未给出则无
+        public System.Collections.Generic.List<string> GetCookieKeys(int exitedState, int sessionCookieExpired)
+        {
+            return new System.Collections.Generic.List<string>();
+        }
     }
 }

@@ -13,5 +13,8 @@ namespace SuperBrowserCommonShared.Browser
         BrowserDebugInfo aBh { get; }
 
         string GetBrowserCPDataTag();
+
+        /// <summary>names of the cookies kept for an exit state</summary>
+        System.Collections.Generic.List<string> GetCookieKeys(int exitedState, int sessionCookieExpired);
     }
 }

@@ -4,6 +4,12 @@ namespace SuperBrowserShared.Network
 {
     public static class JsonUtil
     {
+        // issue 23: a key's value (JObject or JArray), null when missing
+        public static dynamic GetDataByKey(JObject data, string key)
+        {
+            return data?[key];
+        }
+
         public static JObject ParseJObject(string text)
         {
             return JObject.Parse(text);

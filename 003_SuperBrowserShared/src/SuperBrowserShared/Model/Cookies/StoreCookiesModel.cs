@@ -4,11 +4,10 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Diagnostics;
-using SuperBrowserShared.Utils;
 
 using SuperBrowserShared.Model.NetChannel;
+using SuperBrowserShared.Network;
 using SuperBrowserCommonShared.Browser;
-using SuperBrowserShared.Model.DataCache;
 
 namespace SuperBrowserShared.Model.Cookies
 {
