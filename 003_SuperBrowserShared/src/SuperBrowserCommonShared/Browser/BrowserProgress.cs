@@ -139,6 +139,10 @@ namespace SuperBrowserCommonShared.Browser
         {
             private readonly ManualResetEvent mCloseEvent = new ManualResetEvent(false);
 
+            public BrowserProfile()
+            {
+            }
+
             public BrowserProfile(object browserId, int runType, object starInfo, CoreType coreType = CoreType.Undefined, int duplicate = 0)
             {
                 BrowserId = browserId?.ToString();

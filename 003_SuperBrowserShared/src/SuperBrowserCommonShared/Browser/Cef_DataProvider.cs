@@ -17,6 +17,45 @@ namespace SuperBrowserCommonShared.Browser
 
         public string BrowserId => Profile?.BrowserId ?? BrowserIdData?.ToString();
 
+        // 资料目录下的各缓存目录（Chromium 的布局）
+        private string UserData(string path) => Profile?.StarBrowseInfo?.UserDataPath == null ? null : System.IO.Path.Combine(Profile.StarBrowseInfo.UserDataPath, path);
+
+        public string GetCachePath() => UserData("Default/Cache");
+
+        public string GetCookiePath() => UserData("Default/Cookies");
+
+        public string GetHistoryNewPath() => UserData("Default/History");
+
+        public string GetLocalStoragePath() => UserData("Default/Local Storage");
+
+        public string GetSessionStoragePath() => UserData("Default/Session Storage");
+
+        public string GetThirdPartCookiePath() => UserData("Default/Extension Cookies");
+
+        public string GetHostChromePath() => UserData("Default/Network");
+
+        public string GetAppCachePath() => UserData("Default/Application Cache");
+
+        public string GetGpuCachePath() => UserData("Default/GPUCache");
+
+        public string GetSavingsCachePath() => UserData("Default/Service Worker");
+
+        public string GetSaveImgPath() => UserData("Default/Images");
+
+        public string GetWebSqlCachePath() => UserData("Default/databases");
+
+        public string GetMediaCachePath() => UserData("Default/Media Cache");
+
+        public string GetDeliLogPath() => UserData("Default/Logs");
+
+        public string GetGPUPath() => UserData("GrShaderCache");
+
+        public string GetBlobPath() => UserData("Default/blob_storage");
+
+        public string GetTrashPath() => UserData("Default/Trash");
+
+        public string GetErrorLogPath() => UserData("Crashpad");
+
         public string GetBrowserCPDataTag()
         {
             return $"{BrowserId}_{Profile?.Duplicate}";

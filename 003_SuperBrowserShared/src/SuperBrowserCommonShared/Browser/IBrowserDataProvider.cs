@@ -14,6 +14,26 @@ namespace SuperBrowserCommonShared.Browser
 
         string GetBrowserCPDataTag();
 
+        /// <summary>the profile's cache and data folders, cleared when the browser closes (AutoClearDataModel)</summary>
+        string GetCachePath();
+        string GetCookiePath();
+        string GetHistoryNewPath();
+        string GetLocalStoragePath();
+        string GetSessionStoragePath();
+        string GetThirdPartCookiePath();
+        string GetHostChromePath();
+        string GetAppCachePath();
+        string GetGpuCachePath();
+        string GetSavingsCachePath();
+        string GetSaveImgPath();
+        string GetWebSqlCachePath();
+        string GetMediaCachePath();
+        string GetDeliLogPath();
+        string GetGPUPath();
+        string GetBlobPath();
+        string GetTrashPath();
+        string GetErrorLogPath();
+
         /// <summary>names of the cookies kept for an exit state</summary>
         System.Collections.Generic.List<string> GetCookieKeys(int exitedState, int sessionCookieExpired);
     }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 
@@ -72,6 +73,20 @@ namespace SuperBrowserCommonShared.Helpers
             {
                 return false;
             }
+        }
+
+        /// <summary>
+        /// True when the core version written in the profile's key file is older than version.
+        /// </summary>
+        public static bool IsChromeExpired(string keyPath, string version)
+        {
+            return Version.TryParse(File.ReadAllText(keyPath).Trim(), out Version made) && made < Version.Parse(version);
+        }
+
+        // 客户端自己建的目录（下载、更新、临时）
+        public static bool IsAppCreatedDir(string name)
+        {
+            return new[] { "download", "update", "temp" }.Contains(name.ToLowerInvariant());
         }
 
         public static string MD5Encrypt(string text)

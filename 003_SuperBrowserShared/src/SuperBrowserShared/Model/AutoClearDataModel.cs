@@ -6,11 +6,11 @@ using System.IO;
 using System.Windows.Forms;
 using SuperBrowserShared.Util;
 using SuperBrowserShared.Notice;
-using SuperBrowserShared.Helpers;
+using MessageType = NoticeShared.MessageType;
 using SuperBrowserCommonShared.Helpers;
 using SuperBrowserCommonShared.Browser;
 using System.Threading.Tasks;
-using SuperBrowserCommonShared.Browser.BrowserProgress;
+using static SuperBrowserCommonShared.Browser.BrowserProgress;
 using System.Runtime.CompilerServices;
 using System.Runtime;
 

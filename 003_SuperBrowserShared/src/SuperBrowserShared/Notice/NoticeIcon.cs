@@ -4,6 +4,7 @@ namespace SuperBrowserShared.Notice
     {
         NoticeOfficialIcon,
         NoticeMessageIcon,
-        NoticeTaskIcon
+        NoticeTaskIcon,
+        INFO_ICON
     }
 }

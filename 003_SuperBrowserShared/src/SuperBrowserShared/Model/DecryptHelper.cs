@@ -1,0 +1,17 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+
+namespace SuperBrowserShared.Model
+{
+    public static class DecryptHelper
+    {
+        // 首个提交里没有加密的文本，原样返回
+        public static string EncryptionStringByAES(string text)
+        {
+            return text;
+        }
+    }
+}
