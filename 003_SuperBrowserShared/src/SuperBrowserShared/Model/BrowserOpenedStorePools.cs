@@ -3,16 +3,8 @@ using System.Runtime.CompilerServices;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using SuperBrowserCommonShared.Browser;
-using SuperBrowserCommonShared.Base;
 using SuperBrowserCommonShared.Configuration;
-using SuperBrowserCommonShared.Core;
-using SuperBrowserCommonShared.Configution;
 using System.Dynamic;
-using SuperBrowserCommonShared.Environment;
-using SuperBrowserCommonShared.Model;
-using SuperBrowserSharedUtils.Utils;
-using SuperBrowserSharedUtils.Config;
-using SuperBrowserCommonShared.Third;
 
 namespace SuperBrowserShared.Model
 {

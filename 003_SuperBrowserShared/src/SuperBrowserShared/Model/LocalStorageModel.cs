@@ -2,11 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json.Linq;
-using SuperBrowserCommonShared.Config;
-using SuperBrowserCommonShared.Core;
-using SuperBrowserCommonShared.Model;
-using SuperBrowserSharedUtils.Config;
-using SuperBrowserSharedUtils.Utils;
 
 namespace SuperBrowserShared.Model
 {

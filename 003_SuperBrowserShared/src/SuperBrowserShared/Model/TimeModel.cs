@@ -1,7 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SgLog;
-using SuperBrowserShared.Http;
 using System.Collections.Generic;
 
 namespace SuperBrowserShared.Model

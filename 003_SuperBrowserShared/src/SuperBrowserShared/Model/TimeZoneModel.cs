@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SgLog;
 using System.Management;
 
 namespace SuperBrowserShared.Model

@@ -1,0 +1,11 @@
+namespace SuperBrowserShared.Model
+{
+    public enum DownloadStatus
+    {
+        PENDING,
+        DOWNLOADING,
+        COMPLETED,
+        FAILED,
+        STOP,
+    }
+}

@@ -1,0 +1,9 @@
+namespace SuperBrowserShared.Model
+{
+    public enum PriorityLevel
+    {
+        LOW,
+        NORMAL,
+        HIGH,
+    }
+}
