@@ -28,6 +28,7 @@ namespace Program.Tests.SuperBrowserShared
             string core = Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1");
             Directory.CreateDirectory(core);
             XToolStatus.Reset();
+            global::SuperBrowserCommonShared.Helpers.TaskHelpers.Init(false);
             BrowserManagerModel.Init();
 
             // no core installed: the launch fails with its toast
@@ -56,7 +57,15 @@ namespace Program.Tests.SuperBrowserShared
             Assert.Equal("scripts  5", status);
             Assert.False(Directory.Exists(Path.Combine(data, "Default")));
 
+            // the workbench opens beside it; close all ends both
+            Assert.True(BrowserManagerModel.OpenWorkbench());
+            Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("-1", 0)?.Pid > 0));
+            BrowserManagerModel.CloseAllWebBrowser(0);
+            Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("-1", 0) == null && BrowserManagerModel.FindBrowserProfile("7102", 0) == null));
+
             // a browser that dies is noticed and dropped
+            Assert.True(BrowserManagerModel.OpenWebBrowser("7102", REBundle.awB, new StarBrowseInfo { UserDataPath = "7102" }));
+            Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7102", 0)?.Pid > 0));
             System.Diagnostics.Process.GetProcessById((int)BrowserManagerModel.FindBrowserProfile("7102", 0).Pid).Kill();
             Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7102", 0) == null));
             Assert.Empty(BrowserManagerModel.GetAllBorwserIds().Intersect(ids));
