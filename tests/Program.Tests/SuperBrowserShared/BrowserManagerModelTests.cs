@@ -9,8 +9,10 @@ using Xunit;
 
 namespace Program.Tests.SuperBrowserShared
 {
+    // (one collection with the other tests that set SuperBrowserAppInfo.Root)
     // BrowserManagerModel launches the browser core stand-in (stubs/BrowserCore, browser.exe, put where the
     // client keeps its cores) for profiles made here, finds, lists, closes and clears them.
+    [Collection("SuperBrowserAppInfo")]
     public class BrowserManagerModelTests
     {
         private static bool Wait(Func<bool> done)

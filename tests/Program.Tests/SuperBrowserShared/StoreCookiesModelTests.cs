@@ -8,6 +8,8 @@ using Xunit;
 
 namespace Program.Tests.SuperBrowserShared
 {
+    // shares SuperBrowserAppInfo.Root with the browser manager test
+    [Collection("SuperBrowserAppInfo")]
     public class StoreCookiesModelTests
     {
         [Fact]
