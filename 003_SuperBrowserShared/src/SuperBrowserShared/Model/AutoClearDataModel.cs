@@ -64,7 +64,8 @@ namespace SuperBrowserShared.Model
                     }
                 }
 
-                return 0;
+                // The returned value is the wait before the next pass (0 would be the loop's 10 ms floor).
+                return 60000;
             }, 60000, "", true);
         }
 
