@@ -6,11 +6,11 @@ using System.IO;
 using System.Windows.Forms;
 using SuperBrowserShared.Util;
 using SuperBrowserShared.Notice;
-using SuperBrowserShared.Helpers;
+using MessageType = NoticeShared.MessageType;
 using SuperBrowserCommonShared.Helpers;
 using SuperBrowserCommonShared.Browser;
 using System.Threading.Tasks;
-using SuperBrowserCommonShared.Browser.BrowserProgress;
+using static SuperBrowserCommonShared.Browser.BrowserProgress;
 using System.Runtime.CompilerServices;
 using System.Runtime;
 
@@ -64,7 +64,8 @@ namespace SuperBrowserShared.Model
                     }
                 }
 
-                return 0;
+                // The returned value is the wait before the next pass (0 would be the loop's 10 ms floor).
+                return 60000;
             }, 60000, "", true);
         }
 
