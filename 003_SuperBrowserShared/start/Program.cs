@@ -44,6 +44,9 @@ namespace Entrance
                     SuperBrowserCommonShared.Helpers.TaskHelpers.Init(isRunWebDriver);
                     // The AES caches that the plugin channel's messages are encrypted with.
                     SuperBrowserCommonShared.Helpers.SecurityHelper.Init();
+                    // /runwebdriver PORT [http]: the web-driver command server on 127.0.0.1:PORT (issue 25).
+                    if (isRunWebDriver && SuperBrowserShared.Global.WebDriverRuntime.Check(args))
+                        SuperBrowserShared.Global.WebDriverRuntime.Run();
                     BaseConfig.Log.Write("Entrance: created, runwebdriver=" + isRunWebDriver);
                 },
                 () => BaseConfig.Log.Write("Entrance: exit"));

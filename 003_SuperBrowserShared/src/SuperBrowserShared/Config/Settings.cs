@@ -36,7 +36,7 @@ namespace SuperBrowserShared.Config
         /// </summary>
         public static int NetWorkType { get; private set; } = -1;
 
-        private static string ValuesFile => Path.Combine(Global.CONFIGPATH, "settings.cfg");
+        private static string ValuesFile => Path.Combine(Network.Global.CONFIGPATH, "settings.cfg");
 
         /// <summary>
         /// Reads the kept values again.
@@ -49,7 +49,7 @@ namespace SuperBrowserShared.Config
 
         public static string GetConfigFileName()
         {
-            return Path.Combine(Global.CONFIGPATH, "sysconfig.cfg");
+            return Path.Combine(Network.Global.CONFIGPATH, "sysconfig.cfg");
         }
 
         public static T GetValue<T>(string key, T defaultValue)
@@ -69,7 +69,7 @@ namespace SuperBrowserShared.Config
                 if (values == null)
                     Init();
                 values[key] = value == null ? JValue.CreateNull() : JToken.FromObject(value);
-                Directory.CreateDirectory(Global.CONFIGPATH);
+                Directory.CreateDirectory(Network.Global.CONFIGPATH);
                 File.WriteAllText(ValuesFile, values.ToString(Formatting.Indented));
             }
         }

@@ -107,13 +107,12 @@ namespace SuperBrowserShared.Global
             {
                 // 创建接收数据的存储内存
                 byte[] datas = new byte[1024];
+                var sb = new StringBuilder();
 
                 while (true)
                 {
                     // 判断socket是否连接
                     if (asb == null) break;
-
-                    var sb = new StringBuilder();
 
                     while (true)
                     {
@@ -125,9 +124,7 @@ namespace SuperBrowserShared.Global
 
                         // 收到的数据先转为字符串形式
                         string str = Encoding.UTF8.GetString(datas, 0, RD);
-                        // New data is appended only while the buffer holds no complete line yet.
-                        if (sb.IndexOf('\n') == -1)
-                            sb.Append(str);
+                        sb.Append(str);
 
                         bool isEnd = false;
 

@@ -20,7 +20,7 @@ namespace SuperBrowserShared.Storage
 
         public Database(string name, bool create)
         {
-            path = Path.Combine(Global.CONFIGPATH, name + ".json");
+            path = Path.Combine(Network.Global.CONFIGPATH, name + ".json");
             rows = File.Exists(path) ? JArray.Parse(File.ReadAllText(path)) : new JArray();
         }
 

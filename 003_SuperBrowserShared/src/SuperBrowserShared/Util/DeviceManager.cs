@@ -11,7 +11,7 @@ namespace SuperBrowserShared.Util
         /// </summary>
         public static string GetSysQD()
         {
-            string path = Path.Combine(Global.CONFIGPATH, "channel_list");
+            string path = Path.Combine(Network.Global.CONFIGPATH, "channel_list");
             return File.Exists(path) ? File.ReadAllText(path).Trim() : "";
         }
     }

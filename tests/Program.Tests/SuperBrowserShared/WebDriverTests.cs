@@ -1,0 +1,87 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using SuperBrowserShared.Global;
+using SuperBrowserShared.Model;
+using Xunit;
+
+namespace Program.Tests.SuperBrowserShared
+{
+    // The web-driver server as "/runwebdriver PORT [http]" starts it: line commands start, list and stop a browser
+    // through the browser manager and its core stand-in (stubs/BrowserCore); the HTTP channel answers a GET body.
+    [Collection("SuperBrowserAppInfo")]
+    public class WebDriverTests
+    {
+        private static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int port = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return port;
+        }
+
+        [Fact]
+        public void LineCommandsStartListAndStopABrowser()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "wd25_" + Guid.NewGuid().ToString("N"));
+            SuperBrowserAppInfo.Root = Path.Combine(root, "data");
+            SuperBrowserAppInfo.CoreRoot = Path.Combine(root, "cores");
+            Directory.CreateDirectory(Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1"));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "browser.exe"), Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1", "browser.exe"));
+            XToolStatus.Reset();
+            global::SuperBrowserCommonShared.Helpers.TaskHelpers.Init(true);
+            BrowserManagerModel.Init();
+
+            int port = FreePort();
+            Assert.False(WebDriverRuntime.Check(new[] { "/runwebdriver" }));
+            Assert.True(WebDriverRuntime.Check(new[] { "/runwebdriver", port.ToString() }));
+            WebDriverRuntime.Run();
+            TcpClient client = null;
+            for (int i = 0; i < 50 && client == null; i++)
+                try { client = new TcpClient("127.0.0.1", port); } catch (SocketException) { System.Threading.Thread.Sleep(100); }
+            using (client)
+            {
+                var stream = client.GetStream();
+                var reader = new StreamReader(stream, Encoding.UTF8);
+                Action<string> write = text => { var bytes = Encoding.UTF8.GetBytes(text); stream.Write(bytes, 0, bytes.Length); };
+                Func<string, JObject> call = line => { write(line + "\n"); return JObject.Parse(reader.ReadLine()); };
+                // a bad command and half of the next one in one piece: the text after the last newline waits for the rest
+                write("not json\n{\"action\":");
+                Assert.Equal(-10002, (int)JObject.Parse(reader.ReadLine())["statusCode"]);
+                var started = call("\"startBrowser\",\"browserId\":\"7201\",\"requestId\":\"r1\"}");
+                Assert.Equal(0, (int)started["statusCode"]);
+                Assert.Equal("r1", (string)started["requestId"]);
+                int debuggingPort = (int)started["debuggingPort"];
+                Assert.Contains("Browser", new WebClient().DownloadString($"http://127.0.0.1:{debuggingPort}/json/version"));
+                var list = (JArray)call("{\"action\":\"getBrowserList\"}")["browserList"];
+                Assert.Contains(list, it => (string)it["browserId"] == "7201" && (int)it["debuggingPort"] == debuggingPort);
+                Assert.Equal(0, (int)call("{\"action\":\"stopBrowser\",\"browserId\":\"7201\"}")["statusCode"]);
+                Assert.Null(BrowserManagerModel.FindBrowserProfile("7201", 0));
+                Assert.Equal(-10005, (int)call("{\"action\":\"stopBrowser\"}")["statusCode"]);
+            }
+        }
+
+        [Fact]
+        public void HttpChannelPassesTheGetBodyAndRepliesToIt()
+        {
+            int port = FreePort();
+            var channel = new WebDriverHttpChannel();
+            channel.Init(new[] { port.ToString() }, (client, line) => client.Send("got " + line));
+            channel.Run();
+            // a GET with a body (as curl -X GET --data sends it); .NET's WebRequest refuses one, so it is written by hand
+            string body = "{\"action\":\"getBrowserList\"}";
+            using (var client = new TcpClient("127.0.0.1", port))
+            {
+                var bytes = Encoding.UTF8.GetBytes($"GET / HTTP/1.1\r\nHost: 127.0.0.1:{port}\r\nContent-Length: {body.Length}\r\nConnection: close\r\n\r\n{body}");
+                client.GetStream().Write(bytes, 0, bytes.Length);
+                string reply = new StreamReader(client.GetStream()).ReadToEnd();
+                Assert.StartsWith("HTTP/1.1 200", reply);
+                Assert.EndsWith("\r\n\r\ngot " + body + "\n", reply);
+            }
+        }
+    }
+}
