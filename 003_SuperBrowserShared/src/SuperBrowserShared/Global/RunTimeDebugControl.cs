@@ -1,20 +1,17 @@
+using System;
 using System.Collections.Concurrent;
 using System.Web;
 using SuperBrowserCommonShared;
 using SuperBrowserShared;
 using SuperBrowserShared.IPC;
-using SuperBrowserCommonShared.Modules;
 using SuperBrowserShared.Modules;
 using System.Dynamic;
 using Newtonsoft.Json;
 using SuperBrowserShared.Global;
 using SuperBrowserCommonShared.Helpers;
-using SuperBrowserShared.Helpers;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Hashtable = System.Collections.Hashtable;
-using SuperBrowserCommonShared.Models;
-using SuperBrowserShared.Models;
 using System.Runtime.CompilerServices;
 
 namespace SuperBrowserShared.Global
@@ -27,6 +24,7 @@ namespace SuperBrowserShared.Global
         private static string TAG;
         private static long sEndTime;
         private static int sDebugLevel;
+        private const int DEBUG_MINUTES = 30;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string AESDecryptString(object data)
@@ -48,22 +46,21 @@ namespace SuperBrowserShared.Global
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void StartDebug(int debugLevel)
         {
-            // The requested debugLevel is not stored, so DebugLevel still reports zero afterwards.
-            return;
+            // The mode lasts DEBUG_MINUTES (our own length: the first commit names none) from now.
+            sDebugLevel = debugLevel;
+            sEndTime = DateTime.Now.AddMinutes(DEBUG_MINUTES).Ticks;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static bool IsDebug()
         {
-            // Always true regardless of whether StartDebug was called or the end time has passed.
-            return true;
+            return DateTime.Now.Ticks < sEndTime;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int DebugLevel()
         {
-            // Always zero, even while IsDebug reports true, so level checks see the lowest level.
-            return 0;
+            return IsDebug() ? sDebugLevel : 0;
         }
     }
 }
