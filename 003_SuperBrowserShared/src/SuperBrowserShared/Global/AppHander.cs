@@ -18,9 +18,7 @@ namespace SuperBrowserShared.Global
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // Always reports the application as exiting, so callers that stop work on exit
-                // will stop.
-                return true;
+                return App.IsExit;
             }
         }
 
@@ -29,9 +27,7 @@ namespace SuperBrowserShared.Global
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // Returns null, so callers must check for null before combining it into a file
-                // path.
-                return null;
+                return System.IO.Path.Combine(BaseConfig.AppPath, "Log");
             }
         }
 
@@ -67,8 +63,7 @@ namespace SuperBrowserShared.Global
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // Returns null; callers must not build cache file paths from it without a check.
-                string path = null;
+                string path = UIHelper.CachePath;
                 return path;
             }
         }
@@ -78,8 +73,7 @@ namespace SuperBrowserShared.Global
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // Returns null, so code logging or comparing user identity must handle null.
-                return null;
+                return SuperBrowserShared.Model.UserModel.UserName;
             }
         }
 
@@ -88,7 +82,7 @@ namespace SuperBrowserShared.Global
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return null;
+                return SuperBrowserShared.Model.UserModel.UserId;
             }
         }
         public long RuningMSTime
@@ -96,8 +90,7 @@ namespace SuperBrowserShared.Global
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // Always zero, so elapsed-time arithmetic based on it yields no runtime.
-                return 0;
+                return (long)(System.DateTime.Now - System.Diagnostics.Process.GetCurrentProcess().StartTime).TotalMilliseconds;
             }
         }
         public int DefaultDebuggingPort
@@ -114,8 +107,7 @@ namespace SuperBrowserShared.Global
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                // Always true, so web-driver paths are always taken.
-                return true;
+                return PublicConfig.IsRunWebDriver;
             }
         }
         public bool HasMultipleApp
