@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 using SuperBrowserShared.Global;
 using SuperBrowserShared.Model;
@@ -56,7 +57,12 @@ namespace Program.Tests.SuperBrowserShared
                 Assert.Equal(0, (int)started["statusCode"]);
                 Assert.Equal("r1", (string)started["requestId"]);
                 int debuggingPort = (int)started["debuggingPort"];
-                Assert.Contains("Browser", new WebClient().DownloadString($"http://127.0.0.1:{debuggingPort}/json/version"));
+                // the core answers on its debugging port once it has started listening
+                string version = null;
+                for (int i = 0; i < 150 && version == null; i++)
+                    try { version = new WebClient().DownloadString($"http://127.0.0.1:{debuggingPort}/json/version"); }
+                    catch (WebException) { Thread.Sleep(100); }
+                Assert.Contains("Browser", version);
                 var list = (JArray)call("{\"action\":\"getBrowserList\"}")["browserList"];
                 Assert.Contains(list, it => (string)it["browserId"] == "7201" && (int)it["debuggingPort"] == debuggingPort);
                 Assert.Equal(0, (int)call("{\"action\":\"stopBrowser\",\"browserId\":\"7201\"}")["statusCode"]);
