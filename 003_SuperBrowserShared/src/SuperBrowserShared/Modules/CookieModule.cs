@@ -1,6 +1,9 @@
 using System.Dynamic;
+using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SuperBrowserShared.Model;
+using SuperBrowserShared.Model.Cookies;
 using SuperBrowserShared.Native;
 
 namespace SuperBrowserShared.Modules
@@ -19,6 +22,20 @@ namespace SuperBrowserShared.Modules
         //设置cookie
         public void SetCookies(JObject cookie, IPromise promise)
         {
+            if (cookie?["name"] == null) { promise.Reject("cookie has no name"); return; }
+            JArray cookies = Others(cookie);
+            cookies.Add(cookie);
+            promise.Resolve(store.SetCookie(cookies));
+        }
+
+        private readonly StoreCookiesModel store = new StoreCookiesModel(null);
+
+        // 本地保存的cookie中, 名字和域名都与cookie不同的那些
+        private JArray Others(JObject cookie)
+        {
+            string text = StreamUtils.LoadFromFile(store.CookiePath);
+            JArray saved = string.IsNullOrEmpty(text) ? new JArray() : JArray.Parse(text);
+            return new JArray(saved.Where(c => (string)c["name"] != (string)cookie["name"] || (string)c["domain"] != (string)cookie["domain"]));
         }
 
 
@@ -28,6 +45,8 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void RemoveCookites(JObject cookie, IPromise promise)
         {
+            if (cookie?["name"] == null) { promise.Reject("cookie has no name"); return; }
+            promise.Resolve(store.RemoveCookies(Others(cookie)));
         }
     }
 
