@@ -39,5 +39,19 @@ namespace Program.Tests.SuperBrowserShared
             Assert.Equal("sid", (string)JArray.Parse(File.ReadAllText(path)).Single()["name"]);
             Assert.NotNull(Call("CookieModule", "SetCookies", "[{\"value\":\"x\"}]").Error);
         }
+    
+        [Fact]
+        public void VpsProxyModule_StartsSbProxyAndImportsAnAddress()
+        {
+            Directory.CreateDirectory(VpsProxyModule.ProxyPath);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SbProxy.exe"), VpsProxyModule.ProxyServiceApp, true);
+            host.Register(new VpsProxyModule());
+
+            var init = Call("VpsProxyModule", "InitService", "[false]");
+            Assert.True(init.Error == null && (bool)init.Value, init.Error);
+            Assert.True((bool)Call("VpsProxyModule", "ImportIp", "[\"127.0.0.1:1080\"]").Value);
+            Assert.NotNull(Call("VpsProxyModule", "ImportIp", "[\"not an address\"]").Error);
+            Assert.True((bool)Call("VpsProxyModule", "IsContented", "[]").Value);
+        }
     }
 }

@@ -74,11 +74,11 @@ namespace Program.Tests.SuperBrowserShared
         }
 
         [Fact]
-        public void VpsProxyModule_AnswersItsConnectionState()
+        public void VpsProxyModule_IsNotConnectedBeforeItsServiceStarts()
         {
             host.RegisterAll(typeof(BaseNativeModule).Assembly);
 
-            Assert.True((bool)Call("VpsProxyModule", "IsContented", "[]").Value);
+            Assert.False((bool)Call("VpsProxyModule", "IsContented", "[]").Value);
         }
     }
 }

@@ -1,4 +1,6 @@
+using Newtonsoft.Json.Linq;
 using SuperBrowserCommonShared.Helpers;
+using System;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
 
@@ -45,26 +47,62 @@ namespace SuperBrowserShared.Modules
         [MethodImpl(MethodImplOptions.NoInlining)]
         private bool Send(string funcName, string parms)
         {
-            return true;
+            if (!IsContented())
+                return false;
+            JObject answer = rpcHelper.Call(funcName, parms);
+            WriteLog(funcName + " " + parms + ": " + answer);
+            return answer["error"] == null;
+        }
+
+        private void WriteLog(string msg)
+        {
+            Logger.Info(Tag + ": " + msg);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [NativeMethod]
         public bool IsContented(IPromise promise = null)
         {
-            return true;
+            bool contented = SbProxy != null && !SbProxy.HasExited && rpcHelper != null && rpcHelper.IsConnected;
+            promise?.Resolve(contented);
+            return contented;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [NativeMethod]
         public void InitService(bool showSbProxy, IPromise promise)
         {
+            try
+            {
+                if (!IsContented())
+                {
+                    // SbProxy writes the port of its JSON-RPC service as its first line
+                    SbProxy = Process.Start(new ProcessStartInfo(ProxyServiceApp, showSbProxy ? "--show" : "") { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = ProxyPath });
+                    rpcHelper = new JsonRpcCallHelper("127.0.0.1", int.Parse(SbProxy.StandardOutput.ReadLine()));
+                    rpcHelper.Content();
+                }
+                if (ImportIpaddr != null)
+                    Send("ImportIp", ImportIpaddr);
+                promise.Resolve(IsContented());
+            }
+            catch (Exception ex)
+            {
+                WriteLog("InitService " + ex);
+                promise.Reject(ex.Message);
+            }
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         [NativeMethod]
         public void ImportIp(string ipaddr, IPromise promise)
         {
+            if (!Send("ImportIp", ipaddr))
+            {
+                promise.Reject("import failed: " + ipaddr);
+                return;
+            }
+            ImportIpaddr = ipaddr;
+            promise.Resolve(true);
         }
     }
 }
