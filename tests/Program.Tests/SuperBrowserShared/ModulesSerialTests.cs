@@ -79,6 +79,18 @@ namespace Program.Tests.SuperBrowserShared
         }
 
         [Fact]
+        public void AnalysisModule_GivesThePageTheClientsAnalysisProperties()
+        {
+            NativeIMP.Init(null, null, new SuperBrowser.Helper.SensorsAnalysisHelper(), null, null, null, null);
+            host.Register(new AnalysisModule());
+
+            JToken session = Call("AnalysisModule", "GetClientSession", "[]").Value;
+            NativeIMP.Init(null, null, null, null, null, null, null);
+            Assert.Equal("windows", (string)session["syleza_platform"]);
+            Assert.Equal(BaseConfig.UUId, (string)session["syleza_client_device_id"]);
+        }
+
+        [Fact]
         public void StorageModule_StoresKeysAndRunsParameterizedSql()
         {
             CommonNativeIMP.Init(null, null, null, null, null, null, new WinSuperBrowserShared.NativeSQLLite(), null);

@@ -28,6 +28,8 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void GetClientSession(IPromise promise)
         {
+            // 客户端的公共属性(平台、版本、设备ID、系统、屏幕), 页面的统计事件带上它们
+            promise.Resolve(NativeIMP.SensorsAnalysisHelper?.GetClientProperties());
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
