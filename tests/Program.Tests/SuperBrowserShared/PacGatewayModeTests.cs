@@ -19,13 +19,39 @@ namespace Program.Tests.SuperBrowserShared
             this.web = web;
         }
 
-        [Fact]
-        public void CoreIsConfiguredOverItsPipeForwardsAndRemovesABrowsersRules()
+        private static void CopyCore()
         {
             var dir = PathUtil.GetCurrentDirectoryXBit("");
             Directory.CreateDirectory(dir);
             foreach (var file in new[] { "core.exe", "Newtonsoft.Json.dll" })
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(dir, file), true);
+        }
+
+        // issue 20: the page's Acceleration module starts and stops the workbench proxy (this core) and reads its state
+        [Fact]
+        public void AccelerationModule_StartsAndStopsTheWorkbenchProxy()
+        {
+            CopyCore();
+            var host = new CefHost.ModuleHost();
+            host.Register(new global::SuperBrowserShared.Modules.AccelerationModule());
+            Func<bool> status = () => { var p = host.Call("AccelerationModule", "GetWorkbenchProxyStatus", "[]"); Assert.True(p.Wait()); return (bool)p.Value; };
+            try
+            {
+                Assert.True(host.Call("AccelerationModule", "WorkbenchProxyEnable", "[\"true\"]").Wait());
+                for (int i = 0; i < 150 && !status(); i++) Thread.Sleep(100);
+                Assert.True(status());
+            }
+            finally
+            {
+                Assert.True(host.Call("AccelerationModule", "WorkbenchProxyEnable", "[\"false\"]").Wait());
+            }
+            Assert.False(status());
+        }
+
+        [Fact]
+        public void CoreIsConfiguredOverItsPipeForwardsAndRemovesABrowsersRules()
+        {
+            CopyCore();
             var log = Path.Combine(TempDataManager.SuperBrowserWorkbenchFolder(ProductDefine.product_code), "core_log.txt");
             File.Delete(log);
             var pac = PacGatewayMode.GetInstance();

@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using Renci.SshNet;
+using SuperBrowserShared.Model;
 using SuperBrowserShared.Native;
 
 namespace SuperBrowserShared.Modules
@@ -34,6 +35,12 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void WorkbenchProxyEnable(string value, IPromise promise)
         {
+            // 启动后 core 配置完成时 enable_proxy 才为 true, 由 GetWorkbenchProxyStatus 查询
+            if (value == "true" || value == "1")
+                PacGatewayMode.GetInstance().Start();
+            else
+                PacGatewayMode.GetInstance().Stop();
+            promise.Resolve();
         }
 
         /// \:获取工作台代理当前状态
@@ -41,6 +48,7 @@ namespace SuperBrowserShared.Modules
         //\获取工作台代理当前状态
         public void GetWorkbenchProxyStatus(IPromise promise)
         {
+            promise.Resolve(PacGatewayMode.GetInstance().enable_proxy);
         }
 
         /// \:服务端工作台代理当前状态
