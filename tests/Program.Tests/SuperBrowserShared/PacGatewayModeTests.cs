@@ -40,6 +40,9 @@ namespace Program.Tests.SuperBrowserShared
                 Assert.True(host.Call("AccelerationModule", "WorkbenchProxyEnable", "[\"true\"]").Wait());
                 for (int i = 0; i < 150 && !status(); i++) Thread.Sleep(100);
                 Assert.True(status());
+                var domains = host.Call("AccelerationModule", "WelvozoDomains", "[]");
+                Assert.True(domains.Wait());
+                Assert.Equal(PacGatewayMode.WelvozoDomainList, domains.Value.ToObject<string[]>());
             }
             finally
             {

@@ -46,6 +46,9 @@ namespace SuperBrowserShared.Model
 
         public bool enable_proxy = false;
 
+        /// <summary>官网域名 (sent to the core with StartAccelerationMode; AccelerationModule hands it to the page)</summary>
+        public static readonly List<string> WelvozoDomainList = new List<string> { $"portal.example" };
+
         public int count = 1;
 
         /// <summary>
@@ -1098,9 +1101,7 @@ namespace SuperBrowserShared.Model
                 data.related_risks_domains = temList;
             }
 
-            List<string> temList_ = new List<string>();
-            temList_.Add($"portal.example");
-            data.welvozo_domain_list = temList_;
+            data.welvozo_domain_list = WelvozoDomainList;
             req.Data = data;
             return SendToGateway(pipe, req);
         }

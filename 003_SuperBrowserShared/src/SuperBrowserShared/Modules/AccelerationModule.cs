@@ -29,6 +29,7 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void WelvozoDomains(IPromise promise)
         {
+            promise.Resolve(PacGatewayMode.WelvozoDomainList);
         }
 
         /// \:启动或者停止工作台代理功能
