@@ -53,5 +53,28 @@ namespace Program.Tests.SuperBrowserShared
             Assert.NotNull(Call("VpsProxyModule", "ImportIp", "[\"not an address\"]").Error);
             Assert.True((bool)Call("VpsProxyModule", "IsContented", "[]").Value);
         }
+    
+        [Fact]
+        public void AccelerationModule_CreateNewTabOpensTheWorkbench()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "wb20_" + Guid.NewGuid().ToString("N"));
+            SuperBrowserAppInfo.Root = Path.Combine(root, "data");
+            SuperBrowserAppInfo.CoreRoot = Path.Combine(root, "cores");
+            Directory.CreateDirectory(Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1"));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "browser.exe"), Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1", "browser.exe"));
+            global::SuperBrowserCommonShared.Helpers.TaskHelpers.Init(false);
+            BrowserManagerModel.Init();
+            host.Register(new AccelerationModule());
+            try
+            {
+                Assert.True((bool)Call("AccelerationModule", "CreateNewTab", "[]").Value);
+                for (int i = 0; i < 150 && !(BrowserManagerModel.FindBrowserProfile("-1", 0)?.Pid > 0); i++) System.Threading.Thread.Sleep(100);
+                Assert.True(BrowserManagerModel.FindBrowserProfile("-1", 0)?.Pid > 0);
+            }
+            finally
+            {
+                BrowserManagerModel.CloseAllWebBrowser(0);
+            }
+        }
     }
 }

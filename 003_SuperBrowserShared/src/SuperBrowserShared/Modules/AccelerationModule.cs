@@ -23,6 +23,8 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void CreateNewTab(IPromise promise)
         {
+            // 标签页开在工作台中
+            promise.Resolve(BrowserManagerModel.OpenWorkbench());
         }
 
         /// \:获取官网域名
