@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using Renci.SshNet;
+using SuperBrowserShared.Model;
 using SuperBrowserShared.Native;
 
 namespace SuperBrowserShared.Modules
@@ -22,18 +23,27 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void CreateNewTab(IPromise promise)
         {
+            // 标签页开在工作台中
+            promise.Resolve(BrowserManagerModel.OpenWorkbench());
         }
 
         /// \:获取官网域名
         [NativeMethod]
         public void WelvozoDomains(IPromise promise)
         {
+            promise.Resolve(PacGatewayMode.WelvozoDomainList);
         }
 
         /// \:启动或者停止工作台代理功能
         [NativeMethod]
         public void WorkbenchProxyEnable(string value, IPromise promise)
         {
+            // 启动后 core 配置完成时 enable_proxy 才为 true, 由 GetWorkbenchProxyStatus 查询
+            if (value == "true" || value == "1")
+                PacGatewayMode.GetInstance().Start();
+            else
+                PacGatewayMode.GetInstance().Stop();
+            promise.Resolve();
         }
 
         /// \:获取工作台代理当前状态
@@ -41,6 +51,7 @@ namespace SuperBrowserShared.Modules
         //\获取工作台代理当前状态
         public void GetWorkbenchProxyStatus(IPromise promise)
         {
+            promise.Resolve(PacGatewayMode.GetInstance().enable_proxy);
         }
 
         /// \:服务端工作台代理当前状态
