@@ -76,7 +76,8 @@ namespace NoticeShared
 					//创建命名管道服务成功，
 					pipeServer.WaitForConnection();
 					//等待客户端连接；先备好下一个实例，处理本连接期间到来的客户端由它接住，不会落空
-					next = CreateNamedPipeServerStream();
+					//停止后不再备新实例（与 StopPipeServer 同锁，停止时已备好的实例由它销毁）
+					lock (serverPool) next = isStop ? null : CreateNamedPipeServerStream();
 					HandClientConnection(pipeServer);
 					//等待客户端断开连接
 				}
