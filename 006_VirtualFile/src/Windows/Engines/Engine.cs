@@ -104,9 +104,29 @@ namespace VirtualFile.Windows.Engines
 
         /// <summary>
         /// Decides for a given operation, path and optional new path whether the operation is
-        /// handled, returning the result asynchronously.
+        /// handled, returning the result asynchronously: true when the settings forbid it, so it is
+        /// filtered out and not done.
         /// </summary>
-        public abstract Task<bool> FilterAsync(OperationType operationType, string userFileSystemPath, string userFileSystemNewPath = null, VirtualFile.Interface.OperationContext.IOperationContext operationContext = null);
+        public virtual Task<bool> FilterAsync(OperationType operationType, string userFileSystemPath, string userFileSystemNewPath = null, VirtualFile.Interface.OperationContext.IOperationContext operationContext = null)
+        {
+            switch (operationType)
+            {
+                case OperationType.Delete: return Task.FromResult(!settings.CanDelete);
+                case OperationType.Move: return Task.FromResult(!settings.CanRename);
+                case OperationType.Create:
+                case OperationType.Update: return Task.FromResult(!settings.CanUpload);
+                default: return Task.FromResult(false);
+            }
+        }
+
+        /// <summary>
+        /// The file or folder item for a remote item's metadata.
+        /// </summary>
+        protected static IFileSystemItem Item(FileSystemItemMetadataExt meta)
+        {
+            var info = new FileMetadataInfo(meta);
+            return info.type == FileSystemItemType.Folder ? new FolderItem(new FolderMetadataInfo(info)) : (IFileSystemItem)new FileItem(info);
+        }
 
         /// <summary>
         /// Registers the sync root and connects it to the Cloud Filter API.

@@ -47,32 +47,11 @@ namespace VirtualFile.Windows.Local
             return relative == null ? null : settings.UserFileSystemRootPath.TrimEnd(Path.DirectorySeparatorChar) + relative.Replace('/', Path.DirectorySeparatorChar);
         }
 
-        private static IFileSystemItem Item(FileSystemItemMetadataExt meta)
-        {
-            var info = new FileMetadataInfo(meta);
-            return info.type == FileSystemItemType.Folder ? new FolderItem(new FolderMetadataInfo(info)) : (IFileSystemItem)new FileItem(info);
-        }
-
         public override async Task<IFileSystemItem> GetFileSystemItemAsync(string userFileSystemPath, FileSystemItemType itemType, byte[] itemId = null)
         {
             var meta = await pathMapping.ReverseMapItemAsync(Remote(userFileSystemPath));
             meta.FullPath = userFileSystemPath;
             return Item(meta);
-        }
-
-        /// <summary>
-        /// True when the settings forbid the operation: it is filtered out and not done.
-        /// </summary>
-        public override Task<bool> FilterAsync(OperationType operationType, string userFileSystemPath, string userFileSystemNewPath = null, IOperationContext operationContext = null)
-        {
-            switch (operationType)
-            {
-                case OperationType.Delete: return Task.FromResult(!settings.CanDelete);
-                case OperationType.Move: return Task.FromResult(!settings.CanRename);
-                case OperationType.Create:
-                case OperationType.Update: return Task.FromResult(!settings.CanUpload);
-                default: return Task.FromResult(false);
-            }
         }
 
         public override async Task<IList<IFileSystemItem>> ListAsync(IFileSystemItem folder)

@@ -87,12 +87,6 @@ namespace VirtualFile.Windows.Remote
             return new ClientNotificationsWindows(userFileSystemPath, this, logger);
         }
 
-        private static IFileSystemItem Item(FileSystemItemMetadataExt meta)
-        {
-            var info = new FileMetadataInfo(meta);
-            return info.type == FileSystemItemType.Folder ? new FolderItem(new FolderMetadataInfo(info)) : (IFileSystemItem)new FileItem(info);
-        }
-
         private static void Check(WebDavResponse response, string what)
         {
             if (!response.IsSuccessful)
@@ -104,18 +98,6 @@ namespace VirtualFile.Windows.Remote
             var meta = await pathMapping.ReverseMapItemAsync(UserFileSystemPathToRemoteStoragePath(userFileSystemPath));
             meta.FullPath = userFileSystemPath;
             return Item(meta);
-        }
-
-        public override Task<bool> FilterAsync(OperationType operationType, string userFileSystemPath, string userFileSystemNewPath = null, IOperationContext operationContext = null)
-        {
-            switch (operationType)
-            {
-                case OperationType.Delete: return Task.FromResult(!settings.CanDelete);
-                case OperationType.Move: return Task.FromResult(!settings.CanRename);
-                case OperationType.Create:
-                case OperationType.Update: return Task.FromResult(!settings.CanUpload);
-                default: return Task.FromResult(false);
-            }
         }
 
         /// <summary>
