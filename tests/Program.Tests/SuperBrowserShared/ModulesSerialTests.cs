@@ -17,28 +17,8 @@ namespace Program.Tests.SuperBrowserShared
     // Modules whose jobs share static state with other tests: the registered SQLite (CommonNativeIMP),
     // the server address (Global.CONFIGPATH), a started process.
     [Collection("SuperBrowserCommonShared serial")]
-    public class ModulesSerialTests : IDisposable
+    public class ModulesSerialTests : ModuleCallTests
     {
-        private readonly ModuleHost host = new ModuleHost();
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "modules_" + Guid.NewGuid().ToString("N"));
-
-        public ModulesSerialTests()
-        {
-            Directory.CreateDirectory(dir);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(dir, true);
-        }
-
-        private Promise Call(string module, string method, string args)
-        {
-            Promise promise = host.Call(module, method, args);
-            Assert.True(promise.Wait());
-            return promise;
-        }
-
         // Records what the page's analysis calls reach (NativeIMP's analysis helper; its own class is another issue's).
         class Analysis : IStatisticsAnalysisHelper
         {

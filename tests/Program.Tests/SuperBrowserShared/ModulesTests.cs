@@ -12,12 +12,12 @@ namespace Program.Tests.SuperBrowserShared
 {
     // The modules are called through the browser host stand-in (stubs/CefHost) as a page calls them:
     // module and method name, the arguments as a JSON array, and a promise that records the result.
-    public class ModulesTests : IDisposable
+    public abstract class ModuleCallTests : IDisposable
     {
-        private readonly ModuleHost host = new ModuleHost();
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "modules_" + Guid.NewGuid().ToString("N"));
+        protected readonly ModuleHost host = new ModuleHost();
+        protected readonly string dir = Path.Combine(Path.GetTempPath(), "modules_" + Guid.NewGuid().ToString("N"));
 
-        public ModulesTests()
+        public ModuleCallTests()
         {
             Directory.CreateDirectory(dir);
         }
@@ -27,13 +27,16 @@ namespace Program.Tests.SuperBrowserShared
             Directory.Delete(dir, true);
         }
 
-        private Promise Call(string module, string method, string args)
+        protected Promise Call(string module, string method, string args)
         {
             Promise promise = host.Call(module, method, args);
             Assert.True(promise.Wait());
             return promise;
         }
+    }
 
+    public class ModulesTests : ModuleCallTests
+    {
         [Fact]
         public void ToDoModule_QueuesAToDoAndHandsItsItemsOutForUpload()
         {
