@@ -61,19 +61,34 @@ namespace VirtualFile.Windows.Engines
         /// <summary>
         /// Sends the local item's changes to the remote storage; false when it was not done.
         /// </summary>
-        public abstract Task<bool> UpdateAsync(string userFileSystemPath);
+        public virtual Task<bool> UpdateAsync(string userFileSystemPath)
+        {
+            return CreateAsync(userFileSystemPath);
+        }
 
         public abstract Task UploadAsync(WindowsFileSystemItem item, Stream content, IOperationContext operationContext = null);
 
-        public abstract Task<IFileSystemItem> GetItemByIDAsync(string userFileSystemPath, FileSystemItemType itemType, byte[] itemId);
+        public virtual Task<IFileSystemItem> GetItemByIDAsync(string userFileSystemPath, FileSystemItemType itemType, byte[] itemId)
+        {
+            return GetFileSystemItemAsync(userFileSystemPath, itemType, itemId);
+        }
 
-        public abstract Task<IFileSystemItem> GetItemByPathAsync(string userFileSystemPath);
+        public virtual Task<IFileSystemItem> GetItemByPathAsync(string userFileSystemPath)
+        {
+            return GetFileSystemItemAsync(userFileSystemPath, VirtualFile.Helper.FileHelper.GetItemType(userFileSystemPath));
+        }
 
-        public abstract Task CreateOrUpdateAsync(string userFileSystemPath);
+        public virtual Task CreateOrUpdateAsync(string userFileSystemPath)
+        {
+            return CreateAsync(userFileSystemPath);
+        }
 
         /// <summary>
         /// Marks one operation as running until the returned scope is disposed.
         /// </summary>
-        public abstract IDisposable BeginOperationScope();
+        public virtual IDisposable BeginOperationScope()
+        {
+            return new FileLock(null, settings.UserFileSystemRootPath, logger);
+        }
     }
 }

@@ -158,35 +158,10 @@ namespace VirtualFile.Windows.Local
             return await GetFileSystemItemAsync(item.Path, FileHelper.GetItemType(item.Path));
         }
 
-        public override Task<bool> UpdateAsync(string userFileSystemPath)
-        {
-            return CreateAsync(userFileSystemPath);
-        }
-
         public override async Task UploadAsync(WindowsFileSystemItem item, Stream content, IOperationContext operationContext = null)
         {
             using (var remote = System.IO.File.Create(Remote(item.Path, true)))
                 await content.CopyToAsync(remote);
-        }
-
-        public override Task<IFileSystemItem> GetItemByIDAsync(string userFileSystemPath, FileSystemItemType itemType, byte[] itemId)
-        {
-            return GetFileSystemItemAsync(userFileSystemPath, itemType, itemId);
-        }
-
-        public override Task<IFileSystemItem> GetItemByPathAsync(string userFileSystemPath)
-        {
-            return GetFileSystemItemAsync(userFileSystemPath, FileHelper.GetItemType(userFileSystemPath));
-        }
-
-        public override Task CreateOrUpdateAsync(string userFileSystemPath)
-        {
-            return CreateAsync(userFileSystemPath);
-        }
-
-        public override IDisposable BeginOperationScope()
-        {
-            return new FileLock(null, settings.UserFileSystemRootPath, logger);
         }
 
         /// <summary>

@@ -199,34 +199,9 @@ namespace VirtualFile.Windows.Remote
             return await GetFileSystemItemAsync(item.Path, FileHelper.GetItemType(item.Path));
         }
 
-        public override Task<bool> UpdateAsync(string userFileSystemPath)
-        {
-            return CreateAsync(userFileSystemPath);
-        }
-
         public override async Task UploadAsync(WindowsFileSystemItem item, Stream content, IOperationContext operationContext = null)
         {
             Check(await WebDav.PutAsync(UserFileSystemPathToRemoteStoragePath(item.Path), content), "PUT " + item.Path);
-        }
-
-        public override Task<IFileSystemItem> GetItemByIDAsync(string userFileSystemPath, FileSystemItemType itemType, byte[] itemId)
-        {
-            return GetFileSystemItemAsync(userFileSystemPath, itemType, itemId);
-        }
-
-        public override Task<IFileSystemItem> GetItemByPathAsync(string userFileSystemPath)
-        {
-            return GetFileSystemItemAsync(userFileSystemPath, FileHelper.GetItemType(userFileSystemPath));
-        }
-
-        public override Task CreateOrUpdateAsync(string userFileSystemPath)
-        {
-            return CreateAsync(userFileSystemPath);
-        }
-
-        public override IDisposable BeginOperationScope()
-        {
-            return new FileLock(null, settings.UserFileSystemRootPath, logger);
         }
 
         public override void Dispose()
