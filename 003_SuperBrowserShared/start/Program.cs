@@ -67,6 +67,7 @@ namespace Entrance
             // reminders go to the notice helper. The saved login (Config/login.cfg) is sent again (auto-login).
             UserModel.AddUserObserver(PushModel.GetInstance());
             UserModel.AddUserObserver(new TodoNotice());
+            UserModel.AddUserObserver(new SuperBrowserShared.Model.Favorite.WorkbenchFavoriteModel());
             UserModel.AddUserObserver(clientNotice);
             PushModel.GetInstance().AddPushLisen(PushModel.PUSH_NOTICE, new NomalNotice());
             SuperBrowserShared.UI.MainWindow.ForcePopupWindow = new SuperBrowserShared.UI.ForcePopupWindow();

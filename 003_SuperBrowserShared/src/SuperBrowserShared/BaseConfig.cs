@@ -95,6 +95,15 @@ namespace SuperBrowserShared
         }
 
         /// <summary>
+        /// The exit-IP check services, comma-separated (BrowserEnvSafetyModel); without it, the code's placeholders.
+        /// </summary>
+        public static string IpCheckUrl
+        {
+            get { return Read("IpCheckUrl"); }
+            set { Write("IpCheckUrl", value); }
+        }
+
+        /// <summary>
         /// Address of the server the VirtualFile host serves the user's files from (MelronexModel); empty means
         /// the built-in one.
         /// </summary>

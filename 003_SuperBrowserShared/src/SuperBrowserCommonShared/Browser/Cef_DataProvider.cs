@@ -61,6 +61,11 @@ namespace SuperBrowserCommonShared.Browser
             return $"{BrowserId}_{Profile?.Duplicate}";
         }
 
+        // 启动设置（StarBrowseInfo）
+        public Newtonsoft.Json.Linq.JObject GetBrowserSettingInfo() => Profile?.StarBrowseInfo == null ? new Newtonsoft.Json.Linq.JObject() : Newtonsoft.Json.Linq.JObject.FromObject(Profile.StarBrowseInfo);
+
+        public string localHistoryFile => null;
+
         // 退出时保留的 cookie 名：启动设置里未给出则无
         public System.Collections.Generic.List<string> GetCookieKeys(int exitedState, int sessionCookieExpired)
         {

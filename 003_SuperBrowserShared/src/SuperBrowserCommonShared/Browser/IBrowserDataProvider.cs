@@ -14,6 +14,12 @@ namespace SuperBrowserCommonShared.Browser
 
         string GetBrowserCPDataTag();
 
+        /// <summary>issue 23: the browser's settings, sent with its cache items (BrowserCache)</summary>
+        Newtonsoft.Json.Linq.JObject GetBrowserSettingInfo();
+
+        /// <summary>a history file to load into the profile (BrowserHistoryModel); null without one</summary>
+        string localHistoryFile { get; }
+
         /// <summary>the profile's cache and data folders, cleared when the browser closes (AutoClearDataModel)</summary>
         string GetCachePath();
         string GetCookiePath();

@@ -42,14 +42,12 @@ namespace SuperBrowserShared.Model
             oldIP = "";
             newIP = "";
             riskLevel = null;
-            // The flag is set further down before the check runs, so only the first call per
-            // instance checks; every later call passes, even if the first check failed.
+            // Once a check has passed, later calls pass; a failed check is run again.
             if (isEnterStore) return true;
             var curIPCheckMethod = JSONTool.GetString(ProfileModel.data, "cons.cur.ipcheckmethod");
             // The "no" setting turns the check off entirely, and the flag stays unset.
             if (curIPCheckMethod == "no")
                 return true;
-            isEnterStore = true;
             ipCheckInfo = UpdateIpCheckInfo(originalIp);
             if (proxyInfo != null)
             {
@@ -58,7 +56,7 @@ namespace SuperBrowserShared.Model
             string cIP;
             // Only a definite true closes the session. A null result means no service answered
             // usably, and it is treated like an unchanged IP.
-            if (CheckIpChange(msgJsonData.ToString(), @"http://ipcheck.service-a.example,http://ipcheck.service-b.example,http://ipcheck.service-c.example", out cIP) == true)
+            if (CheckIpChange(msgJsonData.ToString(), BaseConfig.IpCheckUrl ?? @"http://ipcheck.service-a.example,http://ipcheck.service-b.example,http://ipcheck.service-c.example", out cIP) == true)
             {
                 ExceptionMgr.ReportException(new Exception("net ip change " + originalIp + "=>" + cIP), LogLevel.CRITICAL, tag: TAG);
                 // The workspace is saved before CloseAll so the open pages are kept when the IP
@@ -67,6 +65,7 @@ namespace SuperBrowserShared.Model
                 SharedInfo.mainWinForm.CloseAll();
                 return false;
             }
+            isEnterStore = true;
             return true;
         }
 
@@ -225,7 +224,8 @@ namespace SuperBrowserShared.Model
                 var command = sqlite.CreateCommand();
                 command.CommandText = @"select growKey from `grow` where growKey == 'EnvStatus_IpCheckInfo' limit 1";
                 command.Prepare();
-                var reader = command.ExecuteReader();
+                // Closed with the lambda: a reader left open keeps the database locked after its connection closes.
+                using var reader = command.ExecuteReader();
                 // An existing row is updated; otherwise one is inserted. Either way the JSON goes
                 // into the last parameter.
                 if (reader.Read() == true)

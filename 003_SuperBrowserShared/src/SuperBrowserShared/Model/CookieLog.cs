@@ -13,5 +13,9 @@ namespace SuperBrowserShared.Model
         public static void Debug(string tag, string msg) => WinSuperBrowserShared.Util.LogUtils.Debug(tag, msg);
 
         public static void Error(string tag, string msg) => WinSuperBrowserShared.Util.LogUtils.Error(tag, msg);
+
+        public static void e(string tag, string msg, Exception ex) => WinSuperBrowserShared.Util.LogUtils.Error(tag, msg + " " + ex);
+
+        public static void w(string tag, string msg) => WinSuperBrowserShared.Util.LogUtils.Warning(tag, msg);
     }
 }

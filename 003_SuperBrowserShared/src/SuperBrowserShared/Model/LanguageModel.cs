@@ -1,4 +1,5 @@
 using System;
+using UILanguage;
 
 namespace SuperBrowserShared.Model
 {

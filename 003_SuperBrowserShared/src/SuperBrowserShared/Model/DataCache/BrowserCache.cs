@@ -130,6 +130,8 @@ namespace SuperBrowserShared.Model.DataCache
             return text;
         }
 
+        // the only constructor, so the JSON reader (Load) uses it too
+        [JsonConstructor]
         private BrowserCache(string cacheKey)
         {
             this.cacheKey = cacheKey;

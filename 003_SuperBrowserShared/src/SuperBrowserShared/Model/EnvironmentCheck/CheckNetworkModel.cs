@@ -1,17 +1,11 @@
-using NetWorkPoolEnum = SuperBrowserShared.Model.NetWorkPoolModel.NetWorkPoolEnum;
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using SuperBrowserShared.Browser.Manager;
-using DownloadManager=SuperBrowserShared.Model.DownloadManager.DownloadManager;
 using System.Threading;
 using System.Net.Sockets;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SuperBrowserShared.Common.Utils;
-using SuperBrowserShared.Common.Manager;
 using SuperBrowserShared.Model.EnvironmentCheck;
-using SuperBrowserShared.Model.NetWorkPoolModel;
 
 namespace SuperBrowserShared.Model.EnvironmentCheck
 {
