@@ -54,6 +54,9 @@ namespace Entrance
             SuperBrowserShared.Config.ServerApiConfig.Init();
             // The browser manager: rotates the window logs and crash dumps, closes browsers left opening; its poll runs from here.
             BrowserManagerModel.Init();
+            // The store board (a WPF window, made on this thread) is told of running browsers; Mono has no WPF.
+            if (Type.GetType("Mono.Runtime") == null)
+                AddStoreBoard();
             // The JS-callable modules, registered with the browser host (a stand-in: stubs/CefHost).
             new CefHost.ModuleHost().RegisterAll(typeof(SuperBrowserShared.Modules.BaseNativeModule).Assembly);
             // The local WebSocket channels: browser plugins, and the remote peer / Open API.
@@ -76,6 +79,12 @@ namespace Entrance
             app.OnExit();
             PluginWSChannel.Stop();
             CoreIPCChanne.Stop();
+        }
+
+        private static void AddStoreBoard()
+        {
+            BrowserManagerModel.AddBrowserObserver(SuperBrowser.Model.ImageList.StoreBoard.GetInstance());
+            UserModel.AddUserObserver(SuperBrowser.Model.ImageList.StoreBoard.GetInstance());
         }
     }
 }

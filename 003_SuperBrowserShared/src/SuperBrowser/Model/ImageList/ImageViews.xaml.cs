@@ -219,5 +219,32 @@ namespace SuperBrowser.Model.ImageList
 		public bool sign;
 
 		public bool selected;
+
+		// 看板：模式（0、1 参与排布）、浏览器窗口与数据、排布位置、打分结果与截取区域
+		public int mode;
+
+		public SuperBrowser.Model.Browser.SBrowser browser;
+
+		public SuperBrowserCommonShared.Browser.IBrowserDataProvider browserDataProvider;
+
+		public Rect originRect = new Rect();
+
+		public bool done;
+
+		public double score;
+
+		public double total;
+
+		public double reject;
+
+		public double other;
+
+		public int sx;
+
+		public int sy;
+
+		public int sw;
+
+		public int sh;
 	}
 }
