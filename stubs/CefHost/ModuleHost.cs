@@ -54,8 +54,10 @@ namespace CefHost
             try
             {
                 BaseNativeModule target = modules[module];
-                MethodInfo info = target.GetType().GetMethods().First(m => m.Name == method && m.IsDefined(typeof(NativeMethodAttribute)));
                 JArray args = JArray.Parse(jsonArgs);
+                // Of overloads, the one taking as many arguments (besides the promise) as the page sent.
+                MethodInfo info = target.GetType().GetMethods().Where(m => m.Name == method && m.IsDefined(typeof(NativeMethodAttribute)))
+                    .OrderBy(m => m.GetParameters().Count(p => p.ParameterType != typeof(IPromise)) == args.Count ? 0 : 1).First();
                 ParameterInfo[] parameters = info.GetParameters();
                 var values = new object[parameters.Length];
                 int next = 0;

@@ -7,7 +7,7 @@ using System.Windows.Forms;
 using RaltaTiaBllRelease;
 using RaltaTiaCommonShared;
 using RaltaTiaCommonShared.Browser;
-using RaltaTiaCommonShared.Driver;
+using SuperBrowserShared.Modules;
 using ZalteVo.Driver;
 using ZalteVo.Extensions;
 using ZalteVo.Http;
