@@ -129,6 +129,9 @@ namespace Program.Tests.SuperBrowserShared
             host.Call("WebBrowserManagerModule", "OpenFireFoxWebBrowser", "[\"z27a\",null,\"about:blank\"]");
             host.Call("WebBrowserManagerModule", "OpenWebBrowserExtended", "[\"z27a\",null,\"about:blank\",{\"startThreadId\":3}]");
             host.Call("WebBrowserManagerModule", "OpenWebBrowser", "[\"z27a\",{\"browserId\":\"z27a\"}]");
+            foreach (string method in new[] { "OpenWebBrowserIntermediaryModel", "OpenWebBrowserWebRTCModel" })
+                host.Call("WebBrowserManagerModule", method, "[\"z27a\",null,\"about:blank\"]");
+            host.Call("WebBrowserManagerModule", "OpenWebBrowserAutomationModel", "[\"z27a\",{\"BrowserId\":\"z27a\"}]");
             WebBrowserManagerModuleTests.Drain();
 
             Assert.DoesNotContain("z27a", LicenseChecker.RunningIds);
