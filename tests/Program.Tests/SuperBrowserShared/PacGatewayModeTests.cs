@@ -69,7 +69,11 @@ namespace Program.Tests.SuperBrowserShared
                 Assert.EndsWith("hello /via-core", web.GetThroughSocks("127.0.0.1", port, "/via-core"));
 
                 ProductDefine.global_web_url = "http://" + pac.pacUrl + "/";
+                var rules = (System.Collections.IDictionary)typeof(PacGatewayMode).GetField("hosts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+                PacGatewayMode.OnSetGateway(Newtonsoft.Json.Linq.JObject.Parse("{\"id\":7,\"url\":\"https://shop.example/a\",\"is_smart\":false,\"is_ip_r\":false}"), "tag-21");
+                Assert.True(rules.Contains("shop.example"));
                 PacGatewayMode.RemoveAllGateway("tag-21", 7);
+                Assert.Empty(rules);
                 var lines = File.ReadAllLines(log);
                 Assert.Equal(new[] { "StartCore", "StartAccelerationMode", "TestSpeed" }, lines.Where(l => l.StartsWith("PIPE ")).Select(l => l.Split(' ')[1]));
                 var removed = Assert.Single(lines, l => l.StartsWith("API /v1/browser/removeProxy "));

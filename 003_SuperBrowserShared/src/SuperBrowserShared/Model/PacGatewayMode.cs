@@ -610,9 +610,8 @@ namespace SuperBrowserShared.Model
         }
 
         /// <summary>
-        /// Has the same parsing and registration steps as OnSetGateway. Nothing in this method
-        /// removes entries from hosts or addressHosts. Entries are added or have their flags
-        /// updated exactly as OnSetGateway does, except that a null address list is not repaired.
+        /// Has the same parsing steps as OnSetGateway and removes the hosts and addresses found from
+        /// hosts and addressHosts.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void OnRemoveGateway(JObject data, string browserCPDataTag)
@@ -731,98 +730,23 @@ namespace SuperBrowserShared.Model
                 }
             }
 
-            if (hosts != null && hosts.Count > 0)
+            // The hosts and addresses of this config leave the route maps; a config with neither
+            // (RemoveAllGateway's) removes every rule.
+            if (string.IsNullOrEmpty(url) && string.IsNullOrEmpty(address))
             {
-                JArray joHost = new JArray();
-                foreach (var item in hosts)
-                {
-                    if (!joHost.Contains(item))
-                        joHost.Add(item);
-                }
-
-                foreach (string item in joHost)
-                {
-                    RunSpeed runSpeed2 = new RunSpeed();
-                    runSpeed2.Host = item;
-                    runSpeed2.IsSmart = is_smart;
-                    runSpeed2.IsIpRotation = is_ip_r;
-
-                    if (PacGatewayMode.hosts.ContainsKey(item))
-                    {
-                        RunSpeed runSpeed = PacGatewayMode.hosts[item];
-                        if (runSpeed != null)
-                        {
-                            continue;
-                        }
-
-                        PacGatewayMode.hosts[item] = runSpeed2;
-                    }
-                    else
-                    {
-                        PacGatewayMode.hosts.Add($"{item}", runSpeed2);
-                    }
-                }
+                PacGatewayMode.hosts.Clear();
+                addressHosts.Clear();
             }
-
-            if (addresss != null && addresss.Count > 0)
-            {
-                JArray joHost = new JArray();
-                foreach (var item in addresss)
-                {
-                    if (!joHost.Contains(item))
-                        joHost.Add(item);
-                }
-
-                foreach (string item in joHost)
-                {
-                    RunSpeed runSpeed2 = new RunSpeed();
-                    runSpeed2.Host = item;
-                    runSpeed2.IsSmart = is_smart;
-                    runSpeed2.IsIpRotation = is_ip_r;
-                    bool include = false;
-                    if (addressHosts.ContainsKey(item))
-                    {
-                        List<RunSpeed> runSpeedList = addressHosts[item];
-
-                        if (runSpeedList != null && runSpeedList.Count > 0)
-                        {
-                            foreach (var item3 in runSpeedList)
-                            {
-                                if (item3 != null && item3.Host == runSpeed2.Host)
-                                {
-                                    include = true;
-                                    item3.IsSmart = runSpeed2.IsSmart;
-                                    item3.IsIpRotation = runSpeed2.IsIpRotation;
-                                    break;
-                                }
-
-                                continue;
-                            }
-                            if (!include)
-                            {
-                                addressHosts[item].Add(runSpeed2);
-
-                            }
-                        }
-
-                        continue;
-                    }
-                    else
-                    {
-                        addressHosts.Add(item, new List<RunSpeed>());
-                    }
-
-                    addressHosts[item].Add(runSpeed2);
-                }
-            }
+            hosts.ForEach(item => PacGatewayMode.hosts.Remove(item));
+            addresss.ForEach(item => addressHosts.Remove(item));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void RemoveAllGateway(string browserCPDataTag, int id)
         {
             // The literal JSON never contains a "config" key, so the else branch always runs,
-            // using a config that has only the id and an empty url. That empty url makes
-            // OnRemoveGateway register nothing.
+            // using a config that has only the id and an empty url, which makes OnRemoveGateway
+            // remove every rule.
             String data = $"{{\"BrowserCPDataTag\":\"{browserCPDataTag}\",\"id\":{id},\"action\":\"SetGateway\",\"host\":\"\",\"url\":\"\"}}";
             JObject json = JObject.Parse(data);
             JToken configJson = json.GetValue("config");//得到解析后的结果
