@@ -72,5 +72,27 @@ namespace Program.Tests.SuperBrowserShared
             Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7102", 0) == null));
             Assert.Empty(BrowserManagerModel.GetAllBorwserIds().Intersect(ids));
         }
+
+        // issue 21: a profile with a proxy gets its channel started at launch (the core is told its endpoint), stopped when it exits
+        [Fact]
+        public void LaunchStartsTheProfilesProxyChannelAndItsExitStopsIt()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "bm21_" + Guid.NewGuid().ToString("N"));
+            SuperBrowserAppInfo.Root = Path.Combine(root, "data");
+            SuperBrowserAppInfo.CoreRoot = Path.Combine(root, "cores");
+            Directory.CreateDirectory(Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1"));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "browser.exe"), Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1", "browser.exe"));
+            XToolStatus.Reset();
+            global::SuperBrowserCommonShared.Helpers.TaskHelpers.Init(false);
+            var info = new StarBrowseInfo { UserDataPath = "7121", ProxyInfo = Newtonsoft.Json.Linq.JObject.Parse("{\"proxy_type\":\"p\",\"ip\":\"127.0.0.9\",\"port\":3129}") };
+            Assert.True(BrowserManagerModel.OpenWebBrowser("7121", REBundle.awB, info));
+            var uri = global::SuperBrowserShared.Model.NetChannel.NetChannelManager.GetStartUpUri("7121");
+            Assert.Equal(("http", "127.0.0.9", 3129), (uri.Scheme, uri.Ip, uri.Port));
+            Func<object> channel = () => global::SuperBrowserShared.Model.NetChannel.NetChannelManager.FindNetChannel("7121", typeof(global::SuperBrowserShared.Model.NetChannel.Channel.HttpProxyChannel));
+            Assert.NotNull(channel());
+            Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7121", 0)?.Pid > 0));
+            BrowserManagerModel.CloseWebBrowser("7121", 0);
+            Assert.True(Wait(() => channel() == null));
+        }
     }
 }

@@ -1,6 +1,7 @@
 using Newtonsoft.Json.Linq;
 using SuperBrowserCommonShared.Browser;
 using SuperBrowserCommonShared.Helpers;
+using SuperBrowserShared.Model.NetChannel;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -22,6 +23,15 @@ namespace SuperBrowserShared.Model
             int port = info.debuggPort > 0 ? info.debuggPort : DebuggingPortManager.CreatePort($"{profile.BrowserId}_{profile.Duplicate}_{TimeHelpers.awr()}");
             dataProvider.aBh.avK = port;
             string args = $"--user-data-dir=\"{info.UserDataPath}\" --remote-debugging-port={port} --browser-id={profile.BrowserId}";
+            if (info.ProxyInfo != null)
+            {
+                // 代理线路: the profile's channel is started (NetChannelManager keeps it) and the core goes out through its endpoint
+                NetModel net = NetChannelManager.Start(NetChannelFactory.Create(info.ProxyInfo.ToObject<ProxyInfo>(), profile.BrowserId, info.isIntermediary, info.proxyTagFiter?.ToObject<List<string>>(), null, info.forceSuperProxy), profile.BrowserId);
+                if (net != null && !net.IsError && !string.IsNullOrEmpty(net.Ip))
+                {
+                    args += $" --proxy-server={net.Scheme}://{net.Ip}:{net.Port}";
+                }
+            }
             if (!string.IsNullOrEmpty(info.LaunchUrl))
             {
                 args += " \"" + info.LaunchUrl + "\"";
@@ -37,6 +47,7 @@ namespace SuperBrowserShared.Model
             return (progress, code) =>
             {
                 provider.Profile.CloseExitState = code;
+                NetChannelManager.Stop(provider.BrowserId);
                 LogHelpers.Info().Message($"browser {provider.BrowserId} exited {code}").Print();
             };
         }
