@@ -6,7 +6,7 @@
 // answered with {"code":0,"msg":"ok","count":N,"data":<what was posted>}, packed when the request
 // was, encrypted with a new TEA-wrapped session key when a V100 body came as application/json;
 // getImageUploadUrl answers an upload address under /s3/ of this server for the file named in its
-// filter. A body it can't decode gets a 400. /erp and /sblogin play the ERP login server (VendorServer.Erp.cs). Run: VendorServer.exe PORT
+// filter. A body it can't decode gets a 400. /erp and /sblogin play the ERP login server (VendorServer.Erp.cs), /line/elect the line-election server (VendorServer.Lines.cs). Run: VendorServer.exe PORT
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -77,6 +77,8 @@ namespace VendorServer
             {
                 if (request.HttpMethod == "PUT")
                     stored[path] = body;
+                else if (request.HttpMethod == "GET" && path == "/line/elect")
+                    reply = Elect(request.QueryString["key"]);
                 else if (request.HttpMethod == "GET")
                 {
                     if (stored.TryGetValue(path, out body))
@@ -95,6 +97,7 @@ namespace VendorServer
                         counts[path] = counts.TryGetValue(path, out int count) ? count + 1 : 1;
                         reply = path.EndsWith("/getImageUploadUrl") ? UploadAddress(request.QueryString["filter"])
                             : path == "/erp" || path == "/sblogin" ? Erp(path, (JObject)data).ToString()
+                            : path == "/line/elect" ? Elect(data.ToString())
                             : new JObject { { "code", 0 }, { "msg", "ok" }, { "count", counts[path] }, { "data", data } }.ToString();
                         if (packed.Success)
                             reply = BaseHttpDecorator.SpecialAESEncryptZlibString(reply);

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace SuperBrowserShared.Model.NetChannel
 {
     /// <summary>
@@ -7,9 +9,9 @@ namespace SuperBrowserShared.Model.NetChannel
     public class LineInfo
     {
         /// <summary>
-        /// IP ,Domain or resourceID(CDT-Auto-LA ...)
+        /// IP ,Domain or resourceID(CDT-Auto-LA ...); a group line: protocol (http, https, socks5, ssl, v2ray, ssh) -> its config
         /// </summary>
-        private string mLine;
+        private Dictionary<string, string> mLine;
 
         /// <summary>
         /// peer,server
@@ -30,12 +32,21 @@ namespace SuperBrowserShared.Model.NetChannel
 
         #region Robust
 
-        public string Line { get => mLine; set => mLine = value; }
+        public Dictionary<string, string> Line { get => mLine; set => mLine = value; }
         public int LineType { get => mLineType; set => mLineType = value; }
         public int ConnectType { get => mConnectType; set => mConnectType = value; }
         public string FrpProxy { get => mFrpProxy; set => mFrpProxy = value; }
 
         #endregion
+
+        /// <summary>
+        /// A group line: its id (the key its working line has in GroupChannel's line map, e.g. "http"), the line id its
+        /// servers are elected for, the TLS server name (ssl) and the line's location ids.
+        /// </summary>
+        public string ID { get; set; }
+        public string ProtocolType { get; set; }
+        public string SNI { get; set; }
+        public Dictionary<string, string> lineLocationId { get; set; }
 
 
 

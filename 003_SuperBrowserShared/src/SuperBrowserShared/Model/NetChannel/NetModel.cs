@@ -78,6 +78,10 @@ namespace SuperBrowserShared.Model.NetChannel
         public string ErrorMsg { get => mErrorMsg; set => mErrorMsg = value; }
         public JObject Extended { get => mExtended; set => mExtended = value; }
         public AccelerateConfig AccelerateConfig { get => mAccelerateConfig; set => mAccelerateConfig = value; }
+        /// <summary>
+        /// "1": the group line is up.
+        /// </summary>
+        public string Status { get; set; }
 
         #endregion
 

@@ -63,6 +63,24 @@ namespace SuperBrowserShared.Model.NetChannel
         }
 
         /// <summary>
+        /// 线路机房(国家)，组账号、密码、令牌和套餐 (group lines)
+        /// </summary>
+        [JsonProperty("idc")]
+        public string IDC { get; set; }
+        [JsonProperty("account")]
+        public string Account { get; set; }
+        [JsonProperty("pwd")]
+        public string Pwd { get; set; }
+        [JsonProperty("token")]
+        public string Token { get; set; }
+        [JsonProperty("package")]
+        public string Package { get; set; }
+        [JsonProperty("sub_package")]
+        public string SubPackage { get; set; }
+        [JsonProperty("android_package")]
+        public string AndroidPackage { get; set; }
+
+        /// <summary>
         /// 代理类型
         /// </summary>
         [JsonProperty("proxy_type")]

@@ -3,7 +3,7 @@ namespace SuperBrowserShared.Model.NetChannel
     /// <summary>
     /// The parts of a proxy URI held as public fields. The port defaults to 0 when not set.
     /// </summary>
-    public class UriInfo
+    public class UriInfo : System.ICloneable
     {
         public string scheme;
         public string userName;
@@ -17,6 +17,28 @@ namespace SuperBrowserShared.Model.NetChannel
         public string Password { get => password; set => password = value; }
         public string Ip { get => ip; set => ip = value; }
         public int Port { get => port; set => port = value; }
+        public string Address { get => ip; set => ip = value; }
+        public string joinIp => ip + ":" + port;
+
+        public UriInfo()
+        {
+        }
+
+        /// <summary>
+        /// A host, host:port or URL and a port; a port that doesn't parse (and none in the text) gives defaultPort.
+        /// </summary>
+        public UriInfo(string address, string port, int defaultPort = 0)
+        {
+            var u = address.Contains("://") ? new System.Uri(address) : new System.Uri("tcp://" + address);
+            scheme = address.Contains("://") ? u.Scheme : null;
+            ip = u.Host;
+            this.port = int.TryParse(port, out int p) && p > 0 ? p : u.Port > 0 ? u.Port : defaultPort;
+        }
+
+        public object Clone()
+        {
+            return MemberwiseClone();
+        }
 
         /// <summary>
         /// Parses scheme://user:password@ip:port; the second text is used when the first is empty.

@@ -13,7 +13,7 @@ using Newtonsoft.Json.Linq;
 using SuperBrowserShared.Config;
 namespace SuperBrowserShared.Model.NetChannel.Channel
 {
-    public class GroupChannel : NetChannelBase
+    public partial class GroupChannel : NetChannelBase
     {
         public static readonly string TAG = "GroupChannel";
         private static readonly string mProcessName = "LocProxy";

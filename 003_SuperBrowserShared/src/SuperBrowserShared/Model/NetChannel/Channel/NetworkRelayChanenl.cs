@@ -20,6 +20,16 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
     {
         public static readonly string TAG = "前后代理链：";
 
+        /// <summary>
+        /// A group line (GroupChannel): where it is reached for http and https, its local port and ssh info.
+        /// </summary>
+        public UriInfo HttpUri { get; set; }
+        public UriInfo HttpUriHighPriority { get; set; }
+        public UriInfo HttpsUri { get; set; }
+        public UriInfo HttpsUriHighPriority { get; set; }
+        public string Port { get; set; }
+        public UriInfo SshInfo { get; set; }
+
         private readonly string mProxyIpContry;
         private readonly string mRegion;
 

@@ -1,0 +1,8 @@
+namespace SuperBrowserShared.Model.NetChannel
+{
+    public enum InitStatus
+    {
+        NotInit,
+        Initializing,
+    }
+}

@@ -1,0 +1,9 @@
+namespace SuperBrowserShared.Model.NetChannel
+{
+    public enum WorkStatus
+    {
+        Stop,
+        Start,
+        Running,
+    }
+}
