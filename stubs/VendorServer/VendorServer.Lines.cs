@@ -1,8 +1,8 @@
 // The line-election server of the stand-in (ClientConfig.ElectLineUrl = <url>/line/elect): a line's node is
 // registered with a PUT of "host:port" to /line/<name>; a POST (or GET ?key=) naming the line (its text, or the
 // "node"/"key" of its JSON, or of the first entry of a JSON array) is answered with that node for the client's
-// local proxies: {"status":"normal","ip":<host>,"config":{"server":"host:port"},"outbounds":[…its socks server…]}
-// (gost and v2ray read their part), or {"status":"none"} for a line with no node.
+// local proxies: {"status":"normal","ip":<host>,"config":{"server":"host:port","local_port":<a free port for the
+// client's local proxy>},"outbounds":[…its socks server…]} (gost and v2ray read their part), or {"status":"none"}.
 using System.Linq;
 using System.Text;
 using Newtonsoft.Json.Linq;
@@ -11,6 +11,15 @@ namespace VendorServer
 {
     public partial class VendorServer
     {
+        private static int FreePort()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
         private string Elect(string text)
         {
             string name = text;
@@ -29,7 +38,7 @@ namespace VendorServer
             {
                 ["status"] = "normal",
                 ["ip"] = hp[0],
-                ["config"] = new JObject { ["server"] = hp[0] + ":" + hp[1] },
+                ["config"] = new JObject { ["server"] = hp[0] + ":" + hp[1], ["local_port"] = FreePort() },
                 ["outbounds"] = new JArray(new JObject { ["protocol"] = "socks", ["settings"] = new JObject { ["servers"] = new JArray(server) } }),
             }.ToString();
         }
