@@ -54,6 +54,8 @@ namespace Entrance
             SuperBrowserShared.Config.ServerApiConfig.Init();
             // The browser manager: rotates the window logs and crash dumps, closes browsers left opening; its poll runs from here.
             BrowserManagerModel.Init();
+            // The built-in plugin list (issue 26), fetched from the plugin update address; launches install from it.
+            System.Threading.Tasks.Task.Run(() => SuperBrowserShared.Model.Plugin.PluginConfig.Init());
             // The JS-callable modules, registered with the browser host (a stand-in: stubs/CefHost).
             new CefHost.ModuleHost().RegisterAll(typeof(SuperBrowserShared.Modules.BaseNativeModule).Assembly);
             // The local WebSocket channels: browser plugins, and the remote peer / Open API.

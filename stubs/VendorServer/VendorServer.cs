@@ -64,7 +64,8 @@ namespace VendorServer
         private void Handle(HttpListenerContext context)
         {
             var request = context.Request;
-            string path = request.Url.AbsolutePath;
+            // a package named by ?download= (the plugin update address) is stored under path/name
+            string path = request.Url.AbsolutePath + (request.QueryString["download"] == null ? "" : "/" + request.QueryString["download"]);
             byte[] body;
             using (var memory = new MemoryStream())
             {
@@ -73,6 +74,7 @@ namespace VendorServer
             }
             int status = 200;
             string reply = "", sessionKey = null;
+            byte[] stored200 = null;
             lock (this)
             {
                 if (request.HttpMethod == "PUT")
@@ -80,7 +82,7 @@ namespace VendorServer
                 else if (request.HttpMethod == "GET")
                 {
                     if (stored.TryGetValue(path, out body))
-                        reply = Encoding.UTF8.GetString(body);
+                        stored200 = body;
                     else
                         (status, reply) = (404, "{\"code\":404,\"msg\":\"nothing stored at " + path + "\"}");
                 }
@@ -111,7 +113,7 @@ namespace VendorServer
                     }
                 }
             }
-            byte[] bytes = Encoding.UTF8.GetBytes(reply);
+            byte[] bytes = stored200 ?? Encoding.UTF8.GetBytes(reply);
             context.Response.StatusCode = status;
             context.Response.ContentLength64 = bytes.Length;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);

@@ -17,6 +17,18 @@ namespace SuperBrowserCommonShared.Browser
 
         public string BrowserId => Profile?.BrowserId ?? BrowserIdData?.ToString();
 
+        // 插件所用的客户端信息：内核取自资料，分片即客户端
+        public CoreType ClientCoreType => Profile?.CoreType ?? CoreType.Undefined;
+        public string ClientId => SuperBrowserShared.Model.Plugin.ClientModel.ClientId;
+        public string ClientShardId => ClientId;
+        public string ClientShardIdBase64 => System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(ClientShardId));
+        public string ClientShardIdFormatBase64 => ClientShardIdBase64.TrimEnd('=').Replace('+', '-').Replace('/', '_');
+        public string ClientVersion => SuperBrowserShared.Model.Plugin.ClientInfoCollectionModel.Instance.ClientVersion;
+        public string ShardUniqId => $"{ClientShardId}_{BrowserId}";
+        public bool EssentialEdit => false;
+        public DataTunnelConfImp DataTunnelConfImp => new DataTunnelConfImp(Profile?.StarBrowseInfo?.globalSetting);
+        public SuperBrowserShared.Model.Plugin.BrowserCWrapper Logger => SuperBrowserShared.Model.Plugin.BrowserCWrapper.Instance();
+
         // 资料目录下的各缓存目录（Chromium 的布局）
         private string UserData(string path) => Profile?.StarBrowseInfo?.UserDataPath == null ? null : System.IO.Path.Combine(Profile.StarBrowseInfo.UserDataPath, path);
 

@@ -34,6 +34,18 @@ namespace SuperBrowserCommonShared.Browser
         string GetTrashPath();
         string GetErrorLogPath();
 
+        /// <summary>issue 26: the client and core the built-in plugins are made for</summary>
+        CoreType ClientCoreType { get; }
+        string ClientId { get; }
+        string ClientShardId { get; }
+        string ClientShardIdBase64 { get; }
+        string ClientShardIdFormatBase64 { get; }
+        string ClientVersion { get; }
+        string ShardUniqId { get; }
+        bool EssentialEdit { get; }
+        DataTunnelConfImp DataTunnelConfImp { get; }
+        SuperBrowserShared.Model.Plugin.BrowserCWrapper Logger { get; }
+
         /// <summary>names of the cookies kept for an exit state</summary>
         System.Collections.Generic.List<string> GetCookieKeys(int exitedState, int sessionCookieExpired);
     }

@@ -1,15 +1,7 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SuperBrowserCommon;
-using SuperBrowserCommon.Util;
 using SuperBrowserCommonShared.Browser;
-using SuperBrowserCommonShared.Browser.Download;
-using SuperBrowserCommonShared.Model;
-using SuperBrowserCommonShared.Model.BrowserFavorite;
-using SuperBrowserCommonShared.Model.BrowserHistory;
-using SuperBrowserCommonShared.WebServer;
 using SuperBrowserShared.Model;
-using SuperBrowserShared.sbWebServer;
 using SuperBrowserShared.Util;
 using System;
 
@@ -21,9 +13,10 @@ namespace SuperBrowserShared.Browser
     {
         private static readonly string TAG = "BrowserContainerDataProvider";
 
+    // 容器的固定标识（BrowserManagerModel.OpenContainer）
     public static string GetContainerId()
     {
-      return null;
+      return "-3";
     }
 
     /// <summary>

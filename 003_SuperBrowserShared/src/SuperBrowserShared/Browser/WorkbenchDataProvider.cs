@@ -7,21 +7,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using SuperBrowserCommonShared.Browser;
 using SuperBrowserCommonShared.Helpers;
-using SuperBrowserCommonShared.Model;
-using SuperBrowserCommonShared.Model.Plugin;
-using SuperBrowserShared.Apis;
-using SuperBrowserShared.Cache;
 using SuperBrowserShared.Config;
 using SuperBrowserShared.Helper;
 using SuperBrowserShared.Model;
-using SuperBrowserShared.Model.ApiForBrowser;
-using SuperBrowserShared.Model.IpcMessage;
 using SuperBrowserShared.Model.Plugin;
-using SuperBrowserShared.Model.Switchy;
-using SuperBrowserShared.Model.YuntiDns;
-using SuperBrowserShared.Sockets;
-using SuperBrowserShared.Web;
-using SuperBrowserShared.Web.Dialog.ConnectFailed;
+using System.Linq;
 using File = System.IO.File;
 
 namespace SuperBrowserShared.Browser
@@ -59,13 +49,21 @@ namespace SuperBrowserShared.Browser
 
         private static string sCurLocalIp;
 
-        public static string GetWorkbenchId()
+        public WorkbenchDataProvider()
         {
-            // Always returns null, so callers must handle a missing workbench id.
-            return null;
+            pluginInstallModel = new PluginInstallModel();
         }
 
-        public virtual string LauncherPageUrl => null;
+        // 工作台的固定标识（BrowserManagerModel.OpenWorkbench）
+        public static string GetWorkbenchId()
+        {
+            return "-1";
+        }
+
+        /// <summary>
+        /// The workbench plugin's page once the plugin is installed, else null.
+        /// </summary>
+        public virtual string LauncherPageUrl => BuiltinPluginModel.GetPluginPath(BuiltinPluginModel.SBWorkbenchPName, this) == null ? null : BuiltinPluginModel.GetWorkbenchPluginLaunch(this);
 
         public static string GetBrowserTitle()
         {
@@ -75,8 +73,8 @@ namespace SuperBrowserShared.Browser
 
         protected override StarBrowseInfo SetStartBrowserInfo(StarBrowseInfo info)
         {
-            // Returns null whatever info is passed, so callers must not chain on the result.
-            return null;
+            GetLaunchUrl(info, BrowserId);
+            return info;
         }
 
         /// <summary>
@@ -84,6 +82,8 @@ namespace SuperBrowserShared.Browser
         /// </summary>
         public void GetLaunchUrl(StarBrowseInfo starInfo, string browserId)
         {
+            if (string.IsNullOrEmpty(starInfo.LaunchUrl))
+                starInfo.LaunchUrl = LauncherPageUrl ?? GetHomePage();
         }
 
         public void UpdataData(StarBrowseInfo starInfo, CoreType coreType)
@@ -148,10 +148,23 @@ namespace SuperBrowserShared.Browser
             return null;
         }
 
+        // 安装工作台的内置插件，并定时检查其目录（损坏则重装）
         public override bool InitData(BrowserTaskInfo taskInfo)
         {
-            // Always true, so data setup never aborts a launch.
+            var names = BuiltinPluginModel.GetWorkbenchPlugInList().Concat(PluginConfig.GetWorkbenchPlugInList());
+            builtinPlugInPathList = pluginInstallModel.Install(this, names);
+            tokenSource = BuiltinPluginModel.TimingCheckPluginPathList(builtinPlugInPathList, path => pluginInstallModel.Install(this, names));
             return true;
+        }
+
+        public override List<string> GetBuiltinPluginPaths()
+        {
+            return builtinPlugInPathList;
+        }
+
+        public override bool GetPluginInstalled(string pluginid)
+        {
+            return !string.IsNullOrEmpty(pluginid) && PluginPath.Get().ContainsKey(pluginid);
         }
 
         public bool OnWebIPCPageStarted(JObject msgJsonData)
@@ -213,6 +226,7 @@ namespace SuperBrowserShared.Browser
 
         public override void OnBrowserDispose(int exitedState)
         {
+            tokenSource?.Cancel();
         }
 
         private readonly string workPath;

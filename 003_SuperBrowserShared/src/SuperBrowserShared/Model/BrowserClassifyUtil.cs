@@ -19,9 +19,19 @@ namespace SuperBrowserShared.Model
         {
             BrowserProgress.BrowserProfile profile = dataProvider.Profile;
             StarBrowseInfo info = profile.StarBrowseInfo;
+            // 数据驱动准备启动信息和数据（内置插件）
+            var provider = dataProvider as SuperBrowserShared.Browser.IBrowserDataProviderbase;
+            provider?.PrepareStartInfo(info);
+            provider?.InitData(null);
+            List<string> plugins = provider?.GetBuiltinPluginPaths();
             int port = info.debuggPort > 0 ? info.debuggPort : DebuggingPortManager.CreatePort($"{profile.BrowserId}_{profile.Duplicate}_{TimeHelpers.awr()}");
             dataProvider.aBh.avK = port;
             string args = $"--user-data-dir=\"{info.UserDataPath}\" --remote-debugging-port={port} --browser-id={profile.BrowserId}";
+            if (plugins != null && plugins.Count > 0)
+            {
+                args += " --load-extension=\"" + string.Join(",", plugins) + "\"";
+            }
+
             if (!string.IsNullOrEmpty(info.LaunchUrl))
             {
                 args += " \"" + info.LaunchUrl + "\"";
@@ -37,6 +47,7 @@ namespace SuperBrowserShared.Model
             return (progress, code) =>
             {
                 provider.Profile.CloseExitState = code;
+                (provider as SuperBrowserShared.Browser.IBrowserDataProviderbase)?.OnBrowserDispose(code);
                 LogHelpers.Info().Message($"browser {provider.BrowserId} exited {code}").Print();
             };
         }
@@ -60,6 +71,7 @@ namespace SuperBrowserShared.Model
                 profile.awC = TimeHelpers.awr();
                 profile.Status = (short)BrowserProgress.BrowserStatus.Running;
                 BrowserManageProgressModel.SaveState(profile, 1);
+                (provider as SuperBrowserShared.Browser.IBrowserDataProviderbase)?.OnBrowserStartSuccess();
             };
         }
 

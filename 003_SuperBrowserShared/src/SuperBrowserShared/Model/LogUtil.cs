@@ -20,6 +20,8 @@ namespace SuperBrowserShared.Model
 
         public static void E(Exception e) { LogUtils.w("E", e); }
 
+        public static void DebugWriteException(Exception e) { LogUtils.w("E", e); }
+
         public void Debug(string tag, string msg) { LogUtils.v(tag, msg); }
 
         public void Info(string tag, string msg) { LogUtils.v(tag, msg); }

@@ -37,7 +37,16 @@ namespace SuperBrowserShared.Model
 
         public Cef_DataProvider gPb7LqJfXHXebn1RXZ()
         {
-            return new Cef_DataProvider { BrowserIdData = browserId, RunType = awv, StarInfo = starInfo, WorkingArea = awL, BrowserType = awA };
+            // 工作台、容器用各自的数据驱动
+            string id = browserId?.ToString();
+            Cef_DataProvider provider = id == SuperBrowserShared.Browser.WorkbenchDataProvider.GetWorkbenchId() ? new SuperBrowserShared.Browser.WorkbenchDataProvider()
+                : id == SuperBrowserShared.Browser.ContainerDataProvider.GetContainerId() ? new SuperBrowserShared.Browser.ContainerDataProvider() : new Cef_DataProvider();
+            provider.BrowserIdData = browserId;
+            provider.RunType = awv;
+            provider.StarInfo = starInfo;
+            provider.WorkingArea = awL;
+            provider.BrowserType = awA;
+            return provider;
         }
 
         public static string GetAssemblyName()

@@ -189,6 +189,14 @@ namespace SuperBrowserShared.Model
         [JsonIgnore] public string LaunchUrl { get { return launchUrl; } set { launchUrl = value; } }
         [JsonIgnore] public bool IsNewTab { get { return isNewTab; } set { isNewTab = value; } }
         public string BrowserId;
+        // issue 26: the profile's id and account the built-in plugins are chosen for; (CRM visible, …)
+        [JsonIgnore] public string Id { get { return BrowserId; } set { BrowserId = value; } }
+        public ClientInfoData ClientInfo = new ClientInfoData();
+        public Tuple<bool, bool> UserInfoSimpleRules = Tuple.Create(true, true);
+        public class ClientInfoData
+        {
+            public string UserId;
+        }
         public JObject ProxyInfo;
         public string AppExePath;
         public string SyAppPath;

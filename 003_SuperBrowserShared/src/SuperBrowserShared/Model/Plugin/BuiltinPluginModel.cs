@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SuperBrowserCommonShared;
-using SuperBrowserSharedProtocal.DataForJSModel;
 using SuperBrowserSharedProtocal.Win.Plugin;
 using System;
 using System.Collections.Generic;
@@ -11,20 +10,10 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
-using SuperBrowserCommonShared.Control;
-using SuperBrowserCommonShared.User;
 using System.Reflection;
-using SuperBrowserShared.ControlUtil;
 using SuperBrowserCommonShared.Browser;
-using SuperBrowserSharedProtocal.Constant;
-using SuperBrowserSharedProtocal.DataWrapper;
 using Ionic.Zip;
-using Titanium.Web.Proxy.Http;
-using SuperBrowserShared.Control;
-using SuperBrowserSharedProtocal.Browser.DataWrapper;
-using SuperBrowserShared.Model.Bll.Plugin.Browser;
 using SuperBrowserShared.Model.Plugin;
-using SuperBrowserShared.Model.Bll.Plugin;
 
 namespace SuperBrowserShared.Model.Plugin
 {
@@ -550,6 +539,11 @@ namespace SuperBrowserShared.Model.Plugin
 
             return lst;
         }
+        // 阿里系插件（星核的模板登录模式下剔除）
+        private static List<string> GetAliPlugInList()
+        {
+            return new List<string> { SBSearch1688IconAlibabaPNameControlReal.PLUGIN_SEARCH_1688_ICON };
+        }
         /// <summary>
         /// 2020.6.14改造升级支持多客户端部署，弹窗串行遍历插件最新状态
         /// </summary>
@@ -1059,7 +1053,7 @@ namespace SuperBrowserShared.Model.Plugin
         {
             bool bPlugIn = true;
             // The launch address getters below return null for a null provider, and for any core
-            // other than SUPPERCORE or GLOBALSHOP. CreateId then throws on that null.
+            // other than SUPPERCORE or GLOBALSHOP; CreateId then gives the external id.
             bool bLoginPluginUse = dataProvider == null ? false : (dataProvider.ClientCoreType == CoreType.SUPPERCORE || dataProvider.ClientCoreType == CoreType.GLOBALSHOP);
 
             bPlugIn = bLoginPluginUse;
@@ -2186,14 +2180,13 @@ namespace SuperBrowserShared.Model.Plugin
         /// Takes the second-to-last '/' segment of the launch address as the ID. For
         /// "h/sbs_crm/crm.html#notice?seqId=0&amp;message=7" that is "sbs_crm". A segment without
         /// the core's prefix becomes "sbs_extension_ALL-SYSTEM". An address with no '/' at all
-        /// becomes "sbs_extension_external". The path must not be null, because Split is called on
-        /// it directly.
+        /// becomes "sbs_extension_external", as does a null path (a core without plugin pages).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string CreateId(string path, CoreType coreType)
         {
             string requestIdString;
-            var split = path.Split('/');
+            var split = (path ?? string.Empty).Split('/');
 
             var prefix = GetPrefix(coreType);
             if (split.Length >= 2)

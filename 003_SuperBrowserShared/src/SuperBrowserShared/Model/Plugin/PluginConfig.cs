@@ -21,6 +21,22 @@ namespace SuperBrowserShared.Model.Plugin
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static void Init()
     {
+      // 内置插件列表（PluginInfo 的 JSON 数组）取自插件更新地址
+      string url = NetControlInfoCollectionModel.Instance.GetCurUpdateUrl((int) NetworkConst.TcpType.KErrorRepairPluginUpdata);
+      if (url == null)
+        return;
+      try
+      {
+        using (var client = new System.Net.WebClient())
+          pluginInfos = JsonConvert.DeserializeObject<List<PluginInfo>>(client.DownloadString(url + "?download=plugin_list.json")) ?? new List<PluginInfo>();
+        Reset();
+        foreach (PluginInfo info in pluginInfos)
+          zipUrlMap[info.Name] = info.ZipUrl;
+      }
+      catch (Exception ex)
+      {
+        LogUtil.DebugWriteException(ex);
+      }
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.IO;
-using SuperBrowserSharedShared;
 
 using System.Collections;
 using System.IO.Compression;
@@ -32,6 +31,7 @@ namespace SuperBrowserShared.Model.Plugin
 
         private void AddClearEvent(PluginPathVersion obj)
         {
+            Task.Run(() => obj.Clear());
         }
 
         /// <summary>
@@ -51,6 +51,8 @@ namespace SuperBrowserShared.Model.Plugin
 
         private void SaveToFile()
         {
+            lock (pluginInfoDic)
+                File.WriteAllText(cachePath, JsonConvert.SerializeObject(pluginInfoDic));
         }
         private static String cachePath
         {
@@ -62,7 +64,14 @@ namespace SuperBrowserShared.Model.Plugin
 
         private void init()
         {
-           
+            pathVersions = new Queue<PluginPathVersion>();
+            // 上次保存的版本（loadPath.cache）
+            var saved = File.Exists(cachePath) ? JsonConvert.DeserializeObject<Dictionary<String, PluginPathInfo>>(File.ReadAllText(cachePath)) : null;
+            if (saved != null && saved.TryGetValue(name, out PluginPathInfo info) && info.pathVersions != null)
+            {
+                pathVersions = new Queue<PluginPathVersion>(info.pathVersions.Where(v => Directory.Exists(v.installPath)));
+                PluginUrl = info.PluginUrl;
+            }
         }
 
         private void DeletePluginDir(String dir)
@@ -105,7 +114,23 @@ namespace SuperBrowserShared.Model.Plugin
         static Dictionary<String, PluginPathInfo> pluginInfoDic;
         public static PluginPathInfo Load(String name)
         {
-            return null;
+            lock (pluginInfoDic)
+            {
+                if (!pluginInfoDic.TryGetValue(name, out PluginPathInfo info))
+                {
+                    info = new PluginPathInfo { name = name };
+                    info.init();
+                    pluginInfoDic[name] = info;
+                }
+                return info;
+            }
+        }
+
+        // 某插件目录（或其中文件）所属版本记录的文件列表
+        public static Newtonsoft.Json.Linq.JArray FilesOf(String path)
+        {
+            lock (pluginInfoDic)
+                return pluginInfoDic.Values.SelectMany(i => i.pathVersions).FirstOrDefault(v => path.StartsWith(v.installPath))?.files;
         }
 
         public string name;

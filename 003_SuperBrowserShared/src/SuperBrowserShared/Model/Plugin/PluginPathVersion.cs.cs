@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using SuperBrowserCommonShared.Browser;
 
-using SuperBrowserSharedShared;
 using System.IO.Compression;
 using Newtonsoft.Json.Linq;
 
@@ -36,8 +35,30 @@ namespace SuperBrowserShared.Model.Plugin
         public long readyTime;
         public string clientVersion;
 
+        /// <summary>unpacked files: filename, md5, filesize (BuiltinPluginModel.CheckPluginPath)</summary>
+        public JArray files;
+
         public void Clear()
         {
+            try
+            {
+                if (System.IO.Directory.Exists(installPath))
+                    System.IO.Directory.Delete(installPath, true);
+            }
+            catch (System.Exception e)
+            {
+                System.Console.Error.WriteLine(e.Message);
+            }
+        }
+
+        // 解压插件包到本版本的目录，并记录各文件的 md5 和大小
+        public void Unzip()
+        {
+            ZipFile.ExtractToDirectory(pluginFile, installPath);
+            files = new JArray();
+            foreach (var file in System.IO.Directory.GetFiles(installPath, "*", System.IO.SearchOption.AllDirectories))
+                files.Add(new JObject { ["filename"] = file.Substring(installPath.Length + 1).Replace('/', '\\'), ["md5"] = BrowserUtilTool.ComputeMD5(file), ["filesize"] = new System.IO.FileInfo(file).Length });
+            readyTime = createTime;
         }
     }
 }

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using SuperBrowserCommonShared;
+using SuperBrowserShared.Config;
+
+namespace SuperBrowserShared.Model.Plugin
+{
+    /// <summary>
+    /// The plugin update address (the QUAVITIX server's /plugin/update, our own path) and the server's lists by name.
+    /// </summary>
+    public class NetControlInfoCollectionModel
+    {
+        public static readonly NetControlInfoCollectionModel Instance = new NetControlInfoCollectionModel();
+
+        public string GetCurUpdateUrl(int type)
+        {
+            try
+            {
+                string host = ServerApiConfig.GetServerAPIUrl(ServerApiConfig.SERVICE_QUAVITIX);
+                return string.IsNullOrEmpty(host) ? null : host.TrimEnd('/') + "/plugin/update";
+            }
+            catch (System.Exception)
+            {
+                // 服务地址尚未载入（ServerApiConfig.Init）
+                return null;
+            }
+        }
+
+        // 侧边栏（底部）的插件名列表
+        public List<string> HasConfNameKeyMapValueList(string key)
+        {
+            return key == ConstantCenter.DataTunnelKeyType.SHOW_PLUGIN_LIST_OF_SIDEBAR ? PluginConfig.GetSidebarBuiltinPlugInList()
+                : key == ConstantCenter.DataTunnelKeyType.SHOW_PLUGIN_LIST_OF_SIDEBAR_BOTTOM ? PluginConfig.GetSidebarBottomBuiltinPlugInList() : null;
+        }
+
+        // 星核扩展 id 中的浏览器 id 占位
+        public string ToDealWithEncardedPluginId(string pluginId, object browserId)
+        {
+            return pluginId.Replace("{id}", browserId?.ToString());
+        }
+    }
+}

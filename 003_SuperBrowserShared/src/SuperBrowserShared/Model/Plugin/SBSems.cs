@@ -1,0 +1,8 @@
+namespace SuperBrowserShared.Model.Plugin
+{
+    // 内置插件包名（BuiltinPluginModel 的 case 标签，须为常量）
+    public static class SBSems
+    {
+        public const string PLUGIN_ZIP_NAME = "SBSems.zip";
+    }
+}
