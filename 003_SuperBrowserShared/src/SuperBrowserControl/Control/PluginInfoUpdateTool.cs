@@ -10,7 +10,8 @@ namespace SuperBrowserControl.Control
     /// Keeps a built-in plugin package current in the client's plugin folder: its info file (&lt;name&gt;.txt:
     /// {"md5","filesize"}) and the package come from the plugin's zip_url (PluginConfig), else the update address
     /// (…&amp;download=&lt;file&gt;); a package that fails its size or MD5 is refused, a good one is unpacked into a new
-    /// versioned folder (PluginPathInfo) and its template file (TEMPLATE_FILE) is registered in PluginPath.
+    /// versioned folder (PluginPathInfo), again when its unpacked files no longer match, and its template file
+    /// (TEMPLATE_FILE) is registered in PluginPath.
     /// </summary>
     public class PluginInfoUpdateTool
     {
@@ -55,7 +56,8 @@ namespace SuperBrowserControl.Control
                     }
                     PluginPathInfo pathInfo = PluginPathInfo.Load(fileName);
                     PluginPathVersion current = pathInfo.Get();
-                    if (current == null || current.clientVersion != info["md5"].ToString() || !File.Exists(Path.Combine(current.installPath, TEMPLATE_FILE)))
+                    // 新包、别处（另一客户端）的版本，或已解压的文件与记录不符：解压到新的版本目录
+                    if (current == null || current.clientVersion != info["md5"].ToString() || !current.installPath.StartsWith(zip.GetPath()) || !BuiltinPluginModel.CheckPluginPath(current.installPath, current.files))
                     {
                         pathInfo.PluginUrl = zip;
                         pathInfo.Create(zip, url);

@@ -330,10 +330,8 @@ namespace SuperBrowserShared.Model.Plugin
                 {
                     foreach (var item in plugInList)
                     {
-                        // Substring cuts the prefix length without checking that the prefix is
-                        // there. An ID shorter than the prefix throws, and one with a different
-                        // prefix is compared wrongly.
-                        if (idList.Contains(item.Substring(PluginDefine.EXTENSION_ID_REPLACEMENT_PREFIX.Length)))
+                        // The prefix, where the ID has it, is cut before the comparison.
+                        if (idList.Contains(item.StartsWith(PluginDefine.EXTENSION_ID_REPLACEMENT_PREFIX) ? item.Substring(PluginDefine.EXTENSION_ID_REPLACEMENT_PREFIX.Length) : item))
                             plugInIdList.Add(item);
                     }
                 }
@@ -370,9 +368,8 @@ namespace SuperBrowserShared.Model.Plugin
                 {
                     foreach (var item in plugInList)
                     {
-                        // This is the same prefix-length cut as the sidebar list. The ID must be
-                        // at least as long as the prefix.
-                        if (idList.Contains(item.Substring(PluginDefine.EXTENSION_ID_REPLACEMENT_PREFIX.Length)))
+                        // This is the same prefix cut as the sidebar list.
+                        if (idList.Contains(item.StartsWith(PluginDefine.EXTENSION_ID_REPLACEMENT_PREFIX) ? item.Substring(PluginDefine.EXTENSION_ID_REPLACEMENT_PREFIX.Length) : item))
                             plugInIdList.Add(item);
                     }
                 }
@@ -1641,7 +1638,8 @@ namespace SuperBrowserShared.Model.Plugin
                 if (fileWatchDic.ContainsKey((string)installPath))
                     fileWatchDic.Remove((string)installPath);
             }
-            var execName = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            // The program's folder (the domain's base: a hosted AppDomain has no entry assembly).
+            var execName = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
             // Names missing from this list are never re-checked after a change on disk. Names
             // listed here but without a case below only cost the sleep.
             var builtinPlugInList = new List<string>(new string[] { PluginConst.PLUGIN_ACCOUNTLOGIN, SBSearch1688IconAlibabaPNameControlReal.PLUGIN_SEARCH_1688_ICON, SBBackgroundPName, SBCRMPName, SBWorkbenchPName, SBShopReportPName, SBHelpPName, SBSemsPName, SBSettingPName, SBMessagePName, SBEcologyPName, SBPasswordPName, SBShopPName, SBRPAName, SBRPAEditorName, SBEnvName, SBRPAPlayerName, SBTodoName, SBShieldName, SBLinkFox ,SBUpdate});

@@ -1,11 +1,10 @@
 using System.Collections.Generic;
 using SuperBrowserCommonShared;
-using SuperBrowserShared.Config;
 
 namespace SuperBrowserShared.Model.Plugin
 {
     /// <summary>
-    /// The plugin update address (the QUAVITIX server's /plugin/update, our own path) and the server's lists by name.
+    /// The plugin update address (the QUAVITIX server's /plugin/update, our own path) and the plugin lists by name.
     /// </summary>
     public class NetControlInfoCollectionModel
     {
@@ -15,12 +14,12 @@ namespace SuperBrowserShared.Model.Plugin
         {
             try
             {
-                string host = ServerApiConfig.GetServerAPIUrl(ServerApiConfig.SERVICE_QUAVITIX);
+                string host = SuperBrowserShared.Network.QUAVITIXServerAPI.URL;
                 return string.IsNullOrEmpty(host) ? null : host.TrimEnd('/') + "/plugin/update";
             }
             catch (System.Exception)
             {
-                // 服务地址尚未载入（ServerApiConfig.Init）
+                // 服务地址尚未载入
                 return null;
             }
         }
