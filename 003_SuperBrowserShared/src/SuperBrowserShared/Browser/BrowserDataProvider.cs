@@ -10,11 +10,20 @@ using System.Threading;
 namespace SuperBrowserShared.Browser
 {
 	/// <summary>
-	/// Supplies settings to a browser session and receives its events; here every check passes and
-	/// every data getter returns null.
+	/// Supplies settings to a browser session and receives its events: the exit-IP and program checks
+	/// (BrowserEnvSafetyModel), the fingerprints, the history and the profile's built-in plugins.
 	/// </summary>
 	public class BrowserDataProvider : BrowserDataProviderBase, IBrowserDataProvider, IBrowserDataProviderbase
 	{
+		public BrowserDataProvider(object browserId)
+		{
+			BrowserIdData = browserId;
+			selfHelpRepairMode = new SelfHelpRepairModel(this);
+			pluginInstallModel = new PluginInstallModel();
+			environmentSafetyModel = new BrowserEnvSafetyModel(browserId?.ToString());
+			canvasFingerprintModel = new CanvasFingerprintModel(this);
+		}
+
 		private void UpdateData(JObject config)
 		{
 		}
@@ -25,24 +34,22 @@ namespace SuperBrowserShared.Browser
 			return null;
 		}
 
+		// 出口 ip 检查（代理为启动信息的 ProxyInfo）
 		public bool CheckIpInfo(JObject msgJsonData)
 		{
-			// The message contents are not inspected; the IP check always passes.
-			return true;
+			return environmentSafetyModel.CheckNetIp(msgJsonData, Profile?.StarBrowseInfo?.ProxyInfo, out _, out _, out _);
 		}
 
 		public bool CheckProxyIp(out string description)
 		{
-			// Success comes with a null description, so callers must not assume a message is set
-			// when the check passes.
-			description = null;
-			return true;
+			bool passed = environmentSafetyModel.CheckNetIp(null, Profile?.StarBrowseInfo?.ProxyInfo, out string oldIP, out string newIP, out _);
+			description = passed ? "" : $"{oldIP} -> {newIP}";
+			return passed;
 		}
 
 		public bool CheckExeBlacklist()
 		{
-			// No program is ever reported as blacklisted.
-			return true;
+			return BrowserEnvSafetyModel.CheckExeBlacklist();
 		}
 
 		private JObject GetPlatformInfo(string jsonPlatformList, string id)
@@ -72,12 +79,17 @@ namespace SuperBrowserShared.Browser
 			return true;
 		}
 
+		// 启动成功：开始出口 ip 监测，定时检查插件目录（损坏则自助修复）
 		public override void OnBrowserStartSuccess()
 		{
+			environmentSafetyModel.OnBrowserStart(Profile?.StarBrowseInfo?.ProxyInfo);
+			tokenSource = BuiltinPluginModel.TimingCheckPluginPathList(builtinPlugInPathList, selfHelpRepairMode.RepairPlugin);
 		}
 
 		public override void OnBrowserDispose(int exitedState)
 		{
+			tokenSource?.Cancel();
+			environmentSafetyModel.OnBrowserDispose();
 		}
 
 		public bool OnWebIPCMessage(JObject msgInfo, Action<int, JToken> callBack)
@@ -116,8 +128,15 @@ namespace SuperBrowserShared.Browser
 			return null;
 		}
 
+		// 安装本资料的普通内置插件（按内核）
 		public override void InitOtherConfig(BrowserTaskInfo taskInfo)
 		{
+			builtinPlugInPathList = pluginInstallModel.Install(this, BuiltinPluginModel.GetNormalPlugInList(ClientCoreType, Profile?.StarBrowseInfo, PublicConfig.IsRunWebDriver));
+		}
+
+		public override List<string> GetBuiltinPluginPaths()
+		{
+			return builtinPlugInPathList;
 		}
 
 		public bool PostSetInitJson(JObject cmdLine)
@@ -144,28 +163,33 @@ namespace SuperBrowserShared.Browser
 
 		public void GetCanvasFingerprintInfo(BrowserTaskInfo taskInfo)
 		{
+			canvasFingerprintModel.GetCanvasFingerprintInfo(taskInfo);
 		}
 
 		public void OnAddCanvasFingerprint(JObject msgJsonData)
 		{
+			canvasFingerprintModel.OnUploadCanvasFingerprintInfo(msgJsonData);
 		}
 
 		public void OnAddWebGLFingerprint(JObject msgJsonData)
 		{
+			canvasFingerprintModel.OnUploadWebglFingerprintInfo(msgJsonData);
 		}
 
 		public void GetHistory(BrowserTaskInfo taskInfo)
 		{
+			(browserHistoryModel = browserHistoryModel ?? new BrowserHistoryModel(this)).GetHistory(out _);
 		}
 
 		public void UploadHistory()
 		{
+			browserHistoryModel?.UploadHistory();
 		}
 
+		// 插件已安装：其目录在本资料加载的插件目录中
 		public override bool GetPluginInstalled(string pluginid)
 		{
-			// Every plugin id, including null or empty, is reported as installed.
-			return true;
+			return !string.IsNullOrEmpty(pluginid) && PluginPath.Get().TryGetValue(pluginid, out string path) && builtinPlugInPathList != null && builtinPlugInPathList.Contains(System.IO.Path.GetDirectoryName(path));
 		}
 
 		private void CheckIP(string path)

@@ -23,6 +23,7 @@ namespace SuperBrowserShared.Model
             var provider = dataProvider as SuperBrowserShared.Browser.IBrowserDataProviderbase;
             provider?.PrepareStartInfo(info);
             provider?.InitData(null);
+            provider?.InitOtherConfig(null);
             List<string> plugins = provider?.GetBuiltinPluginPaths();
             int port = info.debuggPort > 0 ? info.debuggPort : DebuggingPortManager.CreatePort($"{profile.BrowserId}_{profile.Duplicate}_{TimeHelpers.awr()}");
             dataProvider.aBh.avK = port;
