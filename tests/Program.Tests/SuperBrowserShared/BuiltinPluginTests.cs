@@ -31,7 +31,7 @@ namespace Program.Tests.SuperBrowserShared
             SuperBrowserAppInfo.Root = Path.Combine(root, "data");
             var list = new JArray();
             var client = new WebClient();
-            foreach (string name in new[] { "SBCRM.zip", "SBMessage.zip", "SBShopReport.zip" })
+            foreach (string name in new[] { "SBCRM.zip", "SBMessage.zip", "SBShopReport.zip", "SBWorkbench.zip" })
             {
                 string dir = Path.Combine(root, "src", name);
                 Directory.CreateDirectory(dir);
@@ -77,7 +77,7 @@ namespace Program.Tests.SuperBrowserShared
 
                 // the two good packages: unpacked into a versioned folder each, loaded by the browser
                 string plugins = Path.Combine(SuperBrowserAppInfo.Root, "plugins", ClientModel.ClientId);
-                foreach (string name in new[] { "SBCRM", "SBMessage" })
+                foreach (string name in new[] { "SBCRM", "SBMessage", "SBWorkbench" })
                 {
                     string folder = Assert.Single(Directory.GetDirectories(Path.Combine(plugins, name), "plugin*"));
                     Assert.Equal(File.ReadAllText(Path.Combine(root, "src", name + ".zip", "manifest.json")), File.ReadAllText(Path.Combine(folder, "manifest.json")));
@@ -86,12 +86,14 @@ namespace Program.Tests.SuperBrowserShared
                     Assert.True(provider.GetPluginInstalled(PluginPath.IdOf(name + ".zip")));
                 }
                 Assert.Contains("--load-extension=", arguments);
+                // the workbench opens its plugin's page
+                Assert.EndsWith("\"chrome-extension://sbs_sbworkbench/index.html\"", arguments);
                 // the one whose MD5 does not match is refused: neither kept nor unpacked nor loaded
                 Assert.False(File.Exists(Path.Combine(plugins, "SBShopReport.zip")));
                 Assert.False(Directory.Exists(Path.Combine(plugins, "SBShopReport")));
                 Assert.DoesNotContain("SBShopReport", arguments);
                 // the sidebar lists the installed plugins by package name
-                Assert.Equal(new[] { "SBCRM.zip", "SBMessage.zip" }, BuiltinPluginModel.GetSidebarBuiltinPlugInList(provider).OrderBy(name => name));
+                Assert.Equal(new[] { "SBCRM.zip", "SBMessage.zip", "SBWorkbench.zip" }, BuiltinPluginModel.GetSidebarBuiltinPlugInList(provider).OrderBy(name => name));
             }
             finally
             {

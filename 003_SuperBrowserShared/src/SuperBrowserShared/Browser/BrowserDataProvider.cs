@@ -73,10 +73,7 @@ namespace SuperBrowserShared.Browser
 
 		public bool InitTimeZoneInfo(out JObject timeZoneInfo)
 		{
-			// Returns true with null info, so success does not guarantee time-zone data is
-			// present.
-			timeZoneInfo = null;
-			return true;
+			return TimeZoneModel.InitTimeZoneInfo(BrowserId, null, Profile?.StarBrowseInfo?.ProxyInfo, out timeZoneInfo);
 		}
 
 		// 启动成功：开始出口 ip 监测，定时检查插件目录（损坏则自助修复）

@@ -105,9 +105,8 @@ namespace SuperBrowserShared.Browser
         /// <param name="description">不为""时，表示检测失败，返回描述信息</param>
         public bool CheckProxyIp(out string description)
         {
-            // Set to null, not to an empty string, when the check passes.
-            description = null;
-            // Always reports success, so launch is never blocked by the exit address check.
+            // 工作台不走代理：无出口 ip 可查
+            description = "";
             return true;
         }
 
@@ -178,10 +177,7 @@ namespace SuperBrowserShared.Browser
 
         public bool InitTimeZoneInfo(out JObject timeZoneInfo)
         {
-            timeZoneInfo = null;
-            // Reports success while leaving timeZoneInfo null, so callers must check the value as
-            // well as the result.
-            return true;
+            return TimeZoneModel.InitTimeZoneInfo(BrowserId, null, Profile?.StarBrowseInfo?.ProxyInfo, out timeZoneInfo);
         }
 
         public bool InitPreferences(BrowserTaskInfo taskInfo)
