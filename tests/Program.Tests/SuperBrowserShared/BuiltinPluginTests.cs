@@ -122,5 +122,29 @@ namespace Program.Tests.SuperBrowserShared
             provider.OnBrowserDispose(0);
             PluginCetralModel.CheckInterval = 10000;
         }
+
+        [Fact]
+        public void TheTimedCheckRepairsAChangedPluginFolderInTheBrowsersList()
+        {
+            PluginCetralModel.CheckInterval = 300;
+            var provider = new WorkbenchDataProvider { Profile = new BrowserProgress.BrowserProfile("-1", REBundle.avP, new StarBrowseInfo(), CoreType.SUPPERCORE) };
+            try
+            {
+                Assert.True(provider.InitData(null));
+                string folder = provider.GetBuiltinPluginPaths().Single(path => path.Contains("SBCRM"));
+
+                // the file changes in place (no new name for the watcher): the timed check finds it and self-repair swaps the folder
+                File.WriteAllText(Path.Combine(folder, "manifest.json"), "{\"name\":\"SBCRM.zap\"}");
+
+                Assert.True(Wait(() => !provider.GetBuiltinPluginPaths().Contains(folder)));
+                string repaired = provider.GetBuiltinPluginPaths().Single(path => path.Contains("SBCRM"));
+                Assert.Equal(File.ReadAllText(Path.Combine(root, "src", "SBCRM.zip", "manifest.json")), File.ReadAllText(Path.Combine(repaired, "manifest.json")));
+            }
+            finally
+            {
+                provider.OnBrowserDispose(0);
+                PluginCetralModel.CheckInterval = 10000;
+            }
+        }
     }
 }

@@ -29,7 +29,8 @@ namespace SuperBrowserControl.Control
             string zip = Path.Combine(path, fileName);
             string txtName = Path.GetFileNameWithoutExtension(fileName) + ".txt";
             string url = PluginConfig.GetPluginUrl(fileName) ?? DownloadUrl(fileName);
-            lock (string.Intern(zip))
+            // one check at a time: the versions of all plugins are saved together (PluginPathInfo)
+            lock (instance)
             {
                 try
                 {

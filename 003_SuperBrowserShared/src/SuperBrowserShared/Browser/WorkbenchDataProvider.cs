@@ -152,7 +152,7 @@ namespace SuperBrowserShared.Browser
         {
             var names = BuiltinPluginModel.GetWorkbenchPlugInList().Concat(PluginConfig.GetWorkbenchPlugInList());
             builtinPlugInPathList = pluginInstallModel.Install(this, names);
-            tokenSource = BuiltinPluginModel.TimingCheckPluginPathList(builtinPlugInPathList, path => pluginInstallModel.Install(this, names));
+            tokenSource = BuiltinPluginModel.TimingCheckPluginPathList(builtinPlugInPathList, new SuperBrowserShared.Model.Repair.SelfHelpRepairModel(this).RepairPlugin);
             return true;
         }
 

@@ -156,6 +156,7 @@ namespace SuperBrowserShared.Model.Plugin
                 }
             }
         }
+        [JsonIgnore]
         public String PluginPathDefault
         {
             get

@@ -1,10 +1,14 @@
+using System.Collections.Generic;
+using System.IO;
 using SuperBrowserCommonShared.Browser;
+using SuperBrowserShared.Browser;
 using SuperBrowserShared.Model.Plugin;
 
 namespace SuperBrowserShared.Model.Repair
 {
     /// <summary>
-    /// Self-help repair of a browser's built-in plugins: a plugin folder that fails its check is installed again.
+    /// Self-help repair of a browser's built-in plugins: the plugin whose folder (&lt;name&gt;/plugin&lt;ms&gt;) fails its check
+    /// is installed again, and its new folder takes the old one's place in the browser's plugin folders.
     /// </summary>
     public class SelfHelpRepairModel
     {
@@ -18,8 +22,14 @@ namespace SuperBrowserShared.Model.Repair
         public void RepairPlugin(string pluginPath)
         {
             dataProvider.Logger.Log(nameof(SelfHelpRepairModel), "repair " + pluginPath);
-            BuiltinPluginModel.Clear();
-            new PluginInstallModel().Install(dataProvider, PluginConfig.GetAllBuiltinPlugInList());
+            string name = Path.GetFileName(Path.GetDirectoryName(pluginPath)) + ".zip";
+            List<string> paths = (dataProvider as IBrowserDataProviderbase)?.GetBuiltinPluginPaths();
+            foreach (string path in new PluginInstallModel().Install(dataProvider, new[] { name }))
+            {
+                int index = paths == null ? -1 : paths.IndexOf(pluginPath);
+                if (index >= 0)
+                    paths[index] = path;
+            }
         }
     }
 }
