@@ -31,7 +31,7 @@ namespace SuperBrowserShared.Model.Plugin
 
         private void AddClearEvent(PluginPathVersion obj)
         {
-            Task.Run(() => obj.Clear());
+            DeletePluginDir(obj.installPath);
         }
 
         /// <summary>
