@@ -42,7 +42,7 @@ namespace SuperBrowserShared.Browser
 
 		public bool CheckProxyIp(out string description)
 		{
-			bool passed = environmentSafetyModel.CheckNetIp(null, Profile?.StarBrowseInfo?.ProxyInfo, out string oldIP, out string newIP, out _);
+			bool passed = environmentSafetyModel.CheckNetIp(new JObject(), Profile?.StarBrowseInfo?.ProxyInfo, out string oldIP, out string newIP, out _);
 			description = passed ? "" : $"{oldIP} -> {newIP}";
 			return passed;
 		}
