@@ -57,6 +57,8 @@ namespace Entrance
             // The store board (a WPF window, made on this thread) is told of running browsers; Mono has no WPF.
             if (Type.GetType("Mono.Runtime") == null)
                 AddStoreBoard();
+            // The built-in plugin list (issue 26), fetched from the plugin update address; launches install from it.
+            System.Threading.Tasks.Task.Run(() => SuperBrowserShared.Model.Plugin.PluginConfig.Init());
             // The JS-callable modules, registered with the browser host (a stand-in: stubs/CefHost).
             new CefHost.ModuleHost().RegisterAll(typeof(SuperBrowserShared.Modules.BaseNativeModule).Assembly);
             // The local WebSocket channels: browser plugins, and the remote peer / Open API.

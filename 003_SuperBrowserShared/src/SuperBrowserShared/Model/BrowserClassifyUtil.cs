@@ -20,6 +20,12 @@ namespace SuperBrowserShared.Model
         {
             BrowserProgress.BrowserProfile profile = dataProvider.Profile;
             StarBrowseInfo info = profile.StarBrowseInfo;
+            // 数据驱动准备启动信息和数据（内置插件）
+            var provider = dataProvider as SuperBrowserShared.Browser.IBrowserDataProviderbase;
+            provider?.PrepareStartInfo(info);
+            provider?.InitData(null);
+            provider?.InitOtherConfig(null);
+            List<string> plugins = provider?.GetBuiltinPluginPaths();
             int port = info.debuggPort > 0 ? info.debuggPort : DebuggingPortManager.CreatePort($"{profile.BrowserId}_{profile.Duplicate}_{TimeHelpers.awr()}");
             dataProvider.aBh.avK = port;
             string args = $"--user-data-dir=\"{info.UserDataPath}\" --remote-debugging-port={port} --browser-id={profile.BrowserId}";
@@ -32,6 +38,11 @@ namespace SuperBrowserShared.Model
                     args += $" --proxy-server={net.Scheme}://{net.Ip}:{net.Port}";
                 }
             }
+            if (plugins != null && plugins.Count > 0)
+            {
+                args += " --load-extension=\"" + string.Join(",", plugins) + "\"";
+            }
+
             if (!string.IsNullOrEmpty(info.LaunchUrl))
             {
                 args += " \"" + info.LaunchUrl + "\"";
@@ -48,6 +59,7 @@ namespace SuperBrowserShared.Model
             {
                 provider.Profile.CloseExitState = code;
                 NetChannelManager.Stop(provider.BrowserId);
+                (provider as SuperBrowserShared.Browser.IBrowserDataProviderbase)?.OnBrowserDispose(code);
                 LogHelpers.Info().Message($"browser {provider.BrowserId} exited {code}").Print();
             };
         }
@@ -71,6 +83,7 @@ namespace SuperBrowserShared.Model
                 profile.awC = TimeHelpers.awr();
                 profile.Status = (short)BrowserProgress.BrowserStatus.Running;
                 BrowserManageProgressModel.SaveState(profile, 1);
+                (provider as SuperBrowserShared.Browser.IBrowserDataProviderbase)?.OnBrowserStartSuccess();
             };
         }
 

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SuperBrowserCommonShared;
-using SuperBrowserSharedProtocal.DataForJSModel;
 using SuperBrowserSharedProtocal.Win.Plugin;
 using System;
 using System.Collections.Generic;
@@ -11,20 +10,10 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
-using SuperBrowserCommonShared.Control;
-using SuperBrowserCommonShared.User;
 using System.Reflection;
-using SuperBrowserShared.ControlUtil;
 using SuperBrowserCommonShared.Browser;
-using SuperBrowserSharedProtocal.Constant;
-using SuperBrowserSharedProtocal.DataWrapper;
 using Ionic.Zip;
-using Titanium.Web.Proxy.Http;
-using SuperBrowserShared.Control;
-using SuperBrowserSharedProtocal.Browser.DataWrapper;
-using SuperBrowserShared.Model.Bll.Plugin.Browser;
 using SuperBrowserShared.Model.Plugin;
-using SuperBrowserShared.Model.Bll.Plugin;
 
 namespace SuperBrowserShared.Model.Plugin
 {
@@ -341,10 +330,8 @@ namespace SuperBrowserShared.Model.Plugin
                 {
                     foreach (var item in plugInList)
                     {
-                        // Substring cuts the prefix length without checking that the prefix is
-                        // there. An ID shorter than the prefix throws, and one with a different
-                        // prefix is compared wrongly.
-                        if (idList.Contains(item.Substring(PluginDefine.EXTENSION_ID_REPLACEMENT_PREFIX.Length)))
+                        // The prefix, where the ID has it, is cut before the comparison.
+                        if (idList.Contains(item.StartsWith(PluginDefine.EXTENSION_ID_REPLACEMENT_PREFIX) ? item.Substring(PluginDefine.EXTENSION_ID_REPLACEMENT_PREFIX.Length) : item))
                             plugInIdList.Add(item);
                     }
                 }
@@ -381,9 +368,8 @@ namespace SuperBrowserShared.Model.Plugin
                 {
                     foreach (var item in plugInList)
                     {
-                        // This is the same prefix-length cut as the sidebar list. The ID must be
-                        // at least as long as the prefix.
-                        if (idList.Contains(item.Substring(PluginDefine.EXTENSION_ID_REPLACEMENT_PREFIX.Length)))
+                        // This is the same prefix cut as the sidebar list.
+                        if (idList.Contains(item.StartsWith(PluginDefine.EXTENSION_ID_REPLACEMENT_PREFIX) ? item.Substring(PluginDefine.EXTENSION_ID_REPLACEMENT_PREFIX.Length) : item))
                             plugInIdList.Add(item);
                     }
                 }
@@ -549,6 +535,11 @@ namespace SuperBrowserShared.Model.Plugin
             };
 
             return lst;
+        }
+        // 阿里系插件（星核的模板登录模式下剔除）
+        private static List<string> GetAliPlugInList()
+        {
+            return new List<string> { SBSearch1688IconAlibabaPNameControlReal.PLUGIN_SEARCH_1688_ICON };
         }
         /// <summary>
         /// 2020.6.14改造升级支持多客户端部署，弹窗串行遍历插件最新状态
@@ -1059,7 +1050,7 @@ namespace SuperBrowserShared.Model.Plugin
         {
             bool bPlugIn = true;
             // The launch address getters below return null for a null provider, and for any core
-            // other than SUPPERCORE or GLOBALSHOP. CreateId then throws on that null.
+            // other than SUPPERCORE or GLOBALSHOP; CreateId then gives the external id.
             bool bLoginPluginUse = dataProvider == null ? false : (dataProvider.ClientCoreType == CoreType.SUPPERCORE || dataProvider.ClientCoreType == CoreType.GLOBALSHOP);
 
             bPlugIn = bLoginPluginUse;
@@ -1647,7 +1638,8 @@ namespace SuperBrowserShared.Model.Plugin
                 if (fileWatchDic.ContainsKey((string)installPath))
                     fileWatchDic.Remove((string)installPath);
             }
-            var execName = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
+            // The program's folder (the domain's base: a hosted AppDomain has no entry assembly).
+            var execName = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
             // Names missing from this list are never re-checked after a change on disk. Names
             // listed here but without a case below only cost the sleep.
             var builtinPlugInList = new List<string>(new string[] { PluginConst.PLUGIN_ACCOUNTLOGIN, SBSearch1688IconAlibabaPNameControlReal.PLUGIN_SEARCH_1688_ICON, SBBackgroundPName, SBCRMPName, SBWorkbenchPName, SBShopReportPName, SBHelpPName, SBSemsPName, SBSettingPName, SBMessagePName, SBEcologyPName, SBPasswordPName, SBShopPName, SBRPAName, SBRPAEditorName, SBEnvName, SBRPAPlayerName, SBTodoName, SBShieldName, SBLinkFox ,SBUpdate});
@@ -2186,14 +2178,13 @@ namespace SuperBrowserShared.Model.Plugin
         /// Takes the second-to-last '/' segment of the launch address as the ID. For
         /// "h/sbs_crm/crm.html#notice?seqId=0&amp;message=7" that is "sbs_crm". A segment without
         /// the core's prefix becomes "sbs_extension_ALL-SYSTEM". An address with no '/' at all
-        /// becomes "sbs_extension_external". The path must not be null, because Split is called on
-        /// it directly.
+        /// becomes "sbs_extension_external", as does a null path (a core without plugin pages).
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string CreateId(string path, CoreType coreType)
         {
             string requestIdString;
-            var split = path.Split('/');
+            var split = (path ?? string.Empty).Split('/');
 
             var prefix = GetPrefix(coreType);
             if (split.Length >= 2)
