@@ -40,7 +40,7 @@ namespace SuperBrowserShared.Model
             // 工作台、容器用各自的数据驱动
             string id = browserId?.ToString();
             Cef_DataProvider provider = id == SuperBrowserShared.Browser.WorkbenchDataProvider.GetWorkbenchId() ? new SuperBrowserShared.Browser.WorkbenchDataProvider()
-                : id == SuperBrowserShared.Browser.ContainerDataProvider.GetContainerId() ? new SuperBrowserShared.Browser.ContainerDataProvider() : new Cef_DataProvider();
+                : id == SuperBrowserShared.Browser.ContainerDataProvider.GetContainerId() ? new SuperBrowserShared.Browser.ContainerDataProvider() : new SuperBrowserShared.Browser.BrowserDataProvider(browserId);
             provider.BrowserIdData = browserId;
             provider.RunType = awv;
             provider.StarInfo = starInfo;
