@@ -1,6 +1,6 @@
 // Stand-in for the WebDAV client library the 006 remote names (namespace WebDav; no WebDAV client package is
-// served): the members 006 calls, over System.Net.Http (PROPFIND, GET with a range, PUT, MKCOL, MOVE, DELETE,
-// LOCK/UNLOCK), the multistatus and lock replies read with System.Xml.Linq.
+// served): the members 006 calls, over System.Net.Http (PROPFIND, PROPPATCH, GET with a range, PUT, MKCOL, MOVE,
+// DELETE, LOCK/UNLOCK), the multistatus and lock replies read with System.Xml.Linq.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -35,10 +35,17 @@ namespace WebDav
         public DateTime LastModifiedDate { get; set; }
         public bool IsCollection { get; set; }
         public string ETag { get; set; }
+        /// <summary>The client's own (dead) properties, by name.</summary>
+        public Dictionary<string, string> Properties { get; } = new Dictionary<string, string>();
+
+        /// <summary>The href of the folder holding the resource ("/a/" for "/a/b" and "/a/b/").</summary>
+        public string GetParentUri() => Uri.Substring(0, Uri.TrimEnd('/').LastIndexOf('/') + 1);
     }
 
     public class PropfindResponse : WebDavResponse
     {
+        /// <summary>The status as a number (the shape the folder listing compares).</summary>
+        public new int StatusCode => (int)base.StatusCode;
         public List<WebDavResource> Resources { get; } = new List<WebDavResource>();
         public WebDavResource this[int index] => Resources[index];
     }
@@ -90,9 +97,31 @@ namespace WebDav
         public WebDavSession WebDavSession { get; set; }
     }
 
+    /// <summary>A WebDAV property to write with PROPPATCH: a name under the client's namespace and its value.</summary>
+    public class PropertySet
+    {
+        public PropertySet(string name, string value) { Name = name; Value = value; }
+        public string Name { get; }
+        public string Value { get; }
+    }
+
+    /// <summary>What a PROPFIND asks for besides all properties: the client's own properties and their namespaces (prefix, uri).</summary>
+    public class PropfindParameters
+    {
+        public IReadOnlyCollection<XName> CustomProperties { get; set; }
+        public IDictionary<string, string> Namespaces { get; set; }
+    }
+
+    public class WebDavClientParams
+    {
+        public Uri BaseAddress { get; set; }
+    }
+
     public class WebDavClient : IDisposable
     {
         internal static readonly XNamespace D = "DAV:";
+        /// <summary>Namespace of the client's own (dead) properties.</summary>
+        public const string PropertyNamespace = "urn:virtualfile:";
         private readonly HttpClient http;
 
         public WebDavClient(Uri baseAddress, ICredentials credentials = null)
@@ -101,6 +130,8 @@ namespace WebDav
         }
 
         public Uri BaseAddress => http.BaseAddress;
+
+        public WebDavClientParams Params => new WebDavClientParams { BaseAddress = http.BaseAddress };
 
         protected async Task<HttpResponseMessage> SendAsync(string method, string uri, HttpContent content = null, IDictionary<string, string> headers = null, HttpCompletionOption option = HttpCompletionOption.ResponseContentRead)
         {
@@ -121,9 +152,16 @@ namespace WebDav
         private static StringContent Xml(XElement body) => new StringContent(new XDocument(body).ToString(), Encoding.UTF8, "application/xml");
 
         /// <summary>PROPFIND of a resource (depth 0) or a folder and its children (depth 1), with all properties.</summary>
-        public async Task<PropfindResponse> PropfindAsync(string uri, int depth = 0)
+        public Task<PropfindResponse> PropfindAsync(string uri, int depth = 0) => PropfindAsync(uri, depth, new XElement(D + "propfind", new XElement(D + "allprop")));
+
+        /// <summary>PROPFIND of a folder and its children (depth 1), with all properties and the client's own ones.</summary>
+        public Task<PropfindResponse> Propfind(string uri, PropfindParameters parameters) => PropfindAsync(uri, 1, new XElement(D + "propfind",
+            parameters.Namespaces?.Select(n => new XAttribute(XNamespace.Xmlns + n.Key, n.Value)), new XElement(D + "allprop"),
+            new XElement(D + "include", parameters.CustomProperties?.Select(p => new XElement(p)))));
+
+        private async Task<PropfindResponse> PropfindAsync(string uri, int depth, XElement body)
         {
-            using (var response = await SendAsync("PROPFIND", uri, Xml(new XElement(D + "propfind", new XElement(D + "allprop"))), new Dictionary<string, string> { ["Depth"] = depth.ToString() }))
+            using (var response = await SendAsync("PROPFIND", uri, Xml(body), new Dictionary<string, string> { ["Depth"] = depth.ToString() }))
             {
                 var result = await Answer<PropfindResponse>(response);
                 if (response.StatusCode != (HttpStatusCode)207)
@@ -139,6 +177,7 @@ namespace WebDav
                         else if (prop.Name == D + "getlastmodified") resource.LastModifiedDate = DateTime.Parse(prop.Value, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
                         else if (prop.Name == D + "resourcetype") resource.IsCollection = prop.Element(D + "collection") != null;
                         else if (prop.Name == D + "getetag") resource.ETag = prop.Value;
+                        else if (prop.Name.NamespaceName == PropertyNamespace) resource.Properties[prop.Name.LocalName] = prop.Value;
                     }
                     result.Resources.Add(resource);
                 }
@@ -166,6 +205,26 @@ namespace WebDav
             if (lockToken != null) headers["If"] = "(<" + lockToken + ">)";
             using (var response = await SendAsync("PUT", uri, new StreamContent(content ?? new MemoryStream()), headers))
                 return await Answer<WebDavResponse>(response);
+        }
+
+        public Task<WebDavResponse> PutFile(string uri, Stream content) => PutAsync(uri, content);
+
+        public Task<WebDavResponse> PutFile(string uri, byte[] content) => PutAsync(uri, new MemoryStream(content));
+
+        public Task<WebDavResponse> Mkcol(string uri) => MkcolAsync(uri);
+
+        /// <summary>PROPPATCH setting the client's own properties; a multistatus whose property failed is a failure.</summary>
+        public async Task<WebDavResponse> PropPatch(string uri, IEnumerable<PropertySet> properties)
+        {
+            XNamespace ns = PropertyNamespace;
+            var body = new XElement(D + "propertyupdate", new XElement(D + "set", new XElement(D + "prop", properties.Select(p => new XElement(ns + p.Name, p.Value)))));
+            using (var response = await SendAsync("PROPPATCH", uri, Xml(body)))
+            {
+                var result = await Answer<WebDavResponse>(response);
+                if (response.StatusCode == (HttpStatusCode)207 && !(await Text(response)).Contains(" 200 "))
+                    result.StatusCode = HttpStatusCode.Conflict;
+                return result;
+            }
         }
 
         public async Task<WebDavResponse> MkcolAsync(string uri)

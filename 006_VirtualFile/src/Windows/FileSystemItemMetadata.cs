@@ -7,7 +7,7 @@ namespace VirtualFile.Windows
     /// <summary>
     /// Metadata of one file or folder as the placeholder keeps it.
     /// </summary>
-    public class FileSystemItemMetadata : IFileSystemItemMetadata
+    public class FileSystemItemMetadata : IFileSystemItemMetadata, IFolderMetadata
     {
         public string Name { get; set; }
 
@@ -39,5 +39,9 @@ namespace VirtualFile.Windows
         public DateTimeOffset? CreatedTime => CreationTime == default ? (DateTimeOffset?)null : new DateTimeOffset(CreationTime);
 
         public DateTimeOffset? ModifyTime => LastWriteTime == default ? (DateTimeOffset?)null : new DateTimeOffset(LastWriteTime);
+
+        DateTimeOffset? IFolderMetadata.LastAccessTime => LastAccessTime == default ? (DateTimeOffset?)null : new DateTimeOffset(LastAccessTime);
+
+        DateTimeOffset? IFolderMetadata.LastWriteTime => ModifyTime;
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Vanara.PInvoke;
 using System.Net;
@@ -119,6 +120,29 @@ namespace Program.Tests.VirtualFile
                 System.Threading.Thread.Sleep(100);
             Assert.True(Directory.Exists(Path.Combine(store, "dir")));
             Assert.Equal("mine", File.ReadAllText(Path.Combine(store, "local.txt")));
+        }
+
+        [Fact]
+        public void A_file_moved_in_keeps_its_time_on_the_server_and_a_listing_elsewhere_gives_it_back()
+        {
+            var time = new DateTime(2001, 2, 3, 4, 5, 6, DateTimeKind.Utc);
+            // Moved in whole from outside: one event, one creation on the server.
+            File.WriteAllText(user + "-dated.txt", "dated");
+            File.SetLastWriteTimeUtc(user + "-dated.txt", time);
+            File.Move(user + "-dated.txt", Path.Combine(user, "dated.txt"));
+            using (var dav = new WebDav.WebDavClient(new Uri(server.Url)))
+                for (var i = 0; i < 50 && !(dav.PropfindAsync("alice/dated.txt").Result.Resources.FirstOrDefault()?.Properties.TryGetValue("LOModifyTime", out var value) == true && value == "981173106"); i++)
+                    System.Threading.Thread.Sleep(100);
+
+            var other = user + "-other";
+            Directory.CreateDirectory(other);
+            using (var second = new EngineRemote(new Settings { UserFileSystemRootPath = other, RemoteStorageRootPath = server.Url + "alice" }))
+            {
+                second.Start();
+                CfDriverListFolder(other);
+                Assert.Equal(time, File.GetLastWriteTimeUtc(Path.Combine(other, "dated.txt")));
+            }
+            Directory.Delete(other, true);
         }
     }
 }

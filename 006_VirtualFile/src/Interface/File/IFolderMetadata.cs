@@ -15,5 +15,12 @@ namespace VirtualFile.Interface.File
         /// LastWriteTime as an offset time, null when not known.
         /// </summary>
         DateTimeOffset? ModifyTime { get; }
+
+        /// <summary>
+        /// LastAccessTime and LastWriteTime as offset times, null when not known.
+        /// </summary>
+        new DateTimeOffset? LastAccessTime { get; }
+
+        new DateTimeOffset? LastWriteTime { get; }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 using VirtualFile.Interface.File;
 using VirtualFile.Interface.ResultContext;
 using VirtualFile.Windows.Engines;
@@ -19,6 +20,33 @@ namespace VirtualFile.Windows.Context
 
         internal FolderListingResultContext(CF_CALLBACK_INFO callback, Engine engine) : base(callback, engine)
         {
+        }
+
+        private readonly List<IFileSystemItemMetadata> reported = new List<IFileSystemItemMetadata>();
+        private long reportedTotalCount;
+        private bool isFinal;
+
+        public Task ReportResult(IEnumerable<IFileSystemItemMetadata> children)
+        {
+            reported.AddRange(children);
+            return Task.CompletedTask;
+        }
+
+        public Task ReportChildrenTotalCount(long childrenTotalCount)
+        {
+            reportedTotalCount = childrenTotalCount;
+            return Task.CompletedTask;
+        }
+
+        public bool IsFinal
+        {
+            get => isFinal;
+            set
+            {
+                if (value && !isFinal)
+                    ReturnChildren(reported.ToArray(), reportedTotalCount);
+                isFinal = value;
+            }
         }
 
         public void ReturnChildren(IFileSystemItemMetadata[] aChildrenBlock, long childrenTotalCount)

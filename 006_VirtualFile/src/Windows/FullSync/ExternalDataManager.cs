@@ -19,6 +19,18 @@ namespace VirtualFile.Windows.FullSync
         public const string PropLOModifyTime = "LOModifyTime";
         public const string PropFileAttributes = "FileAttributes";
 
+        /// <summary>
+        /// An item's external data (JSON) with its parent's under "parent"; unchanged when the parent has none.
+        /// </summary>
+        public static string AddParentData(string data, string parentData)
+        {
+            if (data == null || parentData == null)
+                return data;
+            var item = Newtonsoft.Json.Linq.JObject.Parse(data);
+            item["parent"] = Newtonsoft.Json.Linq.JObject.Parse(parentData);
+            return item.ToString(Newtonsoft.Json.Formatting.None);
+        }
+
         public T Get<T>(string key) where T : class
         {
             return data.TryGetValue(key, out var value) ? value as T : null;

@@ -19,7 +19,7 @@ namespace VirtualFile.Windows.Local
                 FileSystemInfo info = VirtualFile.Helper.FileHelper.GetFileSystemItem(userFileSystemPath);
                 if (info == null)
                     return null;
-                return (IFileSystemItemMetadata)new FileSystemItemMetadataExt
+                return (IFileSystemItemMetadata)new FileSystem.FileMetadataExt
                 {
                     Name = info.Name,
                     FullPath = info.FullName,

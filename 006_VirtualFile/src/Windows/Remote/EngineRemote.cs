@@ -50,11 +50,11 @@ namespace VirtualFile.Windows.Remote
         public System.Threading.SemaphoreSlim LockWorkingCopyStateLock { get; } = new System.Threading.SemaphoreSlim(1, 1);
 
         /// <summary>
-        /// The item (file) of the user file system path, whose moves, deletes and locks go to the server.
+        /// The item (folder or file) of the user file system path, whose moves, deletes and locks go to the server.
         /// </summary>
         public VirtualFileSystemItemLock CreateFileSystemItemLock(string userFileSystemPath)
         {
-            return new VirtualFileLock(userFileSystemPath, this, logger);
+            return Directory.Exists(userFileSystemPath) ? (VirtualFileSystemItemLock)new VirtualFolderLock(userFileSystemPath, this, logger) : new VirtualFileLock(userFileSystemPath, this, logger);
         }
 
         /// <summary>
@@ -101,16 +101,18 @@ namespace VirtualFile.Windows.Remote
         }
 
         /// <summary>
-        /// The folder's children, from one PROPFIND of depth 1 (the folder itself left out).
+        /// The folder's children, from one PROPFIND of depth 1 (VirtualFolderLock); the ETag of each is the
+        /// server state a write is based on.
         /// </summary>
         public override async Task<IList<IFileSystemItem>> ListAsync(IFileSystemItem folder)
         {
-            var uri = new Uri(UserFileSystemPathToRemoteStoragePath(folder.FullPath).TrimEnd('/') + "/");
-            var response = await WebDav.PropfindAsync(uri.AbsoluteUri, 1);
-            Check(response, "PROPFIND " + uri);
+            var folderPath = pathMapping.ReverseMapPath(UserFileSystemPathToRemoteStoragePath(folder.FullPath));
             var list = new List<IFileSystemItem>();
-            foreach (var resource in response.Resources.Where(r => new Uri(uri, r.Uri).AbsolutePath.TrimEnd('/') != uri.AbsolutePath.TrimEnd('/')))
-                list.Add(Item(await pathMapping.ReverseMapItemAsync(new Uri(uri, resource.Uri).AbsoluteUri)));
+            foreach (var meta in await new VirtualFolderLock(folder.FullPath, this, logger).EnumerateChildrenAsync("*"))
+            {
+                VirtualFile.Windows.FullSync.ExternalDataManager.SetLocalFileStateIdentifier(PathOperations.CombinePaths(folderPath, meta.Name), meta.ETag);
+                list.Add(Item(meta));
+            }
             return list;
         }
 
@@ -166,8 +168,9 @@ namespace VirtualFile.Windows.Remote
         }
 
         /// <summary>
-        /// Sends a local file (PUT) or folder (MKCOL) to the server. A placeholder in sync, or partial (no
-        /// local data), has nothing to send.
+        /// Sends a local file or folder to the server through its folder (VirtualFolderLock: PUT or MKCOL, then its
+        /// times and attributes). A placeholder in sync, or partial (no local data), has nothing to send. Done when
+        /// the item is on the server, a file in a new state (a refused PUT leaves its ETag).
         /// </summary>
         public override async Task<bool> CreateAsync(string userFileSystemPath)
         {
@@ -176,21 +179,33 @@ namespace VirtualFile.Windows.Remote
             if (((PlaceholderItem.GetItem(userFileSystemPath)?.GetState() ?? PlaceholderState.Invalid) & (PlaceholderState.Partial | PlaceholderState.InSync)) != 0)
                 return true;
             var remote = UserFileSystemPathToRemoteStoragePath(userFileSystemPath);
+            var before = await WebDav.PropfindAsync(remote);
+            var folder = new VirtualFolderLock(Path.GetDirectoryName(userFileSystemPath), this, logger);
+            var meta = await FileSystemItemLocalMetadata.CreateChangedItemAsync(userFileSystemPath);
+            if (meta == null)
+                return false;
             if (FileHelper.IsFolder(userFileSystemPath))
-                return (await WebDav.MkcolAsync(remote)).IsSuccessful;
-            for (var attempt = 1; ; attempt++)
-            {
-                try
+                await folder.CreateFolderAsync((IFolderMetadata)meta);
+            else
+                for (var attempt = 1; ; attempt++)
                 {
-                    using (var content = new FileStream(userFileSystemPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
-                        return (await WebDav.PutAsync(remote, content)).IsSuccessful;
+                    try
+                    {
+                        using (var content = new FileStream(userFileSystemPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+                            await folder.CreateFileAsync((IFileMetadata)meta, content);
+                        break;
+                    }
+                    catch (IOException ex) when (attempt < 20)
+                    {
+                        logger.LogMessage(ex.Message, userFileSystemPath);
+                        await Task.Delay(100);
+                    }
                 }
-                catch (IOException ex) when (attempt < 20)
-                {
-                    logger.LogMessage(ex.Message, userFileSystemPath);
-                    await Task.Delay(100);
-                }
-            }
+            var after = await WebDav.PropfindAsync(remote);
+            if (!after.IsSuccessful)
+                return false;
+            VirtualFile.Windows.FullSync.ExternalDataManager.SetLocalFileStateIdentifier(pathMapping.ReverseMapPath(remote), after[0].ETag);
+            return FileHelper.IsFolder(userFileSystemPath) || !before.IsSuccessful || after[0].ETag != before[0].ETag;
         }
 
         public override async Task<IFileSystemItem> CreateAsync(WindowsFileSystemItem item, IFileSystemItemMetadata metadata)

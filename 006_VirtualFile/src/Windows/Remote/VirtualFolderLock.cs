@@ -14,11 +14,11 @@ using WebDav;
 
 namespace VirtualFile.Windows.Remote
 {
-    public class VirtualFolderLock : VirtualFileSystemItemLock, IFolder, IFileSystemItem, IVirtualFolder
+    public partial class VirtualFolderLock : VirtualFileSystemItemLock, IFolder, IFileSystemItem, IVirtualFolder
     {
         /// <summary>
         /// Creates a file under this folder, writing creation time, modification time and
-        /// attributes as WebDAV properties before the upload.
+        /// attributes as WebDAV properties after the upload.
         /// </summary>
         public async Task<byte[]> CreateFileAsync(IFileMetadata fileMetadata, Stream content = null)
         {
@@ -27,9 +27,26 @@ namespace VirtualFile.Windows.Remote
             {
                 var uri = new Uri(((RemoteConnectionSettings)await this.ConnectionSettingsAsync()).WebDavPath(PathOperations.CombinePaths(base.Path, fileMetadata.Name)));
 
-                // Properties are patched before the PUT that creates the resource, so each
-                // PROPPATCH targets a URI that may not exist on the server yet; each response is
-                // only traced and never checked.
+                if (content == null)
+                {
+                    // With no content, an empty body is sent so the file still gets created. This
+                    // branch writes no trace line.
+                    var r = await client.PutFile(uri.AbsoluteUri, new byte[] { });
+                    result = r.Description;
+                }
+                else
+                {
+                    var logMessage = LogMessageBuilder.StartBuild()
+                        .Append("Folder '").Append(this.Path).Append("' CreateFile '").Append(fileMetadata.Name).Append("' PutFile")
+                        .Append(", ServerName=").Append(client.Params.BaseAddress.AbsoluteUri)
+                        .Append(", RemotePath=").Append(uri.AbsoluteUri);
+                    var r = await client.PutFile(uri.AbsoluteUri, content);
+                    this.Trace.WriteServerLine(logMessage,  ApiLevelTags.AffectedContent, r);
+                    result = r.Description;
+                }
+
+                // The properties are patched once the PUT has made the resource; each response is
+                // only traced.
                 if (fileMetadata.CreatedTime != null)
                 {
                     var logMessage = LogMessageBuilder.StartBuild()
@@ -88,23 +105,6 @@ namespace VirtualFile.Windows.Remote
                     this.Trace.WriteServerLine(logMessage,  ApiLevelTags.AffectedMetadata, r);
 
                 }
-                if (content == null)
-                {
-                    // With no content, an empty body is sent so the file still gets created. This
-                    // branch writes no trace line.
-                    var r = await client.PutFile(uri.AbsoluteUri, new byte[] { });
-                    result = r.Description;
-                }
-                else
-                {
-                    var logMessage = LogMessageBuilder.StartBuild()
-                        .Append("Folder '").Append(this.Path).Append("' CreateFile '").Append(fileMetadata.Name).Append("' PutFile")
-                        .Append(", ServerName=").Append(client.Params.BaseAddress.AbsoluteUri)
-                        .Append(", RemotePath=").Append(uri.AbsoluteUri);
-                    var r = await client.PutFile(uri.AbsoluteUri, content);
-                    this.Trace.WriteServerLine(logMessage,  ApiLevelTags.AffectedContent, r);
-                    result = r.Description;
-                }
             }
             // The caller receives the ASCII bytes of the PUT response description; characters
             // outside ASCII become '?'.
@@ -113,7 +113,7 @@ namespace VirtualFile.Windows.Remote
 
         /// <summary>
         /// Creates a subfolder under this folder, writing the same properties as CreateFileAsync
-        /// before MKCOL.
+        /// after MKCOL.
         /// </summary>
         public async Task<byte[]> CreateFolderAsync(IFolderMetadata folderMetadata)
         {
@@ -122,6 +122,10 @@ namespace VirtualFile.Windows.Remote
             using (var client = await DavClientHelper.CreateClientAsync(this._gScope))
             {               
                 var uri = new Uri(((RemoteConnectionSettings)await this.ConnectionSettingsAsync()).WebDavPath(PathOperations.CombinePaths(base.Path, folderMetadata.Name)));
+                // MKCOL is sent before the property patches, as the PUT is for files; its
+                // description is returned as ASCII bytes.
+                var response = await client.Mkcol(uri.AbsoluteUri);
+                result = response.Description;
 
                 if (folderMetadata.CreatedTime != null)
                 {
@@ -175,10 +179,6 @@ namespace VirtualFile.Windows.Remote
                         .Append(", RemotePath=").Append(uri.AbsoluteUri),  ApiLevelTags.AffectedMetadata, r);
 
                 }
-                // MKCOL is sent after the property patches, mirroring the order used for files;
-                // its description is returned as ASCII bytes.
-                var response = await client.Mkcol(uri.AbsoluteUri);
-                result = response.Description;
             }
             return Encoding.ASCII.GetBytes(result);
         }
