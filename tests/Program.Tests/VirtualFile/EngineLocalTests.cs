@@ -52,7 +52,7 @@ namespace Program.Tests.VirtualFile
         /// <summary>
         /// A read the engine cancels because the file just changed (the listing's own events) is read again.
         /// </summary>
-        private static byte[] Read(string path, long offset, long length)
+        internal static byte[] Read(string path, long offset, long length)
         {
             for (var i = 0; ; i++)
             {

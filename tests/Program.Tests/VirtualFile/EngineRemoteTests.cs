@@ -54,7 +54,7 @@ namespace Program.Tests.VirtualFile
             Assert.True(PlaceholderItem.IsPlaceholder(Path.Combine(user, "a.txt")));
             Assert.True(Directory.Exists(Path.Combine(user, "sub")));
 
-            Assert.Equal("3456", Encoding.ASCII.GetString(CfDriverRead(Path.Combine(user, "a.txt"), 3, 4)));
+            Assert.Equal("3456", Encoding.ASCII.GetString(EngineLocalTests.Read(Path.Combine(user, "a.txt"), 3, 4)));
         }
     
         [Fact]
@@ -120,6 +120,33 @@ namespace Program.Tests.VirtualFile
                 System.Threading.Thread.Sleep(100);
             Assert.True(Directory.Exists(Path.Combine(store, "dir")));
             Assert.Equal("mine", File.ReadAllText(Path.Combine(store, "local.txt")));
+        }
+
+        [Fact]
+        public void A_file_made_moved_and_deleted_on_the_server_by_another_client_is_seen_locally()
+        {
+            CfDriverListFolder(user);
+            using (var dav = new WebDav.WebDavClient(new Uri(server.Url)))
+            {
+                dav.PutAsync("alice/new.txt", new MemoryStream(Encoding.ASCII.GetBytes("theirs"))).Wait();
+                Until(() => PlaceholderItem.IsPlaceholder(Path.Combine(user, "new.txt")));
+                Assert.Equal("theirs", Encoding.ASCII.GetString(EngineLocalTests.Read(Path.Combine(user, "new.txt"), 0, 6)));
+
+                dav.MoveAsync("alice/new.txt", "alice/sub/moved.txt").Wait();
+                Until(() => File.Exists(Path.Combine(user, "sub", "moved.txt")));
+                Assert.False(File.Exists(Path.Combine(user, "new.txt")));
+
+                dav.DeleteAsync("alice/sub/moved.txt").Wait();
+                Until(() => !File.Exists(Path.Combine(user, "sub", "moved.txt")));
+                Assert.False(File.Exists(Path.Combine(user, "sub", "moved.txt")));
+            }
+        }
+
+        private static void Until(Func<bool> done)
+        {
+            for (var i = 0; i < 50 && !done(); i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.True(done());
         }
 
         [Fact]

@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using VirtualFile.Interface.File;
 using VirtualFile.Interface.OperationContext;
+using VirtualFile.Helper;
 using VirtualFile.Windows.FileSystem;
+using VirtualFile.Windows.Placeholder;
 
 namespace VirtualFile.Windows.Engines
 {
@@ -89,6 +92,83 @@ namespace VirtualFile.Windows.Engines
         public virtual IDisposable BeginOperationScope()
         {
             return new FileLock(null, settings.UserFileSystemRootPath, logger);
+        }
+
+        /// <summary>
+        /// Remote storage items this engine changed itself, and when: the remote storage's notices on them (and on
+        /// what they hold) in the next seconds are its own echo.
+        /// </summary>
+        protected readonly ConcurrentDictionary<string, DateTime> ownChanges = new ConcurrentDictionary<string, DateTime>();
+
+        /// <summary>
+        /// The user file system's path of an item of the remote storage, null outside the root.
+        /// </summary>
+        protected string Local(string remoteStorageUri)
+        {
+            var relative = pathMapping.ReverseMapPath(remoteStorageUri);
+            return relative == null ? null : settings.UserFileSystemRootPath.TrimEnd(Path.DirectorySeparatorChar) + relative.Replace('/', Path.DirectorySeparatorChar);
+        }
+
+        private bool IsOwnChange(string remoteStorageUri)
+        {
+            foreach (var change in ownChanges)
+                if (remoteStorageUri != null && DateTime.UtcNow - change.Value < TimeSpan.FromSeconds(2) && (remoteStorageUri == change.Key
+                    || remoteStorageUri.StartsWith(change.Key + "/") || remoteStorageUri.StartsWith(change.Key + Path.DirectorySeparatorChar)))
+                    return true;
+            return false;
+        }
+
+        protected async Task OnRemoteChange(Func<Task> change, string remoteStorageUri, string newRemoteStorageUri = null)
+        {
+            if (IsOwnChange(remoteStorageUri) || IsOwnChange(newRemoteStorageUri))
+                return;
+            try
+            {
+                await change();
+            }
+            catch (Exception ex)
+            {
+                LogError(ex.Message, remoteStorageUri, null, ex);
+            }
+        }
+
+        protected async Task OnRemoteCreated(string remoteStorageUri)
+        {
+            var local = Local(remoteStorageUri);
+            if (local == null || !Directory.Exists(Path.GetDirectoryName(local)))
+                return;
+            // The server state seen last (ETag), before reading the item records the new one.
+            var known = VirtualFile.Windows.FullSync.ExternalDataManager.GetLocalFileStateIdentifier(pathMapping.ReverseMapPath(remoteStorageUri));
+            var meta = await pathMapping.ReverseMapItemAsync(remoteStorageUri);
+            if (FileHelper.Exists(local))
+            {
+                // A file's placeholder that holds no local change is made again from the changed item (not from the state it has).
+                if (FileHelper.IsFolder(local) || ((PlaceholderItem.GetItem(local)?.GetState() ?? PlaceholderState.Unknown) & PlaceholderState.InSync) == 0
+                    || meta.ETag != null && meta.ETag == known)
+                    return;
+                await ServerNotifications(local).DeleteAsync();
+            }
+            await ServerNotifications(Path.GetDirectoryName(local)).CreateAsync(new IFileSystemItemMetadata[] { meta.Fmtdata });
+            LogMessage("Created from the remote storage", local);
+        }
+
+        protected async Task OnRemoteDeleted(string remoteStorageUri)
+        {
+            var local = Local(remoteStorageUri);
+            if (local == null || !FileHelper.Exists(local))
+                return;
+            await ServerNotifications(local).DeleteAsync();
+            LogMessage("Deleted in the remote storage", local);
+        }
+
+        protected async Task OnRemoteRenamed(string oldRemoteStorageUri, string remoteStorageUri)
+        {
+            var local = Local(oldRemoteStorageUri);
+            var newLocal = Local(remoteStorageUri);
+            if (local == null || newLocal == null || !FileHelper.Exists(local) || FileHelper.Exists(newLocal))
+                return;
+            await ServerNotifications(local).MoveToAsync(newLocal);
+            LogMessage("Moved in the remote storage", local, newLocal);
         }
     }
 }

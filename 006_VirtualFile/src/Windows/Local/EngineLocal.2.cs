@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
@@ -21,12 +20,6 @@ namespace VirtualFile.Windows.Local
         private FileSystemWatcherQueued remoteWatcher;
 
         /// <summary>
-        /// Service folder paths this engine changed itself, and when: the watcher's events on them in the
-        /// next seconds are its own echo.
-        /// </summary>
-        private readonly ConcurrentDictionary<string, DateTime> ownChanges = new ConcurrentDictionary<string, DateTime>();
-
-        /// <summary>
         /// The service folder's path of an item of the user file system; own marks a change this engine
         /// is about to make there.
         /// </summary>
@@ -36,15 +29,6 @@ namespace VirtualFile.Windows.Local
             if (own)
                 ownChanges[remote] = DateTime.UtcNow;
             return remote;
-        }
-
-        /// <summary>
-        /// The user file system's path of an item of the service folder.
-        /// </summary>
-        private string Local(string remoteStorageUri)
-        {
-            var relative = pathMapping.ReverseMapPath(remoteStorageUri);
-            return relative == null ? null : settings.UserFileSystemRootPath.TrimEnd(Path.DirectorySeparatorChar) + relative.Replace('/', Path.DirectorySeparatorChar);
         }
 
         public override async Task<IFileSystemItem> GetFileSystemItemAsync(string userFileSystemPath, FileSystemItemType itemType, byte[] itemId = null)
@@ -177,61 +161,6 @@ namespace VirtualFile.Windows.Local
             remoteWatcher.Deleted += (s, e) => OnRemoteChange(() => OnRemoteDeleted(e.FullPath), e.FullPath).Wait();
             remoteWatcher.Renamed += (s, e) => OnRemoteChange(() => OnRemoteRenamed(e.OldFullPath, e.FullPath), e.OldFullPath, e.FullPath).Wait();
             remoteWatcher.Start();
-        }
-
-        private bool IsOwnChange(string remoteStorageUri)
-        {
-            return remoteStorageUri != null && ownChanges.TryGetValue(remoteStorageUri, out var time) && DateTime.UtcNow - time < TimeSpan.FromSeconds(2);
-        }
-
-        private async Task OnRemoteChange(Func<Task> change, string remoteStorageUri, string newRemoteStorageUri = null)
-        {
-            if (IsOwnChange(remoteStorageUri) || IsOwnChange(newRemoteStorageUri))
-                return;
-            try
-            {
-                await change();
-            }
-            catch (Exception ex)
-            {
-                LogError(ex.Message, remoteStorageUri, null, ex);
-            }
-        }
-
-        private async Task OnRemoteCreated(string remoteStorageUri)
-        {
-            var local = Local(remoteStorageUri);
-            if (local == null || !Directory.Exists(Path.GetDirectoryName(local)))
-                return;
-            if (FileHelper.Exists(local))
-            {
-                // A file's placeholder that holds no local change is made again from the changed item.
-                if (FileHelper.IsFolder(local) || ((PlaceholderItem.GetItem(local)?.GetState() ?? PlaceholderState.Unknown) & PlaceholderState.InSync) == 0)
-                    return;
-                await ServerNotifications(local).DeleteAsync();
-            }
-            var meta = await pathMapping.ReverseMapItemAsync(remoteStorageUri);
-            await ServerNotifications(Path.GetDirectoryName(local)).CreateAsync(new IFileSystemItemMetadata[] { meta.Fmtdata });
-            LogMessage("Created from the remote storage", local);
-        }
-
-        private async Task OnRemoteDeleted(string remoteStorageUri)
-        {
-            var local = Local(remoteStorageUri);
-            if (local == null || !FileHelper.Exists(local))
-                return;
-            await ServerNotifications(local).DeleteAsync();
-            LogMessage("Deleted in the remote storage", local);
-        }
-
-        private async Task OnRemoteRenamed(string oldRemoteStorageUri, string remoteStorageUri)
-        {
-            var local = Local(oldRemoteStorageUri);
-            var newLocal = Local(remoteStorageUri);
-            if (local == null || newLocal == null || !FileHelper.Exists(local) || FileHelper.Exists(newLocal))
-                return;
-            await ServerNotifications(local).MoveToAsync(newLocal);
-            LogMessage("Moved in the remote storage", local, newLocal);
         }
     }
 }

@@ -60,6 +60,7 @@ namespace VirtualFile.Windows.Local
                     {
                         CreationTime = item.CreationTime,
                         FileAttributes = item.Attributes,
+                        FileSize = item.FileSize,
                         LastAccessTime = item.LastAccessTime,
                         LastWriteTime = item.LastWriteTime,
                         [PlaceholderFile.UsnPropertyName] = item.Usn,

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json;
 using VirtualFile.Helper;
 using VirtualFile.Interface;
 using VirtualFile.Interface.File;
@@ -12,6 +13,7 @@ using VirtualFile.Windows.FileSystem;
 using VirtualFile.Windows.Local;
 using VirtualFile.Windows.Placeholder;
 using WebDav;
+using WebSocketSharp;
 
 namespace VirtualFile.Windows.Remote
 {
@@ -21,6 +23,8 @@ namespace VirtualFile.Windows.Remote
     public partial class EngineRemote : Engine
     {
         private UserFileSystemMonitor fileWatcher;
+
+        private WebSocket notifications;
 
         /// <summary>
         /// The client of the server; dav is its other name.
@@ -69,11 +73,13 @@ namespace VirtualFile.Windows.Remote
         {
             base.Start();
             fileWatcher = new UserFileSystemMonitor(settings.UserFileSystemRootPath, this, logger);
+            StartRemoteMonitor();
         }
 
         public override void Stop()
         {
             fileWatcher?.Dispose();
+            notifications?.Close();
             base.Stop();
         }
 
@@ -146,7 +152,7 @@ namespace VirtualFile.Windows.Remote
 
         public override async Task MoveAsync(IFile oldFile, IFile newFile)
         {
-            Check(await WebDav.MoveAsync(UserFileSystemPathToRemoteStoragePath(oldFile.FullPath), UserFileSystemPathToRemoteStoragePath(newFile.FullPath)), "MOVE " + oldFile.FullPath);
+            Check(await WebDav.MoveAsync(Own(UserFileSystemPathToRemoteStoragePath(oldFile.FullPath)), Own(UserFileSystemPathToRemoteStoragePath(newFile.FullPath))), "MOVE " + oldFile.FullPath);
         }
 
         public override Task MoveAsync(IFileSystemItem item, WindowsFileSystemItem targetParent, string targetName)
@@ -162,7 +168,7 @@ namespace VirtualFile.Windows.Remote
 
         public override async Task DeleteAsync(string userFileSystemPath)
         {
-            var response = await WebDav.DeleteAsync(UserFileSystemPathToRemoteStoragePath(userFileSystemPath));
+            var response = await WebDav.DeleteAsync(Own(UserFileSystemPathToRemoteStoragePath(userFileSystemPath)));
             if (response.StatusCode != System.Net.HttpStatusCode.NotFound)
                 Check(response, "DELETE " + userFileSystemPath);
         }
@@ -170,7 +176,7 @@ namespace VirtualFile.Windows.Remote
         /// <summary>
         /// Sends a local file or folder to the server through its folder (VirtualFolderLock: PUT or MKCOL, then its
         /// times and attributes). A placeholder in sync, or partial (no local data), has nothing to send. Done when
-        /// the item is on the server, a file in a new state (a refused PUT leaves its ETag).
+        /// the item is on the server in a new state (a refused PUT leaves its ETag).
         /// </summary>
         public override async Task<bool> CreateAsync(string userFileSystemPath)
         {
@@ -180,6 +186,15 @@ namespace VirtualFile.Windows.Remote
                 return true;
             var remote = UserFileSystemPathToRemoteStoragePath(userFileSystemPath);
             var before = await WebDav.PropfindAsync(remote);
+            // A folder on the server, or a file not changed since the server's was written (to the second, as the
+            // server keeps it), has nothing to send.
+            if (before.IsSuccessful && (FileHelper.IsFolder(userFileSystemPath)
+                || System.IO.File.GetLastWriteTimeUtc(userFileSystemPath) < before[0].LastModifiedDate.AddSeconds(1)))
+                return true;
+            // A placeholder whose item is gone from the server was deleted or moved there: it is not sent again.
+            if (!before.IsSuccessful && PlaceholderItem.IsPlaceholder(userFileSystemPath))
+                return false;
+            Own(remote);
             var folder = new VirtualFolderLock(Path.GetDirectoryName(userFileSystemPath), this, logger);
             var meta = await FileSystemItemLocalMetadata.CreateChangedItemAsync(userFileSystemPath);
             if (meta == null)
@@ -205,7 +220,7 @@ namespace VirtualFile.Windows.Remote
             if (!after.IsSuccessful)
                 return false;
             VirtualFile.Windows.FullSync.ExternalDataManager.SetLocalFileStateIdentifier(pathMapping.ReverseMapPath(remote), after[0].ETag);
-            return FileHelper.IsFolder(userFileSystemPath) || !before.IsSuccessful || after[0].ETag != before[0].ETag;
+            return !before.IsSuccessful || after[0].ETag != before[0].ETag;
         }
 
         public override async Task<IFileSystemItem> CreateAsync(WindowsFileSystemItem item, IFileSystemItemMetadata metadata)
@@ -216,7 +231,46 @@ namespace VirtualFile.Windows.Remote
 
         public override async Task UploadAsync(WindowsFileSystemItem item, Stream content, IOperationContext operationContext = null)
         {
-            Check(await WebDav.PutAsync(UserFileSystemPathToRemoteStoragePath(item.Path), content), "PUT " + item.Path);
+            Check(await WebDav.PutAsync(Own(UserFileSystemPathToRemoteStoragePath(item.Path)), content), "PUT " + item.Path);
+        }
+
+        /// <summary>
+        /// Marks a server address this engine is about to change (its notices are the engine's own echo).
+        /// </summary>
+        private string Own(string remoteStorageUri)
+        {
+            ownChanges[new Uri(remoteStorageUri).AbsoluteUri] = DateTime.UtcNow;
+            return remoteStorageUri;
+        }
+
+        /// <summary>
+        /// The server's change notices (WebSocketMessage, on its web socket /.notify): items created, updated, deleted
+        /// or moved there by others become placeholders (again), go or move in the user file system; the changes
+        /// this engine made itself are left out. One notice at a time, in the order they came.
+        /// </summary>
+        private void StartRemoteMonitor()
+        {
+            notifications = new WebSocket("ws" + new Uri(new Uri(RemoteRootPath), "/.notify").AbsoluteUri.Substring(4));
+            notifications.OnMessage += (s, e) => OnNotification(JsonConvert.DeserializeObject<WebSocketMessage>(e.Data)).Wait();
+            notifications.Connect();
+        }
+
+        private Task OnNotification(WebSocketMessage message)
+        {
+            var item = new Uri(new Uri(RemoteRootPath), message.ItemPath).AbsoluteUri;
+            switch (message.EventType)
+            {
+                case "created":
+                case "updated":
+                    return OnRemoteChange(() => OnRemoteCreated(item), item);
+                case "deleted":
+                    return OnRemoteChange(() => OnRemoteDeleted(item), item);
+                case "moved":
+                    var target = new Uri(new Uri(RemoteRootPath), message.TargetPath).AbsoluteUri;
+                    return OnRemoteChange(() => OnRemoteRenamed(item, target), item, target);
+                default:
+                    return Task.CompletedTask;
+            }
         }
 
         public override void Dispose()
