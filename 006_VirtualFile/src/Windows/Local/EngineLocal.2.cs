@@ -155,9 +155,9 @@ namespace VirtualFile.Windows.Local
         private void StartRemoteMonitor()
         {
             remoteWatcher = new FileSystemWatcherQueued(settings.RemoteStorageRootPath, "*.*") { IncludeSubdirectories = true };
-            // One change at a time, in the order they came.
-            remoteWatcher.Created += (s, e) => OnRemoteChange(() => OnRemoteCreated(e.FullPath), e.FullPath).Wait();
-            remoteWatcher.Changed += (s, e) => OnRemoteChange(() => OnRemoteCreated(e.FullPath), e.FullPath).Wait();
+            // One change at a time, in the order they came; an item gone again since (moved or deleted) is left to its own notice.
+            remoteWatcher.Created += (s, e) => OnRemoteChange(() => FileHelper.Exists(e.FullPath) ? OnRemoteCreated(e.FullPath) : Task.CompletedTask, e.FullPath).Wait();
+            remoteWatcher.Changed += (s, e) => OnRemoteChange(() => FileHelper.Exists(e.FullPath) ? OnRemoteCreated(e.FullPath) : Task.CompletedTask, e.FullPath).Wait();
             remoteWatcher.Deleted += (s, e) => OnRemoteChange(() => OnRemoteDeleted(e.FullPath), e.FullPath).Wait();
             remoteWatcher.Renamed += (s, e) => OnRemoteChange(() => OnRemoteRenamed(e.OldFullPath, e.FullPath), e.OldFullPath, e.FullPath).Wait();
             remoteWatcher.Start();
