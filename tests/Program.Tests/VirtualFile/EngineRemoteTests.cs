@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Vanara.PInvoke;
 using System.Net;
@@ -53,7 +54,7 @@ namespace Program.Tests.VirtualFile
             Assert.True(PlaceholderItem.IsPlaceholder(Path.Combine(user, "a.txt")));
             Assert.True(Directory.Exists(Path.Combine(user, "sub")));
 
-            Assert.Equal("3456", Encoding.ASCII.GetString(CfDriverRead(Path.Combine(user, "a.txt"), 3, 4)));
+            Assert.Equal("3456", Encoding.ASCII.GetString(EngineLocalTests.Read(Path.Combine(user, "a.txt"), 3, 4)));
         }
     
         [Fact]
@@ -119,6 +120,56 @@ namespace Program.Tests.VirtualFile
                 System.Threading.Thread.Sleep(100);
             Assert.True(Directory.Exists(Path.Combine(store, "dir")));
             Assert.Equal("mine", File.ReadAllText(Path.Combine(store, "local.txt")));
+        }
+
+        [Fact]
+        public void A_file_made_moved_and_deleted_on_the_server_by_another_client_is_seen_locally()
+        {
+            CfDriverListFolder(user);
+            using (var dav = new WebDav.WebDavClient(new Uri(server.Url)))
+            {
+                dav.PutAsync("alice/new.txt", new MemoryStream(Encoding.ASCII.GetBytes("theirs"))).Wait();
+                Until(() => PlaceholderItem.IsPlaceholder(Path.Combine(user, "new.txt")));
+                Assert.Equal("theirs", Encoding.ASCII.GetString(EngineLocalTests.Read(Path.Combine(user, "new.txt"), 0, 6)));
+
+                dav.MoveAsync("alice/new.txt", "alice/sub/moved.txt").Wait();
+                Until(() => File.Exists(Path.Combine(user, "sub", "moved.txt")));
+                Assert.False(File.Exists(Path.Combine(user, "new.txt")));
+
+                dav.DeleteAsync("alice/sub/moved.txt").Wait();
+                Until(() => !File.Exists(Path.Combine(user, "sub", "moved.txt")));
+                Assert.False(File.Exists(Path.Combine(user, "sub", "moved.txt")));
+            }
+        }
+
+        private static void Until(Func<bool> done)
+        {
+            for (var i = 0; i < 50 && !done(); i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void A_file_moved_in_keeps_its_time_on_the_server_and_a_listing_elsewhere_gives_it_back()
+        {
+            var time = new DateTime(2001, 2, 3, 4, 5, 6, DateTimeKind.Utc);
+            // Moved in whole from outside: one event, one creation on the server.
+            File.WriteAllText(user + "-dated.txt", "dated");
+            File.SetLastWriteTimeUtc(user + "-dated.txt", time);
+            File.Move(user + "-dated.txt", Path.Combine(user, "dated.txt"));
+            using (var dav = new WebDav.WebDavClient(new Uri(server.Url)))
+                for (var i = 0; i < 50 && !(dav.PropfindAsync("alice/dated.txt").Result.Resources.FirstOrDefault()?.Properties.TryGetValue("LOModifyTime", out var value) == true && value == "981173106"); i++)
+                    System.Threading.Thread.Sleep(100);
+
+            var other = user + "-other";
+            Directory.CreateDirectory(other);
+            using (var second = new EngineRemote(new Settings { UserFileSystemRootPath = other, RemoteStorageRootPath = server.Url + "alice" }))
+            {
+                second.Start();
+                CfDriverListFolder(other);
+                Assert.Equal(time, File.GetLastWriteTimeUtc(Path.Combine(other, "dated.txt")));
+            }
+            Directory.Delete(other, true);
         }
     }
 }
