@@ -164,10 +164,11 @@ namespace NoticeShared
 
 		public Task AsyncStartPipeServer()
 		{
-			return Task.Run(() =>
+			//服务循环一直阻塞到停止：用独立线程，不占线程池（线程池忙时管道会迟迟无人监听）
+			return Task.Factory.StartNew(() =>
 			{
 				StartPipeServer();
-			});
+			}, TaskCreationOptions.LongRunning);
 		}
 
 		public void StopPipeServer()

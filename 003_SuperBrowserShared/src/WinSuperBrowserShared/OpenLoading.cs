@@ -79,12 +79,13 @@ namespace WinSuperBrowserShared
 					loadingClient = null;
 				sending = sending.ContinueWith(_ =>
 				{
-					// SendMessage fails until LoadingUI listens.
+					// SendMessage fails until LoadingUI listens. It runs on a thread of its own: queued behind a busy
+					// pool, the messages would be held back past their timeout.
 					while (!client.SendMessage(json) && DateTime.Now < until)
 						Thread.Sleep(200);
 					if (!show)
 						Stop(server, client);
-				});
+				}, TaskContinuationOptions.LongRunning);
 			}
 		}
 
