@@ -1,12 +1,16 @@
 // Stand-in for the web socket of the vendor's WebDAV server, which tells its clients what changed there (the
 // engine's WebSocketMessage: EventType created|updated|deleted|moved, ItemPath and TargetPath as server paths).
 // apache2 (stubs/WebDav/httpd.conf) serves the files and passes ws://<server>/.notify on to this program, which
-// watches the folder apache serves, leaving out apache's own temp files and property databases.
+// watches the folder apache serves (Linux inotify, which pairs the two halves of a rename: Mono's FileSystemWatcher
+// raises a move as a creation and a deletion, in either order), leaving out apache's own temp files and property databases.
 // Run: DavNotify.exe DAV_ROOT/data PORT
 using System;
 using System.IO;
 using System.Linq;
+using System.Collections.Generic;
 using System.Net;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -19,7 +23,15 @@ namespace DavNotify
     {
         private readonly string root;
         private readonly WebSocketServer server;
-        private readonly FileSystemWatcher watcher;
+        private readonly int inotify = inotify_init();
+        private readonly Dictionary<int, string> watches = new Dictionary<int, string>();
+
+        private const uint CloseWrite = 0x8, MovedFrom = 0x40, MovedTo = 0x80, Create = 0x100, Delete = 0x200, IsDir = 0x40000000;
+
+        [DllImport("libc")] private static extern int inotify_init();
+        [DllImport("libc")] private static extern int inotify_add_watch(int fd, string path, uint mask);
+        [DllImport("libc", SetLastError = true)] private static extern IntPtr read(int fd, byte[] buffer, IntPtr count);
+        [DllImport("libc")] private static extern int close(int fd);
 
         public DavNotify(string root, int port)
         {
@@ -28,13 +40,61 @@ namespace DavNotify
             server.Log.Level = LogLevel.Fatal;
             server.AddWebSocketService<Listener>("/");
             server.Start();
-            watcher = new FileSystemWatcher(this.root) { IncludeSubdirectories = true, NotifyFilter = NotifyFilters.FileName | NotifyFilters.DirectoryName | NotifyFilters.LastWrite };
-            watcher.Created += (s, e) => Send("created", e.FullPath);
-            watcher.Changed += (s, e) => { if (File.Exists(e.FullPath)) Send("updated", e.FullPath); };
-            watcher.Deleted += (s, e) => Send("deleted", e.FullPath);
-            // A PUT writes a temp file and renames it over the item.
-            watcher.Renamed += (s, e) => { if (Apache(e.OldFullPath)) Send("updated", e.FullPath); else Send("moved", e.OldFullPath, e.FullPath); };
-            watcher.EnableRaisingEvents = true;
+            Watch(this.root);
+            new Thread(Read) { IsBackground = true }.Start();
+        }
+
+        private void Watch(string folder)
+        {
+            lock (watches) watches[inotify_add_watch(inotify, folder, CloseWrite | MovedFrom | MovedTo | Create | Delete)] = folder;
+            foreach (var sub in Directory.GetDirectories(folder))
+                Watch(sub);
+        }
+
+        /// <summary>The watch's events in the order they came; a rename is a MovedFrom followed by the MovedTo with its cookie.</summary>
+        private void Read()
+        {
+            var buffer = new byte[65536];
+            string from = null;
+            uint cookie = 0;
+            for (;;)
+            {
+                var n = (int)read(inotify, buffer, (IntPtr)buffer.Length);
+                if (n < 0 && Marshal.GetLastWin32Error() == 4) // EINTR
+                    continue;
+                if (n <= 0)
+                    return;
+                for (var i = 0; i < n; i += 16 + BitConverter.ToInt32(buffer, i + 12))
+                {
+                    uint mask = BitConverter.ToUInt32(buffer, i + 4), c = BitConverter.ToUInt32(buffer, i + 8);
+                    string folder;
+                    lock (watches)
+                        if (!watches.TryGetValue(BitConverter.ToInt32(buffer, i), out folder)) continue;
+                    var path = Path.Combine(folder, Encoding.UTF8.GetString(buffer, i + 16, BitConverter.ToInt32(buffer, i + 12)).TrimEnd('\0'));
+                    // A rename's first half with no second one moved the item out of the folder.
+                    if (from != null && !((mask & MovedTo) != 0 && c == cookie))
+                        Send("deleted", from);
+                    if ((mask & MovedTo) != 0 && from != null && c == cookie)
+                    {
+                        // A PUT writes a temp file and renames it over the item.
+                        if (Apache(from)) Send("updated", path); else Send("moved", from, path);
+                        lock (watches)
+                            foreach (var w in watches.Where(w => w.Value == from || w.Value.StartsWith(from + "/")).ToList())
+                                watches[w.Key] = path + w.Value.Substring(from.Length);
+                    }
+                    else if ((mask & (Create | MovedTo)) != 0)
+                    {
+                        if ((mask & IsDir) != 0) Watch(path);
+                        Send("created", path);
+                    }
+                    else if ((mask & Delete) != 0)
+                        Send("deleted", path);
+                    else if ((mask & CloseWrite) != 0 && File.Exists(path))
+                        Send("updated", path);
+                    from = (mask & MovedFrom) != 0 ? path : null;
+                    cookie = c;
+                }
+            }
         }
 
         public static void Main(string[] args)
@@ -67,7 +127,7 @@ namespace DavNotify
 
         public void Dispose()
         {
-            watcher.Dispose();
+            close(inotify);
             server.Stop();
         }
     }
