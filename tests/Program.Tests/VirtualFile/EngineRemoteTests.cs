@@ -133,8 +133,8 @@ namespace Program.Tests.VirtualFile
                 Assert.Equal("theirs", Encoding.ASCII.GetString(EngineLocalTests.Read(Path.Combine(user, "new.txt"), 0, 6)));
 
                 dav.MoveAsync("alice/new.txt", "alice/sub/moved.txt").Wait();
-                Until(() => File.Exists(Path.Combine(user, "sub", "moved.txt")));
-                Assert.False(File.Exists(Path.Combine(user, "new.txt")));
+                // Mono moves a file by a link, then an unlink: for a moment it stands under both names.
+                Until(() => File.Exists(Path.Combine(user, "sub", "moved.txt")) && !File.Exists(Path.Combine(user, "new.txt")));
 
                 dav.DeleteAsync("alice/sub/moved.txt").Wait();
                 Until(() => !File.Exists(Path.Combine(user, "sub", "moved.txt")));
