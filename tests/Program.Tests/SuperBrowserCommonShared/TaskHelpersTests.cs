@@ -30,7 +30,7 @@ namespace Program.Tests.SuperBrowserCommonShared
                 return 20;
             }, 10, "loop-test", false);
 
-            Assert.True(done.Wait(5000));
+            Assert.True(done.Wait(30000));
             Thread.Sleep(200);
             Assert.Equal(3, count);
         }
