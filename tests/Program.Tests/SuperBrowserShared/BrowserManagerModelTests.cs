@@ -15,6 +15,15 @@ namespace Program.Tests.SuperBrowserShared
     [Collection("SuperBrowserAppInfo")]
     public class BrowserManagerModelTests
     {
+        // The browser core stand-in (browser.exe beside the tests) as the one core under root/cores; profiles under root/data.
+        internal static void InstallCore(string root)
+        {
+            SuperBrowserAppInfo.Root = Path.Combine(root, "data");
+            SuperBrowserAppInfo.CoreRoot = Path.Combine(root, "cores");
+            Directory.CreateDirectory(Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1"));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "browser.exe"), Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1", "browser.exe"));
+        }
+
         private static bool Wait(Func<bool> done)
         {
             for (int i = 0; i < 150 && !done(); i++) Thread.Sleep(100);
@@ -78,10 +87,7 @@ namespace Program.Tests.SuperBrowserShared
         public void LaunchStartsTheProfilesProxyChannelAndItsExitStopsIt()
         {
             string root = Path.Combine(Path.GetTempPath(), "bm21_" + Guid.NewGuid().ToString("N"));
-            SuperBrowserAppInfo.Root = Path.Combine(root, "data");
-            SuperBrowserAppInfo.CoreRoot = Path.Combine(root, "cores");
-            Directory.CreateDirectory(Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1"));
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "browser.exe"), Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1", "browser.exe"));
+            InstallCore(root);
             XToolStatus.Reset();
             global::SuperBrowserCommonShared.Helpers.TaskHelpers.Init(false);
             var info = new StarBrowseInfo { UserDataPath = "7121", ProxyInfo = Newtonsoft.Json.Linq.JObject.Parse("{\"proxy_type\":\"p\",\"ip\":\"127.0.0.9\",\"port\":3129}") };

@@ -62,9 +62,7 @@ namespace Program.Tests.SuperBrowserShared
         [Fact]
         public void AWorkbenchLaunchInstallsItsPluginsIntoVersionedFoldersAndLoadsThem()
         {
-            SuperBrowserAppInfo.CoreRoot = Path.Combine(root, "cores");
-            Directory.CreateDirectory(Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1"));
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "browser.exe"), Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1", "browser.exe"));
+            BrowserManagerModelTests.InstallCore(root);
             XToolStatus.Reset();
             global::SuperBrowserCommonShared.Helpers.TaskHelpers.Init(false);
             BrowserBasicModel.BrowserProfileModel.CoreTypes["-1"] = CoreType.SUPPERCORE;

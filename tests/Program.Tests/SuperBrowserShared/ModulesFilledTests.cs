@@ -58,10 +58,7 @@ namespace Program.Tests.SuperBrowserShared
         public void AccelerationModule_CreateNewTabOpensTheWorkbench()
         {
             string root = Path.Combine(Path.GetTempPath(), "wb20_" + Guid.NewGuid().ToString("N"));
-            SuperBrowserAppInfo.Root = Path.Combine(root, "data");
-            SuperBrowserAppInfo.CoreRoot = Path.Combine(root, "cores");
-            Directory.CreateDirectory(Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1"));
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "browser.exe"), Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1", "browser.exe"));
+            BrowserManagerModelTests.InstallCore(root);
             global::SuperBrowserCommonShared.Helpers.TaskHelpers.Init(false);
             BrowserManagerModel.Init();
             host.Register(new AccelerationModule());

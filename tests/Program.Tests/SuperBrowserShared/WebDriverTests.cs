@@ -29,10 +29,7 @@ namespace Program.Tests.SuperBrowserShared
         public void LineCommandsStartListAndStopABrowser()
         {
             string root = Path.Combine(Path.GetTempPath(), "wd25_" + Guid.NewGuid().ToString("N"));
-            SuperBrowserAppInfo.Root = Path.Combine(root, "data");
-            SuperBrowserAppInfo.CoreRoot = Path.Combine(root, "cores");
-            Directory.CreateDirectory(Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1"));
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "browser.exe"), Path.Combine(SuperBrowserAppInfo.CoreRoot, "core1", "browser.exe"));
+            BrowserManagerModelTests.InstallCore(root);
             XToolStatus.Reset();
             global::SuperBrowserCommonShared.Helpers.TaskHelpers.Init(true);
             BrowserManagerModel.Init();
