@@ -18,14 +18,7 @@ namespace SuperBrowserShared.Handler
         /// </summary>
         public static JObject Str2Json(string text)
         {
-            try
-            {
-                return JObject.Parse(text);
-            }
-            catch
-            {
-                return null;
-            }
+            return SuperBrowserShared.Network.JsonUtil.FromJson<JObject>(text);
         }
     }
 }
