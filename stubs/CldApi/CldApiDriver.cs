@@ -19,7 +19,7 @@ namespace Vanara.PInvoke
         private class Request
         {
             public string Path;
-            public long Offset, Length;
+            public long Offset, Length, Size;
             public byte[] Data;
             public long Received;
             public NTStatus Status = NTStatus.STATUS_SUCCESS;
@@ -40,6 +40,7 @@ namespace Vanara.PInvoke
             Wait(r, "data");
             // A failed or cancelled request fails the read, as the reading process would see it.
             if (r.Status != NTStatus.STATUS_SUCCESS) throw new IOException($"Reading {path} failed: {r.Status}.");
+            Array.Resize(ref r.Data, (int)r.Received);
             return r.Data;
         }
 
@@ -134,6 +135,7 @@ namespace Vanara.PInvoke
                 };
                 // Released with the request (a notice without reply keeps it): the provider copies it on its own thread.
                 request.Done.Task.ContinueWith(_ => pin.Free());
+                request.Size = info.FileSize;
                 callback(in info, in parameters);
                 return request;
             }
@@ -183,7 +185,8 @@ namespace Vanara.PInvoke
                         file.Write(r.Data, (int)(d.Offset - r.Offset), (int)d.Length);
                     }
                     File.SetLastWriteTimeUtc(r.Path, written);
-                    if ((r.Received += d.Length) < r.Length) break;
+                    // A range running past the end of the file is complete at the end of the file.
+                    if ((r.Received += d.Length) < Math.Min(r.Length, r.Size - r.Offset)) break;
                     if (r.Offset == 0 && Record(r.Path) is PlaceholderRecord hydrated && r.Length >= hydrated.Size) hydrated.Partial = false;
                     Finish(info, r);
                     break;

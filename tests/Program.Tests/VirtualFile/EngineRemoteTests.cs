@@ -55,6 +55,7 @@ namespace Program.Tests.VirtualFile
             Assert.True(Directory.Exists(Path.Combine(user, "sub")));
 
             Assert.Equal("3456", Encoding.ASCII.GetString(EngineLocalTests.Read(Path.Combine(user, "a.txt"), 3, 4)));
+            Assert.Equal("3456789", Encoding.ASCII.GetString(EngineLocalTests.Read(Path.Combine(user, "a.txt"), 3, 100)));
         }
     
         [Fact]
@@ -86,16 +87,25 @@ namespace Program.Tests.VirtualFile
             }
         }
 
-        [Fact]
-        public void A_locked_file_is_locked_on_the_server_until_it_is_unlocked()
+        private bool LockShownElsewhere()
         {
-            var item = engine.CreateFileSystemItemLock(Path.Combine(user, "a.txt"));
-            item.LockAsync(LockMode.Locked).Wait();
-            Assert.Equal(LockMode.Locked, item.GetLockModeAsync().Result);
+            var propfind = WebRequest.Create(server.Url + "alice/a.txt");
+            propfind.Method = "PROPFIND";
+            propfind.Headers["Depth"] = "0";
+            using (var response = new StreamReader(propfind.GetResponse().GetResponseStream()))
+                return response.ReadToEnd().Contains("activelock");
+        }
+
+        [Fact]
+        public void An_open_file_is_locked_on_the_server_until_it_is_closed()
+        {
+            CfDriverListFolder(user);
+            CfDriverOpen(Path.Combine(user, "a.txt"));
+            Until(LockShownElsewhere);
             Assert.Equal((HttpStatusCode)423, PutElsewhere());
 
-            item.UnlockAsync().Wait();
-            Assert.Equal(LockMode.Unlocked, item.GetLockModeAsync().Result);
+            CfDriverClose(Path.Combine(user, "a.txt"), false);
+            Until(() => !LockShownElsewhere());
             Assert.Equal(HttpStatusCode.NoContent, PutElsewhere());
         }
 

@@ -46,6 +46,14 @@ namespace VirtualFile.Windows.Engines
         /// </summary>
         public abstract Task acquireLockAsync(IFileSystemItem item);
 
+        /// <summary>
+        /// Gives back this client's lock of the remote item.
+        /// </summary>
+        public virtual Task releaseLockAsync(IFileSystemItem item)
+        {
+            return FileLock.GetLock(item.FullPath).ReleaseAsync();
+        }
+
         public abstract Task MoveAsync(IFile oldFile, IFile newFile);
 
         public abstract Task MoveAsync(IFileSystemItem item, WindowsFileSystemItem targetParent, string targetName);

@@ -1020,7 +1020,7 @@ namespace VirtualFile.Windows.Engines
                 // party stays in place.
                 if (fileLock.IsSelfLocked() == true)
                 {
-                    await fileLock.ReleaseAsync();
+                    await engine.releaseLockAsync(fileSystemItem);
                 }
                 // Runs only after the lock step. It is skipped when anything above throws.
                 context.Remove(path);

@@ -145,9 +145,22 @@ namespace VirtualFile.Windows.Remote
             return length > 0;
         }
 
-        public override Task acquireLockAsync(IFileSystemItem item)
+        /// <summary>
+        /// The in-process lock of the path, then the server's lock of the file (VirtualFileLock).
+        /// </summary>
+        public override async Task acquireLockAsync(IFileSystemItem item)
         {
-            return FileLock.GetLock(item.FullPath).EnterAsync(null);
+            await FileLock.GetLock(item.FullPath).EnterAsync(null);
+            await CreateFileSystemItemLock(item.FullPath).LockAsync(LockMode.Locked);
+        }
+
+        /// <summary>
+        /// The server's lock is given back before the in-process one, so a waiting open takes both anew.
+        /// </summary>
+        public override async Task releaseLockAsync(IFileSystemItem item)
+        {
+            await CreateFileSystemItemLock(item.FullPath).UnlockAsync();
+            await base.releaseLockAsync(item);
         }
 
         public override async Task MoveAsync(IFile oldFile, IFile newFile)
