@@ -65,7 +65,6 @@ namespace Program.Tests.SuperBrowserShared
             BrowserManagerModelTests.InstallCore(root);
             XToolStatus.Reset();
             global::SuperBrowserCommonShared.Helpers.TaskHelpers.Init(false);
-            BrowserBasicModel.BrowserProfileModel.CoreTypes["-1"] = CoreType.SUPPERCORE;
             try
             {
                 Assert.True(BrowserManagerModel.OpenWorkbench());
@@ -96,7 +95,6 @@ namespace Program.Tests.SuperBrowserShared
             finally
             {
                 BrowserManagerModel.CloseAllWebBrowser(0);
-                BrowserBasicModel.BrowserProfileModel.CoreTypes.Remove("-1");
             }
             Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("-1", 0) == null));
         }
@@ -105,7 +103,7 @@ namespace Program.Tests.SuperBrowserShared
         public void AChangedPluginFileIsNoticedByTheWatcherAndUnpackedAgain()
         {
             PluginCetralModel.CheckInterval = 600000; // the timed check stays out of the way: the watcher alone
-            var provider = new WorkbenchDataProvider { Profile = new BrowserProgress.BrowserProfile("-1", REBundle.avP, new StarBrowseInfo(), CoreType.SUPPERCORE) };
+            var provider = new WorkbenchDataProvider { Profile = new BrowserProgress.BrowserProfile("-1", REBundle.avP, new StarBrowseInfo(), BrowserBasicModel.BrowserProfileModel.GetCoreType("-1")) };
             Assert.True(provider.InitData(null));
             string folder = provider.GetBuiltinPluginPaths().Single(path => path.Contains("SBCRM"));
 
@@ -125,7 +123,7 @@ namespace Program.Tests.SuperBrowserShared
         public void TheTimedCheckRepairsAChangedPluginFolderInTheBrowsersList()
         {
             PluginCetralModel.CheckInterval = 300;
-            var provider = new WorkbenchDataProvider { Profile = new BrowserProgress.BrowserProfile("-1", REBundle.avP, new StarBrowseInfo(), CoreType.SUPPERCORE) };
+            var provider = new WorkbenchDataProvider { Profile = new BrowserProgress.BrowserProfile("-1", REBundle.avP, new StarBrowseInfo(), BrowserBasicModel.BrowserProfileModel.GetCoreType("-1")) };
             try
             {
                 Assert.True(provider.InitData(null));

@@ -12,11 +12,11 @@ namespace SuperBrowserShared.Model
     {
         public static class BrowserProfileModel
         {
-            public static Dictionary<string, CoreType> CoreTypes { get; } = new Dictionary<string, CoreType>();
-
+            // 工作台的启动页是其插件页，插件 id 按 SUPPERCORE 生成（BuiltinPluginModel.CreateWorkbenchPluginId），故工作台用 SUPPERCORE；
+            // 其他环境为 Blink，启动信息带 coreType 时以其为准（BrowserManagerModel.OpenWebBrowser）
             public static CoreType GetCoreType(string browserId)
             {
-                return CoreTypes.TryGetValue(browserId, out CoreType coreType) ? coreType : CoreType.Blink;
+                return browserId == SuperBrowserShared.Browser.WorkbenchDataProvider.GetWorkbenchId() ? CoreType.SUPPERCORE : CoreType.Blink;
             }
         }
 

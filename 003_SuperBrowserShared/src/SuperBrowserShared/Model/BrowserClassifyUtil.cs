@@ -20,10 +20,10 @@ namespace SuperBrowserShared.Model
         {
             BrowserProgress.BrowserProfile profile = dataProvider.Profile;
             StarBrowseInfo info = profile.StarBrowseInfo;
-            // 数据驱动准备启动信息和数据（内置插件）
+            // 数据驱动准备数据（内置插件）和启动信息（工作台的启动页要其插件已安装）
             var provider = dataProvider as SuperBrowserShared.Browser.IBrowserDataProviderbase;
-            provider?.PrepareStartInfo(info);
             provider?.InitData(null);
+            provider?.PrepareStartInfo(info);
             provider?.InitOtherConfig(null);
             List<string> plugins = provider?.GetBuiltinPluginPaths();
             int port = info.debuggPort > 0 ? info.debuggPort : DebuggingPortManager.CreatePort($"{profile.BrowserId}_{profile.Duplicate}_{TimeHelpers.awr()}");
