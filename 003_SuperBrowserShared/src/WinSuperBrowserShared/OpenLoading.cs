@@ -12,8 +12,8 @@ namespace WinSuperBrowserShared
 	/// <summary>
 	/// The loading popup: LoadingUI.exe beside the main exe, started on the first show with
 	/// --pipe_server_name (where it reads DataInfo JSON) and --pipe_client_name (where it heartbeats
-	/// back and exits when that pipe drops). Close sends the close and drops the heartbeat pipe; a
-	/// later show starts a new popup.
+	/// back and exits when that pipe drops). Close sends the close and, once the popup echoed the shows
+	/// it handled, drops the heartbeat pipe; a later show starts a new popup.
 	/// </summary>
 	public class OpenLoading : IOpenLoading
 	{
@@ -26,6 +26,8 @@ namespace WinSuperBrowserShared
 		private NoticeShared.NamedPipeServer replyServer;
 		private NoticeShared.NamedPipeClient loadingClient;
 		private DateTime deadline;
+		private SemaphoreSlim echoes;
+		private int shows;
 		private Task sending = Task.FromResult(0);
 
 		/// <summary>Pipe LoadingUI listens on (--pipe_server_name) for the current popup.</summary>
@@ -75,6 +77,8 @@ namespace WinSuperBrowserShared
 				var client = loadingClient;
 				var server = replyServer;
 				var until = deadline;
+				var echoed = echoes;
+				var shown = show ? ++shows : shows;
 				if (!show)
 					loadingClient = null;
 				sending = sending.ContinueWith(_ =>
@@ -84,7 +88,12 @@ namespace WinSuperBrowserShared
 					while (!client.SendMessage(json) && DateTime.Now < until)
 						Thread.Sleep(200);
 					if (!show)
+					{
+						// LoadingUI echoes every show it handled on the reply pipe before it handles the close: the pipe
+						// stays until those echoes came back (or the timeout passed), else the echo fails and the close is lost.
+						for (var i = 0; i < shown && echoed.Wait(timeout * 1000); i++) { }
 						Stop(server, client);
+					}
 				}, TaskContinuationOptions.LongRunning);
 			}
 		}
@@ -94,12 +103,19 @@ namespace WinSuperBrowserShared
 			var name = $"{Process.GetCurrentProcess().Id}_{browserId}_{duplicate}_{Interlocked.Increment(ref launches)}_loading";
 			LoadingPipeName = name + "_server";
 			ReplyPipeName = name + "_client";
+			var heartbeat = $"{Process.GetCurrentProcess().SessionId}_{ReplyPipeName}";
 			var client = new NoticeShared.NamedPipeClient(LoadingPipeName);
+			var echoed = new SemaphoreSlim(0);
 			NoticeShared.NamedPipeServer server = null;
-			// LoadingUI's heartbeat pipe; "" means it dropped (LoadingUI ended), so the next show starts a new one.
+			// LoadingUI's heartbeat pipe (its name, each second) and the echo of each show it handled; "" means it
+			// dropped (LoadingUI ended), so the next show starts a new one.
 			server = new NoticeShared.NamedPipeServer(ReplyPipeName, data =>
 			{
-				if (data != string.Empty) return;
+				if (data != string.Empty)
+				{
+					if (data != heartbeat) echoed.Release();
+					return;
+				}
 				lock (lockObj)
 				{
 					if (loadingClient != client) return;
@@ -110,6 +126,8 @@ namespace WinSuperBrowserShared
 			server.AsyncStartPipeServer();
 			loadingClient = client;
 			replyServer = server;
+			echoes = echoed;
+			shows = 0;
 			deadline = DateTime.Now.AddSeconds(timeout);
 
 			var exe = Path.Combine(BaseConfig.AppPath, LoadingAppFileName);
@@ -120,7 +138,7 @@ namespace WinSuperBrowserShared
 			}
 			try
 			{
-				Process.Start(new ProcessStartInfo(exe, $"--pipe_server_name={LoadingPipeName} --pipe_client_name={Process.GetCurrentProcess().SessionId}_{ReplyPipeName}") { UseShellExecute = false });
+				Process.Start(new ProcessStartInfo(exe, $"--pipe_server_name={LoadingPipeName} --pipe_client_name={heartbeat}") { UseShellExecute = false });
 			}
 			catch (Exception e)
 			{
