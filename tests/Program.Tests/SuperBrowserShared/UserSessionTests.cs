@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -145,10 +147,20 @@ namespace Program.Tests.SuperBrowserShared
             Assert.True(servers.Notices.TryTake(out var notice, 10000));
             Assert.Equal(new object[] { "n1", "Sale today", global::NoticeShared.MessageType.Information }, new object[] { notice.MessageId, notice.Content, notice.NoticeType });
 
+            // Reminders of each kind (task, robot, other) carry plain text: the popup gets them as Information
+            // notices (an empty card and the title), not as to-do cards, whose JSON content they lack.
             servers.Push.Push(userId, new JObject { { "requestType", PushModel.PUSH_TODO }, { "type", "pop_Task" }, { "id", "t1" }, { "title", "Task" }, { "content", "call back" }, { "taskid", "42" } });
-            Assert.True(servers.Notices.TryTake(out var reminder, 15000));
-            Assert.Equal(new object[] { "t1", global::NoticeShared.MessageType.Todo }, new object[] { reminder.MessageId, reminder.NoticeType });
-            Assert.EndsWith("value=42", reminder.Action);
+            servers.Push.Push(userId, new JObject { { "requestType", PushModel.PUSH_TODO }, { "type", "ant_robotPush" }, { "id", "t2" }, { "title", "Robot" }, { "content", new JObject { { "postContent", "posted" }, { "allowExtract", "false" } } } });
+            servers.Push.Push(userId, new JObject { { "requestType", PushModel.PUSH_TODO }, { "type", "remind" }, { "id", "t3" }, { "title", "Remind" }, { "content", "due" }, { "taskid", "43" } });
+            var reminders = new List<global::NoticeShared.NoticeInfo>();
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.True(servers.Notices.TryTake(out var reminder, 15000));
+                reminders.Add(reminder);
+            }
+            Assert.Equal(new[] { "t1 call back Information", "t2 posted Information", "t3 due Information" },
+                reminders.Select(r => $"{r.MessageId} {r.Content} {r.NoticeType}").OrderBy(r => r));
+            Assert.EndsWith("value=42", reminders.Find(r => r.MessageId == "t1").Action);
         }
 
         // A page's push module, called through the browser host stand-in, answers the connection's

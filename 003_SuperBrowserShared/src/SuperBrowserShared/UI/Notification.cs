@@ -17,7 +17,8 @@ namespace SuperBrowserShared.UI
                 Title = info.Title,
                 Content = info.Content,
                 TimeString = info.Date,
-                NoticeType = info.PushType == null ? NoticeShared.MessageType.Information : NoticeShared.MessageType.Todo
+                // 推送（含待办提醒）只有纯文本，没有待办卡片要的 JSON 字段与按钮，都按一般通知显示
+                NoticeType = NoticeShared.MessageType.Information
             });
         }
     }
