@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -25,6 +26,15 @@ namespace Program.Tests.SuperBrowserCommonShared
 
                 Assert.Equal(2, runs);
                 Assert.False(File.Exists(Path.Combine(dir, "_lock_i3-lock-bystander")));
+
+                int inside = 0, most = 0;
+                Task.WaitAll(new[] { 0, 1, 2 }.Select(_ => Task.Run(() => LockHelpers.LockWithFile("i3-lock-bystander", () =>
+                {
+                    most = Math.Max(most, Interlocked.Increment(ref inside));
+                    Thread.Sleep(300);
+                    Interlocked.Decrement(ref inside);
+                }, 5, dir))).ToArray());
+                Assert.Equal(1, most);
                 Assert.True(File.Exists(bystander));
                 Assert.Same(LockHelpers.GetBrowserLock("b1"), LockHelpers.GetBrowserLock("b1"));
             }

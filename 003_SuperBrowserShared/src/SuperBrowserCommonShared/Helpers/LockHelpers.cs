@@ -121,7 +121,7 @@ namespace SuperBrowserCommonShared.Helpers
                 {
                     // The lock file is named "_lock_" plus the given name and placed in
                     // lockfileDir, which defaults to the application base directory.
-                    var fs = (new FileInfo(Path.Combine(lockfileDir, $"_lock_{file}"))).Open(FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
+                    var fs = (new FileInfo(Path.Combine(lockfileDir, $"_lock_{file}"))).Open(FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
                     try
                     {
                         // Any exception, including one from the action, is caught by the outer
