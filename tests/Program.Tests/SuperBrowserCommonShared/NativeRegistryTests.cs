@@ -53,6 +53,19 @@ namespace Program.Tests.SuperBrowserCommonShared
                 Assert.Equal("Ping", (string)data["Action"]);
                 Assert.Equal(1, (int)data["x"]);
                 Assert.NotEqual("old", observer.Data.GetHead(LauncherConstant.EXTRA_METHOD_EX));
+
+                // A restart makes a new channel (new id); the old form's closing leaves it running.
+                observer.Got.Reset();
+                CoreIPCChanne.ReStart();
+                for (int i = 0; i < 100 && (CoreIPCChanne.GetChannelId() ?? id) == id; i++)
+                {
+                    Thread.Sleep(50);
+                }
+                Thread.Sleep(500);
+                Assert.True(CoreIPCChanne.IsStart);
+                CoreIPCChanne.AddObserver("__" + CoreIPCChanne.GetChannelId() + "__", "self", observer);
+                Assert.True(CoreIPCChanne.SendMsgSelf("Pong"));
+                Assert.True(observer.Got.Wait(5000));
             }
             finally
             {

@@ -50,7 +50,8 @@ namespace SuperBrowser.IPC
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing)
+            // A form closed by Stop while a newer one runs (ReStart) leaves the newer one alone.
+            if (disposing && (sCurForm == null || sCurForm == this))
             {
                 CPDataChannel.Stop();
             }
