@@ -71,9 +71,10 @@ namespace Program.Tests.SuperBrowserShared
                 ProductDefine.global_web_url = "http://" + pac.pacUrl + "/";
                 var rules = (System.Collections.IDictionary)typeof(PacGatewayMode).GetField("hosts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
                 PacGatewayMode.OnSetGateway(Newtonsoft.Json.Linq.JObject.Parse("{\"id\":7,\"url\":\"https://shop.example/a\",\"is_smart\":false,\"is_ip_r\":false}"), "tag-21");
+                PacGatewayMode.OnSetGateway(Newtonsoft.Json.Linq.JObject.Parse("{\"id\":8,\"url\":\"https://erp.example/b\",\"is_smart\":false,\"is_ip_r\":false}"), "tag-22");
                 Assert.True(rules.Contains("shop.example"));
                 PacGatewayMode.RemoveAllGateway("tag-21", 7);
-                Assert.Empty(rules);
+                Assert.True(rules.Contains("erp.example"));
                 var lines = File.ReadAllLines(log);
                 Assert.Equal(new[] { "StartCore", "StartAccelerationMode", "TestSpeed" }, lines.Where(l => l.StartsWith("PIPE ")).Select(l => l.Split(' ')[1]));
                 var removed = Assert.Single(lines, l => l.StartsWith("API /v1/browser/removeProxy "));

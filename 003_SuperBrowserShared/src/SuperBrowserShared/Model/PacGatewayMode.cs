@@ -731,12 +731,7 @@ namespace SuperBrowserShared.Model
             }
 
             // The hosts and addresses of this config leave the route maps; a config with neither
-            // (RemoveAllGateway's) removes every rule.
-            if (string.IsNullOrEmpty(url) && string.IsNullOrEmpty(address))
-            {
-                PacGatewayMode.hosts.Clear();
-                addressHosts.Clear();
-            }
+            // (RemoveAllGateway's) removes none.
             hosts.ForEach(item => PacGatewayMode.hosts.Remove(item));
             addresss.ForEach(item => addressHosts.Remove(item));
         }
@@ -745,8 +740,8 @@ namespace SuperBrowserShared.Model
         public static void RemoveAllGateway(string browserCPDataTag, int id)
         {
             // The literal JSON never contains a "config" key, so the else branch always runs,
-            // using a config that has only the id and an empty url, which makes OnRemoveGateway
-            // remove every rule.
+            // using a config that has only the id and an empty url, so OnRemoveGateway removes no
+            // local rule; removeProxy names the browser by its tag and id.
             String data = $"{{\"BrowserCPDataTag\":\"{browserCPDataTag}\",\"id\":{id},\"action\":\"SetGateway\",\"host\":\"\",\"url\":\"\"}}";
             JObject json = JObject.Parse(data);
             JToken configJson = json.GetValue("config");//得到解析后的结果
