@@ -23,6 +23,7 @@ namespace SuperBrowser.Model
         /// Several threads can enqueue and dequeue here without taking lockObj.
         /// </summary>
         private static ConcurrentQueue<string> queue = new ConcurrentQueue<string>();
+        private static Task posting = Task.FromResult(0);
 
         /// <summary>
         /// The entry point must be exported with the cdecl convention, or the stack is left
@@ -57,7 +58,7 @@ namespace SuperBrowser.Model
 
         /// <summary>
         /// Posts the queued events as one JSON array to the analytics address (BaseConfig.SensorsUrl),
-        /// off the caller's thread; the returned task ends when the post has been tried.
+        /// off the caller's thread; the returned task ends when this and every earlier post have been tried.
         /// </summary>
         public static Task Flush()
         {
@@ -66,9 +67,11 @@ namespace SuperBrowser.Model
                 while (queue.TryDequeue(out var item))
                     events.Add(JObject.Parse(item));
             if (events.Count == 0)
-                return Task.FromResult(0);
+                return posting;
             var data = Encoding.UTF8.GetBytes(events.ToString(Formatting.None));
-            return Task.Run(() => HttpUtils.Post(BaseConfig.SensorsUrl, data, "application/json", 2, null, null, UriEncodingName.AnsiX3_41968, 10000, false));
+            var post = Task.Run(() => HttpUtils.Post(BaseConfig.SensorsUrl, data, "application/json", 2, null, null, UriEncodingName.AnsiX3_41968, 10000, false));
+            lock (lockObj)
+                return posting = Task.WhenAll(posting, post);
         }
 
         public void OnLogin(JObject result)
