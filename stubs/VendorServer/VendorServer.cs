@@ -3,7 +3,8 @@
 // request: a PUT stores the body under its path and a GET returns what was stored there (404 when
 // nothing was); a POST is decoded (zlib-packed bodies are unpacked, V100 bodies decrypted with
 // their TEA-wrapped session key, forms and JSON parsed), kept in Received, counted per path and
-// answered with {"code":0,"msg":"ok","count":N,"data":<what was posted>}, packed when the request
+// answered with {"code":0,"msg":"ok","count":N,"data":<what was posted>} (a POST to .../get: the "data" last
+// posted to .../set), packed when the request
 // was, encrypted with a new TEA-wrapped session key when a V100 body came as application/json;
 // getImageUploadUrl answers an upload address under /s3/ of this server for the file named in its
 // filter. A body it can't decode gets a 400. /erp and /sblogin play the ERP login server (VendorServer.Erp.cs), /line/elect the line-election server (VendorServer.Lines.cs). Run: VendorServer.exe PORT
@@ -30,6 +31,7 @@ namespace VendorServer
         public readonly List<KeyValuePair<string, JToken>> Received = new List<KeyValuePair<string, JToken>>();
 
         private readonly Dictionary<string, byte[]> stored = new Dictionary<string, byte[]>();
+        private readonly Dictionary<string, JToken> kept = new Dictionary<string, JToken>();
         private readonly Dictionary<string, int> counts = new Dictionary<string, int>();
         private readonly HttpListener listener = new HttpListener();
 
@@ -97,10 +99,12 @@ namespace VendorServer
                         JToken data = Decode(packed.Success ? ZlibStream.UncompressString(Convert.FromBase64String(packed.Groups[1].Value)) : text, request.ContentType, out sessionKey);
                         Received.Add(new KeyValuePair<string, JToken>(path, data));
                         counts[path] = counts.TryGetValue(path, out int count) ? count + 1 : 1;
+                        if (path.EndsWith("/set"))
+                            kept[path.Substring(0, path.Length - 4) + "/get"] = data["data"];
                         reply = path.EndsWith("/getImageUploadUrl") ? UploadAddress(request.QueryString["filter"])
                             : path == "/erp" || path == "/sblogin" ? Erp(path, (JObject)data).ToString()
                             : path == "/line/elect" ? Elect(data.ToString())
-                            : new JObject { { "code", 0 }, { "msg", "ok" }, { "count", counts[path] }, { "data", data } }.ToString();
+                            : new JObject { { "code", 0 }, { "msg", "ok" }, { "count", counts[path] }, { "data", kept.TryGetValue(path, out JToken value) ? value : data } }.ToString();
                         if (packed.Success)
                             reply = BaseHttpDecorator.SpecialAESEncryptZlibString(reply);
                         if (sessionKey != null && (request.ContentType ?? "").StartsWith("application/json"))

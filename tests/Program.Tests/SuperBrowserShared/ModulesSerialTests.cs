@@ -90,7 +90,7 @@ namespace Program.Tests.SuperBrowserShared
         }
 
         [Fact]
-        public void ShopReportModule_PutsTheReportToTheServer()
+        public void ShopReportAndStorageModules_PostToTheServer()
         {
             using (var server = new VendorServer.VendorServer(46000 + (Environment.TickCount & 1023)))
             {
@@ -102,6 +102,10 @@ namespace Program.Tests.SuperBrowserShared
                 JToken data = Call("ShopBugReport", "PluginPeportPut", "[\"E01\",\"shop\",\"trace\",2]").Value;
                 Assert.Equal("shop", (string)data["name"]);
                 Assert.Equal("2", (string)data["type"]);
+
+                host.Register(new StorageModule());
+                Call("Storage", "SetAppInstallData", "[\"[\\\"app1\\\"]\"]");
+                Assert.Equal("[\"app1\"]", (string)Call("Storage", "GetAppInstallData", "[]").Value);
             }
             Assert.Equal(NativeModuleError.API_ERROR, Call("ShopBugReport", "PluginPeportPut", "[\"E01\",\"shop\",\"trace\",2]").Code);
         }
