@@ -69,11 +69,14 @@ namespace Entrance
             winMenu.Init();
             NativeIMP.SensorsAnalysisHelper.OnEnterApp();
             // Login and push: a login starts the push client (PushModel) and the reminders (TodoNotice); notices and
-            // reminders go to the notice helper. The saved login (Config/login.cfg) is sent again (auto-login).
+            // reminders go to the notice helper; a logout clears the tray's notices (WinMenu), the statistics take the
+            // login's account and flush at logout. The saved login (Config/login.cfg) is sent again (auto-login).
             UserModel.AddUserObserver(PushModel.GetInstance());
             UserModel.AddUserObserver(new TodoNotice());
             UserModel.AddUserObserver(new SuperBrowserShared.Model.Favorite.WorkbenchFavoriteModel());
             UserModel.AddUserObserver(clientNotice);
+            UserModel.AddUserObserver((IUserObserver)winMenu);
+            UserModel.AddUserObserver(new SuperBrowser.Model.SensorsAnalysisModel());
             PushModel.GetInstance().AddPushLisen(PushModel.PUSH_NOTICE, new NomalNotice());
             SuperBrowserShared.UI.MainWindow.ForcePopupWindow = new SuperBrowserShared.UI.ForcePopupWindow();
             UserModel.LoginWithLoginInfo();

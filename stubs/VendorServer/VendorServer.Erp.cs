@@ -1,9 +1,10 @@
 // The ERP login server of the stand-in: accounts registered here ({"action":"register",…}), the login
 // page /sblogin (right password, or a userToken this server issued, gives a session key "skey"), the
 // login check ChkLog4PC ({"action":"ChkLog4PC","data":{username, skey | passwd}}: the account's
-// details with "c":"1" while the skey is the account's latest, "c":"2" with where it logged in since
-// when a newer login replaced it; "success":"0" for a wrong password), logout (ends the session of
-// that skey), the company config (GetConfig) and the PBX status (IamOnline).
+// details (its register_type as companyAccClassName) with "c":"1" while the skey is the account's
+// latest, "c":"2" with where it logged in since when a newer login replaced it; "success":"0" for a
+// wrong password), logout (ends the session of that skey), the company config (GetConfig) and the PBX
+// status (IamOnline).
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
@@ -29,7 +30,7 @@ namespace VendorServer
                     if (account != null || name == "")
                         return Fail("account exists or has no name");
                     accounts[name] = new JObject { { "username", name }, { "password", data["password"] }, { "userId", (1000 + accounts.Count).ToString() },
-                        { "companyId", "c" + (1000 + accounts.Count) }, { "companyName", data["companyName"] }, { "mobile", data["mobile"] } };
+                        { "companyId", "c" + (1000 + accounts.Count) }, { "companyName", data["companyName"] }, { "mobile", data["mobile"] }, { "companyAccClassName", data["register_type"] } };
                     return new JObject { { "success", "1" }, { "userId", accounts[name]["userId"] } };
                 case "sblogin":
                     string token = (string)data["userToken"] ?? "";

@@ -41,6 +41,7 @@ namespace Program.Tests.SuperBrowserShared
                 UserModel.AddUserObserver(this);
                 UserModel.AddUserObserver(PushModel.GetInstance());
                 UserModel.AddUserObserver(new TodoNotice());
+                UserModel.AddUserObserver(new SuperBrowser.Model.SensorsAnalysisModel());
                 PushModel.GetInstance().AddPushLisen(PushModel.PUSH_NOTICE, new NomalNotice());
                 global::SuperBrowserShared.UI.MainWindow.ForcePopupWindow = new global::SuperBrowserShared.UI.ForcePopupWindow();
                 NativeIMP.SetNoticeHelper(this);
@@ -99,6 +100,7 @@ namespace Program.Tests.SuperBrowserShared
             foreach (var key in new[] { "mobile", "phone", "qq", "email", "companyName", "register_type", "group_tel", "balance_acc_name", "balance_acc_no",
                 "customerSource", "sourceImports", "imsService", "introMobile", "regIp", "user_name", "referrer", "is_atfirst", "is_saas_pro" })
                 form[key] = "";
+            (form["register_type"], form["mobile"]) = ("pro", "555-" + name);
             Assert.Equal("1", (string)UserModel.Register(form, out _)["success"]);
             JObject reply = UserModel.Login(Account(name, "pw-" + name), out _, out Action<JObject> complete);
             complete(reply);
@@ -121,6 +123,8 @@ namespace Program.Tests.SuperBrowserShared
             Assert.True(servers.Events.TryTake(out string login, 5000));
             Assert.Equal("login " + userId, login);
             Assert.Equal("ann", UserModel.UserName);
+            var statistics = SuperBrowser.Model.SensorsAnalysisModel.Properties;
+            Assert.Equal(new[] { "pro", "555-ann" }, new[] { statistics.syleza_account_type, statistics.syleza_phone_number });
             WaitSignedIn(userId, true);
             Assert.True(PushModel.GetInstance().Status);
 
@@ -130,6 +134,7 @@ namespace Program.Tests.SuperBrowserShared
             Assert.Equal("prelogout ann NormalExit", preLogout);
             Assert.True(servers.Events.TryTake(out string logout, 5000));
             Assert.StartsWith("logout ann", logout);
+            Assert.Null(statistics.syleza_account_type);
             WaitSignedIn(userId, false);
             Thread.Sleep(3000);
             Assert.False(servers.Push.IsSignedIn(userId));

@@ -76,8 +76,8 @@ namespace SuperBrowser.Model
 
         public void OnLogin(JObject result)
         {
-            propertiesModel.syleza_account_type = result?["account_type"]?.ToString();
-            propertiesModel.syleza_phone_number = result?["phone"]?.ToString();
+            propertiesModel.syleza_account_type = result?["companyAccClassName"]?.ToString();
+            propertiesModel.syleza_phone_number = result?["mobile"]?.ToString();
         }
 
         public void OnLogout(string userId, string type, string msg)
