@@ -44,7 +44,7 @@ namespace Entrance
                     SuperBrowserCommonShared.Helpers.TaskHelpers.Init(isRunWebDriver);
                     // The AES caches that the plugin channel's messages are encrypted with.
                     SuperBrowserCommonShared.Helpers.SecurityHelper.Init();
-                    // /runwebdriver PORT [http]: the web-driver command server on 127.0.0.1:PORT (issue 25).
+                    // /runwebdriver PORT [http]: the web-driver command server on 127.0.0.1:PORT.
                     if (isRunWebDriver && SuperBrowserShared.Global.WebDriverRuntime.Check(args))
                         SuperBrowserShared.Global.WebDriverRuntime.Run();
                     BaseConfig.Log.Write("Entrance: created, runwebdriver=" + isRunWebDriver);
@@ -57,7 +57,7 @@ namespace Entrance
             // The store board (a WPF window, made on this thread) is told of running browsers; Mono has no WPF.
             if (Type.GetType("Mono.Runtime") == null)
                 AddStoreBoard();
-            // The built-in plugin list (issue 26), fetched from the plugin update address; launches install from it.
+            // The built-in plugin list, fetched from the plugin update address; launches install from it.
             System.Threading.Tasks.Task.Run(() => SuperBrowserShared.Model.Plugin.PluginConfig.Init());
             // The JS-callable modules, registered with the browser host (a stand-in: stubs/CefHost).
             new CefHost.ModuleHost().RegisterAll(typeof(SuperBrowserShared.Modules.BaseNativeModule).Assembly);

@@ -1,3 +1,7 @@
+// Stand-in for the embedded browser window (a Chromium view hosted in a form), which this build
+// lacks: its browsers are core processes (BrowserManagerModel). The page is played by what is painted
+// on the form (its Paint event: what screenshots see) and by Page, which answers the scripts run in it.
+// Made windows register with BrowserManager under their browser id.
 using System;
 using System.Drawing;
 using System.Threading.Tasks;
@@ -8,12 +12,6 @@ using SuperBrowserCommonShared.Browser;
 
 namespace SuperBrowser.Model.Browser
 {
-    /// <summary>
-    /// Stand-in for the embedded browser window (a Chromium view hosted in a form), which this build
-    /// lacks: its browsers are core processes (BrowserManagerModel). The page is played by what is painted
-    /// on the form (its Paint event: what screenshots see) and by Page, which answers the scripts run in it.
-    /// Made windows register with BrowserManager under their browser id.
-    /// </summary>
     public class SBrowser : Form
     {
         private IBrowserDataProvider dataProvider;

@@ -1,3 +1,6 @@
+// Stand-in for the image-feature matcher that finds shops in a page's screenshot. types is the
+// page's list of shop features, JSON [{"shopId","feature":"#RRGGBB"}]; a shop's best match is the
+// box around the pixels of its colour. Shops whose colour is not in the picture are left out.
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -6,11 +9,6 @@ using Newtonsoft.Json;
 
 namespace SuperBrowser.Model.ImageFeature
 {
-    /// <summary>
-    /// Stand-in for the image-feature matcher that finds shops in a page's screenshot. types is the
-    /// page's list of shop features, JSON [{"shopId","feature":"#RRGGBB"}]; a shop's best match is the
-    /// box around the pixels of its colour. Shops whose colour is not in the picture are left out.
-    /// </summary>
     public static class ShopScoreManager
     {
         public static List<ShopScore> GetScore(Image image, string types, out Image processed)

@@ -19,7 +19,7 @@ namespace NoticeShared
         Multi = 7,        //多條通知窗口：多條
         Risk = 8,         //風險聲明
         Procedure = 9,    //流程
-        MESSAGE_ALL = 10, //所有窗口都顯示（issue 23：自動清理的提醒）
+        MESSAGE_ALL = 10, //所有窗口都顯示（自動清理的提醒）
         Education = 10,   //教程
         Feedback = 11,    //反饋
         MessageUnknown = NoMessage,      //無（推送消息的叫法）

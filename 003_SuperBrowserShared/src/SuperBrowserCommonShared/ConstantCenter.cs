@@ -2,7 +2,7 @@ namespace SuperBrowserCommonShared
 {
     /// <summary>
     /// Names the built-in plugins share with their pages: setting keys, page paths and front-end data names
-    /// (our own values; the first commit names them only).
+    /// (placeholder values: the code names them only).
     /// </summary>
     public static class ConstantCenter
     {

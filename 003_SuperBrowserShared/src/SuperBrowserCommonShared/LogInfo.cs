@@ -1,7 +1,7 @@
 namespace SuperBrowserCommonShared
 {
     /// <summary>
-    /// One log entry handed to IAppHander.NotifyPrintLog (the first commit reads none of its members).
+    /// One log entry handed to IAppHander.NotifyPrintLog (no code reads its members).
     /// </summary>
     public class LogInfo
     {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace ZalteVo
 {
     /// <summary>
-    /// The browser-management pages by type (our own table: the first commit names only the hosts).
+    /// The browser-management pages by type (a placeholder table: the code names only the hosts).
     /// </summary>
     public static class BrowserManagementConst
     {

@@ -7,14 +7,14 @@ namespace SuperBrowserCommonShared.Browser
     {
         string BrowserId { get; }
 
-        /// <summary>issue 23: the running profile and its debugging endpoint</summary>
+        /// <summary>The running profile and its debugging endpoint</summary>
         BrowserProgress.BrowserProfile Profile { get; set; }
 
         BrowserDebugInfo aBh { get; }
 
         string GetBrowserCPDataTag();
 
-        /// <summary>issue 23: the browser's settings, sent with its cache items (BrowserCache)</summary>
+        /// <summary>The browser's settings, sent with its cache items (BrowserCache)</summary>
         Newtonsoft.Json.Linq.JObject GetBrowserSettingInfo();
 
         /// <summary>a history file to load into the profile (BrowserHistoryModel); null without one</summary>
@@ -40,7 +40,7 @@ namespace SuperBrowserCommonShared.Browser
         string GetTrashPath();
         string GetErrorLogPath();
 
-        /// <summary>issue 26: the client and core the built-in plugins are made for</summary>
+        /// <summary>The client and core the built-in plugins are made for</summary>
         CoreType ClientCoreType { get; }
         string ClientId { get; }
         string ClientShardId { get; }

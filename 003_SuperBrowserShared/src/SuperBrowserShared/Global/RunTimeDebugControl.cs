@@ -46,7 +46,7 @@ namespace SuperBrowserShared.Global
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void StartDebug(int debugLevel)
         {
-            // The mode lasts DEBUG_MINUTES (our own length: the first commit names none) from now.
+            // The mode lasts DEBUG_MINUTES (a placeholder length) from now.
             sDebugLevel = debugLevel;
             sEndTime = DateTime.Now.AddMinutes(DEBUG_MINUTES).Ticks;
         }

@@ -6,7 +6,7 @@ using System.IO;
 namespace SuperBrowserShared.Model
 {
     /// <summary>
-    /// The management server's request queue. The first commit names no address for it, so a
+    /// The management server's request queue. The code names no address for it, so a
     /// request is not sent (false).
     /// </summary>
     public class MgmtCenter

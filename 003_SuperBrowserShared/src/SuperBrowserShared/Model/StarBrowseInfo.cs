@@ -184,12 +184,12 @@ namespace SuperBrowserShared.Model
             set { _enableNoSandbox = value; }
 
         }
-        // issue 23: the names the manager reads (PascalCase over the camelCase keys above) and what it sets before a launch
+        // The names the manager reads (PascalCase over the camelCase keys above) and what it sets before a launch
         [JsonIgnore] public CoreType CoreType { get { return (CoreType)coreType; } set { coreType = (int)value; } }
         [JsonIgnore] public string LaunchUrl { get { return launchUrl; } set { launchUrl = value; } }
         [JsonIgnore] public bool IsNewTab { get { return isNewTab; } set { isNewTab = value; } }
         public string BrowserId;
-        // issue 26: the profile's id and account the built-in plugins are chosen for; (CRM visible, …)
+        // The profile's id and account the built-in plugins are chosen for; (CRM visible, …)
         [JsonIgnore] public string Id { get { return BrowserId; } set { BrowserId = value; } }
         public ClientInfoData ClientInfo = new ClientInfoData();
         public Tuple<bool, bool> UserInfoSimpleRules = Tuple.Create(true, true);

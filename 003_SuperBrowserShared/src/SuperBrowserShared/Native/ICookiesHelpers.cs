@@ -1,7 +1,7 @@
 namespace SuperBrowserShared.Native
 {
     /// <summary>
-    /// cookies助手接口. Nothing implements it and no caller in the first commit uses a member of it.
+    /// cookies助手接口. Nothing implements it and no caller uses a member of it.
     /// </summary>
     public interface ICookiesHelpers
     {

@@ -11,7 +11,7 @@ namespace SuperBrowserShared.Network
     public static class AESCryptoUtil
     {
         /// <summary>
-        /// Key that wraps a session-encrypted token (stand-in value; the vendor's is not in the first commit).
+        /// Key that wraps a session-encrypted token (a placeholder value).
         /// </summary>
         public const string SPECIAL_KEY = "sb-special-key16";
 

@@ -8,7 +8,7 @@ namespace SuperBrowserShared.Network
         private static string _MachineString;
 
         /// <summary>
-        /// Key that wraps V100 session keys (stand-in value: the vendor's is not in the first commit).
+        /// Key that wraps V100 session keys (a placeholder value).
         /// </summary>
         public static readonly string TEA_KEY = "sb-tea-key-16byt";
 

@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 namespace SuperBrowserShared.Network
 {
     /// <summary>
-    /// Answers kept per request key: headers, body and status code. Nothing in the first commit
+    /// Answers kept per request key: headers, body and status code. Nothing
     /// stores one, so a look-up finds none.
     /// </summary>
     public static class BaseURLResponseCache

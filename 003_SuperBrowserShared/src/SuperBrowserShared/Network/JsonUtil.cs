@@ -4,7 +4,7 @@ namespace SuperBrowserShared.Network
 {
     public static class JsonUtil
     {
-        // issue 23: a key's value (JObject or JArray), null when missing
+        // A key's value (JObject or JArray), null when missing
         public static dynamic GetDataByKey(JObject data, string key)
         {
             return data?[key];

@@ -1,7 +1,7 @@
 namespace SuperBrowserShared.Network
 {
     /// <summary>
-    /// Test and formal hosts of the advertising service (placeholders: the first commit names none).
+    /// Test and formal hosts of the advertising service (placeholder values).
     /// </summary>
     public static class NetUrlHost
     {

@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 namespace SuperBrowserShared.Network
 {
     /// <summary>
-    /// The client's built-in service addresses. The first commit holds none of the vendor's
+    /// The client's built-in service addresses. The code holds none of the vendor's
     /// addresses, so the defaults are empty: an address comes from the local config file
     /// (sysconfig.cfg) or the server config that ServerApiConfig merges in.
     /// </summary>

@@ -7,7 +7,7 @@ namespace ZalteVo.Http
 {
     /// <summary>
     /// The management server's requests: form posts to the store server (QUAVITIX), whose answer text
-    /// comes back. The paths are our own (the first commit names none); no answer throws.
+    /// comes back. The paths are placeholders; no answer throws.
     /// </summary>
     public static class LManageRequests
     {

@@ -37,7 +37,7 @@ namespace FenviDex.Properties
             }
         }
 
-        // The first commit has no image files: every bitmap is a blank generated placeholder, every icon the system application icon.
+        // No image files: every bitmap is a blank generated placeholder, every icon the system application icon.
         private static global::System.Drawing.Bitmap Placeholder() {
             return new global::System.Drawing.Bitmap(16, 16);
         }

@@ -1,7 +1,7 @@
 namespace SuperBrowserShared.Model.NetChannel
 {
     /// <summary>
-    /// The election server's status of a line it found (our own value; the first commit names none).
+    /// The election server's status of a line it found (a placeholder value).
     /// </summary>
     public static class LineQueryResponseStatus
     {

@@ -1,7 +1,7 @@
 namespace SuperBrowserShared.Model.NetChannel
 {
     /// <summary>
-    /// TLS settings of a line (none are given in the first commit).
+    /// TLS settings of a line (the code gives none).
     /// </summary>
     public class V2RayTlS
     {

@@ -5,7 +5,7 @@ namespace SuperBrowserShared.Model.Plugin
 {
     /// <summary>
     /// Software settings of the built-in plugins: a plugin page's root is its extension URL, named by the plugin's id
-    /// (PluginPath.IdOf of its package); the script centre has no address in the first commit.
+    /// (PluginPath.IdOf of its package); the script centre has no address.
     /// </summary>
     public class SoftwareConfigCenterModel
     {

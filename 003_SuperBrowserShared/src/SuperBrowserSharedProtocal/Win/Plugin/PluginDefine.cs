@@ -1,7 +1,7 @@
 namespace SuperBrowserSharedProtocal.Win.Plugin
 {
     /// <summary>
-    /// Built-in plugin template names (our own values; the first commit names them only).
+    /// Built-in plugin template names (placeholder values: the code names them only).
     /// </summary>
     public static class PluginDefine
     {
