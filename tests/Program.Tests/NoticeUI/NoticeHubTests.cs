@@ -25,14 +25,12 @@ namespace Program.Tests.NoticeUI
             public void OnCallback(string callback) => Callbacks.Add(callback);
         }
 
-        // Each reply is one connection; the next one is sent once the host listens again (under
-        // Mono a connection made before that is lost).
+        // Each reply is one connection: its message, then the empty read of its end.
         static MessageDataModel NextReply(BlockingCollection<string> replies)
         {
             Assert.True(replies.TryTake(out var reply, 10000));
             Assert.True(replies.TryTake(out var closed, 10000));
             Assert.Equal("", closed);
-            System.Threading.Thread.Sleep(300);
             return JsonConvert.DeserializeObject<MessageDataModel>(reply);
         }
 

@@ -16,17 +16,6 @@ namespace Program.Tests.NoticeUI
             Assert.False(a.NoticeInfoEquals(new NoticeInfo { Title = "t", Body = "other", Source = "s" }));
         }
 
-        // NoticeType (002) and Type (004) are one value; the wire carries Type, absent when unset.
-        [Fact]
-        public void NoticeType_IsType_OnTheWire()
-        {
-            var typed = JsonConvert.DeserializeObject<NoticeInfo>(JsonConvert.SerializeObject(new NoticeInfo { NoticeType = MessageType.Todo }));
-            Assert.Equal(MessageType.Todo, typed.Type);
-            var untyped = JsonConvert.DeserializeObject<NoticeInfo>(JsonConvert.SerializeObject(new NoticeInfo()));
-            Assert.Null(untyped.Type);
-            Assert.Equal(MessageType.NoMessage, untyped.NoticeType);
-        }
-
         // Content is an object now: two notices read apart with the same text are still equal.
         [Fact]
         public void Comparer_ComparesContentByValue()

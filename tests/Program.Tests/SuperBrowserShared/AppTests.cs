@@ -24,20 +24,10 @@ namespace Program.Tests.SuperBrowserShared
         }
 
         [Fact]
-        public void RunWebDriverArgument_ReachesOnCreate()
+        public void StartArguments_ReachOnCreateOrOpenTheWorkbench()
         {
             Assert.True(StartWith("/runwebdriver=9515"));
-        }
-
-        [Fact]
-        public void UnknownArgument_IsIgnored()
-        {
             Assert.False(StartWith("/unknown", "runwebdriver"));
-        }
-
-        [Fact]
-        public void OpenWorkbenchArgument_OpensTheWorkbenchPage()
-        {
             var opened = new ManualResetEventSlim();
             Action<string> onLog = message => { if (message.StartsWith("OpenUrl")) opened.Set(); };
             BaseConfig.Log.LogEvent += onLog;

@@ -46,6 +46,7 @@ namespace Program.Tests.SuperBrowserShared
             Directory.CreateDirectory(VpsProxyModule.ProxyPath);
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SbProxy.exe"), VpsProxyModule.ProxyServiceApp, true);
             host.Register(new VpsProxyModule());
+            Assert.False((bool)Call("VpsProxyModule", "IsContented", "[]").Value);
 
             var init = Call("VpsProxyModule", "InitService", "[false]");
             Assert.True(init.Error == null && (bool)init.Value, init.Error);

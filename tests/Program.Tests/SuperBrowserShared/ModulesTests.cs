@@ -75,13 +75,5 @@ namespace Program.Tests.SuperBrowserShared
 
             Assert.Equal("hi", (string)Call("RemoteBrowserIPC", "SendToApp", "[{\"text\":\"hi\"}]").Value["echo"]);
         }
-
-        [Fact]
-        public void VpsProxyModule_IsNotConnectedBeforeItsServiceStarts()
-        {
-            host.RegisterAll(typeof(BaseNativeModule).Assembly);
-
-            Assert.False((bool)Call("VpsProxyModule", "IsContented", "[]").Value);
-        }
     }
 }

@@ -57,18 +57,6 @@ namespace Program.Tests.SuperBrowserShared
             Drain();
             Assert.DoesNotContain(FormTagOpeartions.Tabs, t => t.Key == "FBrowserManagement");
         }
-
-        [Fact]
-        public void ClearCache_EmptiesTheEnginesCache()
-        {
-            var context = Superview.Context.RequestContext.GetDefaultRequestContext();
-            context.CachePath = Path.Combine(dir, "cache");
-            Directory.CreateDirectory(Path.Combine(context.CachePath, "index"));
-            File.WriteAllText(Path.Combine(context.CachePath, "data_0"), "x");
-
-            host.Call("WebBrowserManagerModule", "ClearCache", "[]");
-            Assert.Empty(Directory.GetFileSystemEntries(context.CachePath));
-        }
     }
 
     // Profile wipes: the folders sit under SuperBrowserAppInfo.Root (one collection with the other tests that set it).

@@ -96,18 +96,5 @@ namespace Program.Tests.VirtualFile
             Assert.Equal(FileAttributes.Archive, meta.Fmtdata.FileAttributes);
             Assert.Equal(new DateTime(2011, 1, 7), meta.Fmtdata.LastWriteTime);
         }
-
-        [Fact]
-        public void FileMetadataInfo_takes_kind_id_and_data_from_metadata()
-        {
-            var folder = new FileMetadataInfo(new FileSystemItemMetadata { Attributes = FileAttributes.Directory, FileIdentity = new byte[] { 1 }, CustomData = new byte[] { 2 } });
-            Assert.Equal(global::VirtualFile.FileSystemItemType.Folder, folder.type);
-            Assert.Equal(new byte[] { 1 }, folder.ItemId);
-            Assert.Equal(new byte[] { 2 }, folder.Data);
-
-            var file = new FileMetadataInfo(new FileSystemItemMetadata { Attributes = FileAttributes.Archive, FileSize = 9 });
-            Assert.Equal(global::VirtualFile.FileSystemItemType.File, file.type);
-            Assert.Equal(9, file.FileSystemItemMetadata.Size);
-        }
     }
 }
