@@ -19,6 +19,19 @@ namespace Program.Tests.SuperBrowserShared
             public void NewNotice(NoticeInfo noticeInfo) => Notices.Add(noticeInfo);
         }
 
+        // The popup's hub on the pipes StartApp names, with a window observing it.
+        static Window StartPopup()
+        {
+            NoticeModel.PipeSeverName = "notice_ui";
+            NoticeModel.PipeClientName = "notice_main";
+            NoticeModel.MainExeProcessId = -1;
+            var window = new Window();
+            NoticeModel.AddObserver(window);
+            NoticeModel.Start();
+            Thread.Sleep(500);
+            return window;
+        }
+
         // The main program's notice helper (as Entrance sets it) sends a notice to the popup's hub
         // started on the pipe names StartApp gives it; the popup's close reply reaches the helper's
         // callback, whose answer goes back to the popup as a notice.
@@ -27,15 +40,9 @@ namespace Program.Tests.SuperBrowserShared
         {
             var actions = new BlockingCollection<string>();
             NativeIMP.SetNoticeHelper(NoticeClientModel.GetInstance((action, answer) => { actions.Add(action); answer("done"); }));
-            NoticeModel.PipeSeverName = "notice_ui";
-            NoticeModel.PipeClientName = "notice_main";
-            NoticeModel.MainExeProcessId = -1;
-            var window = new Window();
-            NoticeModel.AddObserver(window);
+            var window = StartPopup();
             try
             {
-                NoticeModel.Start();
-                Thread.Sleep(500);
                 NativeIMP.NoticeHelper.Send(new NoticeInfo { Title = "t1", MessageId = "m1" }, 20);
                 Assert.True(window.Notices.TryTake(out var got, 10000));
                 Assert.Equal("m1", got.MessageId);
@@ -59,15 +66,9 @@ namespace Program.Tests.SuperBrowserShared
         public void PushedPopNotice_ReachesPopupThroughClientNotice()
         {
             var clientNotice = new ClientNotice();
-            NoticeModel.PipeSeverName = "notice_ui";
-            NoticeModel.PipeClientName = "notice_main";
-            NoticeModel.MainExeProcessId = -1;
-            var window = new Window();
-            NoticeModel.AddObserver(window);
+            var window = StartPopup();
             try
             {
-                NoticeModel.Start();
-                Thread.Sleep(500);
                 clientNotice.OnHasNewPopMsg(new JArray("p1"));
                 Assert.True(window.Notices.TryTake(out var got, 10000));
                 Assert.Equal("p1", got.MessageId);

@@ -16,14 +16,11 @@ using File = System.IO.File;
 namespace Program.Tests.VirtualFile
 {
     /// <summary>
-    /// The local engine over a remote folder Store/ (two files and a subfolder), driven through the
-    /// Cloud Filter stand-in's driver as the kernel filter would.
+    /// The local engine over a remote folder Store/ (two files and a subfolder).
     /// </summary>
-    public class EngineLocalTests : IDisposable
+    public class EngineLocalTests : EngineFixture<EngineLocal>
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "vf-engine-" + Guid.NewGuid().ToString("N"));
-        private readonly string user, store;
-        private readonly EngineLocal engine;
+        private readonly string store;
         private readonly List<EngineState> states = new List<EngineState>();
 
         public EngineLocalTests() : this(true)
@@ -32,21 +29,13 @@ namespace Program.Tests.VirtualFile
 
         private EngineLocalTests(bool canDelete)
         {
-            user = Path.Combine(dir, "User");
             store = Path.Combine(dir, "Store");
-            Directory.CreateDirectory(user);
             Directory.CreateDirectory(Path.Combine(store, "sub"));
             File.WriteAllText(Path.Combine(store, "a.txt"), "0123456789");
             File.WriteAllText(Path.Combine(store, "b.txt"), "hello");
             engine = new EngineLocal(new Settings { UserFileSystemRootPath = user, RemoteStorageRootPath = store, CanDelete = canDelete });
             engine.StateChanged += (s, e) => states.Add(e.NewState);
             engine.Start();
-        }
-
-        public void Dispose()
-        {
-            engine.Dispose();
-            Directory.Delete(dir, true);
         }
 
         /// <summary>

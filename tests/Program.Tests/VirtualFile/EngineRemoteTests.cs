@@ -16,15 +16,12 @@ using File = System.IO.File;
 namespace Program.Tests.VirtualFile
 {
     /// <summary>
-    /// The WebDAV engine over the loopback WebDAV server's folder alice/ (a file and a subfolder), driven through
-    /// the Cloud Filter stand-in's driver as the kernel filter would.
+    /// The WebDAV engine over the loopback WebDAV server's folder alice/ (a file and a subfolder).
     /// </summary>
-    public class EngineRemoteTests : IDisposable
+    public class EngineRemoteTests : EngineFixture<EngineRemote>
     {
         private readonly DavServer server = new DavServer();
-        private readonly string user = Path.Combine(Path.GetTempPath(), "vf-remote-" + Guid.NewGuid().ToString("N"));
         private readonly string store;
-        private readonly EngineRemote engine;
 
         public EngineRemoteTests()
         {
@@ -35,16 +32,14 @@ namespace Program.Tests.VirtualFile
                 dav.MkcolAsync("alice/sub").Wait();
                 dav.PutAsync("alice/a.txt", new MemoryStream(Encoding.ASCII.GetBytes("0123456789"))).Wait();
             }
-            Directory.CreateDirectory(user);
             engine = new EngineRemote(new Settings { UserFileSystemRootPath = user, RemoteStorageRootPath = server.Url + "alice" });
             engine.Start();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            engine.Dispose();
+            base.Dispose();
             server.Dispose();
-            Directory.Delete(user, true);
         }
 
         [Fact]
