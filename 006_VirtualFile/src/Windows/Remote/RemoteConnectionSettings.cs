@@ -4,7 +4,7 @@ namespace VirtualFile.Windows.Remote
 {
     /// <summary>
     /// The server addresses of the remote root: an item's WebDAV address, and where the server lists an
-    /// item's lock entry (our own layout: the folder .locks under the root; a server without it lists none).
+    /// item's lock entry (a placeholder layout: the folder .locks under the root; a server without it lists none).
     /// </summary>
     public class RemoteConnectionSettings
     {

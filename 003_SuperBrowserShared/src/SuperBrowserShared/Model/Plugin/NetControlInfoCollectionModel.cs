@@ -4,7 +4,7 @@ using SuperBrowserCommonShared;
 namespace SuperBrowserShared.Model.Plugin
 {
     /// <summary>
-    /// The plugin update address (the QUAVITIX server's /plugin/update, our own path) and the plugin lists by name.
+    /// The plugin update address (the QUAVITIX server's /plugin/update, a placeholder path) and the plugin lists by name.
     /// </summary>
     public class NetControlInfoCollectionModel
     {
