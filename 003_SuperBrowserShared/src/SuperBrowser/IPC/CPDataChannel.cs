@@ -50,10 +50,15 @@ namespace SuperBrowser.IPC
 
         protected override void Dispose(bool disposing)
         {
-            // A form closed by Stop while a newer one runs (ReStart) leaves the newer one alone.
-            if (disposing && (sCurForm == null || sCurForm == this))
+            // Only the current form stops the channel, checked under the lock that Stop holds while it lets a
+            // form go: a form closed by Stop leaves a newer one (ReStart) alone.
+            if (disposing)
             {
-                CPDataChannel.Stop();
+                lock (sLockObj)
+                {
+                    if (sCurForm == this)
+                        CPDataChannel.Stop();
+                }
             }
             base.Dispose(disposing);
         }
