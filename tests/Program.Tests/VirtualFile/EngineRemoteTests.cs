@@ -69,6 +69,8 @@ namespace Program.Tests.VirtualFile
         {
             var put = WebRequest.Create(server.Url + "alice/a.txt");
             put.Method = "PUT";
+            // A connection of its own: a pooled one may be left from an earlier server on the same port.
+            put.ConnectionGroupName = Guid.NewGuid().ToString();
             using (var body = put.GetRequestStream())
                 body.Write(new byte[] { 1 }, 0, 1);
             try
@@ -147,9 +149,10 @@ namespace Program.Tests.VirtualFile
             }
         }
 
+        // Up to 20 s: under the whole suite the thread pool that handles the notices is held for seconds at a time.
         private static void Until(Func<bool> done)
         {
-            for (var i = 0; i < 50 && !done(); i++)
+            for (var i = 0; i < 200 && !done(); i++)
                 System.Threading.Thread.Sleep(100);
             Assert.True(done());
         }
