@@ -82,7 +82,7 @@ namespace Program.Tests.SuperBrowserShared
             Assert.Empty(BrowserManagerModel.GetAllBorwserIds().Intersect(ids));
         }
 
-        // issue 21: a profile with a proxy gets its channel started at launch (the core is told its endpoint), stopped when it exits
+        // A profile with a proxy gets its channel started at launch (the core is told its endpoint), stopped when it exits
         [Fact]
         public void LaunchStartsTheProfilesProxyChannelAndItsExitStopsIt()
         {

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Program.Tests.SuperBrowserShared
 {
-    // Built-in plugins (issue 26): the plugin list and packages (zip + {"md5","filesize"} .txt) are served by the
+    // Built-in plugins: the plugin list and packages (zip + {"md5","filesize"} .txt) are served by the
     // loopback vendor stand-in at the QUAVITIX address (devServer.xml); SBShopReport.zip's info gives a wrong MD5.
     // Serial: the tests set Global.CONFIGPATH and SuperBrowserAppInfo.Root.
     [Collection("SuperBrowserCommonShared serial")]

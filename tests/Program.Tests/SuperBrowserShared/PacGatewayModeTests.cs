@@ -27,7 +27,7 @@ namespace Program.Tests.SuperBrowserShared
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(dir, file), true);
         }
 
-        // issue 20: the page's Acceleration module starts and stops the workbench proxy (this core) and reads its state
+        // The page's Acceleration module starts and stops the workbench proxy (this core) and reads its state
         [Fact]
         public void AccelerationModule_StartsAndStopsTheWorkbenchProxy()
         {
