@@ -81,18 +81,20 @@ namespace SuperBrowserCommonShared.Browser
         {
             try
             {
-                // DisposePort and GetUsablePort read and change the map without the lock that
-                // CreatePort takes.
-                if (DebuggingPortManager.sDebuggingPortMap.Count <= 0)
+                // DisposePort and GetUsablePort take the same lock as CreatePort when using the map.
+                lock ("openBrowserAsync")
                 {
-                    return;
-                }
+                    if (DebuggingPortManager.sDebuggingPortMap.Count <= 0)
+                    {
+                        return;
+                    }
 
-                int port = -1;
-                if (DebuggingPortManager.sDebuggingPortMap.TryGetValue(browserID, out port))
-                {
-                    DebuggingPortManager.sDebuggingPortMap.Remove(browserID);
-                    Console.WriteLine("DisposePort:" + browserID + "," + port);
+                    int port = -1;
+                    if (DebuggingPortManager.sDebuggingPortMap.TryGetValue(browserID, out port))
+                    {
+                        DebuggingPortManager.sDebuggingPortMap.Remove(browserID);
+                        Console.WriteLine("DisposePort:" + browserID + "," + port);
+                    }
                 }
             }
             catch (Exception e7)
@@ -118,9 +120,12 @@ namespace SuperBrowserCommonShared.Browser
                 while (Environment.TickCount - tick <= 3000)
                 {
                     int portByBrowserID;
-                    if (DebuggingPortManager.sDebuggingPortMap.TryGetValue(browserID, out portByBrowserID) && portByBrowserID > 0)
+                    lock ("openBrowserAsync")
                     {
-                        return portByBrowserID;
+                        if (DebuggingPortManager.sDebuggingPortMap.TryGetValue(browserID, out portByBrowserID) && portByBrowserID > 0)
+                        {
+                            return portByBrowserID;
+                        }
                     }
 
                     Thread.Sleep(100);
