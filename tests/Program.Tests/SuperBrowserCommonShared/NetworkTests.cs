@@ -2,6 +2,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using SuperBrowserCommonShared.Browser;
@@ -70,7 +71,10 @@ namespace Program.Tests.SuperBrowserCommonShared
                         ["result"] = (string)request["method"] + ":" + (string)request["params"]["parameter"],
                     };
                     byte[] bytes = Encoding.UTF8.GetBytes(reply.ToString());
-                    stream.Write(bytes, 0, bytes.Length);
+                    // the reply comes in two pieces: it is read until it is whole
+                    stream.Write(bytes, 0, 20);
+                    Thread.Sleep(300);
+                    stream.Write(bytes, 20, bytes.Length - 20);
                     stream.Read(buffer, 0, buffer.Length);
                 }
             });

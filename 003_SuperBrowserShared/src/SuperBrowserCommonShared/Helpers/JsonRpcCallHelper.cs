@@ -133,15 +133,31 @@ namespace SuperBrowserCommonShared.Helpers
             });
             byte[] bd = Encoding.UTF8.GetBytes(jsonStr);
             this.socket.Send(bd);
-            // The reply is taken from a single Receive of at most 1024000 bytes, and only the
-            // bytes received are parsed.
+            // The reply is read in chunks of at most 1024000 bytes until the bytes received so
+            // far parse as one complete JSON object.
             byte[] buffer = new byte[1024000];
-            int count = this.socket.Receive(buffer);
-            byte[] res = new byte[count];
-            Array.ConstrainedCopy(buffer, 0, res, 0, count);
-            string ret = Encoding.UTF8.GetString(res);
-            JObject jobj = JObject.Parse(ret);
-            return jobj;
+            using (var received = new System.IO.MemoryStream())
+            {
+                while (true)
+                {
+                    int count = this.socket.Receive(buffer);
+                    received.Write(buffer, 0, count);
+                    byte[] res = received.ToArray();
+                    string ret = Encoding.UTF8.GetString(res);
+                    try
+                    {
+                        JObject jobj = JObject.Parse(ret);
+                        return jobj;
+                    }
+                    catch (JsonReaderException)
+                    {
+                        if (count == 0)
+                        {
+                            throw;
+                        }
+                    }
+                }
+            }
         }
 
         /// <summary>
