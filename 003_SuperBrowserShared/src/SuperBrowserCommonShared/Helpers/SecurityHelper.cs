@@ -411,6 +411,8 @@ namespace SuperBrowserCommonShared.Helpers
         public static string AESEncryptString(string data, string encryptKey, int startKey = 0, int startIv = 0, PaddingMode paddingMode = PaddingMode.Zeros)
         {
             var key = $"{encryptKey}_{startKey}_{startIv}";
+            lock (typeof(Dictionary<string, ICryptoTransform>))
+            {
             if (!AESEncryptDic.ContainsKey(key))
             {
                 var rijndaelManaged = new RijndaelManaged
@@ -439,6 +441,7 @@ namespace SuperBrowserCommonShared.Helpers
                     encryptStream.FlushFinalBlock();
                     return Convert.ToBase64String(mse.ToArray());
                 }
+            }
             }
         }
 
