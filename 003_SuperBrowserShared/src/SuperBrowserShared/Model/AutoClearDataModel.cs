@@ -148,7 +148,7 @@ namespace SuperBrowserShared.Model
                     {
                         // The first entry that is due triggers one clean-up, and the loop then
                         // stops. Calling GetClearDayTime with a positive key never sends a notice.
-                        if ((DateTime.Now.Ticks - AutoClearDataModel.time_clear) > GetClearDayTime(kvPair.Key))
+                        if ((DateTime.Now.Ticks - AutoClearDataModel.time_clear) > GetClearDayTime(kvPair.Key) * TimeSpan.TicksPerMillisecond)
                         {
                             // The timestamp is set before the clean-up starts, so later one-minute
                             // checks in the same early-morning window compare against this run
@@ -182,7 +182,7 @@ namespace SuperBrowserShared.Model
             long oldSize = DirectoryHelper.GetDirectoryLength(AppSettings.Settings.BrowserCachePath);
             long newSize = oldSize / (1024 * 1024);
             long useSize = AppSettings.Settings.MaxCacheUseSize;
-            if (newSize >= useSize)
+            if (useSize > 0 && newSize >= useSize)
             {
                 // The cache is still over the limit after a clean-up, so the limit is raised to
                 // 1.2 times the current size, rounded down to whole MB. For example, 5000 MB left
