@@ -23,7 +23,8 @@ namespace Program.Tests.SuperBrowserShared
     public class PerBrowserModelTests
     {
         // The IP-check service (BaseConfig.IpCheckUrl, an HttpListener here) reports the exit IP: another IP than
-        // SharedInfo.localIp fails the check, which is run again on the next call until one passes.
+        // SharedInfo.localIp fails the check, which is run again on the next call until one passes; an answer
+        // without an ipaddress (an error object) counts as an unchanged IP.
         [Fact]
         public void ExitIpCheck_FailsOnAChangedIp_ChecksAgain_ThenPasses()
         {
@@ -31,7 +32,7 @@ namespace Program.Tests.SuperBrowserShared
             free.Start();
             var url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/ipcheck/";
             free.Stop();
-            var answers = new Queue<string>(new[] { "10.9.9.9", "10.0.0.1" });
+            var answers = new Queue<JObject>(new[] { new JObject { ["error"] = "busy" }, new JObject { ["ipaddress"] = "10.9.9.9", ["risklevel"] = 1 }, new JObject { ["ipaddress"] = "10.0.0.1", ["risklevel"] = 1 } });
             var asked = 0;
             using (var listener = new HttpListener())
             {
@@ -45,7 +46,7 @@ namespace Program.Tests.SuperBrowserShared
                         var body = JObject.Parse(new StreamReader(context.Request.InputStream).ReadToEnd());
                         Assert.Equal(EncryptTool.EncryptStringWithKey("10.0.0.1"), (string)body["data8"]);
                         Interlocked.Increment(ref asked);
-                        var answer = System.Text.Encoding.UTF8.GetBytes(new JObject { ["ipaddress"] = answers.Dequeue(), ["risklevel"] = 1 }.ToString());
+                        var answer = System.Text.Encoding.UTF8.GetBytes(answers.Dequeue().ToString());
                         context.Response.OutputStream.Write(answer, 0, answer.Length);
                         context.Response.Close();
                     }
@@ -56,10 +57,12 @@ namespace Program.Tests.SuperBrowserShared
                 var model = new BrowserEnvSafetyModel("b23");
                 var msg = new JObject { ["browserId"] = "b23" };
 
+                Assert.True(new BrowserEnvSafetyModel("b23e").CheckNetIp(new JObject(), null, out _, out _, out _));
+
                 Assert.False(model.CheckNetIp(msg, null, out _, out _, out _));
                 Assert.True(model.CheckNetIp(msg, null, out _, out _, out _));
                 Assert.True(model.CheckNetIp(msg, null, out _, out _, out _));
-                Assert.Equal(2, asked);
+                Assert.Equal(3, asked);
 
                 string stored = null;
                 DBTool.UseDB(db =>

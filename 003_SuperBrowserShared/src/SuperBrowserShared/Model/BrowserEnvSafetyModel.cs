@@ -131,8 +131,8 @@ namespace SuperBrowserShared.Model
 
 
                 // An empty ipaddress is kept in changeIp but never counts as a change.
-                var resultIp = resultJson["ipaddress"].ToObject<string>();
-                var riskLevel = resultJson["risklevel"].ToObject<int?>();
+                var resultIp = resultJson["ipaddress"]?.ToObject<string>() ?? "";
+                var riskLevel = resultJson["risklevel"]?.ToObject<int?>();
                 changeIp = resultIp;
                 var isIpChange = (resultIp != "" && resultIp != SharedInfo.localIp);
                 if (isIpChange)
