@@ -26,6 +26,8 @@ namespace Program.Tests.SuperBrowserShared
 
             StoreCookiesModel.ClearLocal(null);
             Assert.Equal("", File.ReadAllText(model.CookiePath));
+            model.UploadCookies(0, "env23", null, null, null, 0, 0);
+            Assert.Equal("[]", StoreCookieCenter.Uploaded);
         }
     }
 }

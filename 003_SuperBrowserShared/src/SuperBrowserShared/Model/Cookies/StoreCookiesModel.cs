@@ -55,9 +55,9 @@ namespace SuperBrowserShared.Model.Cookies
         }
         private string PickCookie(string cookies,List<string> names)
         {
-            // Throws on a missing or empty cookie file, as after ClearLocal writes "", because
-            // that text is not a JSON array.
-            var array = JArray.Parse(cookies);
+            // A missing or empty cookie file, as after ClearLocal writes "", is read as an
+            // empty array.
+            var array = string.IsNullOrWhiteSpace(cookies) ? new JArray() : JArray.Parse(cookies);
             var filteredArray = new JArray();
             foreach (var obj in array)
             {
