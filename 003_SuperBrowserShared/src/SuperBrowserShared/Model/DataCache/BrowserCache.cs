@@ -68,7 +68,7 @@ namespace SuperBrowserShared.Model.DataCache
                 return;
             JObject data = (JObject)array[0];
 
-            JObject selfData = (JObject)JToken.FromObject(this);
+            JObject selfData = (JObject)JToken.FromObject(this.cacheItems);
 
             // Only keys already in cacheItems and present in the reply are replaced; new keys in
             // the reply are ignored.
