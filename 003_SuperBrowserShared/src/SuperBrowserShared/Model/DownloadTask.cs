@@ -107,9 +107,9 @@ namespace SuperBrowserShared.Model
             // cannot change it.
             if (_status != DownloadStatus.COMPLETED && _status != DownloadStatus.FAILED && _status != DownloadStatus.STOP)
             {
-                // The throttle is checked against the old Progress value, so a jump to 100 can
-                // still be dropped if it arrives inside the 10 second window.
-                if(CanUpdateProgress())
+                // A final value of 100 or more always passes; other values go through the
+                // 10 second throttle.
+                if(progress >= 100 || CanUpdateProgress())
                  Progress = Math.Min(100, Math.Max(0, progress));
             }
         }
