@@ -46,6 +46,19 @@ namespace Program.Tests.SuperBrowserShared
             site.Stop();
         }
 
+        // Forced VPN sets up no line: the start still returns LocProxy's endpoint, which goes out directly.
+        [Fact]
+        public void ForcedVpnWithNoLineReturnsTheLocalEndpoint()
+        {
+            var site = new StandIn.Forwarder("127.0.0.1", 0) { Api = (method, path, body) => "hello " + path };
+            var channel = new GroupChannel { isForceVpn = true, ProxyInfo = new ProxyInfo { IDC = "VPN" }, primaryCommand = new PrimaryCommand { HttpUrl = $"http://127.0.0.1:{site.Port}/" } };
+            var model = channel.Start();
+            Assert.False(channel.primaryCommand.isLocalAccelerate);
+            Assert.Equal(("1", model.Port), (model.Status, channel.GetStartUpUri().Port));
+            Assert.Equal("hello /vpn", Get(model.Port, $"http://127.0.0.1:{site.Port}/vpn"));
+            site.Stop();
+        }
+
         // GET url through the HTTP proxy on 127.0.0.1:port (LocProxy follows its settings a moment later).
         private static string Get(int port, string url)
         {

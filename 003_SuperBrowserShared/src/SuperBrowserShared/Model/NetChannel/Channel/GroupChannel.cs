@@ -422,8 +422,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                 //商户添加的bug，关闭正常的主线链接
                 if (ClientConfig.CloseMainLine)
                     mLineMap.Clear();
-                // No working line ends the whole application with exit code 0. The code after
-                // Environment.Exit does not run.
+                // No working line returns a running model with no registered relay lines.
                 if (mLineMap.Count() == 0)
                 {
                     mInitStatus = InitStatus.NotInit;
@@ -432,7 +431,6 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                     model = GenerateStartUpProxyPath();
                     model.Status = "1";
                     mWorkStatus = WorkStatus.Running;
-                    Environment.Exit(0);
                     return model;
                 }
 
@@ -503,7 +501,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                 {
                     // Dictionary.Add throws if the key already exists. The exception is caught
                     // below and ends this task.
-                    canOpenLine.Add(serverConfig.ProxyType, false);
+                    lock (canOpenLine) canOpenLine.Add(serverConfig.ProxyType, false);
                     var apiUrl = ClientConfig.ElectLineUrl;
                     var response = HttpWebResponseUtility.HttpPost(apiUrl, new UriInfo(ClientConfig.CheckHttp, 80.ToString()), V2RayGetLine(serverConfig.ConfigInfo), timeoutSecond: 3);
                     if (response == null)
@@ -534,7 +532,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                         LogEx.d(TAG, $"成功{response.ResponseUri} {ProxyType.v2Ray}:{serverConfig.ConfigInfo}");
                     }
 
-                    canOpenLine[serverConfig.ProxyType] = true;
+                    lock (canOpenLine) canOpenLine[serverConfig.ProxyType] = true;
                     var uriInfo = new UriInfo(response.ResponseUri.Host, proxyId.ToString(), 80);
                     if (!ClientConfig.IsNetOK(uriInfo.Address, uriInfo.Port))
                     {
@@ -583,7 +581,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                 LogEx.d(TAG, Query.TAG);
                 try
                 {
-                    canOpenLine[serverConfig.ProxyType] = false;
+                    lock (canOpenLine) canOpenLine[serverConfig.ProxyType] = false;
                     var apiUrl = ClientConfig.ElectLineUrl;
                     JArray servers = SSHGetLine(serverConfig.ConfigInfo);
                     var content = new
@@ -651,7 +649,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                     {
                         LogEx.d(TAG, "初始化成功    线路是：" + SSHGetLine(serverConfig.ConfigInfo) + "    节点是：" + apiUrl);
                     }
-                    canOpenLine[serverConfig.ProxyType] = true;
+                    lock (canOpenLine) canOpenLine[serverConfig.ProxyType] = true;
                     var uriInfo = new UriInfo(mainIp, proxyId.ToString(), 80);
                     if (!ClientConfig.IsNetOK(uriInfo.Address, uriInfo.Port))
                     {
@@ -718,7 +716,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                 LogEx.d(TAG, Query.TAG);
                 try
                 {
-                    canOpenLine[serverConfig.ProxyType] = false;
+                    lock (canOpenLine) canOpenLine[serverConfig.ProxyType] = false;
                     var apiUrl = ClientConfig.ElectLineUrl;
                     var content = serverConfig.ConfigInfo;
                     var response = HttpWebResponseUtility.HttpPost(apiUrl, new UriInfo(ClientConfig.CheckHttp, 80.ToString()), content, timeoutSecond: 3);
@@ -741,7 +739,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                         LogEx.d(TAG, "api ,LocalProxy timeout");
                         return;
                     }
-                    canOpenLine[serverConfig.ProxyType] = true;
+                    lock (canOpenLine) canOpenLine[serverConfig.ProxyType] = true;
 
                     // The registered port is local_port from the reply config, not proxyId. The
                     // map key still uses proxyId.
@@ -802,7 +800,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                 LogEx.d(TAG, Query.TAG);
                 try
                 {
-                    canOpenLine[serverConfig.ProxyType] = false;
+                    lock (canOpenLine) canOpenLine[serverConfig.ProxyType] = false;
                     var apiUrl = ClientConfig.ElectLineUrl;
                     var content = serverConfig.ConfigInfo.ToString();
                     var response = HttpWebResponseUtility.HttpGet($"{apiUrl}?key={Uri.EscapeDataString(content)}", timeoutSecond: 50);
@@ -828,7 +826,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                         return;
                     }
                     LogEx.w(TAG, "执行进程成功 port = " + proxyId);
-                    canOpenLine[serverConfig.ProxyType] = true;
+                    lock (canOpenLine) canOpenLine[serverConfig.ProxyType] = true;
                     var uriInfo = new UriInfo(ret.ip, proxyId.ToString(), 80);
                     if (!ClientConfig.IsNetOK(uriInfo.Address, uriInfo.Port))
                     {
@@ -874,7 +872,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                 LogEx.d(TAG, Query.TAG);
                 try
                 {
-                    canOpenLine[serverConfig.ProxyType] = false;
+                    lock (canOpenLine) canOpenLine[serverConfig.ProxyType] = false;
                     var apiUrl = ClientConfig.ElectLineUrl;
                     var content = serverConfig.ConfigInfo;
                     content = content.Split(':').First();
@@ -895,7 +893,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                         LogEx.d(TAG, "api ,LocalProxy timeout");
                         return;
                     }
-                    canOpenLine[serverConfig.ProxyType] = true;
+                    lock (canOpenLine) canOpenLine[serverConfig.ProxyType] = true;
                     var uriInfo = new UriInfo(ret.ip, proxyId.ToString(), 80);
                     if (!ClientConfig.IsNetOK(uriInfo.Address, uriInfo.Port))
                     {
@@ -955,7 +953,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                 LogEx.d(TAG, Query.TAG);
                 try
                 {
-                    canOpenLine[serverConfig.ProxyType] = false;
+                    lock (canOpenLine) canOpenLine[serverConfig.ProxyType] = false;
                     var apiUrl = ClientConfig.ElectLineUrl;
                     var content = serverConfig.ConfigInfo;
                     content = content.Split(':').First();
@@ -976,7 +974,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                         LogEx.d(TAG, "api ,LocalProxy timeout");
                         return;
                     }
-                    canOpenLine[serverConfig.ProxyType] = true;
+                    lock (canOpenLine) canOpenLine[serverConfig.ProxyType] = true;
                     var uriInfo = new UriInfo(ret.ip, proxyId.ToString(), 80);
                     if (!ClientConfig.IsNetOK(uriInfo.Address, uriInfo.Port))
                     {
@@ -1029,7 +1027,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                             {
                                 LogEx.e(TAG, ProxyType.http + "最新集群测试失败" + uriInfo.Address + ":" + uriInfo.Port);
                                 LocalProxy.KillProcessById(proxyId);
-                                canOpenLine[serverConfig.ProxyType] = false;
+                                lock (canOpenLine) canOpenLine[serverConfig.ProxyType] = false;
                                 return;
                             }
                         }
