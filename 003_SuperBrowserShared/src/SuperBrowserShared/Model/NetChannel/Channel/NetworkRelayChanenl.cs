@@ -57,6 +57,8 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
 
         private int startProxyId = -1;
 
+        private readonly object mStartLock = new object();
+
 
         private String startIp;
 
@@ -141,10 +143,9 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
         /// <returns></returns>
         public override NetModel Start(string scheme, string ip, int port, string userName, string password, string baseProxyType = null, bool startSshServer = false)
         {
-            // Locking on ServerModel serialises concurrent starts for this channel, but the else
-            // branch below replaces ServerModel, so later calls may lock on a different instance
-            // than earlier ones did.
-            lock (ServerModel)
+            // Locking on a dedicated object serialises concurrent starts for this channel, even
+            // though the else branch below replaces ServerModel.
+            lock (mStartLock)
             {
                 // The setting is read in KB. The default "10240" gives ReceiveBufferSize = 1024 *
                 // 10240 = 10,485,760 bytes further down.
@@ -533,6 +534,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                         socket.Send(buffer);
                         bufferLen = 0;
                         var bufferRecevied = new byte[1024];
+                        var received = new List<byte>();
                         while (true)
                         {
                             if (socket.Available > 0)
@@ -544,7 +546,8 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                                     return;
                                 }
                                 bufferLen += bufferReceived;
-                                if (buffer.Contains((byte)0))
+                                received.AddRange(bufferRecevied.Take(bufferReceived));
+                                if (bufferReceived < bufferRecevied.Length)
                                 {
                                     break;
                                 }
@@ -562,9 +565,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                             SaveSpeed(ip, inSpend, uploadSpeed, downloadSpeed, outIp);
                             return;
                         }
-                        buffer = new byte[(int)bufferLen];
-                        socket.Receive(buffer);
-                        outIp = Encoding.Default.GetString(buffer);
+                        outIp = Encoding.Default.GetString(received.ToArray());
                         var sTagHost = "<result>";
                         var eTagHost = "</result>";
                         var indexHost = outIp.IndexOf(sTagHost, StringComparison.Ordinal);
