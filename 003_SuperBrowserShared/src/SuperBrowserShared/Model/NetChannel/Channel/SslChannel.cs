@@ -129,11 +129,9 @@ namespace SuperBrowserShared.Model.NetChannel.Channel {
 
                     CaddyConfig caddyConfig = new CaddyConfig();
                     caddyConfig.Port = mSslPort;
-                    if (certfile != null) {
-                        // keypath here holds the key file's full path, so prefixing it to the file
-                        // names does not give a directory. certfile is set without keyfile
-                        // possibly being set.
-                        caddyConfig.TlsData = $"tls {keypath}/{certfile} {keypath}/{keyfile}";
+                    if (certfile != null && keyfile != null) {
+                        // keypath here holds the key file's full path, and certpath the cert file's.
+                        caddyConfig.TlsData = $"tls {certpath} {keypath}";
                     }
 
                     // Given cert data, files under ./ssl replace the TLS paths found by the
@@ -217,6 +215,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel {
                     }
 
                     if (Environment.GetEnvironmentVariable("OS")?.Contains("Windows") == true) {
+                        processStartInfo.Arguments = "run  -c stdin -p \".\"";
                     } else {
                         processStartInfo.Arguments = $"\" {command3} \"";
                     }
@@ -251,6 +250,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel {
                     startAction();
                 } catch (Exception e) {
                     e.StackTrace.TestAndLog(TAG);
+                    processStartInfo = null;
                 }
             }
 
