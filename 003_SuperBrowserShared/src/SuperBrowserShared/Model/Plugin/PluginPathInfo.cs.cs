@@ -171,10 +171,11 @@ namespace SuperBrowserShared.Model.Plugin
              PluginPathVersion v = new PluginPathVersion();
              v.pluginUrl = url; // plugin 地址
              v.name = name;
-             v.createTime = DateTime.Now.TotalMilliseconds();
+             v.createTime = DateTime.Now.TotalMilliseconds() - 1;
              // 创建唯一的文件夹
              do
              {
+                 v.createTime++;
                  // Appending the creation time keeps each version in its own folder, and the loop
                  // retries while that path already exists.
                  v.installPath = PluginPathDefault + v.createTime.safeString();
