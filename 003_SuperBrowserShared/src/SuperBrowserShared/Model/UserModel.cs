@@ -643,7 +643,14 @@ namespace SuperBrowserShared.Model
                         catch (Exception ex)
                         {
                             LogUtils.Error(TAG + "_Login", ex.ToString());
-                            action1?.Invoke(null);
+                            try
+                            {
+                                action1?.Invoke(null);
+                            }
+                            catch (Exception e)
+                            {
+                                LogUtils.Error(TAG + "_Login", e.ToString());
+                            }
                         }
                     }, null);
                 // An empty status code means only that the request was sent, not that the login
