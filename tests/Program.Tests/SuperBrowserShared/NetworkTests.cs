@@ -33,17 +33,21 @@ namespace Program.Tests.SuperBrowserShared
             Directory.Delete(dir, true);
         }
 
+        // Uploads one after another each get a connection, and a name with an ampersand or a quote reaches the server whole.
         [Fact]
         public void QuavitixPutsAToDoFileAtTheAddressTheServerGives()
         {
-            string file = Path.Combine(dir, "shot.png");
-            File.WriteAllText(file, "screenshot");
+            foreach (string name in new[] { "shot.png", "b.png", "it's a&b.png" })
+            {
+                string file = Path.Combine(dir, name);
+                File.WriteAllText(file, "screenshot");
 
-            Assert.True(QUAVITIXServerAPI.ToDoPutFile(file, out string s3Url, out _, null, out string uriType, out _));
+                Assert.True(QUAVITIXServerAPI.ToDoPutFile(file, out string s3Url, out _, null, out string uriType, out _));
 
-            Assert.Equal(server.Url + "/s3/shot.png", s3Url);
-            Assert.Equal("0", uriType);
-            Assert.Equal("screenshot", new WebClient().DownloadString(s3Url));
+                Assert.Equal(server.Url + "/s3/" + Uri.EscapeDataString(name), s3Url);
+                Assert.Equal("0", uriType);
+                Assert.Equal("screenshot", new WebClient().DownloadString(s3Url));
+            }
         }
 
         [Fact]

@@ -87,10 +87,9 @@ namespace SuperBrowserShared.Network
             // 621355968000000000 is the tick count at the Unix epoch; dividing by 10000 turns
             // ticks into milliseconds, so this is Unix time in ms.
             var timestamp = (cur.Ticks - 621355968000000000) / 10000;
-            // The filename goes into the query unescaped, so quotes or ampersands in it change the
-            // filter text.
-            string filter = "{'filename':'" + filename + "','timestamp':" + timestamp + "}";
-            path.Append("/getImageUploadUrl?filter=" + filter);
+            // The filename is escaped inside the filter, and the filter is escaped for the query.
+            string filter = "{'filename':'" + filename.Replace("\\", "\\\\").Replace("'", "\\'") + "','timestamp':" + timestamp + "}";
+            path.Append("/getImageUploadUrl?filter=" + Uri.EscapeDataString(filter));
             string res = "", statusCode, requestKey;
             try
             {
@@ -205,6 +204,7 @@ namespace SuperBrowserShared.Network
                     response.Close();
                     return false;
                 }
+                response.Close();
                 return true;
             }
             catch (Exception exception)
