@@ -787,7 +787,7 @@ namespace SuperBrowserShared.Network
                     {
                         if (url.Substring(url.IndexOf('/')).Contains('/'))
                         {
-                            string[] array = this._headers["remote_addr"].Split(new char[]
+                            string[] array = (this._headers["remote_addr"] ?? "").Split(new char[]
                             {
                                 '/'
                             }, 2);
@@ -804,6 +804,10 @@ namespace SuperBrowserShared.Network
                         {
                             return url;
                         }
+                    }
+                    if (!text.EndsWith("/"))
+                    {
+                        text += "/";
                     }
                     return text + url;
                 }
