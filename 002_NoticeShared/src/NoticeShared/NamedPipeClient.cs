@@ -60,7 +60,10 @@ namespace NoticeShared
 				if (mPipeClient == null) return false;
 				if (!mPipeClient.IsConnected)
 				{
-					mPipeClient.Connect(10000);
+					mPipeClient.Dispose();
+					mPipeClient = null;
+					ContentServer();
+					if (mPipeClient == null) return false;
 				}
 				if (mPipeClient.IsConnected)
 				{

@@ -58,8 +58,9 @@ namespace WinSuperBrowserShared
 			{
 				try
 				{
-					if (mPipeClient == null)
+					if (mPipeClient == null || !mPipeClient.IsConnected || !mPipeClient.CanRead)
 					{
+						if (mPipeClient != null) mPipeClient.Dispose();
 						mPipeClient = new NamedPipeClientStream(".", this.pipNames.LastOrDefault(),
 							PipeDirection.InOut, PipeOptions.Asynchronous);
 					}
