@@ -429,17 +429,18 @@ namespace ZalteVo.Modules
                         string cacheDataDir = PlatformUtils.WebEnvironmentCacheDataDir(browserId);
                         string sessionDataDir = PlatformUtils.WebEnvironmentSessionDataDir(browserId);
                         string userDataDir = PlatformUtils.WebEnvironmentUserDataDir(browserId);
+                        bool failed = false;
                         try
                         {
                             // Each directory is removed in its own try block, so a locked or
-                            // missing folder does not stop the other two. Failures are swallowed,
-                            // and the reply still reports success.
+                            // missing folder does not stop the other two. Failures are recorded,
+                            // and the reply then reports an error without restarting.
                             if (Directory.Exists(cacheDataDir))
                             {
                                 Directory.Delete(cacheDataDir, true);
                             }
                         }
-                        catch { }
+                        catch { failed = true; }
                         try
                         {
                             if (Directory.Exists(sessionDataDir))
@@ -447,7 +448,7 @@ namespace ZalteVo.Modules
                                 Directory.Delete(sessionDataDir, true);
                             }
                         }
-                        catch { }
+                        catch { failed = true; }
                         try
                         {
                             if (Directory.Exists(userDataDir))
@@ -455,9 +456,16 @@ namespace ZalteVo.Modules
                                 Directory.Delete(userDataDir, true);
                             }
                         }
-                        catch { }
+                        catch { failed = true; }
                         Task.RunOnForegroundQuene(() =>
                         {
+                            if (failed)
+                            {
+                                reply["ret"] = 1;
+                                reply["msg"] = "error, browser data could not be cleared";
+                                promise.SetResult(reply);
+                                return;
+                            }
                             // The message box is modal, so the restart waits until the user
                             // dismisses it. The promise is resolved only after RestartForm
                             // returns.
@@ -493,6 +501,7 @@ namespace ZalteVo.Modules
                         string cacheDataDir = PlatformUtils.WebEnvironmentCacheDataDir(browserId);
                         string sessionDataDir = PlatformUtils.WebEnvironmentSessionDataDir(browserId);
                         string userDataDir = PlatformUtils.WebEnvironmentUserDataDir(browserId);
+                        bool failed = false;
                         try
                         {
                             if(Directory.Exists(cacheDataDir))
@@ -500,7 +509,7 @@ namespace ZalteVo.Modules
                                 Directory.Delete(cacheDataDir, true);
                             }
                         }
-                        catch { }
+                        catch { failed = true; }
                         try
                         {
                             if (Directory.Exists(sessionDataDir))
@@ -508,7 +517,7 @@ namespace ZalteVo.Modules
                                 Directory.Delete(sessionDataDir, true);
                             }
                         }
-                        catch { }
+                        catch { failed = true; }
                         try
                         {
                             if (Directory.Exists(userDataDir))
@@ -516,11 +525,11 @@ namespace ZalteVo.Modules
                                 Directory.Delete(userDataDir, true);
                             }
                         }
-                        catch { }
+                        catch { failed = true; }
                         Task.RunOnForegroundQuene(() =>
                         {
-                            reply["ret"] = 0;
-                            reply["msg"] = "success";
+                            reply["ret"] = failed ? 1 : 0;
+                            reply["msg"] = failed ? "error, browser data could not be cleared" : "success";
                             promise.SetResult(reply);
                         });
                     });
@@ -546,6 +555,7 @@ namespace ZalteVo.Modules
                         // The ids are handled one after another on a single background job, and
                         // the promise resolves once after the last one. An empty array resolves at
                         // once with success.
+                        bool failed = false;
                         foreach (var browserId in browserIds)
                         {
                             string cacheDataDir = PlatformUtils.WebEnvironmentCacheDataDir(browserId);
@@ -558,7 +568,7 @@ namespace ZalteVo.Modules
                                     Directory.Delete(cacheDataDir, true);
                                 }
                             }
-                            catch { }
+                            catch { failed = true; }
                             try
                             {
                                 if (Directory.Exists(sessionDataDir))
@@ -566,7 +576,7 @@ namespace ZalteVo.Modules
                                     Directory.Delete(sessionDataDir, true);
                                 }
                             }
-                            catch { }
+                            catch { failed = true; }
                             try
                             {
                                 if (Directory.Exists(userDataDir))
@@ -574,12 +584,12 @@ namespace ZalteVo.Modules
                                     Directory.Delete(userDataDir, true);
                                 }
                             }
-                            catch { }
+                            catch { failed = true; }
                         }
                         Task.RunOnForegroundQuene(() =>
                         {
-                            reply["ret"] = 0;
-                            reply["msg"] = "success";
+                            reply["ret"] = failed ? 1 : 0;
+                            reply["msg"] = failed ? "error, browser data could not be cleared" : "success";
                             promise.SetResult(reply);
                         });
                     });
@@ -604,6 +614,7 @@ namespace ZalteVo.Modules
                     {
                         // The directories wiped, and the reply, are the same as in the overloads
                         // without keep_cookie.
+                        bool failed = false;
                         foreach (var browserId in browserIds)
                         {
                             string cacheDataDir = PlatformUtils.WebEnvironmentCacheDataDir(browserId);
@@ -616,7 +627,7 @@ namespace ZalteVo.Modules
                                     Directory.Delete(cacheDataDir, true);
                                 }
                             }
-                            catch { }
+                            catch { failed = true; }
                             try
                             {
                                 if (Directory.Exists(sessionDataDir))
@@ -624,7 +635,7 @@ namespace ZalteVo.Modules
                                     Directory.Delete(sessionDataDir, true);
                                 }
                             }
-                            catch { }
+                            catch { failed = true; }
                             try
                             {
                                 if (Directory.Exists(userDataDir))
@@ -632,12 +643,12 @@ namespace ZalteVo.Modules
                                     Directory.Delete(userDataDir, true);
                                 }
                             }
-                            catch { }
+                            catch { failed = true; }
                         }
                         Task.RunOnForegroundQuene(() =>
                         {
-                            reply["ret"] = 0;
-                            reply["msg"] = "success";
+                            reply["ret"] = failed ? 1 : 0;
+                            reply["msg"] = failed ? "error, browser data could not be cleared" : "success";
                             promise.SetResult(reply);
                         });
                     });
@@ -662,6 +673,7 @@ namespace ZalteVo.Modules
                     {
                         // The directories wiped, and the reply, are the same as in the overloads
                         // without keep_cookie and keep_sid.
+                        bool failed = false;
                         foreach (var browserId in browserIds)
                         {
                             string cacheDataDir = PlatformUtils.WebEnvironmentCacheDataDir(browserId);
@@ -674,7 +686,7 @@ namespace ZalteVo.Modules
                                     Directory.Delete(cacheDataDir, true);
                                 }
                             }
-                            catch { }
+                            catch { failed = true; }
                             try
                             {
                                 if (Directory.Exists(sessionDataDir))
@@ -682,7 +694,7 @@ namespace ZalteVo.Modules
                                     Directory.Delete(sessionDataDir, true);
                                 }
                             }
-                            catch { }
+                            catch { failed = true; }
                             try
                             {
                                 if (Directory.Exists(userDataDir))
@@ -690,12 +702,12 @@ namespace ZalteVo.Modules
                                     Directory.Delete(userDataDir, true);
                                 }
                             }
-                            catch { }
+                            catch { failed = true; }
                         }
                         Task.RunOnForegroundQuene(() =>
                         {
-                            reply["ret"] = 0;
-                            reply["msg"] = "success";
+                            reply["ret"] = failed ? 1 : 0;
+                            reply["msg"] = failed ? "error, browser data could not be cleared" : "success";
                             promise.SetResult(reply);
                         });
                     });
