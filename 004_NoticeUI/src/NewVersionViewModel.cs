@@ -112,12 +112,13 @@ namespace NoticeUI
                 MainWindow.WindowInstance.Close();
                 return;
             }
-            // Title repeats Line1; a missing Line1 key leaves the field null, so ToString() here
-            // throws NullReferenceException rather than hiding the line.
-            Title = content.Line1.ToString();
+            // Title repeats Line1; a missing Line1 key leaves the field null, which gives an empty
+            // title and hides the line.
+            content = content ?? new ContentInfo();
+            Title = Convert.ToString(content.Line1);
             // A line is shown only when its text is non-empty, and a hidden line's text is reset
             // to "" so the binding never shows stale text.
-            if (content.Line1.ToString().Length > 0)
+            if (Convert.ToString(content.Line1).Length > 0)
             {
                 Line1 = content.Line1.ToString();
                 Line1Show = Visibility.Visible;
@@ -127,7 +128,7 @@ namespace NoticeUI
                 Line1 = "";
                 Line1Show = Visibility.Collapsed;
             }
-            if (content.Line2.ToString().Length > 0)
+            if (Convert.ToString(content.Line2).Length > 0)
             {
                 Line2 = content.Line2.ToString();
                 Line2Show = Visibility.Visible;
@@ -137,7 +138,7 @@ namespace NoticeUI
                 Line2 = "";
                 Line2Show = Visibility.Collapsed;
             }
-            if (content.Line3.ToString().Length > 0)
+            if (Convert.ToString(content.Line3).Length > 0)
             {
                 Line3 = content.Line3.ToString();
                 Line3Show = Visibility.Visible;
