@@ -122,7 +122,9 @@ namespace NoticeUI
                     }
                     // The previous page moves to OldPage before NewPage is replaced, so it stays
                     // shown until the new page collapses it.
-                    root.OldPage.Content = root.NewPage.Content;
+                    var previousPage = root.NewPage.Content;
+                    root.NewPage.Content = null;
+                    root.OldPage.Content = previousPage;
                     root.NewPage.Content = newPageFrame;
                     root.NewPage.Visibility = Visibility.Visible;
                 }
