@@ -134,15 +134,15 @@ namespace NoticeUI
             UsName = todo.UsName.ToString() + " " + strHead;
             Line1 = todo.Line1.ToString();
             Line2 = todo.Line2.ToString();
-            // Each of these fields has to be present in the content, because ToString() on a
-            // missing (null) field throws.
-            TagBoardColor = todo.TagBoardColor.ToString();
-            TagBackGroundColor = todo.TagBackGroundColor.ToString();
-            TagColor = todo.TagColor.ToString();
-            TagText = todo.TagText.ToString();
+            // Each of these fields may be missing from the content; a missing (null) field
+            // becomes an empty string.
+            TagBoardColor = Convert.ToString(todo.TagBoardColor);
+            TagBackGroundColor = Convert.ToString(todo.TagBackGroundColor);
+            TagColor = Convert.ToString(todo.TagColor);
+            TagText = Convert.ToString(todo.TagText);
             // A non-empty Replay switches the card into reply mode; ReplayMode and NomalMode are
             // always set opposite, so exactly one of the two layouts is visible.
-            if (todo.Replay.ToString().Length > 0)
+            if (Convert.ToString(todo.Replay).Length > 0)
             {
                 Replay = todo.Replay.ToString();
                 ReplayMode = Visibility.Visible;   
