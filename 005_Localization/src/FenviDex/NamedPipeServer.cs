@@ -98,15 +98,24 @@ namespace FenviDex
         {
             new System.Threading.ThreadStart(delegate
             {
+                NamedPipeServerStream handled = null;
                 while (!isStop)
                 {
                     NamedPipeServerStream pipeServer1 = CreateNamedPipeServerStream();
                     serverPool.Add(pipeServer1);
+                    //新实例建好后才销毁上一个已处理完的，管道名不会有片刻没有实例
+                    DistroyObject(handled);
                     //阻塞线程，监听客户端的连接
                     pipeServer1.WaitForConnection();
                     //处理这个客户端的连接
                     HandClientConnection(pipeServer1);
+                    lock (serverPool)
+                    {
+                        serverPool.Remove(pipeServer1);
+                    }
+                    handled = pipeServer1;
                 }
+                DistroyObject(handled);
                 foreach (NamedPipeServerStream pns in serverPool)
                 {
                     DistroyObject(pns);

@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Pipes;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using NoticeShared;
 using WinSuperBrowserShared.Model.Updater;
@@ -101,6 +102,35 @@ namespace Program.Tests.FenviDex
             Assert.Equal((int)AppEntity.UploadStatus.checkFileError, status);
             Assert.False(File.Exists(Path.Combine(upload, "bin", "app.txt")));
             Assert.False(File.Exists(FlagPath));
+        }
+
+        // The window's pipe answers every request, however many connections came before: each one's pipe
+        // instance is let go, so the count of instances never reaches the pipe's limit (254).
+        [Fact]
+        public void Pipe_AnswersMoreConnectionsThanItsInstanceLimit()
+        {
+            string name = "fvx_" + Guid.NewGuid().ToString("N");
+            var server = new Updater.NamedPipeServer(name, msg => "re:" + msg);
+            server.AsyncStartPipeServer();
+            try
+            {
+                for (int i = 0; i < 300; i++)
+                    using (var client = new NamedPipeClientStream(".", name, PipeDirection.InOut))
+                    {
+                        client.Connect(5000);
+                        byte[] req = Encoding.UTF8.GetBytes(new Updater.CompletedData(1, null, "state", "t").GetCompleteData());
+                        client.Write(req, 0, req.Length);
+                        byte[] buf = new byte[512];
+                        int n = 0;
+                        Assert.True(Task.Run(() => n = client.Read(buf, 0, buf.Length)).Wait(5000));
+                        Assert.Equal("re:state", new Updater.CompletedData(Encoding.UTF8.GetString(buf, 0, n)).Message);
+                    }
+            }
+            finally
+            {
+                // The stop's own message may meet its pipe already let go (the window closing catches it too).
+                try { server.StopPipeServer(); } catch (IOException) { }
+            }
         }
 
         // Job 1: the prefixed argument kills the listed process, swaps the install folder with its version sibling
