@@ -1,10 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Vanara.PInvoke;
 using System.Net;
+using System.Net.NetworkInformation;
 using VirtualFile;
+using VirtualFile.Interface.OperationContext;
 using VirtualFile.Windows;
 using VirtualFile.Windows.FileSystem;
 using VirtualFile.Windows.Placeholder;
@@ -118,6 +122,29 @@ namespace Program.Tests.VirtualFile
             Assert.Equal("mine", File.ReadAllText(Path.Combine(store, "a.txt")));
         }
     
+        // A read that the server refuses gives its connection back: the next reads take the same one.
+        [Fact]
+        public void A_failed_read_gives_its_connection_back()
+        {
+            var none = (VirtualFileLock)engine.CreateFileSystemItemLock(Path.Combine(user, "none.txt"));
+            none.ReadAsync(new MemoryStream(), 0, 4, new ReadContext(), null).Wait();
+            var open = OpenConnections();
+            for (var i = 0; i < 5; i++)
+                none.ReadAsync(new MemoryStream(), 0, 4, new ReadContext(), null).Wait();
+            Assert.Equal(open, OpenConnections());
+        }
+
+        private int OpenConnections() => IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections().Count(c => c.RemoteEndPoint.Port == server.Port && c.State == TcpState.Established);
+
+        private class ReadContext : ITransferDataOperationContext
+        {
+            public IDictionary<string, object> Items { get; } = new Dictionary<string, object> { [VirtualFileManager.InternalItemPathLogKey] = "none.txt", [VirtualFileManager.InternalOffsetLogKey] = 0L, [VirtualFileManager.InternalLengthLogKey] = 4L };
+            public CancellationToken CancellationToken => CancellationToken.None;
+            public long OptionalFileOffset => 0;
+            public long OptionalLength => 0;
+            public long FileSize => 0;
+        }
+
         [Fact]
         public void A_file_and_a_folder_made_locally_reach_the_server()
         {

@@ -30,6 +30,8 @@ namespace VirtualFile.Windows.Remote {
             getFileParameters.Headers["Range"] = $"bytes={offset}-{offset + length - 1}";
 
             WebDavStreamResponse response = await WebDavClient.DownloadFileAsync(ItemPath.MakeAbsolute(Config.RemoteRootPath), getFileParameters, operationContext.CancellationToken);
+            using (HttpResponseMessage httpResponse = response.Response)
+            using (Stream responseStream = response.Stream) {
 
             if (response.Response.IsSuccessStatusCode) {
                 await response.Stream.CopyToAsync(output, BufferSize, length);
@@ -37,6 +39,7 @@ namespace VirtualFile.Windows.Remote {
                 // A failed response is logged, not thrown, so output is left unwritten; the log
                 // keys must already be present in operationContext.Items.
                 LogManager.Add(new FileReadErrorLogEntry(operationContext.Items[VirtualFileManager.InternalItemPathLogKey].As<string>(), operationContext.Items[VirtualFileManager.InternalOffsetLogKey].As<long>(), operationContext.Items[VirtualFileManager.InternalLengthLogKey].As<long>(), this, $"File was not read or response was not successful! {response.Response.ReasonPhrase}"));
+            }
             }
         }
 
