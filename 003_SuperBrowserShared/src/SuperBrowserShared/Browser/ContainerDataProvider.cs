@@ -31,8 +31,7 @@ namespace SuperBrowserShared.Browser
     }
 
     /// <summary>
-    /// Set once per instance from the static GetContainerId at construction, so it holds null as
-    /// that method stands.
+    /// Set once per instance from the static GetContainerId at construction, so it holds "-3".
     /// </summary>
     private readonly string cad = GetContainerId();
     public JObject GetInjectJsInfo()
