@@ -3,7 +3,7 @@ using System.Drawing;
 namespace NoticeShared
 {
     /// <summary>
-    /// 圖示的點陣圖。第一個提交沒有圖示檔，這裡是 16x16 的空白佔位圖
+    /// 圖示的點陣圖：16x16 的空白佔位圖
     /// </summary>
     public class UIIcon
     {

@@ -19,7 +19,7 @@ namespace Program.Tests.SuperBrowserShared
     [Collection("SuperBrowserCommonShared serial")]
     public class ModulesSerialTests : ModuleCallTests
     {
-        // Records what the page's analysis calls reach (NativeIMP's analysis helper; its own class is another issue's).
+        // Records what the page's analysis calls reach (NativeIMP's analysis helper).
         class Analysis : IStatisticsAnalysisHelper
         {
             public readonly List<string> Events = new List<string>();

@@ -8,7 +8,7 @@ namespace SuperBrowserShared.Model
 {
     public static class DecryptHelper
     {
-        // 首个提交里没有加密的文本，原样返回
+        // 不加密，原样返回
         public static string EncryptionStringByAES(string text)
         {
             return text;

@@ -1,8 +1,8 @@
 namespace SuperBrowserShared.Network
 {
     /// <summary>
-    /// Key and IV (Base64) of the special AES cipher. The vendor's values are not in the first
-    /// commit; these are stand-in values of the right sizes (32 and 16 bytes).
+    /// Key and IV (Base64) of the special AES cipher: stand-in values of the right sizes (32 and 16
+    /// bytes), not the vendor's.
     /// </summary>
     public static class ApiConstant
     {

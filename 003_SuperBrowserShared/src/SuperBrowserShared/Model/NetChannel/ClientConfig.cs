@@ -5,8 +5,8 @@ namespace SuperBrowserShared.Model.NetChannel
 {
     /// <summary>
     /// Settings of the group lines (GroupChannel): the line-election server (ElectLineUrl, initIpUrl), the check hosts
-    /// ("host:port") probed while a line is tested, the helper programs and the fields of the election request. The first
-    /// commit gives no address: the program (or a test) sets them before a group line starts.
+    /// ("host:port") probed while a line is tested, the helper programs and the fields of the election request. No address
+    /// is set here: the program (or a test) sets them before a group line starts.
     /// </summary>
     public static class ClientConfig
     {

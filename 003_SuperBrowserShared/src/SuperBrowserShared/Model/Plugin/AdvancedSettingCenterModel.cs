@@ -21,7 +21,7 @@ namespace SuperBrowserShared.Model.Plugin
             return PluginConfig.GetAllBuiltinPlugInList().Where(name => (filterExtentionList == null || !filterExtentionList.Contains(name)) && (!bFilterPluginFile || installed.ContainsKey(PluginPath.IdOf(name)))).ToList();
         }
 
-        // 账号登录页的模板设置：首个提交没有，故为插件模式
+        // 账号登录页的模板设置：空模板，故为插件模式
         public JObject GetPluginExtensionArrayJObject(string pluginName, string showIn)
         {
             return new JObject { ["template"] = new JObject() };
