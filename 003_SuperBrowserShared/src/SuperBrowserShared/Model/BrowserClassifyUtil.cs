@@ -26,7 +26,7 @@ namespace SuperBrowserShared.Model
             provider?.PrepareStartInfo(info);
             provider?.InitOtherConfig(null);
             List<string> plugins = provider?.GetBuiltinPluginPaths();
-            int port = info.debuggPort > 0 ? info.debuggPort : DebuggingPortManager.CreatePort($"{profile.BrowserId}_{profile.Duplicate}_{TimeHelpers.awr()}");
+            int port = info.debuggPort > 0 ? info.debuggPort : DebuggingPortManager.CreatePort($"{profile.BrowserId}_{profile.Duplicate}_{TimeHelpers.CurrentTimeMillis()}");
             dataProvider.aBh.avK = port;
             string args = $"--user-data-dir=\"{info.UserDataPath}\" --remote-debugging-port={port} --browser-id={profile.BrowserId}";
             if (info.ProxyInfo != null)
@@ -80,7 +80,7 @@ namespace SuperBrowserShared.Model
                 BrowserProgress.BrowserProfile profile = provider.Profile;
                 profile.Process = progress;
                 profile.SetProcessIdAndHandle(progress.Process.Id, progress.Process.Handle);
-                profile.awC = TimeHelpers.awr();
+                profile.awC = TimeHelpers.CurrentTimeMillis();
                 profile.Status = (short)BrowserProgress.BrowserStatus.Running;
                 BrowserManageProgressModel.SaveState(profile, 1);
                 (provider as SuperBrowserShared.Browser.IBrowserDataProviderbase)?.OnBrowserStartSuccess();

@@ -277,7 +277,7 @@ namespace SuperBrowserShared.Model
         // 初始化
         public static void Init()
         {
-            string text = ProgressManager.CreateDataFileName($"{TimeHelpers.awr()}");
+            string text = ProgressManager.CreateDataFileName($"{TimeHelpers.CurrentTimeMillis()}");
             // When the isDeleteWindowLog setting is 1 the log is moved, so the next run starts a
             // new one. Otherwise a copy is archived and the original stays in place.
             if (SettingManageModel.Internal_GetSetting(null, "isDeleteWindowLog", 0).ToInt() == 1 && File.Exists(ProgressManager.WindowLogPath))
