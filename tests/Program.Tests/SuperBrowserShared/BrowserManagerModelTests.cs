@@ -56,13 +56,13 @@ namespace Program.Tests.SuperBrowserShared
             int port = BrowserManagerModel.FindBrowserDebuggPortById("7102", 0);
             string version = null;
             Assert.True(Wait(() => { try { version = new WebClient().DownloadString($"http://127.0.0.1:{port}/json/version"); return true; } catch (WebException) { return false; } }));
-            Assert.Contains(Path.Combine(SuperBrowserAppInfo.aEK, "7102"), version.Replace("\\\\", "\\"));
+            Assert.Contains(Path.Combine(SuperBrowserAppInfo.UserDataRoot, "7102"), version.Replace("\\\\", "\\"));
 
             BrowserManagerModel.CloseWebBrowser("7101", 0);
             Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7101", 0) == null));
             Assert.NotNull(BrowserManagerModel.FindBrowserProfile("7102", 0));
 
-            string data = Path.Combine(SuperBrowserAppInfo.aEK, "7102");
+            string data = Path.Combine(SuperBrowserAppInfo.UserDataRoot, "7102");
             Assert.True(Directory.Exists(Path.Combine(data, "Default")));
             Assert.True(BrowserManagerModel.ClearBrowserUserData("7102", 0, true, out string status));
             Assert.Equal("scripts  5", status);

@@ -13,7 +13,7 @@ namespace SuperBrowserShared.Model
     {
         public static AppSettings Settings { get; } = new AppSettings();
 
-        public string BrowserCachePath { get; set; } = SuperBrowserAppInfo.aEK;
+        public string BrowserCachePath { get; set; } = SuperBrowserAppInfo.UserDataRoot;
         public long MaxCacheUseSize { get; set; } = 0;
         public long MaxCacheSize { get; set; } = 0;
         public int AutoClearDay { get; set; } = 0;

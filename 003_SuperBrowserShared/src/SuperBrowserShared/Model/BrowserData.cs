@@ -9,11 +9,11 @@ using System.Linq;
 namespace SuperBrowserShared.Model
 {
     /// <summary>
-    /// A profile's data on disk (Chromium layout under SuperBrowserAppInfo.aEK/&lt;id&gt;/Default).
+    /// A profile's data on disk (Chromium layout under SuperBrowserAppInfo.UserDataRoot/&lt;id&gt;/Default).
     /// </summary>
     public static class BrowserData
     {
-        private static string Profile(string browserId) => Path.Combine(SuperBrowserAppInfo.aEK, browserId, "Default");
+        private static string Profile(string browserId) => Path.Combine(SuperBrowserAppInfo.UserDataRoot, browserId, "Default");
 
         public static ClearUserInfoOptions CreateOptions(string browserId, bool cache, Action<string> onMessage, string tag, Action run, object state)
         {

@@ -262,7 +262,7 @@ namespace SuperBrowserShared.Model
         {
             if (userScript == null)
             {
-                userScript = FileHelpers.ReadAllText(Path.Combine(SuperBrowserAppInfo.aDGSM));
+                userScript = FileHelpers.ReadAllText(Path.Combine(SuperBrowserAppInfo.UserScriptPath));
             }
 
             return userScript;
@@ -282,11 +282,11 @@ namespace SuperBrowserShared.Model
             // new one. Otherwise a copy is archived and the original stays in place.
             if (SettingManageModel.Internal_GetSetting(null, "isDeleteWindowLog", 0).ToInt() == 1 && File.Exists(ProgressManager.WindowLogPath))
             {
-                File.Move(ProgressManager.WindowLogPath, Path.Combine(SuperBrowserAppInfo.aEn, text));
+                File.Move(ProgressManager.WindowLogPath, Path.Combine(SuperBrowserAppInfo.WindowLogArchivePath, text));
             }
             else if (File.Exists(ProgressManager.WindowLogPath))
             {
-                File.Copy(ProgressManager.WindowLogPath, Path.Combine(SuperBrowserAppInfo.aEn, text));
+                File.Copy(ProgressManager.WindowLogPath, Path.Combine(SuperBrowserAppInfo.WindowLogArchivePath, text));
             }
 
             List<string> list = new List<string>();
@@ -331,7 +331,7 @@ namespace SuperBrowserShared.Model
                 {
                     // Sorted newest first by creation time, so the files kept are the latest
                     // ones and the ones past the cap are the oldest.
-                    List<FileInfo> list2 = new DirectoryInfo(SuperBrowserAppInfo.aEn).GetFiles().OrderByDescending((FileInfo it) => it.CreationTime).ToList();
+                    List<FileInfo> list2 = new DirectoryInfo(SuperBrowserAppInfo.WindowLogArchivePath).GetFiles().OrderByDescending((FileInfo it) => it.CreationTime).ToList();
                     List<Task> list3 = new List<Task>();
                     long num3 = 0L;
                     foreach (FileInfo item in list2)
@@ -687,7 +687,7 @@ namespace SuperBrowserShared.Model
             string fileName = FileHelpers.GetFileName(url);
             if (fileName.ToStr().ToLower() == "Find.wb3".ToLower())
             {
-                url = url.Replace($"file://{SuperBrowserAppInfo.aDPub}/", $"file://{SuperBrowserAppInfo.avN}/");
+                url = url.Replace($"file://{SuperBrowserAppInfo.WorkbenchPackagePath}/", $"file://{SuperBrowserAppInfo.WorkbenchPath}/");
             }
 
             // The workbench always uses the fixed id "-1" with duplicate 0.
@@ -804,10 +804,10 @@ namespace SuperBrowserShared.Model
                     return false;
                 }
 
-                // UserDataPath is treated as relative to aEK and is made absolute here. Passing an
+                // UserDataPath is treated as relative to UserDataRoot and is made absolute here. Passing an
                 // absolute path is also safe, because Path.Combine then returns the second path
                 // unchanged.
-                starInfo.UserDataPath = Path.Combine(SuperBrowserAppInfo.aEK, starInfo.UserDataPath);
+                starInfo.UserDataPath = Path.Combine(SuperBrowserAppInfo.UserDataRoot, starInfo.UserDataPath);
                 object obj = starInfo.SyAppPath;
                 string value = "";
                 // With no DLLPath configured, the core folder comes from XToolStatus. If that
@@ -816,19 +816,19 @@ namespace SuperBrowserShared.Model
                 if (string.IsNullOrEmpty(PlatformConfigModel.avo.DLLPath))
                 {
                     value = XToolStatus.GetDataJson().GetValue("SYAppPath").ToLower();
-                    obj = Path.Combine(SuperBrowserAppInfo.aDzi, value);
+                    obj = Path.Combine(SuperBrowserAppInfo.BrowserCorePath, value);
                     starInfo.AppExePath = Path.Combine(obj.ToString(), PlatformConfigModel.avo.WhsCoreExe);
-                    if (!Directory.Exists(SuperBrowserAppInfo.aDzi))
+                    if (!Directory.Exists(SuperBrowserAppInfo.BrowserCorePath))
                     {
                         BrowserManageProgressModel.BrowerToast("CoreN413", true);
                         return false;
                     }
 
-                    if (Directory.Exists(SuperBrowserAppInfo.aDzi) && !Directory.Exists(obj.ToString()))
+                    if (Directory.Exists(SuperBrowserAppInfo.BrowserCorePath) && !Directory.Exists(obj.ToString()))
                     {
                         XToolStatus.Reset();
                         value = XToolStatus.GetDataJson().GetValue("SYAppPath").ToLower();
-                        obj = Path.Combine(SuperBrowserAppInfo.aDzi, value);
+                        obj = Path.Combine(SuperBrowserAppInfo.BrowserCorePath, value);
                         starInfo.AppExePath = Path.Combine(obj.ToString(), PlatformConfigModel.avo.WhsCoreExe);
                         if (!Directory.Exists(obj.ToString()))
                         {
@@ -1132,7 +1132,7 @@ namespace SuperBrowserShared.Model
         {
             foreach (string browserId in browserIds)
             {
-                sInteriorBrowserObserver.OnBrowserEnvironmentFinish(FindBrowserDataProvider(browserId), "--user-data-dir=\"" + Path.Combine(SuperBrowserAppInfo.aEK, browserId) + "\"", 0);
+                sInteriorBrowserObserver.OnBrowserEnvironmentFinish(FindBrowserDataProvider(browserId), "--user-data-dir=\"" + Path.Combine(SuperBrowserAppInfo.UserDataRoot, browserId) + "\"", 0);
                 if (!DBManageModel.OperationModifyPermission(true, out _, browserId))
                 {
                     continue;
@@ -1472,14 +1472,14 @@ namespace SuperBrowserShared.Model
 
         /// <summary>
         /// Takes a string[] boxed as object because it is started from a Task delegate. Age limits:
-        /// files in aJo 30 days, aLv 7 days, "1.*.zip" in aEK 7 days, aIA 7 days, files one level
-        /// below aEK 30 days, the crash paths passed in 30 days since last access, loose files in
-        /// aEK 15 days. Math.Abs means a timestamp that far in the future also counts as old.
+        /// files in DownloadFolderName 30 days, UpdateFolderName 7 days, "1.*.zip" in UserDataRoot 7 days, TempFolderName 7 days, files one level
+        /// below UserDataRoot 30 days, the crash paths passed in 30 days since last access, loose files in
+        /// UserDataRoot 15 days. Math.Abs means a timestamp that far in the future also counts as old.
         /// </summary>
         static private void DelteUserDataDir(object userDataPath)
         {
             string[] array = (string[])userDataPath;
-            string path = Path.Combine(SuperBrowserAppInfo.aEK, SuperBrowserAppInfo.aJo);
+            string path = Path.Combine(SuperBrowserAppInfo.UserDataRoot, SuperBrowserAppInfo.DownloadFolderName);
             string[] files = Directory.GetFiles(path);
             foreach (string path2 in files)
             {
@@ -1490,7 +1490,7 @@ namespace SuperBrowserShared.Model
                 }
             }
 
-            string path3 = Path.Combine(SuperBrowserAppInfo.aEK, SuperBrowserAppInfo.aLv);
+            string path3 = Path.Combine(SuperBrowserAppInfo.UserDataRoot, SuperBrowserAppInfo.UpdateFolderName);
             string[] files2 = Directory.GetFiles(path3);
             foreach (string path4 in files2)
             {
@@ -1501,7 +1501,7 @@ namespace SuperBrowserShared.Model
                 }
             }
 
-            string[] files3 = Directory.GetFiles(SuperBrowserAppInfo.aEK, "*.*.zip");
+            string[] files3 = Directory.GetFiles(SuperBrowserAppInfo.UserDataRoot, "*.*.zip");
             foreach (string path5 in files3)
             {
                 if (FileHelpers.GetFileNameByPath(path5).StartsWith("1."))
@@ -1514,7 +1514,7 @@ namespace SuperBrowserShared.Model
                 }
             }
 
-            string path6 = Path.Combine(SuperBrowserAppInfo.aEK, SuperBrowserAppInfo.aIA);
+            string path6 = Path.Combine(SuperBrowserAppInfo.UserDataRoot, SuperBrowserAppInfo.TempFolderName);
             string[] files4 = Directory.GetFiles(path6);
             foreach (string path7 in files4)
             {
@@ -1525,7 +1525,7 @@ namespace SuperBrowserShared.Model
                 }
             }
 
-            string[] directories = Directory.GetDirectories(SuperBrowserAppInfo.aEK);
+            string[] directories = Directory.GetDirectories(SuperBrowserAppInfo.UserDataRoot);
             foreach (string path8 in directories)
             {
                 string[] files5 = Directory.GetFiles(path8);
@@ -1566,7 +1566,7 @@ namespace SuperBrowserShared.Model
                 }
             }
 
-            string[] files6 = Directory.GetFiles(SuperBrowserAppInfo.aEK);
+            string[] files6 = Directory.GetFiles(SuperBrowserAppInfo.UserDataRoot);
             foreach (string path11 in files6)
             {
                 DateTime dateTime7 = Directory.GetLastWriteTime(path11);

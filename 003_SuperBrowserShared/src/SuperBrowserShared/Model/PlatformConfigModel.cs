@@ -14,7 +14,7 @@ namespace SuperBrowserShared.Model
     {
         public static PlatformConfigModel avo { get; } = new PlatformConfigModel();
 
-        /// <summary>a fixed core folder; empty: the installed one under SuperBrowserAppInfo.aDzi</summary>
+        /// <summary>a fixed core folder; empty: the installed one under SuperBrowserAppInfo.BrowserCorePath</summary>
         public string DLLPath = "";
         public string WhsCoreExe = "browser.exe";
     }

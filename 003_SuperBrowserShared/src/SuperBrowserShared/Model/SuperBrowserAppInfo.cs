@@ -20,23 +20,23 @@ namespace SuperBrowserShared.Model
         public static string CoreRoot { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data64", "browser");
 
         /// <summary>user script file</summary>
-        public static string aDGSM => Path.Combine(Root, "userScript.js");
+        public static string UserScriptPath => Path.Combine(Root, "userScript.js");
         /// <summary>window log archive folder</summary>
-        public static string aEn => Dir("WindowLog");
+        public static string WindowLogArchivePath => Dir("WindowLog");
         /// <summary>profiles' user data root</summary>
-        public static string aEK => Dir("UserData");
+        public static string UserDataRoot => Dir("UserData");
         /// <summary>browser cores folder</summary>
-        public static string aDzi => CoreRoot;
+        public static string BrowserCorePath => CoreRoot;
         public static string CrashInfoPath => Dir("Crash");
         /// <summary>the workbench pages: packaged and unpacked</summary>
-        public static string aDPub => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "workbench");
-        public static string avN => Dir("workbench");
+        public static string WorkbenchPackagePath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "workbench");
+        public static string WorkbenchPath => Dir("workbench");
         public static DirectoryInfo mErGrobrowseChromiumData => new DirectoryInfo(Dir("ChromiumData"));
         public static string mergeWebsqlPath => Path.Combine(Root, "websql");
-        /// <summary>aEK's folders of downloads, update packages and temp files</summary>
-        public static string aJo => DirIn("download");
-        public static string aLv => DirIn("update");
-        public static string aIA => DirIn("temp");
+        /// <summary>UserDataRoot's folders of downloads, update packages and temp files</summary>
+        public static string DownloadFolderName => DirIn("download");
+        public static string UpdateFolderName => DirIn("update");
+        public static string TempFolderName => DirIn("temp");
 
         private static string Dir(string name)
         {
@@ -47,7 +47,7 @@ namespace SuperBrowserShared.Model
 
         private static string DirIn(string name)
         {
-            Directory.CreateDirectory(Path.Combine(aEK, name));
+            Directory.CreateDirectory(Path.Combine(UserDataRoot, name));
             return name;
         }
     }

@@ -11,7 +11,7 @@ using System.Threading;
 namespace SuperBrowserShared.Model
 {
     /// <summary>
-    /// Which browser core is installed: SYAppPath is the first core folder under SuperBrowserAppInfo.aDzi.
+    /// Which browser core is installed: SYAppPath is the first core folder under SuperBrowserAppInfo.BrowserCorePath.
     /// </summary>
     public static class XToolStatus
     {
@@ -21,7 +21,7 @@ namespace SuperBrowserShared.Model
         {
             if (sData == null)
             {
-                string dir = Directory.Exists(SuperBrowserAppInfo.aDzi) ? Directory.GetDirectories(SuperBrowserAppInfo.aDzi).OrderBy(it => it).FirstOrDefault() : null;
+                string dir = Directory.Exists(SuperBrowserAppInfo.BrowserCorePath) ? Directory.GetDirectories(SuperBrowserAppInfo.BrowserCorePath).OrderBy(it => it).FirstOrDefault() : null;
                 sData = new ToolStatusData(dir == null ? "" : Path.GetFileName(dir));
             }
 
