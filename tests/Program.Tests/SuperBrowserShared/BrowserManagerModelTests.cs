@@ -43,12 +43,12 @@ namespace Program.Tests.SuperBrowserShared
             BrowserManagerModel.Init();
 
             // no core installed: the launch fails with its toast
-            Assert.False(BrowserManagerModel.OpenWebBrowser("7100", REBundle.awB, new StarBrowseInfo { UserDataPath = "7100" }));
+            Assert.False(BrowserManagerModel.OpenWebBrowser("7100", REBundle.BrowserRunType, new StarBrowseInfo { UserDataPath = "7100" }));
             Assert.Equal("PI005", BrowserManageProgressModel.Toasts.Last());
 
             File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "browser.exe"), Path.Combine(core, "browser.exe"));
-            Assert.True(BrowserManagerModel.OpenWebBrowser("7101", REBundle.awB, new StarBrowseInfo("about:blank") { UserDataPath = "7101" }));
-            Assert.True(BrowserManagerModel.OpenWebBrowser("7102", REBundle.awB, new StarBrowseInfo { UserDataPath = "7102" }));
+            Assert.True(BrowserManagerModel.OpenWebBrowser("7101", REBundle.BrowserRunType, new StarBrowseInfo("about:blank") { UserDataPath = "7101" }));
+            Assert.True(BrowserManagerModel.OpenWebBrowser("7102", REBundle.BrowserRunType, new StarBrowseInfo { UserDataPath = "7102" }));
             var ids = new[] { "7101", "7102" };
             Assert.True(Wait(() => ids.All(id => BrowserManagerModel.FindBrowserProfile(id, 0)?.Pid > 0)));
             Assert.Subset(BrowserManagerModel.GetAllBorwserIds().ToHashSet(), ids.ToHashSet());
@@ -75,7 +75,7 @@ namespace Program.Tests.SuperBrowserShared
             Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("-1", 0) == null && BrowserManagerModel.FindBrowserProfile("7102", 0) == null));
 
             // a browser that dies is noticed and dropped
-            Assert.True(BrowserManagerModel.OpenWebBrowser("7102", REBundle.awB, new StarBrowseInfo { UserDataPath = "7102" }));
+            Assert.True(BrowserManagerModel.OpenWebBrowser("7102", REBundle.BrowserRunType, new StarBrowseInfo { UserDataPath = "7102" }));
             Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7102", 0)?.Pid > 0));
             System.Diagnostics.Process.GetProcessById((int)BrowserManagerModel.FindBrowserProfile("7102", 0).Pid).Kill();
             Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7102", 0) == null));
@@ -91,7 +91,7 @@ namespace Program.Tests.SuperBrowserShared
             XToolStatus.Reset();
             global::SuperBrowserCommonShared.Helpers.TaskHelpers.Init(false);
             var info = new StarBrowseInfo { UserDataPath = "7121", ProxyInfo = Newtonsoft.Json.Linq.JObject.Parse("{\"proxy_type\":\"p\",\"ip\":\"127.0.0.9\",\"port\":3129}") };
-            Assert.True(BrowserManagerModel.OpenWebBrowser("7121", REBundle.awB, info));
+            Assert.True(BrowserManagerModel.OpenWebBrowser("7121", REBundle.BrowserRunType, info));
             var uri = global::SuperBrowserShared.Model.NetChannel.NetChannelManager.GetStartUpUri("7121");
             Assert.Equal(("http", "127.0.0.9", 3129), (uri.Scheme, uri.Ip, uri.Port));
             Func<object> channel = () => global::SuperBrowserShared.Model.NetChannel.NetChannelManager.FindNetChannel("7121", typeof(global::SuperBrowserShared.Model.NetChannel.Channel.HttpProxyChannel));

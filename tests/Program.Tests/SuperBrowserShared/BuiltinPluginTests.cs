@@ -103,7 +103,7 @@ namespace Program.Tests.SuperBrowserShared
         public void AChangedPluginFileIsNoticedByTheWatcherAndUnpackedAgain()
         {
             PluginCetralModel.CheckInterval = 600000; // the timed check stays out of the way: the watcher alone
-            var provider = new WorkbenchDataProvider { Profile = new BrowserProgress.BrowserProfile("-1", REBundle.avP, new StarBrowseInfo(), BrowserBasicModel.BrowserProfileModel.GetCoreType("-1")) };
+            var provider = new WorkbenchDataProvider { Profile = new BrowserProgress.BrowserProfile("-1", REBundle.WorkbenchRunType, new StarBrowseInfo(), BrowserBasicModel.BrowserProfileModel.GetCoreType("-1")) };
             Assert.True(provider.InitData(null));
             string folder = provider.GetBuiltinPluginPaths().Single(path => path.Contains("SBCRM"));
 
@@ -123,7 +123,7 @@ namespace Program.Tests.SuperBrowserShared
         public void TheTimedCheckRepairsAChangedPluginFolderInTheBrowsersList()
         {
             PluginCetralModel.CheckInterval = 300;
-            var provider = new WorkbenchDataProvider { Profile = new BrowserProgress.BrowserProfile("-1", REBundle.avP, new StarBrowseInfo(), BrowserBasicModel.BrowserProfileModel.GetCoreType("-1")) };
+            var provider = new WorkbenchDataProvider { Profile = new BrowserProgress.BrowserProfile("-1", REBundle.WorkbenchRunType, new StarBrowseInfo(), BrowserBasicModel.BrowserProfileModel.GetCoreType("-1")) };
             try
             {
                 Assert.True(provider.InitData(null));

@@ -153,7 +153,7 @@ namespace SuperBrowserShared.Global
             if (browserId == null) return Reply(WebDriverStatus.ParmsIncomplete, "browserId");
             int duplicate = GetParmsDuplicate(msgInfo);
             var starInfo = new StarBrowseInfo((msgInfo as JObject)["url"]?.ToString()) { UserDataPath = browserId };
-            if (!BrowserManagerModel.OpenWebBrowser(browserId, REBundle.awB, starInfo, duplicate)
+            if (!BrowserManagerModel.OpenWebBrowser(browserId, REBundle.BrowserRunType, starInfo, duplicate)
                 || !WaitFor(() => BrowserManagerModel.FindBrowserProfile(browserId, duplicate)?.Pid > 0))
                 return Reply(WebDriverStatus.StoreOpenFail, BrowserManageProgressModel.Toasts.LastOrDefault());
             var result = Reply(WebDriverStatus.Success);

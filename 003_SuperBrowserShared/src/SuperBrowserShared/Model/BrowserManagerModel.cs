@@ -118,7 +118,7 @@ namespace SuperBrowserShared.Model
                         }
                         else if (state == 1)
                         {
-                            IBrowserDataProvider browserDataProvider = CreateDataProvider(browserId, REBundle.awB, starBrowseInfo, coreType, duplicate);
+                            IBrowserDataProvider browserDataProvider = CreateDataProvider(browserId, REBundle.BrowserRunType, starBrowseInfo, coreType, duplicate);
                             BrowserProgress.BrowserProfile browserProfile = browserDataProvider.Profile;
                             browserProfile.awC = startTime;
                             // pid 0 is never reached here, because the branch above already took
@@ -168,12 +168,12 @@ namespace SuperBrowserShared.Model
         static private IBrowserDataProvider CreateEmptyDataProvider(object browserId, int runType, object starInfo)
         {
             REBundle rEBundle = new REBundle();
-            rEBundle.awX(browserId);
-            rEBundle.awv = runType;
-            rEBundle.awx(starInfo);
-            rEBundle.awL = WinformHelpers.GetWorkingArea();
-            rEBundle.awA = (int)BrowserTypeEnum.IE;
-            Cef_DataProvider dataProvider = rEBundle.gPb7LqJfXHXebn1RXZ();
+            rEBundle.SetBrowserId(browserId);
+            rEBundle.RunType = runType;
+            rEBundle.SetStarInfo(starInfo);
+            rEBundle.WorkingArea = WinformHelpers.GetWorkingArea();
+            rEBundle.BrowserType = (int)BrowserTypeEnum.IE;
+            Cef_DataProvider dataProvider = rEBundle.CreateDataProvider();
             return dataProvider;
         }
 
@@ -671,7 +671,7 @@ namespace SuperBrowserShared.Model
             IBrowserDataProvider browserDataProvider = FindBrowserDataProvider(browserId, duplicate);
             if (browserDataProvider != null && browserDataProvider.Profile.Status == 3)
             {
-                IBrowserDataProvider browserDataProvider2 = CreateDataProvider(browserId, REBundle.awB, browserDataProvider.Profile.StarBrowseInfo, browserDataProvider.Profile.CoreType, browserDataProvider.Profile.Duplicate);
+                IBrowserDataProvider browserDataProvider2 = CreateDataProvider(browserId, REBundle.BrowserRunType, browserDataProvider.Profile.StarBrowseInfo, browserDataProvider.Profile.CoreType, browserDataProvider.Profile.Duplicate);
                 browserDataProvider2.Profile = browserDataProvider.Profile;
                 browserDataProvider2.Profile.Status = 0;
                 BrowserMsg browserMsg = BrowserClassifyUtil.CreateBrowserMsg(browserDataProvider2);
@@ -691,7 +691,7 @@ namespace SuperBrowserShared.Model
             }
 
             // The workbench always uses the fixed id "-1" with duplicate 0.
-            if (!OpenWebBrowser("-1".ToStr(), REBundle.avP, StarBrowseTaskModel.CreateWorkbenchStarInfo(url), 0))
+            if (!OpenWebBrowser("-1".ToStr(), REBundle.WorkbenchRunType, StarBrowseTaskModel.CreateWorkbenchStarInfo(url), 0))
             {
                 return false;
             }
@@ -704,7 +704,7 @@ namespace SuperBrowserShared.Model
             // The container uses the fixed id "-3" with the default duplicate of 0.
             string data = "-3";
             StarBrowseInfo starInfo = StarBrowseTaskModel.CreateWorkbenchStarInfo(url);
-            if (!OpenWebBrowser(data, REBundle.awM, starInfo))
+            if (!OpenWebBrowser(data, REBundle.ContainerRunType, starInfo))
             {
                 return false;
             }

@@ -15,37 +15,37 @@ namespace SuperBrowserShared.Model
     /// </summary>
     public class REBundle
     {
-        public static int awB = (int)BrowserTypeEnum.Standard;
-        public static int avP = (int)BrowserTypeEnum.Standard;
-        public static int awM = (int)BrowserTypeEnum.Standard;
+        public static int BrowserRunType = (int)BrowserTypeEnum.Standard;
+        public static int WorkbenchRunType = (int)BrowserTypeEnum.Standard;
+        public static int ContainerRunType = (int)BrowserTypeEnum.Standard;
 
         private object browserId;
         private object starInfo;
-        public int awv;
-        public System.Drawing.Rectangle awL;
-        public int awA;
+        public int RunType;
+        public System.Drawing.Rectangle WorkingArea;
+        public int BrowserType;
 
-        public void awX(object browserId)
+        public void SetBrowserId(object browserId)
         {
             this.browserId = browserId;
         }
 
-        public void awx(object starInfo)
+        public void SetStarInfo(object starInfo)
         {
             this.starInfo = starInfo;
         }
 
-        public Cef_DataProvider gPb7LqJfXHXebn1RXZ()
+        public Cef_DataProvider CreateDataProvider()
         {
             // 工作台、容器用各自的数据驱动
             string id = browserId?.ToString();
             Cef_DataProvider provider = id == SuperBrowserShared.Browser.WorkbenchDataProvider.GetWorkbenchId() ? new SuperBrowserShared.Browser.WorkbenchDataProvider()
                 : id == SuperBrowserShared.Browser.ContainerDataProvider.GetContainerId() ? new SuperBrowserShared.Browser.ContainerDataProvider() : new SuperBrowserShared.Browser.BrowserDataProvider(browserId);
             provider.BrowserIdData = browserId;
-            provider.RunType = awv;
+            provider.RunType = RunType;
             provider.StarInfo = starInfo;
-            provider.WorkingArea = awL;
-            provider.BrowserType = awA;
+            provider.WorkingArea = WorkingArea;
+            provider.BrowserType = BrowserType;
             return provider;
         }
 

@@ -37,7 +37,7 @@ namespace ZalteVo.Driver
             };
             set?.Invoke(starInfo);
             var provider = new DataProvider { BrowserId = browseInfo.BrowserId, CoreType = coreType };
-            if (BrowserManagerModel.OpenWebBrowser(browseInfo.BrowserId, REBundle.awB, starInfo))
+            if (BrowserManagerModel.OpenWebBrowser(browseInfo.BrowserId, REBundle.BrowserRunType, starInfo))
                 observer?.OnOpenSucceedBrowser(provider);
             else
                 observer?.OnOpenFailureBrowser(provider, -1, "open the browser failed", null);

@@ -12,7 +12,7 @@ namespace ZalteVo.Driver
         public static void RunWebBrowser(JObject startinfo)
         {
             var starInfo = startinfo.ToObject<StarBrowseInfo>();
-            BrowserManagerModel.OpenWebBrowser(starInfo.BrowserId, REBundle.awB, starInfo);
+            BrowserManagerModel.OpenWebBrowser(starInfo.BrowserId, REBundle.BrowserRunType, starInfo);
         }
     }
 }
