@@ -52,7 +52,7 @@ namespace SuperBrowserShared.Model
         }
 
         // 进程退出
-        public static Action<BrowserProgress, int> aAO(object dataProvider)
+        public static Action<BrowserProgress, int> CreateExitedListener(object dataProvider)
         {
             IBrowserDataProvider provider = (IBrowserDataProvider)dataProvider;
             return (progress, code) =>
@@ -65,14 +65,14 @@ namespace SuperBrowserShared.Model
         }
 
         // 进程输出
-        public static Action<string> aAP(object dataProvider)
+        public static Action<string> CreateOutputListener(object dataProvider)
         {
             IBrowserDataProvider provider = (IBrowserDataProvider)dataProvider;
             return line => LogHelpers.Info().Source(provider.BrowserId).Message(line).Print();
         }
 
         // 进程已启动：记录进程，保存状态，告知观察者
-        public static Action<BrowserProgress> aAQ(object dataProvider)
+        public static Action<BrowserProgress> CreateStartedListener(object dataProvider)
         {
             IBrowserDataProvider provider = (IBrowserDataProvider)dataProvider;
             return progress =>

@@ -196,9 +196,9 @@ namespace SuperBrowserShared.Model
             IBrowserDataProvider browserDataProvider = (IBrowserDataProvider)dataProvider;
             browserDataProvider.Profile.ThreadId = Thread.CurrentThread.ManagedThreadId;
             BrowserProgress browserProgress = new BrowserProgress();
-            browserProgress.SetProcessExitedListener(BrowserClassifyUtil.aAO(dataProvider));
-            browserProgress.SetProcessOutputListener(BrowserClassifyUtil.aAP(dataProvider));
-            browserProgress.avF(BrowserClassifyUtil.aAQ(dataProvider));
+            browserProgress.SetProcessExitedListener(BrowserClassifyUtil.CreateExitedListener(dataProvider));
+            browserProgress.SetProcessOutputListener(BrowserClassifyUtil.CreateOutputListener(dataProvider));
+            browserProgress.avF(BrowserClassifyUtil.CreateStartedListener(dataProvider));
             return browserProgress;
         }
 
