@@ -32,7 +32,7 @@ namespace SuperBrowserCommonShared.Browser
         /// </summary>
         public static class avY
         {
-            public static string avZ;
+            public static string SbPublicUserProfileString;
         }
 
         private Process mProcess;
@@ -54,7 +54,7 @@ namespace SuperBrowserCommonShared.Browser
         }
 
         // 进程启动后的回调
-        public void avF(Action<BrowserProgress> listener)
+        public void SetProcessStartedListener(Action<BrowserProgress> listener)
         {
             mStartedListener = listener;
         }

@@ -198,7 +198,7 @@ namespace SuperBrowserShared.Model
             BrowserProgress browserProgress = new BrowserProgress();
             browserProgress.SetProcessExitedListener(BrowserClassifyUtil.CreateExitedListener(dataProvider));
             browserProgress.SetProcessOutputListener(BrowserClassifyUtil.CreateOutputListener(dataProvider));
-            browserProgress.avF(BrowserClassifyUtil.CreateStartedListener(dataProvider));
+            browserProgress.SetProcessStartedListener(BrowserClassifyUtil.CreateStartedListener(dataProvider));
             return browserProgress;
         }
 
@@ -946,7 +946,7 @@ namespace SuperBrowserShared.Model
                             // profile string is stored in the shared avY slot for the child to
                             // pick up.
                             BrowserManagerModel.SetBrowserCloseAlert(true);
-                            BrowserProgress.avY.avZ = browserDataProvider3.Profile.SbPublicUserProfileString;
+                            BrowserProgress.avY.SbPublicUserProfileString = browserDataProvider3.Profile.SbPublicUserProfileString;
                             process.Open(browserMsg, obj3, (bool)list2[2], (bool)list2[3]);
                             return true;
                         }
