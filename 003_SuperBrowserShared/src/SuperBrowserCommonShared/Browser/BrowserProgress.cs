@@ -172,10 +172,10 @@ namespace SuperBrowserCommonShared.Browser
             public IntPtr EmbedBrowserHandle { get; set; }
             public DateTime LastUpdateTime { get; set; }
             /// <summary>start time (ms)</summary>
-            public long awC { get; set; }
+            public long StartTime { get; set; }
             /// <summary>injected socket's port and key</summary>
-            public int awG { get; set; }
-            public string awH { get; set; }
+            public int InjectedSocketPort { get; set; }
+            public string InjectedSocketKey { get; set; }
             public string VPNUnique { get; set; }
             public bool IsPublicUserProfile { get; set; }
             public string SbPublicUserProfileString { get; set; }

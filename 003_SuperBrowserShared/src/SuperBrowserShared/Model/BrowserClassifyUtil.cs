@@ -80,7 +80,7 @@ namespace SuperBrowserShared.Model
                 BrowserProgress.BrowserProfile profile = provider.Profile;
                 profile.Process = progress;
                 profile.SetProcessIdAndHandle(progress.Process.Id, progress.Process.Handle);
-                profile.awC = TimeHelpers.CurrentTimeMillis();
+                profile.StartTime = TimeHelpers.CurrentTimeMillis();
                 profile.Status = (short)BrowserProgress.BrowserStatus.Running;
                 BrowserManageProgressModel.SaveState(profile, 1);
                 (provider as SuperBrowserShared.Browser.IBrowserDataProviderbase)?.OnBrowserStartSuccess();

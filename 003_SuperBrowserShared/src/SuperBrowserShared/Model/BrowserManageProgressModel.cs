@@ -26,7 +26,7 @@ namespace SuperBrowserShared.Model
             JObject item = new JObject
             {
                 ["state"] = state,
-                ["start_time"] = profile.awC,
+                ["start_time"] = profile.StartTime,
                 ["pid"] = profile.Pid,
                 ["browserId"] = profile.BrowserId,
                 ["duplicate"] = profile.Duplicate,

@@ -120,7 +120,7 @@ namespace SuperBrowserShared.Model
                         {
                             IBrowserDataProvider browserDataProvider = CreateDataProvider(browserId, REBundle.BrowserRunType, starBrowseInfo, coreType, duplicate);
                             BrowserProgress.BrowserProfile browserProfile = browserDataProvider.Profile;
-                            browserProfile.awC = startTime;
+                            browserProfile.StartTime = startTime;
                             // pid 0 is never reached here, because the branch above already took
                             // pid <= 0. Those lines record a CloseFail with exit state 2 before
                             // closing.
@@ -1757,7 +1757,7 @@ namespace SuperBrowserShared.Model
             BrowserProgress.BrowserProfile browserProfile = BrowserManageProgressModel.FindBrowserProfile(dataProvider);
             // The injected socket path is tried first, and a message with a tag never uses it. If
             // the socket send fails, the window-message path below is used.
-            if (browserProfile != null && tag == null && CefProcessMsgScriptManage.awI(browserProfile.BrowserId, browserProfile.awG, browserProfile.awH, dataProvider.Profile.CoreType, msgInfo))
+            if (browserProfile != null && tag == null && CefProcessMsgScriptManage.awI(browserProfile.BrowserId, browserProfile.InjectedSocketPort, browserProfile.InjectedSocketKey, dataProvider.Profile.CoreType, msgInfo))
             {
                 return;
             }
