@@ -6,6 +6,6 @@ namespace SuperBrowserCommonShared.Browser
     public class BrowserDebugInfo
     {
         /// <summary>debugging port</summary>
-        public int avK;
+        public int DebuggingPort;
     }
 }

@@ -433,7 +433,7 @@ namespace SuperBrowserShared.Model
             }
 
             IBrowserDataProvider dataProvide = browserProfile.DataProvider;
-            return dataProvide.aBh.avK;
+            return dataProvide.aBh.DebuggingPort;
         }
 
         /// <summary>
