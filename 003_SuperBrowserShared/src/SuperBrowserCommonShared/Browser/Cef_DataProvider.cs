@@ -13,7 +13,7 @@ namespace SuperBrowserCommonShared.Browser
 
         public BrowserProgress.BrowserProfile Profile { get; set; }
 
-        public BrowserDebugInfo aBh { get; } = new BrowserDebugInfo();
+        public BrowserDebugInfo DebugInfo { get; } = new BrowserDebugInfo();
 
         public string BrowserId => Profile?.BrowserId ?? BrowserIdData?.ToString();
 

@@ -10,7 +10,7 @@ namespace SuperBrowserCommonShared.Browser
         /// <summary>The running profile and its debugging endpoint</summary>
         BrowserProgress.BrowserProfile Profile { get; set; }
 
-        BrowserDebugInfo aBh { get; }
+        BrowserDebugInfo DebugInfo { get; }
 
         string GetBrowserCPDataTag();
 

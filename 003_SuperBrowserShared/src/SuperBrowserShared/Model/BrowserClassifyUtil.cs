@@ -27,7 +27,7 @@ namespace SuperBrowserShared.Model
             provider?.InitOtherConfig(null);
             List<string> plugins = provider?.GetBuiltinPluginPaths();
             int port = info.debuggPort > 0 ? info.debuggPort : DebuggingPortManager.CreatePort($"{profile.BrowserId}_{profile.Duplicate}_{TimeHelpers.CurrentTimeMillis()}");
-            dataProvider.aBh.DebuggingPort = port;
+            dataProvider.DebugInfo.DebuggingPort = port;
             string args = $"--user-data-dir=\"{info.UserDataPath}\" --remote-debugging-port={port} --browser-id={profile.BrowserId}";
             if (info.ProxyInfo != null)
             {

@@ -433,7 +433,7 @@ namespace SuperBrowserShared.Model
             }
 
             IBrowserDataProvider dataProvide = browserProfile.DataProvider;
-            return dataProvide.aBh.DebuggingPort;
+            return dataProvide.DebugInfo.DebuggingPort;
         }
 
         /// <summary>
