@@ -74,12 +74,12 @@ namespace SuperBrowserShared.Model
             avo = false;
             userScript = null;
 
-            // Background poll that repeats every 5000 ms. When ProfileManageModel.avw() is true,
+            // Background poll that repeats every 5000 ms. When ProfileManageModel.ShouldReattachBrowsers() is true,
             // it restores the browser states reported by BrowserManageProgressModel.avx() into
             // this process. Otherwise it closes browsers that are still marked as opening.
             TaskHelpers.RunLoop(() =>
             {
-                if (ProfileManageModel.avw())
+                if (ProfileManageModel.ShouldReattachBrowsers())
                 {
                     string array = BrowserManageProgressModel.avx();
                     // An empty or null state list means nothing to restore, so wait for the next
@@ -368,10 +368,10 @@ namespace SuperBrowserShared.Model
             });
             LangeageManageModel.avV(SettingManageModel.GetSetting(null, "userLangeage", 0));
             RegistryHelpers.awb();
-            // Closes browsers left in the opening state when avw() is false, which matches what
+            // Closes browsers left in the opening state when ShouldReattachBrowsers() is false, which matches what
             // the poll in the static constructor does. Otherwise restart mode 2 is set so the poll
             // can reattach them.
-            if (!ProfileManageModel.avw())
+            if (!ProfileManageModel.ShouldReattachBrowsers())
             {
                 BrowserManageProgressModel.CloseOpeningBorwser();
             }
@@ -747,16 +747,16 @@ namespace SuperBrowserShared.Model
                 return false;
             }
 
-            // The limit from avM is checked against GetBrowserCount, which leaves out closing
+            // The limit from GetMaxBrowserCount is checked against GetBrowserCount, which leaves out closing
             // duplicates.
-            if (GetBrowserCount() >= ProfileManageModel.avM())
+            if (GetBrowserCount() >= ProfileManageModel.GetMaxBrowserCount())
             {
                 LogHelpers.Info().Message("Maximum limit has been reached").Print();
                 BrowserManageProgressModel.BrowerToast("CW011");
                 return false;
             }
 
-            if (ProfileManageModel.awy(browserId, out int _))
+            if (ProfileManageModel.IsLocked(browserId, out int _))
             {
                 return false;
             }
@@ -927,10 +927,10 @@ namespace SuperBrowserShared.Model
                 list.Add(browserDataProvider2);
                 if (PreBrowserWaitQueue(browserDataProvider2.Profile))
                 {
-                    // Each launch gets its own LimitedConcurrencyLevelTaskScheduler with the avN
+                    // Each launch gets its own LimitedConcurrencyLevelTaskScheduler with the GetStartConcurrency
                     // limit. The same object is passed to process.Open and used as the task's
                     // scheduler.
-                    list.Add(obj3 = new LimitedConcurrencyLevelTaskScheduler(ProfileManageModel.avN()));
+                    list.Add(obj3 = new LimitedConcurrencyLevelTaskScheduler(ProfileManageModel.GetStartConcurrency()));
                     list.Add(true);
                     list.Add(true);
                     obj3 = ((Task<object>)TaskManageModel.BrowserTaskManage.StartNewCustom<object>(delegate (object item)

@@ -18,23 +18,23 @@ namespace SuperBrowserShared.Model
         public static int MaxBrowsers { get; set; } = 50;
 
         // 重启后是否接回上次的浏览器（不接回：关闭仍在打开中的）
-        public static bool avw()
+        public static bool ShouldReattachBrowsers()
         {
             return false;
         }
 
-        public static int avM()
+        public static int GetMaxBrowserCount()
         {
             return MaxBrowsers;
         }
 
-        public static int avN()
+        public static int GetStartConcurrency()
         {
             return 2;
         }
 
         // 该环境是否被锁定（不能打开）
-        public static bool awy(string browserId, out int state)
+        public static bool IsLocked(string browserId, out int state)
         {
             state = 0;
             return false;
