@@ -39,7 +39,7 @@ namespace SuperBrowserShared.Model
         }
 
         // 保存的浏览器状态（JSON 数组），无则 null
-        public static string avx()
+        public static string GetSavedStates()
         {
             lock (sStates)
             {
@@ -120,19 +120,19 @@ namespace SuperBrowserShared.Model
         {
         }
 
-        public static void avJ()
+        public static void OnCloseQueueAdded()
         {
         }
 
-        public static void avL()
+        public static void OnCloseQueueRemoved()
         {
         }
 
-        public static void avE(BrowserProgress.BrowserProfile profile)
+        public static void OnWaitQueueAdded(BrowserProgress.BrowserProfile profile)
         {
         }
 
-        public static void avS(object data)
+        public static void OnBroadcastDone(object data)
         {
         }
     }

@@ -75,13 +75,13 @@ namespace SuperBrowserShared.Model
             userScript = null;
 
             // Background poll that repeats every 5000 ms. When ProfileManageModel.ShouldReattachBrowsers() is true,
-            // it restores the browser states reported by BrowserManageProgressModel.avx() into
+            // it restores the browser states reported by BrowserManageProgressModel.GetSavedStates() into
             // this process. Otherwise it closes browsers that are still marked as opening.
             TaskHelpers.RunLoop(() =>
             {
                 if (ProfileManageModel.ShouldReattachBrowsers())
                 {
-                    string array = BrowserManageProgressModel.avx();
+                    string array = BrowserManageProgressModel.GetSavedStates();
                     // An empty or null state list means nothing to restore, so wait for the next
                     // 5000 ms tick.
                     if (string.IsNullOrEmpty(array))
@@ -542,7 +542,7 @@ namespace SuperBrowserShared.Model
 
             if (num > 0)
             {
-                BrowserManageProgressModel.avJ();
+                BrowserManageProgressModel.OnCloseQueueAdded();
             }
         }
 
@@ -552,14 +552,14 @@ namespace SuperBrowserShared.Model
             int num = 0;
             lock (closeingBrowserQueue)
             {
-                // avL is notified only when a key was actually removed. Removing an unknown
+                // OnCloseQueueRemoved is notified only when a key was actually removed. Removing an unknown
                 // profile does nothing.
                 num = closeingBrowserQueue.Remove($"{profile.BrowserId}_{profile.Duplicate}") ? 1 : 0;
             }
 
             if (num > 0)
             {
-                BrowserManageProgressModel.avL();
+                BrowserManageProgressModel.OnCloseQueueRemoved();
             }
         }
 
@@ -630,7 +630,7 @@ namespace SuperBrowserShared.Model
             BrowserManageProgressModel.closeBrowser(profile2, 2);
             LogHelpers.Info().Message($"{profile2.BrowserId} add to wait queue fail").Print();
             return false;
-            // Adds the profile only when no entry has the same BrowserId and Duplicate. avE and
+            // Adds the profile only when no entry has the same BrowserId and Duplicate. OnWaitQueueAdded and
             // the log line fire only for a new entry whose profile is not a closing duplicate.
             void Add()
             {
@@ -646,7 +646,7 @@ namespace SuperBrowserShared.Model
 
                 if (flag && !profile2.CloseDuplicateSign)
                 {
-                    BrowserManageProgressModel.avE(profile2);
+                    BrowserManageProgressModel.OnWaitQueueAdded(profile2);
                     LogHelpers.Info().Message($"{profile2.BrowserId} add to wait queue").Print();
                 }
             }
@@ -1735,14 +1735,14 @@ namespace SuperBrowserShared.Model
         // 通过窗口句柄发送消息到浏览器对于进程
         static public void SendMessageToAllClient(JObject msgInfo)
         {
-            // Broadcasts to every provider, then calls avS(null) once after the loop.
+            // Broadcasts to every provider, then calls OnBroadcastDone(null) once after the loop.
             IBrowserDataProvider[] browserDataProvider = BrowserClassifyUtil.GetBrowserDataProvider(null, true);
             foreach (IBrowserDataProvider dataProvider in browserDataProvider)
             {
                 SendMessageToClient(dataProvider, msgInfo);
             }
 
-            BrowserManageProgressModel.avS(null);
+            BrowserManageProgressModel.OnBroadcastDone(null);
         }
 
         // 通过窗口句柄发送消息到浏览器对于进程
