@@ -858,8 +858,8 @@ namespace SuperBrowserShared.Model
                     globalSetting = (starInfo.globalSetting = new JObject());
                 }
 
-                starInfo.DomainWhiteRules = SharedGlobalSetting.avq.GetValueByClassify("DomainWhiteRules");
-                starInfo.ResourceHashVersion = SharedGlobalSetting.avq.ResourceHashVersion;
+                starInfo.DomainWhiteRules = SharedGlobalSetting.Instance.GetValueByClassify("DomainWhiteRules");
+                starInfo.ResourceHashVersion = SharedGlobalSetting.Instance.ResourceHashVersion;
                 // The child browsers connect back to the local exchange node over wss on the
                 // current node port.
                 starInfo.ExchangeNodeUrl = ("wss://localhost:" + ExchangeManageModel.nodePort);

@@ -13,7 +13,7 @@ namespace SuperBrowserShared.Model
     /// </summary>
     public class SharedGlobalSetting
     {
-        public static SharedGlobalSetting avq { get; } = new SharedGlobalSetting();
+        public static SharedGlobalSetting Instance { get; } = new SharedGlobalSetting();
 
         public string ResourceHashVersion { get; set; } = "";
 
