@@ -22,7 +22,7 @@ namespace SuperBrowserShared.Model
 
         public static class SAppRunModel
         {
-            public static string CefExecuteName => Path.GetFileNameWithoutExtension(PlatformConfigModel.avo.WhsCoreExe);
+            public static string CefExecuteName => Path.GetFileNameWithoutExtension(PlatformConfigModel.Instance.WhsCoreExe);
 
             // 清理数据时同时运行的内核进程上限
             public static int DeleteMaxNumByCore(CoreType coreType)

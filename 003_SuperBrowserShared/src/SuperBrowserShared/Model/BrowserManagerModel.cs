@@ -813,11 +813,11 @@ namespace SuperBrowserShared.Model
                 // With no DLLPath configured, the core folder comes from XToolStatus. If that
                 // folder is missing, the status is reset once and read again before CoreN413 is
                 // reported.
-                if (string.IsNullOrEmpty(PlatformConfigModel.avo.DLLPath))
+                if (string.IsNullOrEmpty(PlatformConfigModel.Instance.DLLPath))
                 {
                     value = XToolStatus.GetDataJson().GetValue("SYAppPath").ToLower();
                     obj = Path.Combine(SuperBrowserAppInfo.BrowserCorePath, value);
-                    starInfo.AppExePath = Path.Combine(obj.ToString(), PlatformConfigModel.avo.WhsCoreExe);
+                    starInfo.AppExePath = Path.Combine(obj.ToString(), PlatformConfigModel.Instance.WhsCoreExe);
                     if (!Directory.Exists(SuperBrowserAppInfo.BrowserCorePath))
                     {
                         BrowserManageProgressModel.BrowerToast("CoreN413", true);
@@ -829,7 +829,7 @@ namespace SuperBrowserShared.Model
                         XToolStatus.Reset();
                         value = XToolStatus.GetDataJson().GetValue("SYAppPath").ToLower();
                         obj = Path.Combine(SuperBrowserAppInfo.BrowserCorePath, value);
-                        starInfo.AppExePath = Path.Combine(obj.ToString(), PlatformConfigModel.avo.WhsCoreExe);
+                        starInfo.AppExePath = Path.Combine(obj.ToString(), PlatformConfigModel.Instance.WhsCoreExe);
                         if (!Directory.Exists(obj.ToString()))
                         {
                             BrowserManageProgressModel.BrowerToast("CoreN413", true);

@@ -12,7 +12,7 @@ namespace SuperBrowserShared.Model
 {
     public class PlatformConfigModel
     {
-        public static PlatformConfigModel avo { get; } = new PlatformConfigModel();
+        public static PlatformConfigModel Instance { get; } = new PlatformConfigModel();
 
         /// <summary>a fixed core folder; empty: the installed one under SuperBrowserAppInfo.BrowserCorePath</summary>
         public string DLLPath = "";
