@@ -848,7 +848,7 @@ namespace SuperBrowserShared.Model
 
                 if (string.IsNullOrEmpty(starInfo.VPNUnique))
                 {
-                    starInfo.VPNUnique = (SharedProfileValueModel.aou(browserId) as string);
+                    starInfo.VPNUnique = (SharedProfileValueModel.GetVPNUnique(browserId) as string);
                 }
 
                 JObject globalSetting = starInfo.globalSetting;

@@ -11,7 +11,7 @@ namespace SuperBrowserShared.Model
     public static class SharedProfileValueModel
     {
         // 环境所用的 VPN 标识（无）
-        public static object aou(string browserId)
+        public static object GetVPNUnique(string browserId)
         {
             return null;
         }
