@@ -604,7 +604,7 @@ namespace SuperBrowserShared.Model
         }
 
         /// <summary>
-        /// Decides whether a profile may enter the start-wait queue. Profiles that aje rejects are
+        /// Decides whether a profile may enter the start-wait queue. Profiles for which IsWaitQueueLimited is false are
         /// admitted without any size check. Others are admitted only while the queue holds 20 or
         /// fewer entries, so the queue can reach 21. A profile that is not admitted is closed with
         /// mode 2, and the method returns false.
@@ -612,7 +612,7 @@ namespace SuperBrowserShared.Model
         static private bool PreBrowserWaitQueue(object profile)
         {
             BrowserProgress.BrowserProfile profile2 = (BrowserProgress.BrowserProfile)profile;
-            if (!TaskManageModel.aje(profile2))
+            if (!TaskManageModel.IsWaitQueueLimited(profile2))
             {
                 Add();
                 return true;

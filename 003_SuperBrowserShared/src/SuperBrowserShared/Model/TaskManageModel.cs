@@ -15,7 +15,7 @@ namespace SuperBrowserShared.Model
         public static BrowserTaskManager BrowserTaskManage { get; } = new BrowserTaskManager();
 
         // 是否受等待队列长度的限制
-        public static bool aje(BrowserProgress.BrowserProfile profile)
+        public static bool IsWaitQueueLimited(BrowserProgress.BrowserProfile profile)
         {
             return true;
         }
