@@ -366,7 +366,7 @@ namespace SuperBrowserShared.Model
                         .Print();
                 }
             });
-            LangeageManageModel.avV(SettingManageModel.GetSetting(null, "userLangeage", 0));
+            LangeageManageModel.SetLanguage(SettingManageModel.GetSetting(null, "userLangeage", 0));
             RegistryHelpers.awb();
             // Closes browsers left in the opening state when ShouldReattachBrowsers() is false, which matches what
             // the poll in the static constructor does. Otherwise restart mode 2 is set so the poll

@@ -27,7 +27,7 @@ namespace SuperBrowserShared.Model
             return key;
         }
 
-        public static void avV(object language)
+        public static void SetLanguage(object language)
         {
         }
     }
