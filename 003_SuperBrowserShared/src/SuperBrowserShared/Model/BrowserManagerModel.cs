@@ -1757,7 +1757,7 @@ namespace SuperBrowserShared.Model
             BrowserProgress.BrowserProfile browserProfile = BrowserManageProgressModel.FindBrowserProfile(dataProvider);
             // The injected socket path is tried first, and a message with a tag never uses it. If
             // the socket send fails, the window-message path below is used.
-            if (browserProfile != null && tag == null && CefProcessMsgScriptManage.awI(browserProfile.BrowserId, browserProfile.InjectedSocketPort, browserProfile.InjectedSocketKey, dataProvider.Profile.CoreType, msgInfo))
+            if (browserProfile != null && tag == null && CefProcessMsgScriptManage.SendThroughInjectedSocket(browserProfile.BrowserId, browserProfile.InjectedSocketPort, browserProfile.InjectedSocketKey, dataProvider.Profile.CoreType, msgInfo))
             {
                 return;
             }

@@ -11,7 +11,7 @@ namespace SuperBrowserShared.Model
     public static class CefProcessMsgScriptManage
     {
         // 通过注入的 socket 发送到插件：这里没有注入的 socket，交给窗口消息
-        public static bool awI(string browserId, int port, string key, CoreType coreType, JObject msg)
+        public static bool SendThroughInjectedSocket(string browserId, int port, string key, CoreType coreType, JObject msg)
         {
             return false;
         }
