@@ -1647,7 +1647,7 @@ namespace SuperBrowserShared.Model
                                  // When no socket server is still running, an "interior" one is
                                  // started and given one second to come up. A failure also shows a
                                  // message box, from a worker thread.
-                                 webSocketServer = ServiceManager.aoX("interior", null);
+                                 webSocketServer = ServiceManager.StartService("interior", null);
                                  if (webSocketServer == null)
                                  {
                                      return false;

@@ -67,7 +67,7 @@ namespace SuperBrowserShared.Model
         }
 
         // 开启一个本地 socket 服务
-        public static Fleck.WebSocketServer aoX(string key, object option)
+        public static Fleck.WebSocketServer StartService(string key, object option)
         {
             Fleck.WebSocketServer server = new Fleck.WebSocketServer("ws://127.0.0.1:0");
             server.Start(socket => { });
