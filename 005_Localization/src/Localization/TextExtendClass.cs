@@ -33,7 +33,7 @@ namespace Localization
         {
             // The map is rebuilt on every call; a value missing from it throws
             // KeyNotFoundException at the lookup below.
-            var EnumLanMaoP = new Dictionary<LanEnum, string>()
+            var languageNames = new Dictionary<LanEnum, string>()
             {
                 { LanEnum.English, "English" },
                 { LanEnum.French, "French" },
@@ -47,7 +47,7 @@ namespace Localization
                 { LanEnum.TraditionalChinese, "繁体中文" },
                 { LanEnum.Russian, "Русский" }
             };
-            return EnumLanMaoP[langeageEnum];
+            return languageNames[langeageEnum];
 
         }
 

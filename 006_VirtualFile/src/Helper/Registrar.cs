@@ -42,8 +42,8 @@ namespace VirtualFile.Helper
         /// </summary>
         public static bool IsRegistered(string path)
         {
-            int boo = melronexRegDll.IsRegister(path);
-            if(boo < 0)
+            int state = melronexRegDll.IsRegister(path);
+            if(state < 0)
             {
                 return false;
             }

@@ -211,13 +211,13 @@ namespace SuperBrowserCommonShared.Helpers
                         long roundtripTime;
 
                         var tt = ttl;
-                        var ccr = SendTracert(ip, tt, out roundtripTime);
-                        Log.v(10025, "[Debug]Iiieeeeeeeeeee" + ccr);
+                        var hop = SendTracert(ip, tt, out roundtripTime);
+                        Log.v(10025, "[Debug]Iiieeeeeeeeeee" + hop);
 
-                        if (ccr != null
-                            && !NetworkHelper.IsPrivateIp(ccr.ToString()))
+                        if (hop != null
+                            && !NetworkHelper.IsPrivateIp(hop.ToString()))
                         {
-                            ipMap[tmpIndex] = ccr.ToString();
+                            ipMap[tmpIndex] = hop.ToString();
 
                             timeMap[tmpIndex] = roundtripTime;
                         }
@@ -286,22 +286,22 @@ namespace SuperBrowserCommonShared.Helpers
                     + "|awk -F'(' '{print $2}'"
                     + "|awk -F')' '{print $1}'");
 
-                var cccrrrrrr = command.Result.Replace("*\n", "")
+                var hopLines = command.Result.Replace("*\n", "")
                     .Replace("\n\n", "\n")
                     .Split('\n');
 
                 long roundtripTime = long.MaxValue;
                 var timeRegex = @"(?<= time=)[\.\d]+(?= ms)";
-                for (int i = 0; i < cccrrrrrr.Count(); i++)
+                for (int i = 0; i < hopLines.Count(); i++)
                 {
-                    var ccr = cccrrrrrr[i];
+                    var hop = hopLines[i];
 
-                    if (string.IsNullOrEmpty(ccr)
-                        || NetworkHelper.IsPrivateIp(ccr.ToString()))
+                    if (string.IsNullOrEmpty(hop)
+                        || NetworkHelper.IsPrivateIp(hop.ToString()))
                         continue;
 
                     IPAddress hopAddress;
-                    if (!IPAddress.TryParse(ccr, out hopAddress))
+                    if (!IPAddress.TryParse(hop, out hopAddress))
                         continue;
 
                     var pingReply = client.RunCommand($"ping -c1 {hopAddress}");
@@ -318,8 +318,8 @@ namespace SuperBrowserCommonShared.Helpers
                     if (time < DateTime.Now)
                         roundtripTime = 2;
 
-                    if (CheckPublicIp(ccr, roundtripTime))
-                        return ccr;
+                    if (CheckPublicIp(hop, roundtripTime))
+                        return hop;
                 }
             }
             catch (Exception ex)

@@ -99,9 +99,9 @@ namespace SuperBrowserShared.Global
         
         private void Receive(object obj)
         {
-            var asb = obj as Socket;
+            var socket = obj as Socket;
 
-            var client = new WebDriverIPCClient(asb);
+            var client = new WebDriverIPCClient(socket);
 
             try
             {
@@ -112,12 +112,12 @@ namespace SuperBrowserShared.Global
                 while (true)
                 {
                     // 判断socket是否连接
-                    if (asb == null) break;
+                    if (socket == null) break;
 
                     while (true)
                     {
                         // 收到数据的长度
-                        int RD = asb.Receive(datas);
+                        int RD = socket.Receive(datas);
                         // Zero bytes means the peer closed the connection, which ends this
                         // connection's thread.
                         if (RD == 0) return;

@@ -273,12 +273,12 @@ namespace SuperBrowserShared.Model
 
                     SharedInfo.mainWinForm.InvokeOnMainThread(() =>
                     {
-                        var avh = waitEvent.GetHandle();
+                        var callbackHandle = waitEvent.GetHandle();
                         // The query runs off the main thread so it does not block the UI while the
                         // wait handle is pending.
                         Task.Run(() =>
                         {
-                            ipCheckRet = QueryUtil.GetInfoForJS("verifyip", new JObject() { { "callbackhandle", avh } }, proxy: proxyJson?.DeepClone() as JObject);
+                            ipCheckRet = QueryUtil.GetInfoForJS("verifyip", new JObject() { { "callbackhandle", callbackHandle } }, proxy: proxyJson?.DeepClone() as JObject);
                         });
                     });
 

@@ -1187,8 +1187,8 @@ namespace SuperBrowserShared.Model
                             num = processesByName.Count();
                         }
 
-                        ClearUserInfoOptions cUIO = null;
-                        cUIO = BrowserData.CreateOptions(browserId, value2.ToBool(), new Action<string>(delegate (string item)
+                        ClearUserInfoOptions clearOptions = null;
+                        clearOptions = BrowserData.CreateOptions(browserId, value2.ToBool(), new Action<string>(delegate (string item)
                         {
                             BrowserManageProgressModel.BrowerToast("CE567", true, item, null);
                             LogHelpers.Info().Message("SettingForm::CleanUserData => " + item).Print();
@@ -1216,7 +1216,7 @@ namespace SuperBrowserShared.Model
                                 if (TaskHelpers.IsExitting)
                                 {
                                     loopState.Stop();
-                                    cUIO?.StopCefHandle?.Invoke();
+                                    clearOptions?.StopCefHandle?.Invoke();
                                 }
                                 else
                                 {
@@ -1319,7 +1319,7 @@ namespace SuperBrowserShared.Model
                                 if (TaskHelpers.IsExitting)
                                 {
                                     loopState.Stop();
-                                    cUIO?.StopCefHandle?.Invoke();
+                                    clearOptions?.StopCefHandle?.Invoke();
                                     return;
                                 }
 
@@ -1342,7 +1342,7 @@ namespace SuperBrowserShared.Model
                                 if (TaskHelpers.IsExitting)
                                 {
                                     loopState.Stop();
-                                    cUIO?.StopCefHandle?.Invoke();
+                                    clearOptions?.StopCefHandle?.Invoke();
                                 }
                                 else
                                 {
@@ -1370,7 +1370,7 @@ namespace SuperBrowserShared.Model
                         if (browserDataProvider == null)
                         {
                             BrowserData.ClearLocalStorageInfo(browserId);
-                            BrowserData.ClearCacheByBrowserId(browserId, cUIO);
+                            BrowserData.ClearCacheByBrowserId(browserId, clearOptions);
                             BrowserManageProgressModel.BrowerToast("statusC002");
                             CefFormHelpers.ClearFormHistoryData(browserId);
                         }
@@ -1385,7 +1385,7 @@ namespace SuperBrowserShared.Model
                             starInfo.APIClearUserDataKeepCookie = keep_cookie;
                             starInfo.APIClearUserDataKeepCookieSID = keep_sid;
                             starInfo.APIClearUserDataInfo = clearType;
-                            cUIO.DelDataMethod = delegate (string appPath)
+                            clearOptions.DelDataMethod = delegate (string appPath)
                             {
                                 profile.CoreType = BrowserBasicModel.BrowserProfileModel.GetCoreType(browserId);
                                 POSProcHelpers.FindChromiumPath(profile.CoreType).DeleteUserData(profile, null, false, false, false, true);
@@ -1445,7 +1445,7 @@ namespace SuperBrowserShared.Model
                             clearType["4"] = (clearType["4"].ToBool() ? 1 : 0);
                             clearType["5"] = (clearType["5"].ToBool() ? 1 : 0);
                             starInfo.clearUserDataString = string.Join("", clearType.Properties().Select((JProperty it) => it.Value.ToStr()));
-                            cUIO.S2 = true;
+                            clearOptions.S2 = true;
                             CloseWebBrowserTaskSync(browserId.ToInt().ToStr(), delegate (IBrowserDataProvider dataProvider)
                             {
                                 if (dataProvider != null)

@@ -27,8 +27,8 @@ namespace SuperBrowserShared.Modules
         [NativeMethod]
         public void GetAppRunning(IPromise promise)
         {
-            var ahc = GetAppRunningList();
-            promise.Resolve(ahc);
+            var runningApps = GetAppRunningList();
+            promise.Resolve(runningApps);
         }
 
         //外链APP中打开应用
@@ -119,7 +119,7 @@ namespace SuperBrowserShared.Modules
 
         private List<string> GetAppRunningList()
         {
-            List<string> ahc = new List<string>();
+            List<string> runningApps = new List<string>();
             Process[] ps = Process.GetProcesses();
             foreach (Process p in ps)
             {
@@ -129,13 +129,13 @@ namespace SuperBrowserShared.Modules
 
                     if (string.Equals(Path.GetDirectoryName(descpath), CachePath, StringComparison.OrdinalIgnoreCase))
                     {
-                        ahc.Add(Path.GetFileName(descpath));
+                        runningApps.Add(Path.GetFileName(descpath));
                     }
                 }
                 catch (Exception ex) { }
             }
 
-            return ahc;
+            return runningApps;
         }
 
         //外链应用是否正在运行

@@ -93,7 +93,7 @@ namespace SuperBrowserShared.Model.EnvironmentCheck
             jObject.Add("totle_cup", this.systemInfo.TotalCpuUsed + this.systemInfo.WelvoZoCpu);
 
 
-            var lmp = new JArray();
+            var highMemoryProcesses = new JArray();
             foreach (var processInfo in this.systemInfo.HighMemoryProcessInfos)
             {
                 var t = new JObject();
@@ -104,11 +104,11 @@ namespace SuperBrowserShared.Model.EnvironmentCheck
                 t.Add("working_set(M)", Math.Round(processInfo.WorkingSet / (1024 * 1024), 2));
                 t.Add("process_path", processInfo.ProcessPath);
                 t.Add("process_icon", processInfo.IconBase64);
-                lmp.Add(t);
+                highMemoryProcesses.Add(t);
             }
-            jObject.Add("high_memory_process", lmp);
+            jObject.Add("high_memory_process", highMemoryProcesses);
 
-            var lcp = new JArray();
+            var highCpuProcesses = new JArray();
             foreach (var processInfo in this.systemInfo.HighCpuProcessInfos)
             {
                 var t = new JObject();
@@ -118,9 +118,9 @@ namespace SuperBrowserShared.Model.EnvironmentCheck
                 t.Add("cpu_used", processInfo.CpuUsed);
                 t.Add("process_path", processInfo.ProcessPath);
                 t.Add("process_icon", processInfo.IconBase64);
-                lcp.Add(t);
+                highCpuProcesses.Add(t);
             }
-            jObject.Add("high_cpu_process", lcp);
+            jObject.Add("high_cpu_process", highCpuProcesses);
 
             JObject info = new JObject();
             info.Add("info", jObject);

@@ -183,10 +183,10 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                 proc.StartInfo.FileName = absolutePath;
                 // Only port 443 selects https for acturl. An https URL on any other port is passed
                 // to LocProxy as http.
-                string bbb = new Uri(primaryCommand.HttpUrl).Port == 443 ? "https" : "http";
+                string actUrlScheme = new Uri(primaryCommand.HttpUrl).Port == 443 ? "https" : "http";
                 // timeout is sent as -1 when it equals int.MaxValue. pport is the port found for a
                 // running LocProxy.exe by process name.
-                proc.StartInfo.Arguments = $"mode=group account={proxyInfo.Account} pwd={proxyInfo.Pwd} lan=true pport={Utils.GetProcessPortByName(mProcessName + ".exe")} acturl={bbb}://{new Uri(primaryCommand.HttpUrl).Host}:{new Uri(primaryCommand.HttpUrl).Port} token={proxyInfo.Token} timeout={(timeout == int.MaxValue ? -1 : timeout)} nopport=true pintervalback={mProcessCheckFlag} pexit=true";
+                proc.StartInfo.Arguments = $"mode=group account={proxyInfo.Account} pwd={proxyInfo.Pwd} lan=true pport={Utils.GetProcessPortByName(mProcessName + ".exe")} acturl={actUrlScheme}://{new Uri(primaryCommand.HttpUrl).Host}:{new Uri(primaryCommand.HttpUrl).Port} token={proxyInfo.Token} timeout={(timeout == int.MaxValue ? -1 : timeout)} nopport=true pintervalback={mProcessCheckFlag} pexit=true";
                 proc.StartInfo.UseShellExecute = true;
                 proc.StartInfo.RedirectStandardInput = false;
                 proc.StartInfo.RedirectStandardOutput = false;
@@ -253,19 +253,19 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                 // flow.
                 if (!ret)
                 {
-                    var aa = GetStartUpProxyUrl();
+                    var proxyUrls = GetStartUpProxyUrl();
                     int fai = 0;
 
                     // Retries while no start-up URL is known or neither check endpoint answers.
                     // The cap is the same five rounds, after which the wait is bypassed.
-                    while (aa.Count == 0 || (!HttpTools.srping(ClientConfig.CheckHttp, 1500) && !HttpTools.srping(ClientConfig.CheckHttps, 1500)))
+                    while (proxyUrls.Count == 0 || (!HttpTools.srping(ClientConfig.CheckHttp, 1500) && !HttpTools.srping(ClientConfig.CheckHttps, 1500)))
                     {
                         HttpTools.srping(ClientConfig.CheckHttp, 1500);
                         HttpTools.srping(ClientConfig.CheckHttps, 1500);
                         LogEx.w("httping>call error", "可能网络异常，放过判断3:" + ObjToJson(primaryCommand.HttpUrl) + " ret=" + ret);
                         Thread.Sleep(1000);
                         fai++;
-                        aa = GetStartUpProxyUrl();
+                        proxyUrls = GetStartUpProxyUrl();
                         if (fai > 3)
                         {
                             ret = true;
@@ -275,7 +275,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
                     }
                     // With no start-up URL but the network reachable, the relay is bypassed and
                     // traffic runs locally.
-                    if (aa.Count == 0 && (HttpTools.srping(ClientConfig.CheckHttp, 1500) || HttpTools.srping(ClientConfig.CheckHttps, 1500)))
+                    if (proxyUrls.Count == 0 && (HttpTools.srping(ClientConfig.CheckHttp, 1500) || HttpTools.srping(ClientConfig.CheckHttps, 1500)))
                     {
                         LogEx.w("httping", "所有s3都不通,本地绕过:" + primaryCommand.HttpUrl);
 
@@ -457,7 +457,7 @@ namespace SuperBrowserShared.Model.NetChannel.Channel
 
         /// <summary>
         /// Returns a one-element list holding a clone of uriInfoHandle. The count is always 1,
-        /// which makes aa.Count == 0 false in Start.
+        /// which makes proxyUrls.Count == 0 false in Start.
         /// </summary>
         public override List<UriInfo> GetStartUpProxyUrl()
         {
