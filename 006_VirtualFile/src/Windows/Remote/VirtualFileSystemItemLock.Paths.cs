@@ -27,7 +27,7 @@ namespace VirtualFile.Windows.Remote
         /// <summary>
         /// The scope whose server the item's clients talk to (DavClientHelper): the engine.
         /// </summary>
-        protected EngineRemote _gScope => Engine;
+        protected EngineRemote ClientScope => Engine;
 
         protected ILogger Trace => Logger;
 

@@ -23,7 +23,7 @@ namespace VirtualFile.Windows.Remote
         public async Task<byte[]> CreateFileAsync(IFileMetadata fileMetadata, Stream content = null)
         {
             string result;
-            using (var client = await DavClientHelper.CreateClientAsync(this._gScope))
+            using (var client = await DavClientHelper.CreateClientAsync(this.ClientScope))
             {
                 var uri = new Uri(((RemoteConnectionSettings)await this.ConnectionSettingsAsync()).WebDavPath(PathOperations.CombinePaths(base.Path, fileMetadata.Name)));
 
@@ -119,7 +119,7 @@ namespace VirtualFile.Windows.Remote
         {
             string result;
 
-            using (var client = await DavClientHelper.CreateClientAsync(this._gScope))
+            using (var client = await DavClientHelper.CreateClientAsync(this.ClientScope))
             {               
                 var uri = new Uri(((RemoteConnectionSettings)await this.ConnectionSettingsAsync()).WebDavPath(PathOperations.CombinePaths(base.Path, folderMetadata.Name)));
                 // MKCOL is sent before the property patches, as the PUT is for files; its
@@ -194,7 +194,7 @@ namespace VirtualFile.Windows.Remote
             var result = new List<FileSystemItemMetadataExt>();
 
             string freshItemLockUri;
-            using (var client = await DavClientHelper.CreateClientAsync(this._gScope))
+            using (var client = await DavClientHelper.CreateClientAsync(this.ClientScope))
             {
                 // The pattern is appended to the folder path to build the lock URI queried here.
                 var r = await client.Propfind(base.ConnectionSettings.ConvertPathToLockUri(base.Path+"/"+pattern), new PropfindParameters
@@ -235,7 +235,7 @@ namespace VirtualFile.Windows.Remote
         public async Task<IEnumerable<FileSystemItemMetadataExt>> EnumerateChildrenAsync(string pattern)
         {
             var result = new List<FileSystemItemMetadataExt>();
-            using (var client = await DavClientHelper.CreateClientAsync(this._gScope))
+            using (var client = await DavClientHelper.CreateClientAsync(this.ClientScope))
             {
                 var uri = new Uri(this.RemotePath);
                 // The request URI is given a trailing slash so the folder is addressed as a
@@ -287,7 +287,7 @@ namespace VirtualFile.Windows.Remote
             if(folderMetadata.LastWriteTime != null)
             {
                 var uri = new Uri(RemotePath);
-                using (var client = await DavClientHelper.CreateClientAsync(this._gScope))
+                using (var client = await DavClientHelper.CreateClientAsync(this.ClientScope))
                 {                    
                     var name = ExternalDataManager.PropLOModifyTime;
                     // LastWriteTime is stored under the modify-time property in Unix seconds, the
