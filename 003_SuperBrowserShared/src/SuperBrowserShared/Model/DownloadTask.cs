@@ -152,7 +152,7 @@ namespace SuperBrowserShared.Model
                 slices.Add(SliceOnce.FromJsonString((JObject)item));
             }
 
-            Gg.Lg(json);
+            DebugTrace.Write(json);
         }
 
         public void Save(string path)
@@ -275,7 +275,7 @@ namespace SuperBrowserShared.Model
             slice.seek = (long)json["seek"];
             slice.end = (long)json["end"];
 
-            Gg.Lg(json);
+            DebugTrace.Write(json);
             return slice;
         }
     }

@@ -3,9 +3,9 @@ namespace SuperBrowserShared.Model
     /// <summary>
     /// Debug trace of the download tasks' saved JSON.
     /// </summary>
-    public static class Gg
+    public static class DebugTrace
     {
-        public static void Lg(object msg)
+        public static void Write(object msg)
         {
             System.Diagnostics.Trace.WriteLine(msg);
         }
