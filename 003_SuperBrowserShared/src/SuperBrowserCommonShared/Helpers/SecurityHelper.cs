@@ -390,19 +390,19 @@ namespace SuperBrowserCommonShared.Helpers
             }
             #endregion
 
-            TasksTask.ScheduleAsync(10 * Ssooo.kC,
+            TasksTask.ScheduleAsync(10 * TimeUnits.MillisecondsPerSecond,
                 () =>
                 {
                     lock (typeof(Dictionary<string, ICryptoTransform>))
                     {
-                        removeTimeOut(AESEncryptDic, AESEncryptTDic, Ssooo.kC * 60 * 120);
-                        removeTimeOut(AESEncryptZlibDic, AESEncryptZlibTDic, Ssooo.kC * 60 * 120);
-                        removeTimeOut(AESDecryptZlibDic, AESDecryptZlibTDic, Ssooo.kC * 60 * 120);
-                        removeTimeOut(AESDecryptDic, AESDecryptTDic, Ssooo.kC * 60 * 120);
-                        removeTimeOut(AESECBEncryptDic, AESECBEncryptTDic, Ssooo.kC * 60 * 120);
-                        removeTimeOut(AESECBDecryptDic, AESECBDecryptTDic, Ssooo.kC * 60 * 120);
-                        removeTimeOut(AESECBEncryptByteDic, AESECBEncryptByteTDic, Ssooo.kC * 60 * 120);
-                        removeTimeOut(AESECBDecryptByteDic, AESECBDecryptByteTDic, Ssooo.kC * 60 * 120);
+                        removeTimeOut(AESEncryptDic, AESEncryptTDic, TimeUnits.MillisecondsPerSecond * 60 * 120);
+                        removeTimeOut(AESEncryptZlibDic, AESEncryptZlibTDic, TimeUnits.MillisecondsPerSecond * 60 * 120);
+                        removeTimeOut(AESDecryptZlibDic, AESDecryptZlibTDic, TimeUnits.MillisecondsPerSecond * 60 * 120);
+                        removeTimeOut(AESDecryptDic, AESDecryptTDic, TimeUnits.MillisecondsPerSecond * 60 * 120);
+                        removeTimeOut(AESECBEncryptDic, AESECBEncryptTDic, TimeUnits.MillisecondsPerSecond * 60 * 120);
+                        removeTimeOut(AESECBDecryptDic, AESECBDecryptTDic, TimeUnits.MillisecondsPerSecond * 60 * 120);
+                        removeTimeOut(AESECBEncryptByteDic, AESECBEncryptByteTDic, TimeUnits.MillisecondsPerSecond * 60 * 120);
+                        removeTimeOut(AESECBDecryptByteDic, AESECBDecryptByteTDic, TimeUnits.MillisecondsPerSecond * 60 * 120);
                     }
                 }, null, true);
         }
