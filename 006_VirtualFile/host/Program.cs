@@ -62,7 +62,7 @@ namespace MelroNex
                 CanUpload = (bool?)permission?["upload"] ?? true,
                 CanDelete = (bool?)permission?["delete"] ?? true,
             };
-            engine = server.IsFile ? new EngineLocal(settings) : (VirtualFile.Windows.Engines.Engine)new VirtualFile.Windows.Remote.EngineRemote(settings);
+            engine = server.IsFile ? new EngineLocal(settings) : new VirtualFile.Windows.Remote.EngineRemote(settings);
             engine.Start();
         }
     }

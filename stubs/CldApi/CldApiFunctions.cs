@@ -180,7 +180,7 @@ namespace Vanara.PInvoke
             if (InfoClass != FILE_INFO_BY_HANDLE_CLASS.FileAttributeTagInfo || InfoBuffer == IntPtr.Zero)
                 return CF_PLACEHOLDER_STATE.CF_PLACEHOLDER_STATE_INVALID;
             var info = Marshal.PtrToStructure<FILE_ATTRIBUTE_TAG_INFO>(InfoBuffer);
-            var tag = (uint)info.ReparseTag;
+            var tag = info.ReparseTag;
             if (!info.FileAttributes.HasFlag(FileFlagsAndAttributes.FILE_ATTRIBUTE_REPARSE_POINT) || (tag & ~0xF000u) != IO_REPARSE_TAG_CLOUD)
                 return CF_PLACEHOLDER_STATE.CF_PLACEHOLDER_STATE_NO_STATES;
             var state = CF_PLACEHOLDER_STATE.CF_PLACEHOLDER_STATE_PLACEHOLDER;

@@ -36,11 +36,11 @@ namespace VirtualFile.Windows
 
         public string ETag { get; set; }
 
-        public DateTimeOffset? CreatedTime => CreationTime == default ? (DateTimeOffset?)null : new DateTimeOffset(CreationTime);
+        public DateTimeOffset? CreatedTime => CreationTime == default ? null : new DateTimeOffset(CreationTime);
 
-        public DateTimeOffset? ModifyTime => LastWriteTime == default ? (DateTimeOffset?)null : new DateTimeOffset(LastWriteTime);
+        public DateTimeOffset? ModifyTime => LastWriteTime == default ? null : new DateTimeOffset(LastWriteTime);
 
-        DateTimeOffset? IFolderMetadata.LastAccessTime => LastAccessTime == default ? (DateTimeOffset?)null : new DateTimeOffset(LastAccessTime);
+        DateTimeOffset? IFolderMetadata.LastAccessTime => LastAccessTime == default ? null : new DateTimeOffset(LastAccessTime);
 
         DateTimeOffset? IFolderMetadata.LastWriteTime => ModifyTime;
     }

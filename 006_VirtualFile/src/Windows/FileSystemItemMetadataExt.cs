@@ -83,7 +83,7 @@ namespace VirtualFile.Windows
                 if (FileSystemItem != null && BasicInfoWrapper == null)
                 {
                     FileSystemInfo info = FileSystemItem.IsDirectory
-                        ? (FileSystemInfo)new DirectoryInfo(FileSystemItem.FullName)
+                        ? new DirectoryInfo(FileSystemItem.FullName)
                         : new FileInfo(FileSystemItem.FullName);
                     if (info.Exists)
                     {

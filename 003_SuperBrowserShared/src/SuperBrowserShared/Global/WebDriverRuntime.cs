@@ -44,7 +44,7 @@ namespace SuperBrowserShared.Global
         {
             if (isRunning) return;
             isRunning = true;
-            ipcChannel = sArgs[1] == "http" ? (IWebDriverIPCChannel)new WebDriverHttpChannel() : new WebDriverSocketChannel();
+            ipcChannel = sArgs[1] == "http" ? new WebDriverHttpChannel() : new WebDriverSocketChannel();
             ipcChannel.Init(sArgs, HandMsg);
             ipcChannel.Run();
         }

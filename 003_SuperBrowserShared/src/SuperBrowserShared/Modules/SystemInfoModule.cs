@@ -308,12 +308,12 @@ namespace SuperBrowserShared.Modules
         public void UpdateVersion(string version,IPromise promise)
         {
            
-            Task.Run(() => NativeIMP.UpdaterHelper.UpdateVersion(version, (Action<int,double>)((downstate,percentage) =>
+            Task.Run(() => NativeIMP.UpdaterHelper.UpdateVersion(version, (downstate,percentage) =>
             {
                 // Each progress report is forwarded to the page as an "update_web_event" carrying
                 // the download state and percentage.
                 PostUpdateProgress(downstate, percentage);
-            }))).ContinueWith((upstate) => { promise.Resolve(upstate.Result); });
+            })).ContinueWith((upstate) => { promise.Resolve(upstate.Result); });
         }
         private void PostUpdateProgress(int downstate ,double percentage)
         {
@@ -953,7 +953,7 @@ namespace SuperBrowserShared.Modules
         /// <summary>The check's status (NotChecked until it first runs).</summary>
         private static CheckStatus GetCheckStatus(CheckType checkType)
         {
-            ICheck check = checkType == CheckType.DISK ? (ICheck)CheckDiskModel.Instance() : CheckSystemInfoModel.Instance();
+            ICheck check = checkType == CheckType.DISK ? CheckDiskModel.Instance() : CheckSystemInfoModel.Instance();
             return check?.GetCheckStatus() ?? CheckStatus.NotChecked;
         }
     }

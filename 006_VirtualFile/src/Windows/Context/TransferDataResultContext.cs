@@ -46,7 +46,7 @@ namespace VirtualFile.Windows.Context
                         CompletionStatus = status,
                         Buffer = (IntPtr)dataPtr,
                         Offset = fetchdata.RequiredFileOffset,
-                        Length = (long)length
+                        Length = length
                     };
 
                     this.opParam.TransferData = opdata;

@@ -125,7 +125,7 @@ namespace VirtualFile.Windows.Engines
         protected static IFileSystemItem Item(FileSystemItemMetadataExt meta)
         {
             var info = new FileMetadataInfo(meta);
-            return info.type == FileSystemItemType.Folder ? new FolderItem(new FolderMetadataInfo(info)) : (IFileSystemItem)new FileItem(info);
+            return info.type == FileSystemItemType.Folder ? new FolderItem(new FolderMetadataInfo(info)) : new FileItem(info);
         }
 
         /// <summary>

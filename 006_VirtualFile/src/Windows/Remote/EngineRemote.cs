@@ -58,7 +58,7 @@ namespace VirtualFile.Windows.Remote
         /// </summary>
         public VirtualFileSystemItemLock CreateFileSystemItemLock(string userFileSystemPath)
         {
-            return Directory.Exists(userFileSystemPath) ? (VirtualFileSystemItemLock)new VirtualFolderLock(userFileSystemPath, this, logger) : new VirtualFileLock(userFileSystemPath, this, logger);
+            return Directory.Exists(userFileSystemPath) ? new VirtualFolderLock(userFileSystemPath, this, logger) : new VirtualFileLock(userFileSystemPath, this, logger);
         }
 
         /// <summary>

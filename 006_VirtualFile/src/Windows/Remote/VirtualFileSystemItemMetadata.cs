@@ -36,7 +36,7 @@ namespace VirtualFile.Windows.Remote
 
         private static long? Property(WebDavResource resource, string name)
         {
-            return resource.Properties.TryGetValue(name, out var value) && long.TryParse(value, out var number) ? number : (long?)null;
+            return resource.Properties.TryGetValue(name, out var value) && long.TryParse(value, out var number) ? number : null;
         }
     }
 }
