@@ -79,13 +79,13 @@ namespace SuperBrowserShared.Global
                 // channel.
                 data = data.EndsWith("\n") ? data : data + "\n";
 
-                len = (long)Encoding.UTF8.GetBytes(data).Length;
+                len = Encoding.UTF8.GetBytes(data).Length;
 
                 HttpListenerResponse response = this.response as HttpListenerResponse;
                 // Content length must be set before the first write to the output stream,
                 // otherwise the body length cannot be declared.
                 response.ContentLength64 = 0;
-                response.ContentLength64 = (long)Encoding.UTF8.GetBytes(data).Length;
+                response.ContentLength64 = Encoding.UTF8.GetBytes(data).Length;
                 response.OutputStream.Write(Encoding.UTF8.GetBytes(data), 0, Encoding.UTF8.GetBytes(data).Length);
             }
         }

@@ -122,7 +122,7 @@ namespace SuperBrowserShared.Model
             // here makes lookups throw.
             zooms = new zoomConfig(0).AddZoomValue(1.0, CoreType.FireFox)
                 .AddZoomValue(1, CoreType.Blink)
-                .AddZoomValue(1,CoreType.Safari) as zoomConfig;
+                .AddZoomValue(1,CoreType.Safari);
         }
     }
 }

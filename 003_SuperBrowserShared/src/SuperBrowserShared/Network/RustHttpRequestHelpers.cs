@@ -30,7 +30,7 @@ namespace SuperBrowserShared.Network
             [MethodImpl(MethodImplOptions.NoInlining)]
             get
             {
-                return (IHttpRequestHelpers)null;
+                return null;
             }
         }
 

@@ -81,7 +81,7 @@ namespace VirtualFile.Windows.Context
 
                     // i indexes the whole input and x indexes the current batch. Both advance
                     // together.
-                    for (int i = (int)(part * maxEntries), x = 0; i < ((part * maxEntries) + createCount); i++, x++)
+                    for (int i = part * maxEntries, x = 0; i < ((part * maxEntries) + createCount); i++, x++)
                     {
                         // The cast throws InvalidCastException if an element is not a
                         // FileSystemItemMetadataExt.

@@ -131,7 +131,7 @@ namespace SuperBrowserShared.Model.Cookies
             var storeCookie = GetFromLocal();
             // Only cookies whose names the data provider lists for this exit state and session
             // expiry are uploaded.
-            StoreCookie = (string)PickCookie(storeCookie, dataProvider.GetCookieKeys(exitedState, sessionCookieExpired));
+            StoreCookie = PickCookie(storeCookie, dataProvider.GetCookieKeys(exitedState, sessionCookieExpired));
             // The system upload must succeed before the management server write; on failure
             // nothing is sent there.
             bool result = StoreCookieCenter.UploadCookieBySys(StoreCookie);

@@ -50,13 +50,13 @@ namespace SuperBrowserShared.Model.Plugin
     {
       // Returns null for an unknown name rather than throwing. ContainsKey and the indexer are two
       // separate reads, so a Reset between them can still throw.
-      return !zipUrlMap.ContainsKey(name) ? (string) null : zipUrlMap[name];
+      return !zipUrlMap.ContainsKey(name) ? null : zipUrlMap[name];
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static List<string> GetAllBuiltinPlugInList()
     {
-      return ((IEnumerable<KeyValuePair<string, string>>) zipUrlMap).Select(pair => pair.Key).ToList<string>();
+      return zipUrlMap.Select(pair => pair.Key).ToList<string>();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -64,21 +64,21 @@ namespace SuperBrowserShared.Model.Plugin
     {
       // Every group query maps an entry whose name has no link to a null slot instead of dropping
       // it, so callers get nulls in the list.
-      return ((IEnumerable<PluginInfo>) pluginInfos).Where(t => !t.IsVisable).Select(t => !zipUrlMap.ContainsKey(t.Name) ? (string) null : t.Name).ToList<string>();
+      return pluginInfos.Where(t => !t.IsVisable).Select(t => !zipUrlMap.ContainsKey(t.Name) ? null : t.Name).ToList<string>();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static List<string> GetWorkbenchPlugInList()
     {
-      return ((IEnumerable<PluginInfo>) pluginInfos).Where(t => t.IsMust == 4)
-        .Select(t => !zipUrlMap.ContainsKey(t.Name) ? (string)null : t.Name).ToList<string>();
+      return pluginInfos.Where(t => t.IsMust == 4)
+        .Select(t => !zipUrlMap.ContainsKey(t.Name) ? null : t.Name).ToList<string>();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static string GetLoginExtensionName()
     {
-      return ((IEnumerable<PluginInfo>) pluginInfos).Where(t => t.IsMust == 5)
-        .Select(t => !zipUrlMap.ContainsKey(t.Name) ? (string)null : t.Name).FirstOrDefault<string>();
+      return pluginInfos.Where(t => t.IsMust == 5)
+        .Select(t => !zipUrlMap.ContainsKey(t.Name) ? null : t.Name).FirstOrDefault<string>();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
@@ -87,28 +87,28 @@ namespace SuperBrowserShared.Model.Plugin
     {
       // The Position 1 test must equal the provider flag: when EssentialEdit is true this returns
       // entries holding 1, when false those lacking it. A null Position throws here.
-      return ((IEnumerable<PluginInfo>) pluginInfos).Where(t => ((IEnumerable<int>) t.Position).Contains(1) == dataProvider.EssentialEdit).Select(t => !zipUrlMap.ContainsKey(t.Name) ? (string) null : t.Name).ToList<string>();
+      return pluginInfos.Where(t => ((IEnumerable<int>) t.Position).Contains(1) == dataProvider.EssentialEdit).Select(t => !zipUrlMap.ContainsKey(t.Name) ? null : t.Name).ToList<string>();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static List<string> GetSidebarBuiltinPlugInList()
     {
-      return ((IEnumerable<PluginInfo>) pluginInfos).Where(t =>
+      return pluginInfos.Where(t =>
         ((IEnumerable<int>) t.Position).Contains(2))
-        .Select(t => !zipUrlMap.ContainsKey(t.Name) ? (string) null : t.Name).ToList<string>();
+        .Select(t => !zipUrlMap.ContainsKey(t.Name) ? null : t.Name).ToList<string>();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static List<string> GetSidebarBottomBuiltinPlugInList()
     {
-      return ((IEnumerable<PluginInfo>) pluginInfos).Where(t =>
-        ((IEnumerable<int>) t.Position).Contains(3)).Select(t => !zipUrlMap.ContainsKey(t.Name) ? (string) null : t.Name).ToList<string>();
+      return pluginInfos.Where(t =>
+        ((IEnumerable<int>) t.Position).Contains(3)).Select(t => !zipUrlMap.ContainsKey(t.Name) ? null : t.Name).ToList<string>();
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public static List<string> GetNormalPlugInList()
     {
-      return ((IEnumerable<PluginInfo>) pluginInfos).Where(t => t.IsMust == 0)
+      return pluginInfos.Where(t => t.IsMust == 0)
         .Select(t => !zipUrlMap.ContainsKey(t.Name) ? null : t.Name).ToList<string>();
     }
 
@@ -117,7 +117,7 @@ namespace SuperBrowserShared.Model.Plugin
     {
       // IsMust 4 (workbench) is the only value left out, so automation gets normal, login and the
       // 1 to 3 entries.
-      return ((IEnumerable<PluginInfo>) pluginInfos).Where(t => t.IsMust == 0 || t.IsMust == 1 || t.IsMust == 2 || (t.IsMust == 3 || t.IsMust == 5))
+      return pluginInfos.Where(t => t.IsMust == 0 || t.IsMust == 1 || t.IsMust == 2 || (t.IsMust == 3 || t.IsMust == 5))
         .Select(t => zipUrlMap.ContainsKey(t.Name) ? t.Name : null).ToList<string>();
     }
 
