@@ -146,8 +146,7 @@ namespace SuperBrowserCommonShared.Helpers
                     string ret = Encoding.UTF8.GetString(res);
                     try
                     {
-                        JObject jobj = JObject.Parse(ret);
-                        return jobj;
+                        return JObject.Parse(ret);
                     }
                     catch (JsonReaderException)
                     {
