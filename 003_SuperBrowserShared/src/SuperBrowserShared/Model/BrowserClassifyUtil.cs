@@ -92,7 +92,7 @@ namespace SuperBrowserShared.Model
             List<IBrowserDataProvider> list = new List<IBrowserDataProvider>();
             BrowserManagerModel.EachProgressProfile(profile =>
             {
-                if ((browserId == null || profile.BrowserId == browserId) && (!onlyRunning || profile.Pid > 0) && (withWorkbench || profile.BrowserId != "-1"))
+                if ((browserId == null || profile.BrowserId == browserId) && (!onlyRunning || profile.Pid > 0) && (withWorkbench || profile.BrowserId != SuperBrowserShared.Browser.WorkbenchDataProvider.GetWorkbenchId()))
                 {
                     list.Add(profile.DataProvider);
                 }
@@ -103,7 +103,7 @@ namespace SuperBrowserShared.Model
         // 观察者所在的浏览器（工作台）
         public static IBrowserDataProvider analyticalBrowser(Type observerType)
         {
-            return BrowserManagerModel.FindBrowserDataProvider("-1");
+            return BrowserManagerModel.FindBrowserDataProvider(SuperBrowserShared.Browser.WorkbenchDataProvider.GetWorkbenchId());
         }
 
         public static TextEnum GetLangeageEnumByBroer(int browserId)
