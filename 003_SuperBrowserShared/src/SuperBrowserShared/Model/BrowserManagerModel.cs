@@ -229,18 +229,18 @@ namespace SuperBrowserShared.Model
                          select (IBrowserDataProvider)it.DataProvider).ToArray());
             }
 
-            int num = 0;
+            int browserCount = 0;
             IBrowserDataProvider[] array = list;
             foreach (IBrowserDataProvider browserDataProvider in array)
             {
                 BrowserProgress.BrowserProfile profile = browserDataProvider.Profile;
                 if (profile != null && !profile.CloseDuplicateSign)
                 {
-                    num++;
+                    browserCount++;
                 }
             }
 
-            return num;
+            return browserCount;
         }
 
         // 浏览器已退出：移出登记（及打开队列）
@@ -295,22 +295,22 @@ namespace SuperBrowserShared.Model
             // queued, even when all of its dumps are old.
             Action<string> action = delegate (string path)
             {
-                bool flag = false;
+                bool hasRecentDump = false;
                 string[] files = Directory.GetFiles(path, "*.dmp");
-                foreach (string text2 in files)
+                foreach (string dumpFile in files)
                 {
-                    FileInfo fileInfo = new FileInfo(text2);
+                    FileInfo fileInfo = new FileInfo(dumpFile);
                     if (fileInfo.LastAccessTime < DateTime.Now.AddDays(-1.0))
                     {
                         list.Add(fileInfo.FullName);
                     }
                     else
                     {
-                        flag = true;
+                        hasRecentDump = true;
                     }
                 }
 
-                if (!flag && path != SuperBrowserAppInfo.CrashInfoPath)
+                if (!hasRecentDump && path != SuperBrowserAppInfo.CrashInfoPath)
                 {
                     list.Add(path);
                 }
@@ -325,40 +325,40 @@ namespace SuperBrowserShared.Model
                 // (1073741824) is the cap. Example: with files of about 1 MiB, the total after 9
                 // files is about 909 MiB and after 10 files about 1010 MiB. The 11th file brings
                 // it to about 1111 MiB, so it and every later file is deleted.
-                long num = 104857600L;
-                long num2 = 1073741824L;
+                long perFileBytes = 104857600L;
+                long capBytes = 1073741824L;
                 try
                 {
                     // Sorted newest first by creation time, so the files kept are the latest
                     // ones and the ones past the cap are the oldest.
-                    List<FileInfo> list2 = new DirectoryInfo(SuperBrowserAppInfo.WindowLogArchivePath).GetFiles().OrderByDescending((FileInfo it) => it.CreationTime).ToList();
-                    List<Task> list3 = new List<Task>();
-                    long num3 = 0L;
-                    foreach (FileInfo item in list2)
+                    List<FileInfo> archivedLogs = new DirectoryInfo(SuperBrowserAppInfo.WindowLogArchivePath).GetFiles().OrderByDescending((FileInfo it) => it.CreationTime).ToList();
+                    List<Task> cleanupTasks = new List<Task>();
+                    long totalBytes = 0L;
+                    foreach (FileInfo item in archivedLogs)
                     {
-                        num3 = num3 + item.Length + num;
-                        if (num3 > num2)
+                        totalBytes = totalBytes + item.Length + perFileBytes;
+                        if (totalBytes > capBytes)
                         {
-                            list3.Add(Task.Factory.StartNew(delegate (object f)
+                            cleanupTasks.Add(Task.Factory.StartNew(delegate (object f)
                             {
                                 FileHelpers.DeleteFile((string)f);
                             }, item.FullName));
                         }
                     }
 
-                    list3.Add(Task.Factory.StartNew(delegate ()
+                    cleanupTasks.Add(Task.Factory.StartNew(delegate ()
                     {
                         if (IsExtUrlGarlaTra)
                         {
                             BrowserManageProgressModel.CloseOpeningBorwser();
                         }
                     }));
-                    list3.Add(Task.Factory.StartNew(delegate
+                    cleanupTasks.Add(Task.Factory.StartNew(delegate
                     {
                         DelteUserDataDir(list.ToArray());
                     }));
                     // 清理任务超时
-                    Task.WaitAll(list3.ToArray(), 30000);
+                    Task.WaitAll(cleanupTasks.ToArray(), 30000);
                 }
                 catch (Exception ex)
                 {
@@ -448,8 +448,8 @@ namespace SuperBrowserShared.Model
             }
 
             HashSet<string> hashSet = new HashSet<string>();
-            BrowserProgress.BrowserProfile[] array2 = array;
-            foreach (BrowserProgress.BrowserProfile browserProfile in array2)
+            BrowserProgress.BrowserProfile[] profiles = array;
+            foreach (BrowserProgress.BrowserProfile browserProfile in profiles)
             {
                 hashSet.Add(browserProfile.BrowserId);
             }
@@ -490,8 +490,8 @@ namespace SuperBrowserShared.Model
                 array = sBrowserProfileList.ToArray();
             }
 
-            BrowserProgress.BrowserProfile[] array2 = array;
-            foreach (BrowserProgress.BrowserProfile browserProfile in array2)
+            BrowserProgress.BrowserProfile[] profiles = array;
+            foreach (BrowserProgress.BrowserProfile browserProfile in profiles)
             {
                 if (!(browserProfile.BrowserId != browserId) && (duplicate == -1 || browserProfile.Duplicate == duplicate))
                 {
@@ -533,14 +533,14 @@ namespace SuperBrowserShared.Model
         // 添加浏览器到关闭队列中
         public static void AddCloseingBrowserQueue(BrowserProgress.BrowserProfile profile)
         {
-            int num = 0;
+            int queueCount = 0;
             lock (closeingBrowserQueue)
             {
                 closeingBrowserQueue.Add($"{profile.BrowserId}_{profile.Duplicate}");
-                num = closeingBrowserQueue.Count;
+                queueCount = closeingBrowserQueue.Count;
             }
 
-            if (num > 0)
+            if (queueCount > 0)
             {
                 BrowserManageProgressModel.OnCloseQueueAdded();
             }
@@ -549,15 +549,15 @@ namespace SuperBrowserShared.Model
         // 去掉浏览器到关闭队列中
         public static void RemoveCloseingBrowserQueue(BrowserProgress.BrowserProfile profile)
         {
-            int num = 0;
+            int removedCount = 0;
             lock (closeingBrowserQueue)
             {
                 // OnCloseQueueRemoved is notified only when a key was actually removed. Removing an unknown
                 // profile does nothing.
-                num = closeingBrowserQueue.Remove($"{profile.BrowserId}_{profile.Duplicate}") ? 1 : 0;
+                removedCount = closeingBrowserQueue.Remove($"{profile.BrowserId}_{profile.Duplicate}") ? 1 : 0;
             }
 
-            if (num > 0)
+            if (removedCount > 0)
             {
                 BrowserManageProgressModel.OnCloseQueueRemoved();
             }
@@ -611,8 +611,8 @@ namespace SuperBrowserShared.Model
         /// </summary>
         static private bool PreBrowserWaitQueue(object profile)
         {
-            BrowserProgress.BrowserProfile profile2 = (BrowserProgress.BrowserProfile)profile;
-            if (!TaskManageModel.IsWaitQueueLimited(profile2))
+            BrowserProgress.BrowserProfile browserProfile = (BrowserProgress.BrowserProfile)profile;
+            if (!TaskManageModel.IsWaitQueueLimited(browserProfile))
             {
                 Add();
                 return true;
@@ -627,27 +627,27 @@ namespace SuperBrowserShared.Model
                 }
             }
 
-            BrowserManageProgressModel.closeBrowser(profile2, 2);
-            LogHelpers.Info().Message($"{profile2.BrowserId} add to wait queue fail").Print();
+            BrowserManageProgressModel.closeBrowser(browserProfile, 2);
+            LogHelpers.Info().Message($"{browserProfile.BrowserId} add to wait queue fail").Print();
             return false;
             // Adds the profile only when no entry has the same BrowserId and Duplicate. OnWaitQueueAdded and
             // the log line fire only for a new entry whose profile is not a closing duplicate.
             void Add()
             {
-                bool flag = false;
+                bool added = false;
                 lock (waitBrowserQueue)
                 {
-                    if (waitBrowserQueue.FirstOrDefault((BrowserProgress.BrowserProfile it) => it.BrowserId == profile2.BrowserId && it.Duplicate == profile2.Duplicate) == null)
+                    if (waitBrowserQueue.FirstOrDefault((BrowserProgress.BrowserProfile it) => it.BrowserId == browserProfile.BrowserId && it.Duplicate == browserProfile.Duplicate) == null)
                     {
-                        waitBrowserQueue.Add(profile2);
-                        flag = true;
+                        waitBrowserQueue.Add(browserProfile);
+                        added = true;
                     }
                 }
 
-                if (flag && !profile2.CloseDuplicateSign)
+                if (added && !browserProfile.CloseDuplicateSign)
                 {
-                    BrowserManageProgressModel.OnWaitQueueAdded(profile2);
-                    LogHelpers.Info().Message($"{profile2.BrowserId} add to wait queue").Print();
+                    BrowserManageProgressModel.OnWaitQueueAdded(browserProfile);
+                    LogHelpers.Info().Message($"{browserProfile.BrowserId} add to wait queue").Print();
                 }
             }
         }
@@ -658,10 +658,10 @@ namespace SuperBrowserShared.Model
         /// </summary>
         static private void PostBrowserWaitQueue(object profile)
         {
-            BrowserProgress.BrowserProfile profile2 = (BrowserProgress.BrowserProfile)profile;
+            BrowserProgress.BrowserProfile browserProfile = (BrowserProgress.BrowserProfile)profile;
             lock (waitBrowserQueue)
             {
-                waitBrowserQueue.RemoveAll((BrowserProgress.BrowserProfile it) => it.BrowserId == profile2.BrowserId && it.Duplicate == profile2.Duplicate);
+                waitBrowserQueue.RemoveAll((BrowserProgress.BrowserProfile it) => it.BrowserId == browserProfile.BrowserId && it.Duplicate == browserProfile.Duplicate);
             }
         }
 
@@ -671,13 +671,13 @@ namespace SuperBrowserShared.Model
             IBrowserDataProvider browserDataProvider = FindBrowserDataProvider(browserId, duplicate);
             if (browserDataProvider != null && browserDataProvider.Profile.Status == 3)
             {
-                IBrowserDataProvider browserDataProvider2 = CreateDataProvider(browserId, REBundle.BrowserRunType, browserDataProvider.Profile.StarBrowseInfo, browserDataProvider.Profile.CoreType, browserDataProvider.Profile.Duplicate);
-                browserDataProvider2.Profile = browserDataProvider.Profile;
-                browserDataProvider2.Profile.Status = 0;
-                BrowserMsg browserMsg = BrowserClassifyUtil.CreateBrowserMsg(browserDataProvider2);
+                IBrowserDataProvider newDataProvider = CreateDataProvider(browserId, REBundle.BrowserRunType, browserDataProvider.Profile.StarBrowseInfo, browserDataProvider.Profile.CoreType, browserDataProvider.Profile.Duplicate);
+                newDataProvider.Profile = browserDataProvider.Profile;
+                newDataProvider.Profile.Status = 0;
+                BrowserMsg browserMsg = BrowserClassifyUtil.CreateBrowserMsg(newDataProvider);
                 foreach (IBrowserObserver sBrowserObserver in sBrowserObserverList)
                 {
-                    sBrowserObserver.OnOpenSucceedBrowser(browserDataProvider2);
+                    sBrowserObserver.OnOpenSucceedBrowser(newDataProvider);
                 }
             }
         }
@@ -808,7 +808,7 @@ namespace SuperBrowserShared.Model
                 // absolute path is also safe, because Path.Combine then returns the second path
                 // unchanged.
                 starInfo.UserDataPath = Path.Combine(SuperBrowserAppInfo.UserDataRoot, starInfo.UserDataPath);
-                object obj = starInfo.SyAppPath;
+                object coreDir = starInfo.SyAppPath;
                 string value = "";
                 // With no DLLPath configured, the core folder comes from XToolStatus. If that
                 // folder is missing, the status is reset once and read again before CoreN413 is
@@ -816,21 +816,21 @@ namespace SuperBrowserShared.Model
                 if (string.IsNullOrEmpty(PlatformConfigModel.Instance.DLLPath))
                 {
                     value = XToolStatus.GetDataJson().GetValue("SYAppPath").ToLower();
-                    obj = Path.Combine(SuperBrowserAppInfo.BrowserCorePath, value);
-                    starInfo.AppExePath = Path.Combine(obj.ToString(), PlatformConfigModel.Instance.WhsCoreExe);
+                    coreDir = Path.Combine(SuperBrowserAppInfo.BrowserCorePath, value);
+                    starInfo.AppExePath = Path.Combine(coreDir.ToString(), PlatformConfigModel.Instance.WhsCoreExe);
                     if (!Directory.Exists(SuperBrowserAppInfo.BrowserCorePath))
                     {
                         BrowserManageProgressModel.BrowerToast("CoreN413", true);
                         return false;
                     }
 
-                    if (Directory.Exists(SuperBrowserAppInfo.BrowserCorePath) && !Directory.Exists(obj.ToString()))
+                    if (Directory.Exists(SuperBrowserAppInfo.BrowserCorePath) && !Directory.Exists(coreDir.ToString()))
                     {
                         XToolStatus.Reset();
                         value = XToolStatus.GetDataJson().GetValue("SYAppPath").ToLower();
-                        obj = Path.Combine(SuperBrowserAppInfo.BrowserCorePath, value);
-                        starInfo.AppExePath = Path.Combine(obj.ToString(), PlatformConfigModel.Instance.WhsCoreExe);
-                        if (!Directory.Exists(obj.ToString()))
+                        coreDir = Path.Combine(SuperBrowserAppInfo.BrowserCorePath, value);
+                        starInfo.AppExePath = Path.Combine(coreDir.ToString(), PlatformConfigModel.Instance.WhsCoreExe);
+                        if (!Directory.Exists(coreDir.ToString()))
                         {
                             BrowserManageProgressModel.BrowerToast("CoreN413", true);
                             return false;
@@ -879,44 +879,44 @@ namespace SuperBrowserShared.Model
 
             starInfo.globalSetting["browserCoreVersion"] = (int)coreType;
             LogHelpers.Info().Source("Kiri_093").Message("BrowserId:" + browserId + ";StarInfoCoreType:" + coreType).Print();
-            IBrowserDataProvider browserDataProvider2 = null;
+            IBrowserDataProvider newDataProvider = null;
             BrowserProgress process = null;
             BrowserMsg browserMsg = null;
             // Only Standard browsers get a provider. For any other runType the method returns
             // false, after the profile has already been added to openBrowserQueue.
             if (runType == (int)BrowserTypeEnum.Standard)
             {
-                browserDataProvider2 = CreateDataProvider(browserId, runType, starInfo, coreType, duplicate);
-                browserDataProvider2.Profile.DataProvider = browserDataProvider2;
+                newDataProvider = CreateDataProvider(browserId, runType, starInfo, coreType, duplicate);
+                newDataProvider.Profile.DataProvider = newDataProvider;
                 lock (sBrowserProfileList)
                 {
-                    sBrowserProfileList.Add(browserDataProvider2.Profile);
+                    sBrowserProfileList.Add(newDataProvider.Profile);
                 }
                 TaskHelpers.RunSync("_06");
-                browserMsg = BrowserClassifyUtil.CreateBrowserMsg(browserDataProvider2);
-                process = CreateBrowserProgress(browserDataProvider2);
+                browserMsg = BrowserClassifyUtil.CreateBrowserMsg(newDataProvider);
+                process = CreateBrowserProgress(newDataProvider);
                 // An id that is not numeric, or is negative, such as the workbench "-1", sets
                 // termEvent.
-                if (!int.TryParse(browserId, out int num) || num < 0)
+                if (!int.TryParse(browserId, out int numericId) || numericId < 0)
                 {
                     ExchangeManageModel.termEvent.Set();
                 }
             }
 
-            if (browserDataProvider2 == null)
+            if (newDataProvider == null)
             {
                 return false;
             }
 
             // Put into the closing queue before launch, so WaitCloseingBrowserQueue also waits for
             // browsers that are still starting. The finally block below removes it.
-            AddCloseingBrowserQueue(browserDataProvider2.Profile);
+            AddCloseingBrowserQueue(newDataProvider.Profile);
 
             TaskHelpers.RunSync("_08");
-            StarBrowseInfo obj2 = browserDataProvider2.Profile.StarBrowseInfo;
+            StarBrowseInfo obj2 = newDataProvider.Profile.StarBrowseInfo;
             foreach (IBrowserObserver sBrowserObserver in sBrowserObserverList)
             {
-                sBrowserObserver.OnRunningBrowser(browserDataProvider2, (int)BrowserProgress.BrowserRunProgressMode.avK, 33);
+                sBrowserObserver.OnRunningBrowser(newDataProvider, (int)BrowserProgress.BrowserRunProgressMode.avK, 33);
             }
 
             TaskHelpers.RunSync("_10");
@@ -924,8 +924,8 @@ namespace SuperBrowserShared.Model
             if (runType == (int)BrowserTypeEnum.Standard)
             {
                 List<object> list = new List<object>();
-                list.Add(browserDataProvider2);
-                if (PreBrowserWaitQueue(browserDataProvider2.Profile))
+                list.Add(newDataProvider);
+                if (PreBrowserWaitQueue(newDataProvider.Profile))
                 {
                     // Each launch gets its own LimitedConcurrencyLevelTaskScheduler with the GetStartConcurrency
                     // limit. The same object is passed to process.Open and used as the task's
@@ -935,19 +935,19 @@ namespace SuperBrowserShared.Model
                     list.Add(true);
                     obj3 = ((Task<object>)TaskManageModel.BrowserTaskManage.StartNewCustom<object>(delegate (object item)
                     {
-                        List<object> list2 = (List<object>)item;
-                        IBrowserDataProvider browserDataProvider3 = (IBrowserDataProvider)list2[0];
+                        List<object> taskArgs = (List<object>)item;
+                        IBrowserDataProvider taskDataProvider = (IBrowserDataProvider)taskArgs[0];
                         // Created before the open and set in finally, so anyone waiting on the
                         // open thread is released on both success and failure.
-                        browserDataProvider3.Profile.BrowserOpenThreadEvent = new ManualResetEvent(false);
+                        taskDataProvider.Profile.BrowserOpenThreadEvent = new ManualResetEvent(false);
                         try
                         {
                             // Runs on the scheduler thread before the process starts. The public
                             // profile string is stored in the shared avY slot for the child to
                             // pick up.
                             BrowserManagerModel.SetBrowserCloseAlert(true);
-                            BrowserProgress.avY.SbPublicUserProfileString = browserDataProvider3.Profile.SbPublicUserProfileString;
-                            process.Open(browserMsg, obj3, (bool)list2[2], (bool)list2[3]);
+                            BrowserProgress.avY.SbPublicUserProfileString = taskDataProvider.Profile.SbPublicUserProfileString;
+                            process.Open(browserMsg, obj3, (bool)taskArgs[2], (bool)taskArgs[3]);
                             return true;
                         }
                         catch (Exception arg2)
@@ -961,13 +961,13 @@ namespace SuperBrowserShared.Model
                             // are released. After that the closing-queue key and the wait-queue
                             // entry are dropped and observers are told. Releasing the mutexes late
                             // would block the next queued launch.
-                            BrowserProgress.BrowserProfile browserProfile = browserDataProvider3.Profile;
+                            BrowserProgress.BrowserProfile browserProfile = taskDataProvider.Profile;
                             browserProfile.Status = 2;
                             LogHelpers.Info().Message(string.Format("Process（{0}） Exit", new object[1]
                             {
-                            browserDataProvider3.Profile.Pid
+                            taskDataProvider.Profile.Pid
                             })).Print();
-                            BrowserManageProgressModel.OpenBrowserChangeStatus(browserDataProvider3.Profile.BrowserId, 0);
+                            BrowserManageProgressModel.OpenBrowserChangeStatus(taskDataProvider.Profile.BrowserId, 0);
                             if (browserProfile.MutexHelper_WaitQueue != null)
                             {
                                 browserProfile.MutexHelper_WaitQueue.Release();
@@ -995,13 +995,13 @@ namespace SuperBrowserShared.Model
 
                             // pid is read from the same profile object as browserProfile, so this
                             // comparison of the two never finds them different.
-                            long pid = browserDataProvider3.Profile.Pid;
+                            long pid = taskDataProvider.Profile.Pid;
                             try
                             {
                                 if (browserProfile.Pid > 0 && browserProfile.Pid != pid)
                                 {
-                                    BrowserManageProgressModel.closeBrowser(browserDataProvider3.Profile, 0);
-                                    browserDataProvider3.Profile.CloseExitState = browserProfile.CloseExitState;
+                                    BrowserManageProgressModel.closeBrowser(taskDataProvider.Profile, 0);
+                                    taskDataProvider.Profile.CloseExitState = browserProfile.CloseExitState;
                                 }
                             }
                             catch (Exception ex3)
@@ -1009,12 +1009,12 @@ namespace SuperBrowserShared.Model
                                 LogHelpers.Exception(LogType.File | LogType.Screen).Source("Util → ").Message($"{ex3.GetStr()} => " + ex3.Message).Print();
                             }
 
-                            browserDataProvider3.Profile.ReleaseCloseEvent();
-                            RemoveCloseingBrowserQueue(browserDataProvider3.Profile);
-                            sInteriorBrowserObserver.OnCloseBrowser(browserDataProvider3, browserDataProvider3.Profile.CloseExitState);
-                            PostBrowserWaitQueue(browserDataProvider3.Profile);
-                            RemoveBrowserProfile(browserDataProvider3.Profile);
-                            FindBrowserDataProvider(browserDataProvider3.Profile.BrowserId);
+                            taskDataProvider.Profile.ReleaseCloseEvent();
+                            RemoveCloseingBrowserQueue(taskDataProvider.Profile);
+                            sInteriorBrowserObserver.OnCloseBrowser(taskDataProvider, taskDataProvider.Profile.CloseExitState);
+                            PostBrowserWaitQueue(taskDataProvider.Profile);
+                            RemoveBrowserProfile(taskDataProvider.Profile);
+                            FindBrowserDataProvider(taskDataProvider.Profile.BrowserId);
                             BrowserProgress.BrowserProfile[] array = null;
                             lock (sBrowserProfileList)
                             {
@@ -1023,15 +1023,15 @@ namespace SuperBrowserShared.Model
 
                             // The activate notice below goes out only when no Standard browser is
                             // still in status 2 and the provider enumeration is empty.
-                            bool flag2 = array == null || !array.Any((BrowserProgress.BrowserProfile it) => it.RunningBrowserType == 1 && it.Status == 2);
+                            bool noRunningStandard = array == null || !array.Any((BrowserProgress.BrowserProfile it) => it.RunningBrowserType == 1 && it.Status == 2);
                             IEnumerable<IBrowserDataProvider> enumerable = BrowserClassifyUtil.GetBrowserDataProvider(null, true, false);
                             int num3 = 0;
-                            int num4 = 0;
+                            int providerCount = 0;
                             foreach (var item3 in enumerable)
                             {
                                 BrowserProgress.BrowserProfile profile = item3.Profile;
                                 num3++;
-                                num4++;
+                                providerCount++;
                                 // Public-profile browsers that are still alive get their power-bar
                                 // window flagged BUSY.
                                 if (profile.IsPublicUserProfile && profile.Pid > 0)
@@ -1044,7 +1044,7 @@ namespace SuperBrowserShared.Model
                                 }
                             }
 
-                            if (num4 == 0 && flag2)
+                            if (providerCount == 0 && noRunningStandard)
                             {
                                 foreach (IBrowserObserver sBrowserObserver2 in sBrowserObserverList)
                                 {
@@ -1150,9 +1150,9 @@ namespace SuperBrowserShared.Model
 
             // The history, cache and cookie flags are captured once here. Later reassignments
             // inside the loop change them for every iteration that runs after them.
-            object value = clearType["history"];
-            object value2 = clearType["cache"];
-            object value3 = clearType["cookie"];
+            object clearHistory = clearType["history"];
+            object clearCache = clearType["cache"];
+            object clearCookie = clearType["cookie"];
             ParallelLoopResult parallelLoopResult = Parallel.ForEach(browserIds, delegate (string browserId, ParallelLoopState loopState, long index)
             {
                 if (TaskHelpers.IsExitting)
@@ -1165,36 +1165,36 @@ namespace SuperBrowserShared.Model
                     if (DBManageModel.OperationModifyPermission(true, out string _, browserId))
                     {
                         Process[] processesByName = Process.GetProcessesByName(BrowserBasicModel.SAppRunModel.CefExecuteName);
-                        int num = processesByName.Count();
+                        int coreProcessCount = processesByName.Count();
                         CoreType coreType = BrowserBasicModel.BrowserProfileModel.GetCoreType(browserId);
-                        int num2 = 0;
+                        int waitSeconds = 0;
                         // Counted by process name across the whole machine, not per profile. Other
                         // instances' core processes count toward the limit too.
-                        while (num >= BrowserBasicModel.SAppRunModel.DeleteMaxNumByCore(coreType))
+                        while (coreProcessCount >= BrowserBasicModel.SAppRunModel.DeleteMaxNumByCore(coreType))
                         {
                             // After 60 seconds over the limit the whole parallel loop stops, not
                             // just this browser.
-                            if (num2 >= 60)
+                            if (waitSeconds >= 60)
                             {
                                 loopState.Stop();
                                 break;
                             }
 
                             TaskHelpers.RunSync("_24");
-                            num2++;
+                            waitSeconds++;
                             Thread.Sleep(1000);
                             processesByName = Process.GetProcessesByName(BrowserBasicModel.SAppRunModel.CefExecuteName);
-                            num = processesByName.Count();
+                            coreProcessCount = processesByName.Count();
                         }
 
                         ClearUserInfoOptions clearOptions = null;
-                        clearOptions = BrowserData.CreateOptions(browserId, value2.ToBool(), new Action<string>(delegate (string item)
+                        clearOptions = BrowserData.CreateOptions(browserId, clearCache.ToBool(), new Action<string>(delegate (string item)
                         {
                             BrowserManageProgressModel.BrowerToast("CE567", true, item, null);
                             LogHelpers.Info().Message("SettingForm::CleanUserData => " + item).Print();
                         }), "", delegate
                         {
-                            if (value.ToBool())
+                            if (clearHistory.ToBool())
                             {
                                 BrowserData.ClearRecentDocumentsHistory(browserId.ToInt());
                                 CefFormHelpers.ClearFormHistory("", keep_cookie.ToStr(), keep_sid.ToStr(), true, browserId.ToInt());
@@ -1202,7 +1202,7 @@ namespace SuperBrowserShared.Model
 
                             // Set to false when a cookie keep or SID keep step fails, so the final
                             // toast switches to the statusC024 warning.
-                            bool flag = true;
+                            bool keepSucceeded = true;
                             CloseWebBrowserTaskSync(browserId.ToInt().ToStr(), delegate (IBrowserDataProvider dataProvider)
                             {
                                 if (dataProvider != null)
@@ -1263,7 +1263,7 @@ namespace SuperBrowserShared.Model
                                             LangeageManageModel.ChangeLangeage(BrowserClassifyUtil.GetLangeageEnumByBroer(browserId.ToInt()));
                                             BrowserManageProgressModel.BrowerToast("clearCookieFail");
                                             LangeageManageModel.ChangeLangeage(TextEnum.SuperBrowser);
-                                            flag = false;
+                                            keepSucceeded = false;
                                         }
                                     }
 
@@ -1291,7 +1291,7 @@ namespace SuperBrowserShared.Model
                                             LangeageManageModel.ChangeLangeage(BrowserClassifyUtil.GetLangeageEnumByBroer(browserId.ToInt()));
                                             BrowserManageProgressModel.BrowerToast("clearSidLocalStorageFail");
                                             LangeageManageModel.ChangeLangeage(TextEnum.SuperBrowser);
-                                            flag = false;
+                                            keepSucceeded = false;
                                         }
                                     }
                                 }
@@ -1314,7 +1314,7 @@ namespace SuperBrowserShared.Model
                             });
                             // Clears using the flags captured from clearType at the top. history
                             // also drives form data, and cache also drives the extended cache.
-                            if (BrowserData.ClearUserData(browserId, history: value.ToBool(), form: value.ToBool(), cache: value2.ToBool(), extendCache: value2.ToBool(), popupBlock_exCt: "", failedload_exCt: "", others_exCt: "", cookie: value3.ToBool()))
+                            if (BrowserData.ClearUserData(browserId, history: clearHistory.ToBool(), form: clearHistory.ToBool(), cache: clearCache.ToBool(), extendCache: clearCache.ToBool(), popupBlock_exCt: "", failedload_exCt: "", others_exCt: "", cookie: clearCookie.ToBool()))
                             {
                                 if (TaskHelpers.IsExitting)
                                 {
@@ -1323,7 +1323,7 @@ namespace SuperBrowserShared.Model
                                     return;
                                 }
 
-                                if (value3.ToBool())
+                                if (clearCookie.ToBool())
                                 {
                                     string empty = string.Empty;
                                     string websqlErrorInfo = "";
@@ -1346,7 +1346,7 @@ namespace SuperBrowserShared.Model
                                 }
                                 else
                                 {
-                                    if (flag)
+                                    if (keepSucceeded)
                                     {
                                         BrowserManageProgressModel.BrowerToast("statusC002");
                                     }
@@ -1394,46 +1394,46 @@ namespace SuperBrowserShared.Model
                             // clearing on. "0" off turns all three on, "1", "3", "4" and "5" off
                             // turn history on, and "2" off turns cache and cookie on. Example:
                             // only "2" false sets cache and cookie while history stays false.
-                            value = false;
-                            value2 = false;
-                            value3 = false;
+                            clearHistory = false;
+                            clearCache = false;
+                            clearCookie = false;
                             if (!clearType["0"].ToBool())
                             {
-                                value = true;
-                                value2 = true;
-                                value3 = true;
+                                clearHistory = true;
+                                clearCache = true;
+                                clearCookie = true;
                             }
 
                             if (!clearType["1"].ToBool())
                             {
-                                value = true;
+                                clearHistory = true;
                             }
 
                             if (!clearType["2"].ToBool())
                             {
-                                value2 = true;
-                                value3 = true;
+                                clearCache = true;
+                                clearCookie = true;
                             }
 
                             if (!clearType["3"].ToBool())
                             {
-                                value = true;
+                                clearHistory = true;
                             }
 
                             if (!clearType["4"].ToBool())
                             {
-                                value = true;
+                                clearHistory = true;
                             }
 
                             if (!clearType["5"].ToBool())
                             {
-                                value = true;
+                                clearHistory = true;
                             }
 
                             starInfo.clearTypes = clearType;
-                            starInfo.clear_history = value.ToBool();
-                            starInfo.clear_cache = value2.ToBool();
-                            starInfo.clear_cookie = value3.ToBool();
+                            starInfo.clear_history = clearHistory.ToBool();
+                            starInfo.clear_cache = clearCache.ToBool();
+                            starInfo.clear_cookie = clearCookie.ToBool();
                             // Each numbered flag becomes 1 or 0, and the values are joined in the
                             // object's property order. Example: keys 0 to 5 set to true, false,
                             // true, true, true, true give "101111". Any other properties of
@@ -1548,8 +1548,8 @@ namespace SuperBrowserShared.Model
 
             // Only access and IO errors are caught per crash path. Any other exception ends the
             // cleanup, and the caller in Init catches it.
-            string[] array2 = array;
-            foreach (string path10 in array2)
+            string[] crashPaths = array;
+            foreach (string path10 in crashPaths)
             {
                 try
                 {
@@ -1604,8 +1604,8 @@ namespace SuperBrowserShared.Model
                 });
             }
 
-            BrowserProgress.BrowserProfile[] array2 = array;
-            foreach (BrowserProgress.BrowserProfile browserProfile in array2)
+            BrowserProgress.BrowserProfile[] profiles = array;
+            foreach (BrowserProgress.BrowserProfile browserProfile in profiles)
             {
                 DBManageModel.OperationModifyPermission(true, out _, browserProfile.BrowserId);
                 CloseWebBrowserTaskSync(browserProfile.BrowserId, delegate (IBrowserDataProvider dataProvider)
@@ -1723,8 +1723,8 @@ namespace SuperBrowserShared.Model
             {
                 if ((process.RunningBrowserType != (int)BrowserTypeEnum.Standard || process.EmbedBrowserHandle != IntPtr.Zero) && process.Status == 2 && process.BrowserId != exclude && Process.GetProcesses().Any((Process it) => it.Id == process.Pid))
                 {
-                    int num = SettingManageModel.CacheData.Data.Get<Dictionary<string, JObject>>("pageAlert").Values.Count((JObject it) => it["BrowserId"].ToStr() == process.BrowserId);
-                    if (!status || num <= 0)
+                    int alertCount = SettingManageModel.CacheData.Data.Get<Dictionary<string, JObject>>("pageAlert").Values.Count((JObject it) => it["BrowserId"].ToStr() == process.BrowserId);
+                    if (!status || alertCount <= 0)
                     {
                         WindowManageModel.SetPrintAlert(process.MainWindowHandle, status);
                     }
