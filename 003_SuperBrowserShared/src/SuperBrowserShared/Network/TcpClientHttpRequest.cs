@@ -221,11 +221,11 @@ namespace SuperBrowserShared.Network
                     Match match = Regex.Match(array[1], "^[A-Za-z][A-Za-z0-9+-.]*://[^/]+");
                     if (match.Success)
                     {
-                        string[] array2 = match.Value.Split(new char[]
+                        string[] urlParts = match.Value.Split(new char[]
                         {
                             '/'
                         }, 4);
-                        nameValueCollection.Add("remote_addr", array2[2]);
+                        nameValueCollection.Add("remote_addr", urlParts[2]);
                     }
                 }
                 foreach (string text in head.Split(new string[]
@@ -262,20 +262,20 @@ namespace SuperBrowserShared.Network
                     {
                         if (find[0] == source[i])
                         {
-                            int num2 = 1;
-                            while (find.Length > num2)
+                            int matchLength = 1;
+                            while (find.Length > matchLength)
                             {
-                                if (i + num2 >= source.Length)
+                                if (i + matchLength >= source.Length)
                                 {
                                     return -1;
                                 }
-                                if (find[num2] != source[i + num2])
+                                if (find[matchLength] != source[i + matchLength])
                                 {
                                     break;
                                 }
-                                num2++;
+                                matchLength++;
                             }
-                            if (find.Length <= num2)
+                            if (find.Length <= matchLength)
                             {
                                 return i;
                             }
@@ -674,23 +674,23 @@ namespace SuperBrowserShared.Network
                     {
                         MemoryStream memoryStream = new MemoryStream();
                         byte[] lineEnd = Encoding.UTF8.GetBytes("\r\n");
-                        int num2 = 0;
+                        int cursor = 0;
                         for (; ; )
                         {
                             // Each pass reads a hex size line that ends in CRLF. A missing CRLF, a
                             // zero size or a negative size ends decoding with whatever has been
                             // copied so far.
-                            int num = Utils.findBytes(bodyBytes, lineEnd, num2);
-                            if (num < 0)
+                            int sizeLineEnd = Utils.findBytes(bodyBytes, lineEnd, cursor);
+                            if (sizeLineEnd < 0)
                                 break;
 
-                            string @string = Encoding.UTF8.GetString(bodyBytes, num2, num - num2);
+                            string @string = Encoding.UTF8.GetString(bodyBytes, cursor, sizeLineEnd - cursor);
                             // Parses the size as hex, so "1a" means 26 bytes. A size line with
                             // extensions or other non-hex text throws FormatException.
-                            int num3 = Convert.ToInt32(@string, 16);
-                            if (0 == num3) // Terminate with the 0-length chunk
+                            int chunkSize = Convert.ToInt32(@string, 16);
+                            if (0 == chunkSize) // Terminate with the 0-length chunk
                                 break;
-                            if (num3 < 0)
+                            if (chunkSize < 0)
                                 break;
 
                             // Caps the chunk size to the bytes left after the size line, so a
@@ -698,11 +698,11 @@ namespace SuperBrowserShared.Network
                             // "5\r\nhello\r\n0\r\n\r\n" the first pass finds CRLF at 1, reads size
                             // 5, copies bytes 3 to 7 ("hello") and moves the cursor to 1 + 2 + 5 +
                             // 2 = 10.
-                            num3 = Math.Min(num3, Math.Max(0, bodyBytes.Length - num - 2));
-                            memoryStream.Write(bodyBytes, num + 2, num3);
+                            chunkSize = Math.Min(chunkSize, Math.Max(0, bodyBytes.Length - sizeLineEnd - 2));
+                            memoryStream.Write(bodyBytes, sizeLineEnd + 2, chunkSize);
                             // The next size line starts after this chunk's data and its trailing
                             // CRLF.
-                            num2 = num + 2 + num3 + 2;
+                            cursor = sizeLineEnd + 2 + chunkSize + 2;
                         }
                         bodyBytes = memoryStream.ToArray();
                     }
