@@ -795,7 +795,7 @@ namespace SuperBrowserShared.Config
         {
             List<string> list = new List<string>();
             GetConfigInfoAllUrl(list, sConfigInfo);
-            List<string> list2 = new List<string>();
+            List<string> reachablePrefixes = new List<string>();
             var urlPre = ServerApiConfig.GetApiPreUrlInfo();
             var configUrl = ServerApiConfig.GetServerAPIUrlNoNetLine(SuperBrowserShared.Network.UrlMap.DEFAULT_APKDOWN_API_URL);
             if (urlPre.HasValue("appdown"))
@@ -807,7 +807,7 @@ namespace SuperBrowserShared.Config
             TestUrl(configUrl, 0);
             foreach (var item in list)
             {
-                if (list2.Contains(UrlMap.UrlPrefix(item)))
+                if (reachablePrefixes.Contains(UrlMap.UrlPrefix(item)))
                 {
                     continue;
                 }
@@ -815,10 +815,10 @@ namespace SuperBrowserShared.Config
 
                 if (ret > 0)
                 {
-                    list2.Add(UrlMap.UrlPrefix(item));
+                    reachablePrefixes.Add(UrlMap.UrlPrefix(item));
                 }
             }
-            return list2;
+            return reachablePrefixes;
         }
 
         private static void GetConfigInfoAllUrl(List<String> listUrl, JObject configInfo)
@@ -1887,18 +1887,18 @@ namespace SuperBrowserShared.Config
             try
             {
                 
-                int num = url.LastIndexOf(BaseData.GetStringInfo(5623));
-                if (num > 0)
+                int markerIndex = url.LastIndexOf(BaseData.GetStringInfo(5623));
+                if (markerIndex > 0)
                 {
-                    int num2 = url.IndexOf(BaseData.GetStringInfo(5624), num);
-                    if (num2 > 0)
+                    int cutIndex = url.IndexOf(BaseData.GetStringInfo(5624), markerIndex);
+                    if (cutIndex > 0)
                     {
-                        url = url.Substring(0, num2);
+                        url = url.Substring(0, cutIndex);
                     }
                 }
                 string url2 = url;
                 url = DNS.GetUrl(url);
-                int num3 = index;
+                int attemptsLeft = index;
                 do
                 {
                     Uri uri = new Uri(url.Replace("://", "://speed" + new Random().Next(1000, 9999) + BaseData.GetStringInfo(5625)));
@@ -1968,7 +1968,7 @@ namespace SuperBrowserShared.Config
                                 Millisecond = -100L;
                                 break;
                             }
-                            if (num3 == 2)
+                            if (attemptsLeft == 2)
                             {
                                 if (index == 1)
                                 {
@@ -2006,7 +2006,7 @@ namespace SuperBrowserShared.Config
                     }
                     catch (Exception ex2)
                     {
-                        if (num3 == 2)
+                        if (attemptsLeft == 2)
                         {
                             if (index == 1)
                             {
@@ -2021,9 +2021,9 @@ namespace SuperBrowserShared.Config
                         Millisecond = -2L;
                         break;
                     }
-                    num3--;
+                    attemptsLeft--;
                 }
-                while (num3 > 0);
+                while (attemptsLeft > 0);
             }
             catch (Exception ex3)
             {
