@@ -724,7 +724,7 @@ namespace SuperBrowserShared.Modules
                 {
                     // ret 0 is success, and only then is errMsg empty and errorCode 0; a failure
                     // reports its message with errorCode -1.
-                    var flag = (int)result["ret"] == 0;
+                    var succeeded = (int)result["ret"] == 0;
                     var messages = (string)result["msg"];
 
                     JsbHttpUtil.PostEventToFe(new HttpParam
@@ -733,9 +733,9 @@ namespace SuperBrowserShared.Modules
                         url = "on_socket_check",
                         data = new
                         {
-                            errMsg = flag ? "" : messages,
-                            errorCode = flag ? 0 : -1,
-                            data = flag
+                            errMsg = succeeded ? "" : messages,
+                            errorCode = succeeded ? 0 : -1,
+                            data = succeeded
                         }
                     });
                 }
@@ -778,7 +778,7 @@ namespace SuperBrowserShared.Modules
                 {
                     var result = NativeIMP.Tools.CheckProxy(host, port, username, password, Utils.GetSafeString(jObject, "type"));
                     {
-                        var flag = (int)result["ret"] == 0;
+                        var succeeded = (int)result["ret"] == 0;
                         var messages = (string)result["msg"];
 
                         JsbHttpUtil.PostEventToFe(new HttpParam
@@ -787,9 +787,9 @@ namespace SuperBrowserShared.Modules
                             url = "on_socket_check",
                             data = new
                             {
-                                errMsg = flag ? "" : messages,
-                                errorCode = flag ? 0 : -1,
-                                data = flag
+                                errMsg = succeeded ? "" : messages,
+                                errorCode = succeeded ? 0 : -1,
+                                data = succeeded
                             }
                         });
                     }
