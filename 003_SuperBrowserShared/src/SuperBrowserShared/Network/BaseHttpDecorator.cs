@@ -141,20 +141,20 @@ namespace SuperBrowserShared.Network
 
         private static string AESDecryptString(object data)
         {
-            object obj = api.AESDecryptString(data);
-            if (obj is string)
+            object decrypted = api.AESDecryptString(data);
+            if (decrypted is string)
             {
-                return (string)obj;
+                return (string)decrypted;
             }
             return null;
         }
 
         private static string AESEncryptString(object data)
         {
-            object obj = api.AESEncryptString(data);
-            if (obj is string)
+            object encrypted = api.AESEncryptString(data);
+            if (encrypted is string)
             {
-                return (string)obj;
+                return (string)encrypted;
             }
             return null;
         }
@@ -237,12 +237,12 @@ namespace SuperBrowserShared.Network
             rijndaelManaged.Mode = CipherMode.CBC;
             rijndaelManaged.Padding = paddingMode;
             byte[] array = Convert.FromBase64String(ApiConstant.Specialiv);
-            byte[] array2 = new byte[array.Length];
+            byte[] iv = new byte[array.Length];
             for (int i = 0; i < array.Length; i++)
             {
-                array2[i] = (byte)(array[i] ^ 59);
+                iv[i] = (byte)(array[i] ^ 59);
             }
-            rijndaelManaged.IV = array2;
+            rijndaelManaged.IV = iv;
             return Convert.ToBase64String(rijndaelManaged.CreateEncryptor(rijndaelManaged.Key, rijndaelManaged.IV).TransformFinalBlock(bytes, 0, bytes.Length));
         }
 
@@ -253,13 +253,13 @@ namespace SuperBrowserShared.Network
             rijndaelManaged.Key = Convert.FromBase64String(ApiConstant.Specialkey);
             rijndaelManaged.Mode = CipherMode.CBC;
             rijndaelManaged.Padding = PaddingMode.Zeros;
-            byte[] array2 = Convert.FromBase64String(ApiConstant.Specialiv);
-            byte[] array3 = new byte[array2.Length];
-            for (int i = 0; i < array2.Length; i++)
+            byte[] maskedIv = Convert.FromBase64String(ApiConstant.Specialiv);
+            byte[] iv = new byte[maskedIv.Length];
+            for (int i = 0; i < maskedIv.Length; i++)
             {
-                array3[i] = (byte)(array2[i] ^ 59);
+                iv[i] = (byte)(maskedIv[i] ^ 59);
             }
-            rijndaelManaged.IV = array3;
+            rijndaelManaged.IV = iv;
             return Encoding.UTF8.GetString(rijndaelManaged.CreateDecryptor(rijndaelManaged.Key, rijndaelManaged.IV).TransformFinalBlock(array, 0, array.Length));
         }
 
