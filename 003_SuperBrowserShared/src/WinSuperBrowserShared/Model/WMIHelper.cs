@@ -150,7 +150,7 @@ namespace WinSuperBrowserShared.Model
             // The 1024 fallback is returned when GlobalMemoryStatusEx fails. Otherwise the result
             // is in MB: 17179869184 bytes / 1024 / 1024 = 16384.
             long phymemory = 1024;
-            uint flag = 1024;
+            uint bytesPerKb = 1024;
             MEMORYSTATUSEX _MEMORYSTATUSEX = new MEMORYSTATUSEX();
             // dwLength must be set to the struct size before the call, or GlobalMemoryStatusEx
             // rejects the struct.
@@ -159,7 +159,7 @@ namespace WinSuperBrowserShared.Model
             Thread.Sleep(waittime);
             if (GlobalMemoryStatusEx(ref _MEMORYSTATUSEX))
             {
-                phymemory = (long)_MEMORYSTATUSEX.ullTotalPhys / flag / flag;
+                phymemory = (long)_MEMORYSTATUSEX.ullTotalPhys / bytesPerKb / bytesPerKb;
             }
             return phymemory;
         }
@@ -167,7 +167,7 @@ namespace WinSuperBrowserShared.Model
         long vl()
         {
             long phymemory_avail = 1024;
-            uint flag = 1024;
+            uint bytesPerKb = 1024;
             MEMORYSTATUSEX _MEMORYSTATUSEX = new MEMORYSTATUSEX();
             _MEMORYSTATUSEX.dwLength = (uint)Marshal.SizeOf(_MEMORYSTATUSEX);
             Thread.Sleep(waittime);
@@ -176,7 +176,7 @@ namespace WinSuperBrowserShared.Model
             if (GlobalMemoryStatusEx(ref _MEMORYSTATUSEX))
             {
                 // Same MB scaling as vk, applied to the currently available physical memory.
-                phymemory_avail = (long)_MEMORYSTATUSEX.ullAvailPhys / flag / flag;
+                phymemory_avail = (long)_MEMORYSTATUSEX.ullAvailPhys / bytesPerKb / bytesPerKb;
             }
             return phymemory_avail;
         }
@@ -597,7 +597,7 @@ namespace WinSuperBrowserShared.Model
         {
             return CallFunWithTimeOut<object[]>(delegate ()
             {
-                double flag = 1024 * 1024 * 1024;
+                double bytesPerGb = 1024 * 1024 * 1024;
                 ManagementClass mc = null;
                 ManagementObjectCollection moc = null;
 
@@ -619,7 +619,7 @@ namespace WinSuperBrowserShared.Model
 
                         // The values are rounded up to whole GiB, so 499.1 GiB is reported as
                         // "500". The caption, size and free space are returned as strings.
-                        object[] tempList = { mo["Caption"].ToString(), Math.Ceiling((Convert.ToDouble(mo["Size"]) / flag)).ToString(), Math.Ceiling((Convert.ToDouble(mo["FreeSpace"]) / flag)).ToString() };
+                        object[] tempList = { mo["Caption"].ToString(), Math.Ceiling((Convert.ToDouble(mo["Size"]) / bytesPerGb)).ToString(), Math.Ceiling((Convert.ToDouble(mo["FreeSpace"]) / bytesPerGb)).ToString() };
                         return tempList;
 
                     }
