@@ -9,9 +9,9 @@ namespace SuperBrowserShared.Native
     {
         void Init();
 
-        void AddNotice(string key, string msg, int num = 1, Action callback = null);
+        void AddNotice(string key, string msg, int count = 1, Action callback = null);
 
-        void RemoveNotice(string key, int num = int.MaxValue);
+        void RemoveNotice(string key, int count = int.MaxValue);
 
         void Hiden();
     }

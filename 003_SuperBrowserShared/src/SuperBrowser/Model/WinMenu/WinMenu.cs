@@ -211,20 +211,20 @@ namespace SuperBrowser.Model.WinMenu
         }
         private string last_notify_text = null;
         /// <summary>
-        /// num defaults to 1, so a plain call counts one notice under key. The callback is
+        /// count defaults to 1, so a plain call counts one notice under key. The callback is
         /// optional.
         /// </summary>
-        public void AddNotice(string key, string msg, int num = 1, Action callback = null)
+        public void AddNotice(string key, string msg, int count = 1, Action callback = null)
         {
-            AddDataList(new PopData { key = key, msg = msg, count = num }, callback);
+            AddDataList(new PopData { key = key, msg = msg, count = count }, callback);
         }
         /// <summary>
-        /// num defaults to int.MaxValue, so a call without a count clears every pending notice for
+        /// count defaults to int.MaxValue, so a call without a count clears every pending notice for
         /// key.
         /// </summary>
-        public void RemoveNotice(string key, int num = int.MaxValue)
+        public void RemoveNotice(string key, int count = int.MaxValue)
         {
-            RemoveDataList(new PopData { key = key, count = num });
+            RemoveDataList(new PopData { key = key, count = count });
         }
 
         // 左键：处理最新的一条通知
