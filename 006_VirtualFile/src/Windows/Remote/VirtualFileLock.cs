@@ -30,8 +30,8 @@ namespace VirtualFile.Windows.Remote {
             getFileParameters.Headers["Range"] = $"bytes={offset}-{offset + length - 1}";
 
             WebDavStreamResponse response = await WebDavClient.DownloadFileAsync(ItemPath.MakeAbsolute(Config.RemoteRootPath), getFileParameters, operationContext.CancellationToken);
-            using (HttpResponseMessage httpResponse = response.Response)
-            using (Stream responseStream = response.Stream) {
+            using (response.Response)
+            using (response.Stream) {
 
             if (response.Response.IsSuccessStatusCode) {
                 await response.Stream.CopyToAsync(output, BufferSize, length);
