@@ -30,8 +30,8 @@ namespace Vanara.PInvoke
             public bool Partial;
             /// <summary>The logical size of a partial file, whose bytes stay with the provider.</summary>
             public long Size;
-            /// <summary>The item's inode (0 until first seen): a record whose path now names another item is stale.</summary>
-            public ulong Inode;
+            /// <summary>The item's file id (0 until first seen): a record whose path now names another item is stale.</summary>
+            public ulong FileId;
         }
 
         /// <summary>Placeholders by full path (case-insensitive, as on NTFS).</summary>
@@ -45,21 +45,28 @@ namespace Vanara.PInvoke
         [DllImport("kernel32.dll")]
         private static extern void CfStandInSetTagResolver(TagResolver resolver);
 
-        /// <summary>Stand-in only (kernel32 stand-in): the inode of a path, 0 when there is none.</summary>
+        /// <summary>Stand-in only (kernel32 stand-in): the file id of a path (its inode and birth time), 0 when there is none.</summary>
         [DllImport("kernel32.dll")]
-        private static extern ulong CfStandInInode([MarshalAs(UnmanagedType.LPUTF8Str)] string path);
+        private static extern ulong CfStandInFileId([MarshalAs(UnmanagedType.LPUTF8Str)] string path);
 
         /// <summary>
         /// The record of the item at the path, as the filter keeps it with the item: a record left by an item
-        /// deleted there goes. (An item moved by others than the driver loses its record.)
+        /// deleted there goes, and that of an item moved by others follows it to its new path.
         /// </summary>
         private static PlaceholderRecord Record(string path)
         {
-            if (path == null || !PlaceholderStore.TryGetValue(path = Path.GetFullPath(path), out var r)) return null;
-            var inode = CfStandInInode(path);
-            if (inode == 0) return null;
-            if (r.Inode == 0) r.Inode = inode;
-            if (r.Inode == inode) return r;
+            if (path == null) return null;
+            var id = CfStandInFileId(path = Path.GetFullPath(path));
+            if (id == 0) return null;
+            if (!PlaceholderStore.TryGetValue(path, out var r))
+            {
+                foreach (var moved in PlaceholderStore)
+                    if (moved.Value.FileId == id && CfStandInFileId(moved.Key) != id && PlaceholderStore.TryRemove(moved.Key, out r))
+                        return PlaceholderStore[path] = r;
+                return null;
+            }
+            if (r.FileId == 0) r.FileId = id;
+            if (r.FileId == id) return r;
             PlaceholderStore.TryRemove(path, out _);
             return null;
         }

@@ -3,7 +3,9 @@
  * CloseHandle, FormatMessage, RtlNtStatusToDosError). Built as libkernel32.so and libntdll.so, which Mono
  * finds beside the assemblies for "kernel32.dll" and "ntdll.dll". A handle is an index into a table of
  * paths; the cloud reparse tag of a placeholder comes from the Cloud Filter stand-in (CfStandInSetTagResolver), which
- * tells its placeholders by inode (CfStandInInode). */
+ * tells its placeholders by file id (CfStandInFileId). */
+#define _GNU_SOURCE
+#include <fcntl.h>
 #include <stdint.h>
 #include <stdlib.h>
 #include <string.h>
@@ -19,10 +21,12 @@ static uint32_t (*tag_of)(const char *path);
 
 void CfStandInSetTagResolver(uint32_t (*resolver)(const char *)) { tag_of = resolver; }
 
-uint64_t CfStandInInode(const char *path)
+/* The inode of a path mixed with its birth time, so that a reused inode names another item; 0 when there is none. */
+uint64_t CfStandInFileId(const char *path)
 {
-    struct stat st;
-    return stat(path, &st) == 0 ? (uint64_t)st.st_ino : 0;
+    struct statx st;
+    if (statx(AT_FDCWD, path, 0, STATX_INO | STATX_BTIME, &st) != 0) return 0;
+    return st.stx_ino ^ ((uint64_t)st.stx_btime.tv_sec << 32) ^ (uint64_t)st.stx_btime.tv_nsec;
 }
 
 static const char *path_of(intptr_t h)
