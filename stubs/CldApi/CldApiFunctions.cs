@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using static Vanara.PInvoke.Kernel32;
 
@@ -51,7 +52,7 @@ namespace Vanara.PInvoke
 
         /// <summary>
         /// The record of the item at the path, as the filter keeps it with the item: a record left by an item
-        /// deleted there goes, and that of an item moved by others follows it to its new path.
+        /// deleted there goes, and those of an item moved by others (and of what it holds) follow it to its new path.
         /// </summary>
         private static PlaceholderRecord Record(string path)
         {
@@ -60,10 +61,10 @@ namespace Vanara.PInvoke
             if (id == 0) return null;
             if (!PlaceholderStore.TryGetValue(path, out var r))
             {
-                foreach (var moved in PlaceholderStore)
-                    if (moved.Value.FileId == id && CfStandInFileId(moved.Key) != id && PlaceholderStore.TryRemove(moved.Key, out r))
-                        return PlaceholderStore[path] = r;
-                return null;
+                var moved = PlaceholderStore.FirstOrDefault(p => p.Value.FileId == id && CfStandInFileId(p.Key) != id).Key;
+                if (moved == null) return null;
+                MoveRecords(moved, path);
+                return PlaceholderStore.TryGetValue(path, out r) ? r : null;
             }
             if (r.FileId == 0) r.FileId = id;
             if (r.FileId == id) return r;
