@@ -33,6 +33,16 @@ namespace Program.Tests.SuperBrowserCommonShared
             Assert.True(done.Wait(30000));
             Thread.Sleep(200);
             Assert.Equal(3, count);
+
+            // a removed loop falling due does not start the next one before its time
+            var watch = Stopwatch.StartNew();
+            long ranAt = 0;
+            var late = new ManualResetEventSlim();
+            TaskHelpers.RunLoop(() => 20, 100, "loop-removed", false);
+            TaskHelpers.RunLoop(() => { ranAt = watch.ElapsedMilliseconds; late.Set(); return -1; }, 1500, "loop-late", false);
+            TaskHelpers.RemoveLoopWithTag("loop-removed");
+            Assert.True(late.Wait(30000));
+            Assert.True(ranAt >= 1400, $"ran after {ranAt} ms");
         }
 
         [Fact]

@@ -145,7 +145,7 @@ namespace SuperBrowserCommonShared.Helpers
                             break;
                         }
 
-                        var loopfunc = GetLoopFunc(list);
+                        var loopfunc = GetLoopFunc(list, now);
                         if (loopfunc == null)
                         {
                             break;
@@ -222,16 +222,17 @@ namespace SuperBrowserCommonShared.Helpers
         }
 
         /// <summary>
-        /// Pops entries from the front until one can run. Expired entries are dropped. An entry
-        /// whose condition returns false is expired and dropped too, so it never runs again.
+        /// Pops due entries from the front until one can run; an entry not yet due stays. Expired
+        /// entries are dropped. An entry whose condition returns false is expired and dropped too,
+        /// so it never runs again.
         /// </summary>
-        static LoopFunc GetLoopFunc(SortedList<long, LoopFunc> list)
+        static LoopFunc GetLoopFunc(SortedList<long, LoopFunc> list, long now)
         {
             LoopFunc ret = null;
 
             var count = list.Count;
 
-            while (list.Count > 0)
+            while (list.Count > 0 && list.Keys[0] <= now)
             {
                 ret = list.First().Value;
                 list.RemoveAt(0);
@@ -262,8 +263,8 @@ namespace SuperBrowserCommonShared.Helpers
                 ret.SetExpired();
             }
 
-            // If every remaining entry failed its condition, the last expired one is returned, and
-            // its Invoke then returns -1.
+            // If every due entry failed its condition or was expired, the last expired one is
+            // returned, and its Invoke then returns -1.
             return ret;
         }
 
