@@ -17,6 +17,10 @@ namespace Program.Tests.SuperBrowserCommonShared
         public void TraceOfLoopbackFindsNoPublicHop()
         {
             Assert.Null(NetworkHelpers.TracertPublicIp("127.0.0.1"));
+            // a host that never answers (a documentation address): the trace ends at the largest TTL
+            var unanswered = Task.Run(() => NetworkHelpers.TracertPublicIp("198.51.100.1", 254));
+            Assert.True(unanswered.Wait(60000));
+            Assert.Null(unanswered.Result);
 
             Assert.True(NetworkHelpers.CheckPublicIp("8.8.4.4"));
             Assert.False(NetworkHelpers.CheckPublicIp("192.168.1.1", 1000));

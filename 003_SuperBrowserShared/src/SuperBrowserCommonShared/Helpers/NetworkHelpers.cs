@@ -18,6 +18,9 @@ namespace SuperBrowserCommonShared.Helpers
     {
         static readonly string TAG = "NetworkHelpers";
 
+        // The largest TTL an IP header holds, so no probe goes past it.
+        const int MaxTtl = 255;
+
         /// <summary>
         /// Sends up to three ICMP echoes with the given TTL and returns the address of the first
         /// hop that answered, or null with roundtripTime set to long.MaxValue when none answered or
@@ -79,8 +82,8 @@ namespace SuperBrowserCommonShared.Helpers
 
         /// <summary>
         /// Walks the TTL upward from startTtl until a reply comes from ip itself, and returns the
-        /// first non-private hop that passes CheckPublicIp. The loop has no TTL limit and ends only
-        /// once ip answers with its own address.
+        /// first non-private hop that passes CheckPublicIp. The loop ends once ip answers with its
+        /// own address, or after MaxTtl when it never does.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string TracertPublicIp(string ip, int startTtl = 1)
@@ -113,7 +116,7 @@ namespace SuperBrowserCommonShared.Helpers
 
                 ttl++;
             }
-            while (address == null || !address.Equals(IPAddress.Parse(ip)));
+            while ((address == null || !address.Equals(IPAddress.Parse(ip))) && ttl <= MaxTtl);
 
             if (ipMap.Count > 0)
                 return ipMap.Last().Value;
@@ -142,8 +145,7 @@ namespace SuperBrowserCommonShared.Helpers
 
         /// <summary>
         /// Probes each TTL three times, filling slots 0–2 of ipMap and timeMap, and stops once
-        /// InspectPublicIp picks an address. The do/while(true) never returns if no hop ever
-        /// passes.
+        /// InspectPublicIp picks an address. If no hop passes up to MaxTtl, null is returned.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static string TracertTreePublicIp(string ip, out string publicIp)
@@ -242,7 +244,9 @@ namespace SuperBrowserCommonShared.Helpers
 
                 ttl++;
             }
-            while (true);
+            while (ttl <= MaxTtl);
+
+            return null;
         }
 
 
