@@ -69,6 +69,26 @@ namespace Program.Tests.SuperBrowserShared
         }
 
         [Fact]
+        public void SocketChannelKeepsACharacterThatAReadSplits()
+        {
+            int port = FreePort();
+            var channel = new WebDriverSocketChannel();
+            channel.Init(new[] { port.ToString() }, (client, line) => client.Send("got " + line));
+            channel.Run();
+            // 1023 ASCII bytes put the two bytes of "é" on both sides of the 1024-byte read
+            string line = new string('a', 1023) + "é";
+            TcpClient client = null;
+            for (int i = 0; i < 50 && client == null; i++)
+                try { client = new TcpClient("127.0.0.1", port); } catch (SocketException) { Thread.Sleep(100); }
+            using (client)
+            {
+                var bytes = Encoding.UTF8.GetBytes(line + "\n");
+                client.GetStream().Write(bytes, 0, bytes.Length);
+                Assert.Equal("got " + line, new StreamReader(client.GetStream(), Encoding.UTF8).ReadLine());
+            }
+        }
+
+        [Fact]
         public void HttpChannelPassesTheGetBodyAndRepliesToIt()
         {
             int port = FreePort();

@@ -108,6 +108,10 @@ namespace SuperBrowserShared.Global
                 // 创建接收数据的存储内存
                 byte[] datas = new byte[1024];
                 var sb = new StringBuilder();
+                // The decoder keeps the start of a character that a read splits until the rest
+                // arrives; UTF-8 never gives more characters than bytes.
+                var decoder = Encoding.UTF8.GetDecoder();
+                char[] chars = new char[datas.Length];
 
                 while (true)
                 {
@@ -123,7 +127,7 @@ namespace SuperBrowserShared.Global
                         if (RD == 0) return;
 
                         // 收到的数据先转为字符串形式
-                        string str = Encoding.UTF8.GetString(datas, 0, RD);
+                        string str = new string(chars, 0, decoder.GetChars(datas, 0, RD, chars, 0));
                         sb.Append(str);
 
                         bool isEnd = false;
