@@ -43,6 +43,10 @@ namespace Program.Tests.SuperBrowserCommonShared
 
             Assert.Equal("U4BYifaFZqQhmV+RomJmLg==", cipher);
             Assert.Equal("hello openssl", SecurityHelper.OpenSSLDecrypt(cipher, "passphrase-123"));
+
+            // a passphrase under eight bytes fills the rest of the salt with zeros (-S 70696e0000000000)
+            Assert.Equal("0xt27BDP8Jf/KJXpis70Ng==", SecurityHelper.OpenSSLEncrypt("hello openssl", "pin"));
+            Assert.Equal("hello openssl", SecurityHelper.OpenSSLDecrypt("0xt27BDP8Jf/KJXpis70Ng==", "pin"));
         }
     }
 }

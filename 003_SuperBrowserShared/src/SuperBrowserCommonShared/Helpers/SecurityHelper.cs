@@ -658,7 +658,7 @@ namespace SuperBrowserCommonShared.Helpers
             byte[] key, iv;
             var keyBytes = Encoding.UTF8.GetBytes(passphrase);
             byte[] saltBytes = new byte[8];
-            Array.Copy(keyBytes, 0, saltBytes, 0, 8);
+            Array.Copy(keyBytes, 0, saltBytes, 0, Math.Min(8, keyBytes.Length));
             DeriveKeyAndIV(passphrase, saltBytes, out key, out iv);
             return Convert.ToBase64String(EncryptStringToBytesAes(plainText, key, iv));
         }
@@ -669,7 +669,7 @@ namespace SuperBrowserCommonShared.Helpers
             // 读取salt
             var keyBytes = Encoding.UTF8.GetBytes(passphrase);
             byte[] saltBytes = new byte[8];
-            Array.Copy(keyBytes, 0, saltBytes, 0, 8);
+            Array.Copy(keyBytes, 0, saltBytes, 0, Math.Min(8, keyBytes.Length));
             var cipherBytes = Convert.FromBase64String(encrypted);//加密后转换为byte   
 
             DeriveKeyAndIV(passphrase, saltBytes, out key, out iv);
