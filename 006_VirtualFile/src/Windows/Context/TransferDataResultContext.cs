@@ -45,7 +45,7 @@ namespace VirtualFile.Windows.Context
                     {
                         CompletionStatus = status,
                         Buffer = (IntPtr)dataPtr,
-                        Offset = fetchdata.RequiredFileOffset,
+                        Offset = offset,
                         Length = length
                     };
 
