@@ -5,10 +5,13 @@ using System.Text;
 using System.Threading;
 using Vanara.PInvoke;
 using VirtualFile;
+using VirtualFile.Exceptions;
 using VirtualFile.Helper;
+using VirtualFile.Interface.OperationContext;
 using VirtualFile.Windows.Engines;
 using VirtualFile.Windows.Local;
 using VirtualFile.Windows.Placeholder;
+using VirtualFile.Windows.Remote;
 using Xunit;
 using static Vanara.PInvoke.CldApi;
 using File = System.IO.File;
@@ -79,6 +82,12 @@ namespace Program.Tests.VirtualFile
             Assert.True(done);
         }
 
+        private class Cancelled : IOperationContext
+        {
+            public IDictionary<string, object> Items { get; } = new Dictionary<string, object>();
+            public CancellationToken CancellationToken => new CancellationToken(true);
+        }
+
         [Fact]
         public void Start_registers_and_connects_the_sync_root_and_Stop_ends_it()
         {
@@ -121,6 +130,10 @@ namespace Program.Tests.VirtualFile
             var a = Path.Combine(user, "a.txt");
             CfDriverOpen(a);
             WaitFor(() => FileLock.GetLock(a).IsActive);
+            // Another operation that gives up waiting for the lock leaves it with its holder.
+            var other = (ClientNotificationsWindows)engine.ClientNotifications(a, null);
+            Assert.ThrowsAsync<ClientLockFailedException>(() => other.LockAsync(false, new Cancelled())).GetAwaiter().GetResult();
+            Assert.True(FileLock.GetLock(a).IsActive);
             CfDriverClose(a, false);
             WaitFor(() => !FileLock.GetLock(a).IsActive);
         }

@@ -297,12 +297,12 @@ namespace VirtualFile.Windows.Remote
             fileLock.IsOpening = true;
             var isLock = await fileLock.EnterAsync(context);
             // A file given by ID whose lookup found nothing counts as a failure when checkFile is
-            // true. The lock that was just taken is released before throwing, so it is not left
-            // held.
+            // true. A lock that was taken is released before throwing, so it is not left held; one
+            // that was not taken belongs to its holder and is left alone.
             if (isLock == false 
                 || (checkFile == true && this.type == FileSystemItemType.File && this.itemID != null && this.fileitem == null))
             {
-                fileLock.ReleaseFileLock();
+                if (isLock) fileLock.ReleaseFileLock();
                 throw new ClientLockFailedException("Cant lock(Or lock target not exists)", null);
             }
             //Fetch information for in-active files.
