@@ -195,6 +195,15 @@ namespace Program.Tests.VirtualFile
             using (var dav = new WebDav.WebDavClient(new Uri(server.Url)))
                 for (var i = 0; i < 50 && !(dav.PropfindAsync("alice/dated.txt").Result.Resources.FirstOrDefault()?.Properties.TryGetValue("LOModifyTime", out var value) == true && value == "981173106"); i++)
                     System.Threading.Thread.Sleep(100);
+            // A folder moved in whole keeps its time the same way.
+            Directory.CreateDirectory(user + "-datedDir");
+            Directory.SetLastWriteTimeUtc(user + "-datedDir", time);
+            Directory.Move(user + "-datedDir", Path.Combine(user, "datedDir"));
+            var folderTime = false;
+            using (var dav = new WebDav.WebDavClient(new Uri(server.Url)))
+                for (var i = 0; i < 50 && !(folderTime = dav.PropfindAsync("alice/datedDir").Result.Resources.FirstOrDefault()?.Properties.TryGetValue("LOModifyTime", out var value) == true && value == "981173106"); i++)
+                    System.Threading.Thread.Sleep(100);
+            Assert.True(folderTime);
 
             var other = user + "-other";
             Directory.CreateDirectory(other);
