@@ -82,6 +82,37 @@ namespace Program.Tests.SuperBrowserShared
             Assert.Empty(BrowserManagerModel.GetAllBorwserIds().Intersect(ids));
         }
 
+        // An open that the full start-wait queue refuses fails and leaves no queue entry, so the profile opens later;
+        // the close-all wait looks queued opens up by id and duplicate and waits until their browser exits.
+        [Fact]
+        public void ARefusedOpenLeavesNoQueueEntry_AndTheCloseAllWaitWaitsForAQueuedBrowser()
+        {
+            InstallCore(Path.Combine(Path.GetTempPath(), "bm18_" + Guid.NewGuid().ToString("N")));
+            XToolStatus.Reset();
+            global::SuperBrowserCommonShared.Helpers.TaskHelpers.Init(false);
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+            var waitQueue = (System.Collections.Generic.List<BrowserProgress.BrowserProfile>)typeof(BrowserManagerModel).GetField("waitBrowserQueue", flags).GetValue(null);
+            var running = Enumerable.Range(0, 21).Select(i => new BrowserProgress.BrowserProfile("x" + i, REBundle.BrowserRunType, null)).ToArray();
+            lock (waitQueue) waitQueue.AddRange(running);
+            try
+            {
+                Assert.False(BrowserManagerModel.OpenWebBrowser("7131", REBundle.BrowserRunType, new StarBrowseInfo { UserDataPath = "7131" }));
+            }
+            finally
+            {
+                lock (waitQueue) waitQueue.RemoveAll(running.Contains);
+            }
+            Assert.Null(BrowserManagerModel.FindBrowserProfile("7131", 0));
+            Assert.True(BrowserManagerModel.OpenWebBrowser("7131", REBundle.BrowserRunType, new StarBrowseInfo { UserDataPath = "7131" }));
+            Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7131", 0)?.Pid > 0));
+
+            var wait = System.Threading.Tasks.Task.Run(() => typeof(BrowserManagerModel).GetMethod("WaitAndClearBrowserOpenTaskExit", flags).Invoke(null, null));
+            Assert.False(wait.Wait(1000));
+            BrowserManagerModel.CloseWebBrowser("7131", 0);
+            Assert.True(wait.Wait(15000));
+            Assert.Null(BrowserManagerModel.FindBrowserProfile("7131", 0));
+        }
+
         // A profile with a proxy gets its channel started at launch (the core is told its endpoint), stopped when it exits
         [Fact]
         public void LaunchStartsTheProfilesProxyChannelAndItsExitStopsIt()

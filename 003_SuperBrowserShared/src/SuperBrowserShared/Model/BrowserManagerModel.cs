@@ -513,18 +513,16 @@ namespace SuperBrowserShared.Model
         static private void WaitAndClearBrowserOpenTaskExit()
         {
             // 等待浏览器超时退出
-            string[] list = null;
+            BrowserProgress.BrowserProfile[] list = null;
             lock (openBrowserQueue)
             {
-                // Keys are built as "BrowserId_Duplicate".
-                list = openBrowserQueue.Select((BrowserProgress.BrowserProfile t) => $"{t.BrowserId}_{t.Duplicate}").ToArray();
+                list = openBrowserQueue.ToArray();
             }
 
             BrowserProgress browserProgress;
-            // The key strings are passed to FindBrowserProfile(string, int) through a method
-            // group. The Select overload with an index binds the element's position as the
-            // duplicate argument.
-            while ((browserProgress = list.Select(FindBrowserProfile)?.Select((BrowserProgress.BrowserProfile it) => it.Process).FirstOrDefault((BrowserProgress it) => it != null)) != null)
+            // Each queued profile is looked up again by its BrowserId and Duplicate. One that has
+            // already been dropped, or whose process has not started, is not waited for.
+            while ((browserProgress = list.Select((BrowserProgress.BrowserProfile t) => FindBrowserProfile(t.BrowserId, t.Duplicate))?.Select((BrowserProgress.BrowserProfile it) => it?.Process).FirstOrDefault((BrowserProgress it) => it != null)) != null)
             {
                 browserProgress.WaitForBrowserTimeoutExit();
             }
@@ -1055,6 +1053,14 @@ namespace SuperBrowserShared.Model
 
                         return false;
                     }, list, ((TaskScheduler)obj3), TaskCreationOptions.LongRunning, TaskContinuationOptions.AttachedToParent));
+                }
+                else
+                {
+                    // Not admitted to the wait queue: nothing is launched, so the profile leaves
+                    // the closing queue, the registry and the open queue, and the open fails.
+                    RemoveCloseingBrowserQueue(newDataProvider.Profile);
+                    RemoveBrowserProfile(newDataProvider.Profile);
+                    return false;
                 }
             }
 
