@@ -196,7 +196,8 @@ namespace Program.Tests.SuperBrowserShared
         [Fact]
         public void DroppedPushConnection_SignsInAgain()
         {
-            string userId = (string)LogIn("cid")["userId"];
+            JObject reply = LogIn("cid");
+            string userId = (string)reply["userId"];
             WaitSignedIn(userId, true);
 
             servers.Push.Drop(userId);
@@ -204,6 +205,26 @@ namespace Program.Tests.SuperBrowserShared
 
             WaitSignedIn(userId, true);
             Assert.Equal(2, servers.Push.SignIns.FindAll(id => id == userId).Count);
+
+            // outside Admin mode a dropped channel is not reopened by itself: it reads as down, and a later login opens it
+            var host = global::SuperBrowserShared.UI.popmsg.WindowsServerHost.GetInstance();
+            host.ServerSwitch = global::SuperBrowserShared.UI.popmsg.WindowsServerHost.Status.None;
+            try
+            {
+                servers.Push.Drop(userId);
+                WaitSignedIn(userId, false);
+                for (int i = 0; i < 50 && PushModel.GetInstance().Status; i++)
+                    Thread.Sleep(100);
+                Assert.False(PushModel.GetInstance().Status);
+                PushModel.GetInstance().OnLogin(reply);
+                WaitSignedIn(userId, true);
+                Thread.Sleep(1500); // the close handler's reconnect delay ends while the mode is still None
+            }
+            finally
+            {
+                host.ServerSwitch = global::SuperBrowserShared.UI.popmsg.WindowsServerHost.Status.Admin;
+            }
+            Assert.Equal(3, servers.Push.SignIns.FindAll(id => id == userId).Count);
         }
 
         // A completed login is saved (Config/login.cfg); the auto-login sends it again, signing in with

@@ -163,6 +163,7 @@ namespace SuperBrowserShared.Model.Push
         }
         public void OnClose(string reason)
         {
+            Status = false;
             CloseBySelf();
 
             PushStatusChange(false);
@@ -172,6 +173,7 @@ namespace SuperBrowserShared.Model.Push
         {
            
             Console.WriteLine("[Push]OnError(连接失败)" + errmsg);
+            Status = false;
             CloseBySelf();
             PushStatusChange(false);
         }
