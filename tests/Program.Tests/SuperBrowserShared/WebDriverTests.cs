@@ -25,6 +25,15 @@ namespace Program.Tests.SuperBrowserShared
             return port;
         }
 
+        // the channel listens on its own thread, so the first tries may be refused
+        private static TcpClient ConnectOnceListening(int port)
+        {
+            TcpClient client = null;
+            for (int i = 0; i < 50 && client == null; i++)
+                try { client = new TcpClient("127.0.0.1", port); } catch (SocketException) { Thread.Sleep(100); }
+            return client;
+        }
+
         [Fact]
         public void LineCommandsStartListAndStopABrowser()
         {
@@ -38,10 +47,7 @@ namespace Program.Tests.SuperBrowserShared
             Assert.False(WebDriverRuntime.Check(new[] { "/runwebdriver" }));
             Assert.True(WebDriverRuntime.Check(new[] { "/runwebdriver", port.ToString() }));
             WebDriverRuntime.Run();
-            TcpClient client = null;
-            for (int i = 0; i < 50 && client == null; i++)
-                try { client = new TcpClient("127.0.0.1", port); } catch (SocketException) { System.Threading.Thread.Sleep(100); }
-            using (client)
+            using (var client = ConnectOnceListening(port))
             {
                 var stream = client.GetStream();
                 var reader = new StreamReader(stream, Encoding.UTF8);
@@ -77,10 +83,7 @@ namespace Program.Tests.SuperBrowserShared
             channel.Run();
             // 1023 ASCII bytes put the two bytes of "é" on both sides of the 1024-byte read
             string line = new string('a', 1023) + "é";
-            TcpClient client = null;
-            for (int i = 0; i < 50 && client == null; i++)
-                try { client = new TcpClient("127.0.0.1", port); } catch (SocketException) { Thread.Sleep(100); }
-            using (client)
+            using (var client = ConnectOnceListening(port))
             {
                 var bytes = Encoding.UTF8.GetBytes(line + "\n");
                 client.GetStream().Write(bytes, 0, bytes.Length);
