@@ -34,28 +34,35 @@ namespace Program.Tests.SuperBrowserShared
             Assert.True(done.Wait(10000));
         }
 
+        // The open tabs as they stand; other test classes open tabs at the same time, under the stand-in's lock.
+        internal static FormTagOpeartions.Tab[] Tabs()
+        {
+            lock (FormTagOpeartions.Tabs)
+                return FormTagOpeartions.Tabs.ToArray();
+        }
+
         [Fact]
         public void ManagementTabs_OpenShowAndClose()
         {
             Assert.True((bool)Call("WebBrowserManagerModule", "OpenBrowserManagement", "[0,\"profiles\"]").Value);
             Assert.True((bool)Call("WebBrowserManagerModule", "OpenBrowserManagement", "[0,\"/groups\"]").Value);
-            Assert.Equal("https://app.profilehub.example/management/groups", Assert.Single(FormTagOpeartions.Tabs, t => t.Key == "BrowserManagement").Url);
+            Assert.Equal("https://app.profilehub.example/management/groups", Assert.Single(Tabs(), t => t.Key == "BrowserManagement").Url);
             Assert.True((bool)Call("WebBrowserManagerModule", "OpenBrowserManagement", "[0,\"members\",true]").Value);
-            Assert.Equal(2, FormTagOpeartions.Tabs.Count(t => t.Key == "BrowserManagement"));
+            Assert.Equal(2, Tabs().Count(t => t.Key == "BrowserManagement"));
             Assert.NotNull(Call("WebBrowserManagerModule", "OpenBrowserManagement", "[9,\"x\"]").Error);
 
             host.Call("WebBrowserManagerModule", "OpenBrowserManagementNew", "[\"open\",\"m1\",\"cb\"]");
             FormTagOpeartions.AddTabNotCloseForm(null, "shop", "shop", null, false, "https://shop.example", "z27t");
             host.Call("WebBrowserManagerModule", "ReplaceBrowserTag", "[\"z27t\",\"https://x.example/collected?scene=2\",\"https://x.example/r\"]");
             Drain();
-            Assert.Equal("https://app.profilehub.example/management#{\"action\":\"open\",\"messageId\":\"m1\",\"callback\":\"cb\"}", FormTagOpeartions.Tabs.Single(t => t.Key == "FBrowserManagement").Url);
-            Assert.DoesNotContain(FormTagOpeartions.Tabs, t => t.Key == "z27t");
+            Assert.Equal("https://app.profilehub.example/management#{\"action\":\"open\",\"messageId\":\"m1\",\"callback\":\"cb\"}", Tabs().Single(t => t.Key == "FBrowserManagement").Url);
+            Assert.DoesNotContain(Tabs(), t => t.Key == "z27t");
             Assert.Equal("http://api.profilehub.example/en/management/recyclebin/store", FormTagOpeartions.Shown.Url);
             Assert.Equal("collected?", FormTagOpeartions.Shown.Path);
 
             host.Call("WebBrowserManagerModule", "CloseWebBrowser", "[\"FBrowserManagement\"]");
             Drain();
-            Assert.DoesNotContain(FormTagOpeartions.Tabs, t => t.Key == "FBrowserManagement");
+            Assert.DoesNotContain(Tabs(), t => t.Key == "FBrowserManagement");
         }
     }
 
@@ -88,7 +95,7 @@ namespace Program.Tests.SuperBrowserShared
             box.Invoke(new Action(box.Close));
             Assert.True(restart.Wait());
             Assert.False(Directory.Exists(Path.Combine(dir, "UserData", "z27keep")));
-            Assert.Equal(2, FormTagOpeartions.Tabs.Single(t => t.Key == "z27keep").Loads);
+            Assert.Equal(2, WebBrowserManagerModuleTests.Tabs().Single(t => t.Key == "z27keep").Loads);
         }
     }
 
