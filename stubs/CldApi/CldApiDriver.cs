@@ -12,8 +12,8 @@ namespace Vanara.PInvoke
 {
     public static partial class CldApi
     {
-        /// <summary>How long the driver waits for the provider's reply to a request.</summary>
-        public static TimeSpan CfDriverTimeout = TimeSpan.FromSeconds(10);
+        /// <summary>How long the driver waits for the provider's reply to a request (60 seconds, as the filter does).</summary>
+        public static TimeSpan CfDriverTimeout = TimeSpan.FromSeconds(60);
 
         /// <summary>One raised request and what its replies brought.</summary>
         private class Request

@@ -145,7 +145,7 @@ namespace Program.Tests.SuperBrowserShared
             var first = loading.LoadingPipeName;
             Heartbeat(loading).Dispose();
             string next = first;
-            for (var i = 0; i < 50 && next == first; i++, Thread.Sleep(100))
+            for (var i = 0; i < 300 && next == first; i++, Thread.Sleep(100))
             {
                 loading.ShowProcess("t", 50);
                 next = loading.LoadingPipeName;
