@@ -35,6 +35,12 @@ namespace Program.Tests.SuperBrowserCommonShared
                     Interlocked.Decrement(ref inside);
                 }, 5, dir))).ToArray());
                 Assert.Equal(1, most);
+
+                // an action that fails, or a lock folder that isn't there, is reported to the caller, not retried for ever
+                var failing = Task.Run(() => LockHelpers.LockWithFile("i3-lock-bystander", () => throw new InvalidOperationException("action"), 5, dir));
+                Assert.IsType<InvalidOperationException>(Assert.Throws<AggregateException>(() => failing.Wait(5000)).InnerException);
+                var nowhere = Task.Run(() => LockHelpers.LockWithFile("i3-lock-bystander", () => runs++, 5, Path.Combine(dir, "missing")));
+                Assert.IsType<DirectoryNotFoundException>(Assert.Throws<AggregateException>(() => nowhere.Wait(5000)).InnerException);
                 Assert.True(File.Exists(bystander));
                 Assert.Same(LockHelpers.GetBrowserLock("b1"), LockHelpers.GetBrowserLock("b1"));
             }

@@ -33,6 +33,10 @@ namespace Program.Tests.SuperBrowserCommonShared
         {
             CommonNativeIMP.Init(new WinCoreIPCChanne(), null, null, null, null, null, null, null);
             Assert.False(CoreIPCChanne.SendMsgSelf("Ping"));
+            // a stop before the channel's thread has shown its form ends that channel quietly
+            CoreIPCChanne.Start();
+            CoreIPCChanne.Stop();
+            Assert.Null(CoreIPCChanne.GetChannelId());
 
             CoreIPCChanne.Start();
             try

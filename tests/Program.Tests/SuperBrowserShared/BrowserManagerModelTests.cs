@@ -58,6 +58,13 @@ namespace Program.Tests.SuperBrowserShared
             Assert.True(Wait(() => { try { version = new WebClient().DownloadString($"http://127.0.0.1:{port}/json/version"); return true; } catch (WebException) { return false; } }));
             Assert.Contains(Path.Combine(SuperBrowserAppInfo.UserDataRoot, "7102"), version.Replace("\\\\", "\\"));
 
+            // a second duplicate of 7101: closing it leaves the first one running
+            Assert.True(BrowserManagerModel.OpenWebBrowser("7101", REBundle.BrowserRunType, new StarBrowseInfo { UserDataPath = "7101" }, 1));
+            Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7101", 1)?.Pid > 0));
+            BrowserManagerModel.CloseWebBrowser("7101", 1);
+            Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7101", 1) == null));
+            Assert.NotNull(BrowserManagerModel.FindBrowserProfile("7101", 0));
+
             BrowserManagerModel.CloseWebBrowser("7101", 0);
             Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7101", 0) == null));
             Assert.NotNull(BrowserManagerModel.FindBrowserProfile("7102", 0));

@@ -73,6 +73,11 @@ namespace Program.Tests.SuperBrowserShared
                 PacGatewayMode.OnSetGateway(Newtonsoft.Json.Linq.JObject.Parse("{\"id\":7,\"url\":\"https://shop.example/a\",\"is_smart\":false,\"is_ip_r\":false}"), "tag-21");
                 PacGatewayMode.OnSetGateway(Newtonsoft.Json.Linq.JObject.Parse("{\"id\":8,\"url\":\"https://erp.example/b\",\"is_smart\":false,\"is_ip_r\":false}"), "tag-22");
                 Assert.True(rules.Contains("shop.example"));
+                // an address gets its derived link name as a rule too
+                var addressRules = (System.Collections.IDictionary)typeof(PacGatewayMode).GetField("addressHosts", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+                PacGatewayMode.OnSetGateway(Newtonsoft.Json.Linq.JObject.Parse("{\"id\":9,\"url\":\"\",\"address\":\"Crm.example:8080/c\",\"is_smart\":false,\"is_ip_r\":false}"), "tag-23");
+                Assert.True(addressRules.Contains("Crm.example"));
+                Assert.True(addressRules.Contains(UrlUtil.GenerateLink("Crm.example") + ".crm.example"));
                 PacGatewayMode.RemoveAllGateway("tag-21", 7);
                 Assert.True(rules.Contains("erp.example"));
                 var lines = File.ReadAllLines(log);

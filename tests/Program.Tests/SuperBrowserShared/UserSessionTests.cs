@@ -147,10 +147,17 @@ namespace Program.Tests.SuperBrowserShared
         {
             string userId = (string)LogIn("bob")["userId"];
             WaitSignedIn(userId, true);
+            // a listener added without a name gets every event as well
+            var seen = new BlockingCollection<string>();
+            var catchAll = new PushData(PushModel.PUSH_DATA_ALL_PUSH, data => seen.Add((string)data["id"]));
+            PushModel.GetInstance().AddPushLisen(catchAll);
 
             servers.Push.Push(userId, new JObject { { "requestType", PushModel.PUSH_NOTICE }, { "id", "n1" }, { "title", "Hello" }, { "content", "<b>Sale</b> today" } });
             Assert.True(servers.Notices.TryTake(out var notice, 10000));
             Assert.Equal(new object[] { "n1", "Sale today", global::NoticeShared.MessageType.Information }, new object[] { notice.MessageId, notice.Content, notice.NoticeType });
+            PushModel.GetInstance().RemovePushLisen(catchAll);
+            Assert.True(seen.TryTake(out string seenId, 5000));
+            Assert.Equal("n1", seenId);
 
             // Reminders of each kind (task, robot, other) carry plain text: the popup gets them as Information
             // notices (an empty card and the title), not as to-do cards, whose JSON content they lack.
@@ -225,6 +232,22 @@ namespace Program.Tests.SuperBrowserShared
                 host.ServerSwitch = global::SuperBrowserShared.UI.popmsg.WindowsServerHost.Status.Admin;
             }
             Assert.Equal(3, servers.Push.SignIns.FindAll(id => id == userId).Count);
+
+            // a login while a dropped connection waits to reconnect: the socket it replaces starts no second connection,
+            // so a pushed notice comes once
+            servers.Push.Drop(userId);
+            for (int i = 0; i < 100 && PushModel.GetInstance().Status; i++)
+                Thread.Sleep(20);
+            PushModel.GetInstance().OnLogin(reply);
+            WaitSignedIn(userId, true);
+            Thread.Sleep(3000);
+            var got = new BlockingCollection<string>();
+            var listener = new PushData(PushModel.PUSH_NOTICE, data => got.Add((string)data["id"]));
+            PushModel.GetInstance().AddPushLisen(PushModel.PUSH_NOTICE, listener);
+            servers.Push.Push(userId, new JObject { { "requestType", PushModel.PUSH_NOTICE }, { "id", "n9" }, { "title", "Once" }, { "content", "once" } });
+            Assert.True(got.TryTake(out _, 10000));
+            Assert.False(got.TryTake(out _, 2000));
+            PushModel.GetInstance().RemovePushLisen(PushModel.PUSH_NOTICE, listener);
         }
 
         // A completed login is saved (Config/login.cfg); the auto-login sends it again, signing in with

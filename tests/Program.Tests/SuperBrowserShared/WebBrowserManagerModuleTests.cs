@@ -80,8 +80,16 @@ namespace Program.Tests.SuperBrowserShared
                 foreach (string folder in new[] { "UserData", "Cache", "Session" })
                     Directory.CreateDirectory(Path.Combine(dir, folder, id, "Default"));
 
+            string cookies = Path.Combine(dir, "UserData", "z27w2", "Default", "Cookies");
+            File.WriteAllText(cookies, "session=1");
+            File.WriteAllText(Path.Combine(dir, "UserData", "z27w2", "Default", "History"), "visited");
+
             Assert.Equal("success", (string)Call("WebBrowserManagerModule", "ClearBrowserUserData", "[\"z27w1\",false]").Value["msg"]);
+            // keep_cookie: the batch wipe leaves the cookie store alone
             Assert.Equal(0, (int)Call("WebBrowserManagerModule", "BatchClearBrowserUserData", "[[\"z27w2\",\"z27w3\"],false,true]").Value["ret"]);
+            Assert.Equal(new[] { cookies }, Directory.GetFiles(Path.Combine(dir, "UserData", "z27w2"), "*", SearchOption.AllDirectories));
+            Assert.Equal("session=1", File.ReadAllText(cookies));
+            Directory.Delete(Path.Combine(dir, "UserData", "z27w2"), true);
             foreach (string folder in new[] { "UserData", "Cache", "Session" })
                 Assert.Equal(new[] { "z27keep" }, Directory.GetDirectories(Path.Combine(dir, folder)).Select(Path.GetFileName));
 

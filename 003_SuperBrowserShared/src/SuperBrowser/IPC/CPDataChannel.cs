@@ -99,6 +99,11 @@ namespace SuperBrowser.IPC
                 {
                     lock (sLockObj)
                     {
+                        // A Stop that came before this thread ran let its form go: the thread ends.
+                        if (sCurForm?.Name != (string)channelId)
+                        {
+                            return;
+                        }
                         // Show runs on the new thread, so the form's handle and message loop
                         // belong to that thread; BeginInvoke then sets the ID from its queue.
                         sCurForm.Show();
@@ -129,16 +134,20 @@ namespace SuperBrowser.IPC
                 {
                     // Closing and disposing must happen on the form's own thread, so they are
                     // queued; the static reference is cleared at once so new calls see no channel.
-                    oldForm.BeginInvoke(new MethodInvoker(() =>
+                    // A form that its thread has not shown yet has no handle and nothing to close.
+                    if (oldForm.IsHandleCreated)
                     {
-                        if (oldForm.Visible)
+                        oldForm.BeginInvoke(new MethodInvoker(() =>
                         {
-                            oldForm.Visible = false;
-                        }
-                        oldForm.Close();
-                        oldForm.Dispose();
-                        Application.ExitThread();
-                    }));
+                            if (oldForm.Visible)
+                            {
+                                oldForm.Visible = false;
+                            }
+                            oldForm.Close();
+                            oldForm.Dispose();
+                            Application.ExitThread();
+                        }));
+                    }
                     sCurForm = null;
                 }
             }

@@ -124,9 +124,9 @@ namespace SuperBrowserCommonShared.Helpers
                     var fs = (new FileInfo(Path.Combine(lockfileDir, $"_lock_{file}"))).Open(FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.None);
                     try
                     {
-                        // Any exception, including one from the action, is caught by the outer
-                        // handler and the whole step runs again after 10 ms, so the action must
-                        // tolerate being repeated.
+                        // While another holder has the lock file open (a sharing violation), or
+                        // its close and delete fail, the whole step runs again after 10 ms. Any
+                        // other exception, one from the action included, goes to the caller.
                         action();
                         int count = maxtry;
                         bool res = false;
@@ -166,7 +166,7 @@ namespace SuperBrowserCommonShared.Helpers
                     }
                 }
 
-                catch (Exception e)
+                catch (Exception e) when (e is LockFileError || e.HResult == unchecked((int)0x80070020))
                 {
                     Thread.Sleep(10);
                 }

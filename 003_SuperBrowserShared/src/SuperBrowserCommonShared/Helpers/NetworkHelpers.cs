@@ -330,6 +330,11 @@ namespace SuperBrowserCommonShared.Helpers
             {
                 SystemLogHelpers.ReportNetworkException(ex, "FatalNetworkError", new { ip, port, username });
             }
+            finally
+            {
+                // Disposing disconnects the session.
+                client?.Dispose();
+            }
 
             return null;
 

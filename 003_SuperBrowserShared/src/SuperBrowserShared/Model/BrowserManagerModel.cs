@@ -945,7 +945,7 @@ namespace SuperBrowserShared.Model
                             // pick up.
                             BrowserManagerModel.SetBrowserCloseAlert(true);
                             BrowserProgress.avY.SbPublicUserProfileString = taskDataProvider.Profile.SbPublicUserProfileString;
-                            process.Open(browserMsg, obj3, (bool)taskArgs[2], (bool)taskArgs[3]);
+                            process.Open(browserMsg, taskArgs[1], (bool)taskArgs[2], (bool)taskArgs[3]);
                             return true;
                         }
                         catch (Exception arg2)
@@ -1076,12 +1076,13 @@ namespace SuperBrowserShared.Model
                 DBManageModel.OperationModifyPermission(true, out _, browserId);
             }
 
+            // The task closes the duplicate asked for, found above, not the first one of the id.
             CloseWebBrowserTaskSync(browserId, delegate (IBrowserDataProvider dataProvider)
             {
-                if (dataProvider != null)
+                if (browserDataProvider != null)
                 {
-                    dataProvider.Profile.UpdateCloseMode(exitedState);
-                    BrowserManageProgressModel.closeBrowser(dataProvider.Profile, 0);
+                    browserDataProvider.Profile.UpdateCloseMode(exitedState);
+                    BrowserManageProgressModel.closeBrowser(browserDataProvider.Profile, 0);
                 }
             });
         }

@@ -441,8 +441,8 @@ namespace SuperBrowserShared.Model
                     }
 
                     // When GetTilde returns empty and an item exists, item.host is queued a second
-                    // time. The addresss.Contains check below still skips it, because the same
-                    // host was already added above whenever it is non-empty.
+                    // time. The addresss.Contains check below skips a host whose derived entry is
+                    // already listed, so it is derived once.
                     string tilde = Config.GetTilde();
                     if (string.IsNullOrEmpty(tilde) && item != null)
                     {
@@ -451,7 +451,7 @@ namespace SuperBrowserShared.Model
 
                     foreach (var item2 in temATildes)
                     {
-                        if (!addresss.Contains(item2))
+                        if (!addresss.Contains($"{UrlUtil.GenerateLink(item2)}.{item2?.ToLower()}"))
                         {
                             // Each derived entry has the form "{link}.{host}", plus
                             // "{tilde}{link}.{host}" when a tilde is set. Hosts are lowercased
@@ -493,7 +493,7 @@ namespace SuperBrowserShared.Model
 
                 foreach (var item2 in temATildes)
                 {
-                    if (!addresss.Contains(item2))
+                    if (!addresss.Contains($"{UrlUtil.GenerateLink(item2)}.{item2?.ToLower()}"))
                     {
                         string atilde = UrlUtil.GenerateLink(item2);
                         if (!string.IsNullOrEmpty(atilde))
@@ -678,7 +678,7 @@ namespace SuperBrowserShared.Model
 
                     foreach (var item2 in temATildes)
                     {
-                        if (!addresss.Contains(item2))
+                        if (!addresss.Contains($"{UrlUtil.GenerateLink(item2)}.{item2?.ToLower()}"))
                         {
                             string atilde = UrlUtil.GenerateLink(item2);
                             if (!string.IsNullOrEmpty(atilde))
@@ -715,7 +715,7 @@ namespace SuperBrowserShared.Model
 
                 foreach (var item2 in temATildes)
                 {
-                    if (!addresss.Contains(item2))
+                    if (!addresss.Contains($"{UrlUtil.GenerateLink(item2)}.{item2?.ToLower()}"))
                     {
                         string atilde = UrlUtil.GenerateLink(item2);
                         if (!string.IsNullOrEmpty(atilde))

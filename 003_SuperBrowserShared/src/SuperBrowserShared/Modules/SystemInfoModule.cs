@@ -279,7 +279,11 @@ namespace SuperBrowserShared.Modules
         [STAThread]
         private void RunClipText(string text)
         {
-            Clipboard.SetText(text);
+            // SetText refuses an empty or missing text; there is nothing to copy then.
+            if (!string.IsNullOrEmpty(text))
+            {
+                Clipboard.SetText(text);
+            }
         }
 
         [NativeMethod]

@@ -155,8 +155,12 @@ namespace SuperBrowserShared.Network
                     lock (requestLock)
                     {
                         RequestInfo requestInfo;
-                        if (lockMap.TryGetValue(key + url + postData, out requestInfo)
-                            && requestInfo.originalResult != requestLock)
+                        bool cached;
+                        lock (lockMap)
+                        {
+                            cached = lockMap.TryGetValue(key + url + postData, out requestInfo);
+                        }
+                        if (cached && requestInfo.originalResult != requestLock)
                         {
                             Logs.v(TAG, "执行缓存:" + url);
                             statusCode = (string)requestInfo.StatusCode;

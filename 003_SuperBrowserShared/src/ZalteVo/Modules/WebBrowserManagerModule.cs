@@ -612,8 +612,8 @@ namespace ZalteVo.Modules
                 {
                     Task.RunOnBackgroundQuene(() =>
                     {
-                        // The directories wiped, and the reply, are the same as in the overloads
-                        // without keep_cookie.
+                        // The directories wiped, and the reply, are the same as in the overload
+                        // without keep_cookie, except that keep_cookie keeps the cookie store.
                         bool failed = false;
                         foreach (var browserId in browserIds)
                         {
@@ -640,7 +640,15 @@ namespace ZalteVo.Modules
                             {
                                 if (Directory.Exists(userDataDir))
                                 {
+                                    // With keep_cookie the profile's cookie store outlives the wipe.
+                                    string cookies = Path.Combine(userDataDir, "Default", "Cookies");
+                                    byte[] kept = keep_cookie && File.Exists(cookies) ? File.ReadAllBytes(cookies) : null;
                                     Directory.Delete(userDataDir, true);
+                                    if (kept != null)
+                                    {
+                                        Directory.CreateDirectory(Path.GetDirectoryName(cookies));
+                                        File.WriteAllBytes(cookies, kept);
+                                    }
                                 }
                             }
                             catch { failed = true; }
@@ -671,8 +679,9 @@ namespace ZalteVo.Modules
                 {
                     Task.RunOnBackgroundQuene(() =>
                     {
-                        // The directories wiped, and the reply, are the same as in the overloads
-                        // without keep_cookie and keep_sid.
+                        // The directories wiped, and the reply, are the same as in the overload
+                        // without keep_cookie and keep_sid, except that keep_cookie keeps the cookie
+                        // store; keep_sid is not read.
                         bool failed = false;
                         foreach (var browserId in browserIds)
                         {
@@ -699,7 +708,15 @@ namespace ZalteVo.Modules
                             {
                                 if (Directory.Exists(userDataDir))
                                 {
+                                    // With keep_cookie the profile's cookie store outlives the wipe.
+                                    string cookies = Path.Combine(userDataDir, "Default", "Cookies");
+                                    byte[] kept = keep_cookie && File.Exists(cookies) ? File.ReadAllBytes(cookies) : null;
                                     Directory.Delete(userDataDir, true);
+                                    if (kept != null)
+                                    {
+                                        Directory.CreateDirectory(Path.GetDirectoryName(cookies));
+                                        File.WriteAllBytes(cookies, kept);
+                                    }
                                 }
                             }
                             catch { failed = true; }

@@ -291,7 +291,9 @@ namespace VirtualFile.Windows.Remote
         internal async Task LockAsync(bool checkFile, IOperationContext context = null)
         {
             var fileitem = await this.GetFileSystemItem();
-            var fileLock = FileLock.GetLock(fileitem.Fullname);
+            // An item that was not found is locked by its local path, so the check below can
+            // report it.
+            var fileLock = FileLock.GetLock(fileitem?.Fullname ?? this.userFileSystemPath);
             // IsOpening is set before EnterAsync, so the lock is marked as opening even when
             // entering fails.
             fileLock.IsOpening = true;

@@ -1374,7 +1374,7 @@ namespace SuperBrowserShared.Model.Plugin
                 {
                     case CoreType.SUPPERCORE:
                         // 超级浏览器
-                        path = $"{SuperPathDefine.Get().BrowserUserRootPath(ClientModel.ClientId)}/Chrome/Extensions/{BuiltinPluginModel.SBPasswordPName}.zip";
+                        path = $"{SuperPathDefine.Get().BrowserUserRootPath(ClientModel.ClientId)}/Chrome/Extensions/{BuiltinPluginModel.SBPasswordPName}";
                         break;
                     default:
                         path = $"{SoftwareConfigCenterModel.Instance.GetValue(SuperPathDefine.SB_PASSWORD_CONF_PATH)}";

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using SuperBrowserShared.Net.Json;
@@ -241,8 +242,8 @@ namespace SuperBrowserShared.Model.Push
             return delay;
         }
         /// <summary>
-        /// Creates a fresh socket on every call; a previous socket is not closed here, it is only
-        /// replaced in the field.
+        /// Creates a fresh socket on every call and closes the one it replaces; the replaced
+        /// socket's close is not handled and starts no reconnect.
         /// </summary>
         private void Connect() {
             Console.WriteLine("Connect Clean");
@@ -250,7 +251,9 @@ namespace SuperBrowserShared.Model.Push
             // reconnect.
             close_by_self = false;
            
+            var previous = websocket;
             websocket = new WebSocket(websockServer);
+            previous?.CloseAsync();
             // A newly constructed socket is not open yet, so this early return does not trigger in
             // practice.
             if (websocket.ReadyState == WebSocketState.Open)
@@ -283,6 +286,10 @@ namespace SuperBrowserShared.Model.Push
             };
             websocket.OnClose += (sender, e) =>
             {
+                if (sender != websocket)
+                {
+                    return;
+                }
                 // Delay is taken before OnClose so each close advances the backoff.
                 int delay = GetTimeDelay();
                 PushModel.GetInstance().OnClose(e.Reason + "重连参考禁觉事件=>Close");
@@ -290,9 +297,9 @@ namespace SuperBrowserShared.Model.Push
                 // Sleeps on the websocket event thread, blocking that socket's further events for
                 // the delay.
                 Thread.Sleep(delay);
-                // Reconnects only while the control mode is Admin and the close was not our own
-                // (log-out); otherwise the channel stays closed.
-                if (WindowsServerHost.GetInstance().ServerSwitch == WindowsServerHost.Status.Admin && !close_by_self)
+                // Reconnects only while the control mode is Admin, the close was not our own
+                // (log-out) and no newer socket replaced this one; otherwise the channel stays closed.
+                if (WindowsServerHost.GetInstance().ServerSwitch == WindowsServerHost.Status.Admin && !close_by_self && sender == websocket)
                 {
                     Connect();
                 }
@@ -315,7 +322,7 @@ namespace SuperBrowserShared.Model.Push
             websocket.ConnectAsync();
         }
         /// <summary>
-        /// Events without requestType, or without listeners under that key, are dropped.
+        /// Events without requestType, or without listeners under that key or the catch-all key, are dropped.
         /// </summary>
         public void OnMessage(string message)
         {
@@ -328,6 +335,10 @@ namespace SuperBrowserShared.Model.Push
             }
             List<IPushObject> events = null;
             pushLisens.TryGetValue(eventName, out events);
+            // Listeners added without a name sit under the catch-all key and get every event too.
+            if (!PushModel.PUSH_DATA_ALL_PUSH.Equals(eventName) && pushLisens.TryGetValue(PushModel.PUSH_DATA_ALL_PUSH, out List<IPushObject> all)) {
+                events = (events ?? new List<IPushObject>()).Concat(all).ToList();
+            }
             if (events == null) {
                 return;
             }
