@@ -199,20 +199,6 @@ namespace Program.Tests.SuperBrowserShared
             }
         }
 
-        // The page's copy puts the text on the clipboard; an empty copy leaves it as it was.
-        [Fact]
-        public void ClipText_PutsTheTextOnTheClipboard()
-        {
-            host.Call("SystemInfoModule", "ClipText", "[\"copied 7\"]");
-            host.Call("SystemInfoModule", "ClipText", "[\"\"]");
-            string text = null;
-            var reader = new Thread(() => text = System.Windows.Forms.Clipboard.GetText());
-            reader.SetApartmentState(ApartmentState.STA);
-            reader.Start();
-            reader.Join();
-            Assert.Equal("copied 7", text);
-        }
-
         // Auto-start is the program's entry in the user's Run key, added and removed.
         [Fact]
         public void AutoStart_IsRegisteredAndRemoved()

@@ -109,8 +109,12 @@ namespace SuperBrowser.IPC
                         sCurForm.Show();
                         sCurForm.BeginInvoke(new MethodInvoker(() =>
                         {
-                            sChannelId = (string)(channelId);
-                            IsStart = true;
+                            // A Stop since the show let this form go; the ID stays cleared then.
+                            if (sCurForm?.Name == (string)channelId)
+                            {
+                                sChannelId = (string)(channelId);
+                                IsStart = true;
+                            }
                         }));
                     }
                     Application.Run();
