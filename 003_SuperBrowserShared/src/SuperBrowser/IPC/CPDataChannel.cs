@@ -138,7 +138,8 @@ namespace SuperBrowser.IPC
                 {
                     // Closing and disposing must happen on the form's own thread, so they are
                     // queued; the static reference is cleared at once so new calls see no channel.
-                    // A form that its thread has not shown yet has no handle and nothing to close.
+                    // A form that its thread has not shown yet has no handle: it is disposed here,
+                    // once it is no longer the current one.
                     if (oldForm.IsHandleCreated)
                     {
                         oldForm.BeginInvoke(new MethodInvoker(() =>
@@ -151,6 +152,11 @@ namespace SuperBrowser.IPC
                             oldForm.Dispose();
                             Application.ExitThread();
                         }));
+                    }
+                    else
+                    {
+                        sCurForm = null;
+                        oldForm.Dispose();
                     }
                     sCurForm = null;
                 }
