@@ -140,6 +140,7 @@ namespace SuperBrowser.IPC
                     // queued; the static reference is cleared at once so new calls see no channel.
                     // A form that its thread has not shown yet has no handle: it is disposed here,
                     // once it is no longer the current one.
+                    sCurForm = null;
                     if (oldForm.IsHandleCreated)
                     {
                         oldForm.BeginInvoke(new MethodInvoker(() =>
@@ -155,10 +156,8 @@ namespace SuperBrowser.IPC
                     }
                     else
                     {
-                        sCurForm = null;
                         oldForm.Dispose();
                     }
-                    sCurForm = null;
                 }
             }
         }

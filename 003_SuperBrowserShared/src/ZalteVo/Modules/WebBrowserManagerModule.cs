@@ -240,6 +240,21 @@ namespace ZalteVo.Modules
                 });
             });
         }
+        /// <summary>
+        /// Deletes a profile's user data folder; with keepCookie its cookie store outlives the wipe.
+        /// </summary>
+        private static void DeleteUserDataDir(string userDataDir, bool keepCookie)
+        {
+            string cookies = Path.Combine(userDataDir, "Default", "Cookies");
+            byte[] kept = keepCookie && File.Exists(cookies) ? File.ReadAllBytes(cookies) : null;
+            Directory.Delete(userDataDir, true);
+            if (kept != null)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(cookies));
+                File.WriteAllBytes(cookies, kept);
+            }
+        }
+
         private string MergeUrl(string baseUrl, string path)
         {
             if (baseUrl.EndsWith("/"))
@@ -640,15 +655,7 @@ namespace ZalteVo.Modules
                             {
                                 if (Directory.Exists(userDataDir))
                                 {
-                                    // With keep_cookie the profile's cookie store outlives the wipe.
-                                    string cookies = Path.Combine(userDataDir, "Default", "Cookies");
-                                    byte[] kept = keep_cookie && File.Exists(cookies) ? File.ReadAllBytes(cookies) : null;
-                                    Directory.Delete(userDataDir, true);
-                                    if (kept != null)
-                                    {
-                                        Directory.CreateDirectory(Path.GetDirectoryName(cookies));
-                                        File.WriteAllBytes(cookies, kept);
-                                    }
+                                    DeleteUserDataDir(userDataDir, keep_cookie);
                                 }
                             }
                             catch { failed = true; }
@@ -708,15 +715,7 @@ namespace ZalteVo.Modules
                             {
                                 if (Directory.Exists(userDataDir))
                                 {
-                                    // With keep_cookie the profile's cookie store outlives the wipe.
-                                    string cookies = Path.Combine(userDataDir, "Default", "Cookies");
-                                    byte[] kept = keep_cookie && File.Exists(cookies) ? File.ReadAllBytes(cookies) : null;
-                                    Directory.Delete(userDataDir, true);
-                                    if (kept != null)
-                                    {
-                                        Directory.CreateDirectory(Path.GetDirectoryName(cookies));
-                                        File.WriteAllBytes(cookies, kept);
-                                    }
+                                    DeleteUserDataDir(userDataDir, keep_cookie);
                                 }
                             }
                             catch { failed = true; }
