@@ -42,6 +42,10 @@ namespace Program.Tests.SuperBrowserCommonShared
             {
                 listener.Stop();
             }
+
+            // without a key, a list's ports come from the given creator
+            int next = 41000;
+            Assert.Equal(new[] { 41000, 41001 }, NetworkHelpers.GetUsablePortList(portCreater: () => next++, maxPort: 2));
         }
 
         [Fact]

@@ -64,6 +64,10 @@ namespace Program.Tests.SuperBrowserShared
             BrowserManagerModel.CloseWebBrowser("7101", 1);
             Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7101", 1) == null));
             Assert.NotNull(BrowserManagerModel.FindBrowserProfile("7101", 0));
+            // its saved state goes with it; the first one's stays
+            Func<string[]> saved = () => Newtonsoft.Json.Linq.JArray.Parse(BrowserManageProgressModel.GetSavedStates() ?? "[]").Select(it => it["browserId"] + "_" + it["duplicate"]).ToArray();
+            Assert.True(Wait(() => !saved().Contains("7101_1")));
+            Assert.Contains("7101_0", saved());
 
             BrowserManagerModel.CloseWebBrowser("7101", 0);
             Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7101", 0) == null));
@@ -87,6 +91,15 @@ namespace Program.Tests.SuperBrowserShared
             System.Diagnostics.Process.GetProcessById((int)BrowserManagerModel.FindBrowserProfile("7102", 0).Pid).Kill();
             Assert.True(Wait(() => BrowserManagerModel.FindBrowserProfile("7102", 0) == null));
             Assert.Empty(BrowserManagerModel.GetAllBorwserIds().Intersect(ids));
+
+            // close all with VPN ends the browsers of every service
+            ServiceManager.StartService("vpn-a", null);
+            ServiceManager.StartService("vpn-b", null);
+            Assert.True(BrowserManagerModel.OpenWebBrowser("7101", REBundle.BrowserRunType, new StarBrowseInfo { UserDataPath = "7101", VPNUnique = "vpn-a" }));
+            Assert.True(BrowserManagerModel.OpenWebBrowser("7102", REBundle.BrowserRunType, new StarBrowseInfo { UserDataPath = "7102", VPNUnique = "vpn-b" }));
+            Assert.True(Wait(() => ids.All(id => BrowserManagerModel.FindBrowserProfile(id, 0)?.Pid > 0)));
+            BrowserManagerModel.CloseAllWebBrowser(0, true);
+            Assert.True(Wait(() => ids.All(id => BrowserManagerModel.FindBrowserProfile(id, 0) == null)));
         }
 
         // An open that the full start-wait queue refuses fails and leaves no queue entry, so the profile opens later;

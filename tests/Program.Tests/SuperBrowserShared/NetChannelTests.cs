@@ -39,14 +39,15 @@ namespace Program.Tests.SuperBrowserShared
             }
         }
 
-        // The public-IP trace over SSH (no public hop on loopback) closes its session when it ends.
+        // The public-IP trace over SSH gives the first public hop (its ping time has a fraction) and closes its
+        // session when it ends.
         [Fact]
         public void SshTraceClosesItsSession()
         {
             System.Func<int> sessions = () => System.Linq.Enumerable.Count(System.Net.NetworkInformation.IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections(),
                 c => c.RemoteEndPoint.Port == ssh.Port && c.State == System.Net.NetworkInformation.TcpState.Established);
             int before = sessions();
-            Assert.Null(global::SuperBrowserCommonShared.Helpers.NetworkHelpers.SSHTracertPublicIp("127.0.0.1", ssh.Port, SshServer.User, SshServer.Password));
+            Assert.Equal("203.0.113.7", global::SuperBrowserCommonShared.Helpers.NetworkHelpers.SSHTracertPublicIp("127.0.0.1", ssh.Port, SshServer.User, SshServer.Password));
             for (int i = 0; i < 50 && sessions() > before; i++) System.Threading.Thread.Sleep(100);
             Assert.Equal(before, sessions());
         }

@@ -57,6 +57,9 @@ namespace Program.Tests.SuperBrowserShared
             CopyCore();
             var log = Path.Combine(TempDataManager.SuperBrowserWorkbenchFolder(ProductDefine.product_code), "core_log.txt");
             File.Delete(log);
+            // a site database beside the core, with no AppData copy matching the expected hash
+            var sites = PathUtil.GetCurrentDirectoryXBit("geosite-simple.db");
+            File.WriteAllText(sites, "sites");
             var pac = PacGatewayMode.GetInstance();
             pac.Start();
             pac.Start();
@@ -82,6 +85,7 @@ namespace Program.Tests.SuperBrowserShared
                 Assert.True(rules.Contains("erp.example"));
                 var lines = File.ReadAllLines(log);
                 Assert.Equal(new[] { "StartCore", "StartAccelerationMode", "TestSpeed" }, lines.Where(l => l.StartsWith("PIPE ")).Select(l => l.Split(' ')[1]));
+                Assert.Equal(sites, (string)Newtonsoft.Json.Linq.JObject.Parse(lines.First(l => l.StartsWith("PIPE StartCore ")).Substring(15))["Data"]["geo_site_path"]);
                 var removed = Assert.Single(lines, l => l.StartsWith("API /v1/browser/removeProxy "));
                 Assert.Contains("\"BrowserCPDataTag\": \"tag-21\"", removed);
             }

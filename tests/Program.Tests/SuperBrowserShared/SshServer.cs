@@ -31,8 +31,13 @@ namespace Program.Tests.SuperBrowserShared
             Run("sh", $"-c \"echo {User}:{Password} | chpasswd\"");
             Directory.CreateDirectory("/run/sshd");
             Run("ssh-keygen", $"-q -t ed25519 -N \"\" -f {dir}/host_key");
+            // the sessions' traceroute (a private hop, then a public one) and ping
+            Directory.CreateDirectory(Path.Combine(dir, "bin"));
+            File.WriteAllText(Path.Combine(dir, "bin", "traceroute"), "#!/bin/sh\necho \"traceroute to $1 ($1), 30 hops max\"\necho \" 1  (192.168.0.1)  0.210 ms\"\necho \" 2  (203.0.113.7)  0.480 ms\"\n");
+            File.WriteAllText(Path.Combine(dir, "bin", "ping"), "#!/bin/sh\necho \"64 bytes from $2: icmp_seq=1 ttl=64 time=0.045 ms\"\n");
+            Run("chmod", $"755 {dir}/bin/traceroute {dir}/bin/ping");
             File.WriteAllText(Path.Combine(dir, "sshd_config"), $"ListenAddress 127.0.0.1\nPort {Port}\nHostKey {dir}/host_key\nPidFile {dir}/pid\n" +
-                "PasswordAuthentication yes\nKbdInteractiveAuthentication no\nUsePAM no\nAllowTcpForwarding yes\n");
+                $"PasswordAuthentication yes\nKbdInteractiveAuthentication no\nUsePAM no\nAllowTcpForwarding yes\nSetEnv PATH={dir}/bin:/usr/bin:/bin\n");
             sshd = Process.Start(new ProcessStartInfo("/usr/sbin/sshd", $"-D -E {dir}/sshd.log -f {dir}/sshd_config") { UseShellExecute = false });
             for (int i = 0; i < 50 && !CanConnect(Port); i++) Thread.Sleep(100);
         }

@@ -75,7 +75,7 @@ namespace Program.Tests.SuperBrowserShared
         {
             SuperBrowserAppInfo.Root = dir;
             host.Register(new WebBrowserManagerModule());
-            string[] ids = { "z27w1", "z27w2", "z27w3", "z27keep" };
+            string[] ids = { "z27w1", "z27w2", "z27w3", "z27sid", "z27keep" };
             foreach (string id in ids)
                 foreach (string folder in new[] { "UserData", "Cache", "Session" })
                     Directory.CreateDirectory(Path.Combine(dir, folder, id, "Default"));
@@ -90,6 +90,11 @@ namespace Program.Tests.SuperBrowserShared
             Assert.Equal(new[] { cookies }, Directory.GetFiles(Path.Combine(dir, "UserData", "z27w2"), "*", SearchOption.AllDirectories));
             Assert.Equal("session=1", File.ReadAllText(cookies));
             Directory.Delete(Path.Combine(dir, "UserData", "z27w2"), true);
+            // keep_sid: the session folder stays
+            Assert.Equal(0, (int)Call("WebBrowserManagerModule", "BatchClearBrowserUserData", "[[\"z27sid\"],false,false,true]").Value["ret"]);
+            Assert.False(Directory.Exists(Path.Combine(dir, "UserData", "z27sid")));
+            Assert.True(Directory.Exists(Path.Combine(dir, "Session", "z27sid")));
+            Directory.Delete(Path.Combine(dir, "Session", "z27sid"), true);
             foreach (string folder in new[] { "UserData", "Cache", "Session" })
                 Assert.Equal(new[] { "z27keep" }, Directory.GetDirectories(Path.Combine(dir, folder)).Select(Path.GetFileName));
 

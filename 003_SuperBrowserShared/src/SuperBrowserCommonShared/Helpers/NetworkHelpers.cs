@@ -310,17 +310,16 @@ namespace SuperBrowserCommonShared.Helpers
 
                     var pingReply = client.RunCommand($"ping -c1 {hopAddress}");
 
-                    DateTime time = new DateTime(1, 1, 1, 0, 0, 0, 0);
+                    double time = -1;
                     string pingRegex = Regex.Match(pingReply.Result, timeRegex).ToString();
 
                     if (!string.IsNullOrEmpty(pingRegex))
-                        time = DateTime.Parse(pingRegex);
+                        time = double.Parse(pingRegex, System.Globalization.CultureInfo.InvariantCulture);
 
-                    // time holds either DateTime.MinValue or the parsed number read as a date,
-                    // which always lies before now. So roundtripTime becomes 2 for every hop that
-                    // reaches this point, and any hop it reaches passes the check.
-                    if (time < DateTime.Now)
-                        roundtripTime = 2;
+                    // time is the reply's round trip in milliseconds ("time=0.045 ms"), or -1 when
+                    // the hop did not answer.
+                    if (time >= 0)
+                        roundtripTime = (long)time;
 
                     if (CheckPublicIp(hop, roundtripTime))
                         return hop;
@@ -365,10 +364,11 @@ namespace SuperBrowserCommonShared.Helpers
         {
             var portList = new List<int>();
             // Each call after the first starts one above the previous port, and keys are suffixed
-            // with the loop index ("k0", "k1", …) so each slot keys separately.
+            // with the loop index ("k0", "k1", …) so each slot keys separately; without a key each
+            // port comes from portCreater, or else from startPort.
             for (int i = 0; i < maxPort; i++)
             {
-                var port = GetUsablePort(key + i, startPort
+                var port = GetUsablePort(string.IsNullOrEmpty(key) ? key : key + i, startPort
                     , portCreater
                     , portInspector);
 

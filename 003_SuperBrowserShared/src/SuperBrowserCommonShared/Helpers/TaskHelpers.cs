@@ -798,14 +798,14 @@ namespace SuperBrowserCommonShared.Helpers
 
             public StatusTask AddTag(object tag)
             {
-                // Skips the work if a sub-step with this tag is already attached.
-                if (eventList.Any(_ => _.tag.Equals(ObjectToString(tag)) && _.Contains(this)))
-                {
-                    return this;
-                }
-
                 lock (eventList)
                 {
+                    // Skips the work if a sub-step with this tag is already attached.
+                    if (this.Any(_ => _.tag.Equals(ObjectToString(tag))))
+                    {
+                        return this;
+                    }
+
                     var tasktmp = eventList.FirstOrDefault(_ => _.tag.Equals(ObjectToString(tag)) && _.action == null);
                     if (tasktmp == null)
                     {

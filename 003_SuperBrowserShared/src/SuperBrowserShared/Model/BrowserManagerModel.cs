@@ -110,9 +110,10 @@ namespace SuperBrowserShared.Model
                         }
 
                         CoreType coreType = (CoreType)(start_info as JObject)["globalSetting"]["browserCoreVersion"].ToInt();
-                        // A running entry (state 1) with no pid, no browser id or a missing
-                        // executable cannot be reattached. Its status is reset instead.
-                        if (state == 1 && (pid <= 0 || browserId == null || !File.Exists(starBrowseInfo.AppExePath)))
+                        // A running entry (state 1) with no pid, no browser id, a missing
+                        // executable or an exited process cannot be reattached. Its status is
+                        // reset instead.
+                        if (state == 1 && (pid <= 0 || browserId == null || !File.Exists(starBrowseInfo.AppExePath) || !Process.GetProcesses().Any(it => it.Id == pid)))
                         {
                             BrowserManageProgressModel.OpenBrowserChangeStatus(browserId.ToStr(), duplicate);
                         }
@@ -137,9 +138,6 @@ namespace SuperBrowserShared.Model
                                 // launching a new one. After that, ask the child for its browser
                                 // info so the profile is filled in again.
                                 BrowserProgress browserProgress = CreateBrowserProgress(browserDataProvider);
-                                // Process.GetProcessById throws ArgumentException when no process
-                                // has that pid, for example when it exited after the state was
-                                // saved.
                                 browserProgress.SetProcess(Process.GetProcessById(pid));
                                 browserProfile.Status = (short)BrowserProgress.BrowserStatus.Success;
                                 browserProgress.Start();
@@ -965,7 +963,7 @@ namespace SuperBrowserShared.Model
                             {
                             taskDataProvider.Profile.Pid
                             })).Print();
-                            BrowserManageProgressModel.OpenBrowserChangeStatus(taskDataProvider.Profile.BrowserId, 0);
+                            BrowserManageProgressModel.OpenBrowserChangeStatus(taskDataProvider.Profile.BrowserId, taskDataProvider.Profile.Duplicate);
                             if (browserProfile.MutexHelper_WaitQueue != null)
                             {
                                 browserProfile.MutexHelper_WaitQueue.Release();
@@ -1155,13 +1153,13 @@ namespace SuperBrowserShared.Model
                 });
             }
 
-            // The history, cache and cookie flags are captured once here. Later reassignments
-            // inside the loop change them for every iteration that runs after them.
-            object clearHistory = clearType["history"];
-            object clearCache = clearType["cache"];
-            object clearCookie = clearType["cookie"];
             ParallelLoopResult parallelLoopResult = Parallel.ForEach(browserIds, delegate (string browserId, ParallelLoopState loopState, long index)
             {
+                // Each browser reads its own history, cache and cookie flags, so the reassignments
+                // for a running browser below change only that browser's clear.
+                object clearHistory = clearType["history"];
+                object clearCache = clearType["cache"];
+                object clearCookie = clearType["cookie"];
                 if (TaskHelpers.IsExitting)
                 {
                     loopState.Stop();
@@ -1254,9 +1252,16 @@ namespace SuperBrowserShared.Model
                                             if (keep_cookie.ToBool() && File.Exists(path))
                                             {
                                                 // Polls every 100 ms until agf accepts the saved
-                                                // cookie file. There is no upper limit on the wait.
-                                                while (!BrowserData.agf(path))
+                                                // cookie file. After 60 seconds, as with the core
+                                                // wait above, the keep counts as failed.
+                                                for (int tries = 0; !BrowserData.agf(path); tries++)
                                                 {
+                                                    if (tries >= 600)
+                                                    {
+                                                        keepSucceeded = false;
+                                                        break;
+                                                    }
+
                                                     Thread.Sleep(100);
                                                 }
                                             }
@@ -1283,8 +1288,14 @@ namespace SuperBrowserShared.Model
                                         {
                                             if (keep_cookie.ToBool() && File.Exists(SuperBrowserAppInfo.mErGrobrowseChromiumData.FullName + $"\\{browserId}_cookies.json"))
                                             {
-                                                while (!BrowserData.agf(SuperBrowserAppInfo.mErGrobrowseChromiumData.FullName + $"\\{browserId}_cookies.json"))
+                                                for (int tries = 0; !BrowserData.agf(SuperBrowserAppInfo.mErGrobrowseChromiumData.FullName + $"\\{browserId}_cookies.json"); tries++)
                                                 {
+                                                    if (tries >= 600)
+                                                    {
+                                                        keepSucceeded = false;
+                                                        break;
+                                                    }
+
                                                     Thread.Sleep(100);
                                                 }
                                             }
@@ -1319,7 +1330,7 @@ namespace SuperBrowserShared.Model
                                     BrowserManageProgressModel.closeBrowser(dataProvider.Profile, 0);
                                 }
                             });
-                            // Clears using the flags captured from clearType at the top. history
+                            // Clears using this browser's flags read from clearType. history
                             // also drives form data, and cache also drives the extended cache.
                             if (BrowserData.ClearUserData(browserId, history: clearHistory.ToBool(), form: clearHistory.ToBool(), cache: clearCache.ToBool(), extendCache: clearCache.ToBool(), popupBlock_exCt: "", failedload_exCt: "", others_exCt: "", cookie: clearCookie.ToBool()))
                             {
@@ -1602,12 +1613,12 @@ namespace SuperBrowserShared.Model
             }
             else if (isEnableVpn == true)
             {
-                // Each service narrows the array again. With several services only profiles that
-                // match all of them survive, so in effect at most one VPN's profiles are closed.
+                // Each service adds its own profiles, so the browsers of every VPN are closed.
+                BrowserProgress.BrowserProfile[] source = array;
+                array = new BrowserProgress.BrowserProfile[0];
                 ServiceManager.EachService(delegate (string v, VPNProfile s)
                 {
-                    BrowserProgress.BrowserProfile[] source = array;
-                    array = source.Where((BrowserProgress.BrowserProfile it) => it?.VPNUnique == v).ToArray();
+                    array = array.Concat(source.Where((BrowserProgress.BrowserProfile it) => it?.VPNUnique == v)).ToArray();
                 });
             }
 

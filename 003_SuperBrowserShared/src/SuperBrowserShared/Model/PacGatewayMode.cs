@@ -901,16 +901,16 @@ namespace SuperBrowserShared.Model
             string old_geo_site_path_dir = Path.Combine(app_data, "geosite-simple.db");
             string old_geo_site_path = PathUtil.GetCurrentDirectoryXBit("geosite-simple.db");
             // The first candidate whose file matches the expected hash wins, in this order: the
-            // AppData copy, then the copy next to core.exe, then the unchecked fallback. If none
-            // matches, an empty string is used, so the core receives "" instead of null.
-            geosite_path = GetPath(StringUtil.MD5Compare(ServerCore.GeositeSimpleDBHash, new_geo_site_path_dir), StringUtil.MD5Compare(ServerCore.GeositeSimpleDBHash, download_geosite_path), StringUtil.MD5Compare(ServerCore.GeositeSimpleDBHash, old_geo_site_path_dir, false));
+            // AppData copy, then the copy next to core.exe; failing both, the copy next to core.exe
+            // is used unchecked. If there is none, an empty string is used, so the core receives ""
+            // instead of null.
+            geosite_path = GetPath(StringUtil.MD5Compare(ServerCore.GeositeSimpleDBHash, new_geo_site_path_dir), StringUtil.MD5Compare(ServerCore.GeositeSimpleDBHash, download_geosite_path), StringUtil.MD5Compare(ServerCore.GeositeSimpleDBHash, old_geo_site_path, false));
             if (geosite_path == null)
             {
                 geosite_path = "";
             }
 
-            // Unlike the site lookup, the last geoip candidate comes from
-            // PathUtil.GetCurrentDirectoryXBit and uses the default MD5Compare mode.
+            // Unlike the site lookup, the last geoip candidate uses the default MD5Compare mode.
             geoip_path = GetPath(StringUtil.MD5Compare(ServerCore.GeoipSimpleHash, new_geo_ip_path_dir), StringUtil.MD5Compare(ServerCore.GeoipSimpleHash, download_geoip_path), StringUtil.MD5Compare(ServerCore.GeoipSimpleHash, old_geo_ip_path));
             if (geoip_path == null)
             {

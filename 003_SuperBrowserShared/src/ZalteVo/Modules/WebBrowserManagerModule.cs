@@ -688,7 +688,7 @@ namespace ZalteVo.Modules
                     {
                         // The directories wiped, and the reply, are the same as in the overload
                         // without keep_cookie and keep_sid, except that keep_cookie keeps the cookie
-                        // store; keep_sid is not read.
+                        // store and keep_sid keeps the session folder.
                         bool failed = false;
                         foreach (var browserId in browserIds)
                         {
@@ -705,7 +705,7 @@ namespace ZalteVo.Modules
                             catch { failed = true; }
                             try
                             {
-                                if (Directory.Exists(sessionDataDir))
+                                if (!keep_sid && Directory.Exists(sessionDataDir))
                                 {
                                     Directory.Delete(sessionDataDir, true);
                                 }

@@ -106,7 +106,7 @@ namespace VirtualFile.Windows.Remote
             // upload, so other processes cannot write to the file in between. Readers are still
             // allowed, which lets UploadFile open its own read stream.
             using (FileStream fs = new FileStream(fileInfo.FullName,
-                        FileMode.OpenOrCreate,
+                        FileMode.Open,
                         FileAccess.Read,
                         FileShare.Read))
             {
@@ -181,7 +181,7 @@ namespace VirtualFile.Windows.Remote
                 }
             }
             using (FileStream fs = new FileStream(fileInfo.FullName,
-                FileMode.OpenOrCreate,
+                FileMode.Open,
                 FileAccess.Read,
                 FileShare.Read))
             {
