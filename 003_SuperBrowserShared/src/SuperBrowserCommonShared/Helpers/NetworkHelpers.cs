@@ -310,16 +310,12 @@ namespace SuperBrowserCommonShared.Helpers
 
                     var pingReply = client.RunCommand($"ping -c1 {hopAddress}");
 
-                    double time = -1;
                     string pingRegex = Regex.Match(pingReply.Result, timeRegex).ToString();
 
+                    // The reply's round trip is in milliseconds ("time=0.045 ms"); a hop that did
+                    // not answer leaves roundtripTime as it was.
                     if (!string.IsNullOrEmpty(pingRegex))
-                        time = double.Parse(pingRegex, System.Globalization.CultureInfo.InvariantCulture);
-
-                    // time is the reply's round trip in milliseconds ("time=0.045 ms"), or -1 when
-                    // the hop did not answer.
-                    if (time >= 0)
-                        roundtripTime = (long)time;
+                        roundtripTime = (long)double.Parse(pingRegex, System.Globalization.CultureInfo.InvariantCulture);
 
                     if (CheckPublicIp(hop, roundtripTime))
                         return hop;
